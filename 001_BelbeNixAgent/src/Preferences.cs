@@ -1,0 +1,23 @@
+using System.Drawing;
+
+namespace BelbeNix.Agent
+{
+	public class Preferences
+	{
+		public Preferences()
+		{
+		}
+
+		/// <summary>
+		/// Read once from the running application's product name when the class is first used.
+		/// </summary>
+		public static string AppName = System.Windows.Forms.Application.ProductName;
+		/// <summary>
+		/// Starts as null; FormSettings assigns it to its Icon, so it must be set before the dialog
+		/// is shown.
+		/// </summary>
+		public static Icon AppIcon = null;
+		public static string RegistryPath = "Software\\CydeTo\\DataAgent.NET";
+		public static string BrariBexRegistryPath = "Software\\CydeTo\\BrariBex";
+	}
+}

@@ -1,0 +1,14 @@
+namespace BelbeNix.Controls.Grid
+{
+
+		/// <summary>
+		/// None turns selection off; Row and Column select a whole line at a time.
+		/// </summary>
+		public enum SelectionMode
+		{
+			None,
+			SingleCell,
+			Row,
+			Column
+		}
+}

@@ -1,0 +1,87 @@
+using System;
+
+namespace BelbeNix.Data
+{
+	/// <summary>
+	/// Constants representing durations.
+	/// </summary>
+	[Serializable]
+	public enum Period : int
+	{
+        // Time periods in seconds, designed to fit into 30 minutes, hour, day sequences:
+		Empty = -1,
+		/// <summary>
+		/// Zero marks live, unaggregated data rather than a bar length.
+		/// </summary>
+		Live = 0,
+        Second1 = 1,
+		Second2 = 2,
+		Second3 = 3,
+		Second4 = 4,
+		Second5 = 5,
+		Second6 = 6,
+        Second10 = 10,
+		Second12 = 12,
+		Second15 = 15,
+		Second20 = 20,
+        Second30 = 30,
+        Minute1 = 60,
+		Minute2 = 120,
+		Minute3 = 180,
+		Minute4 = 240,
+		Minute5 = 300,
+		Minute6 = 360,
+        Minute10 = 600,
+		Minute12 = 720,
+		Minute15 = 900,
+		Minute20 = 1200,
+        Minute30 = 1800,
+        Hour1 = 3600,
+		Hour2 = 7200,
+		Hour3 = 10800,
+		Hour4 = 14400,
+		Hour6 = 21600,
+		Hour8 = 28800,
+        Hour12 = 43200,
+        /// <summary>
+        /// Values are lengths in seconds, so a bar count is a span divided by the value, e.g. 3600
+        /// / 300 gives twelve 5-minute bars per hour.
+        /// </summary>
+        Day1 = 86400,          // 60 * 60 * 24
+        Week1 = 604800,        // 60 * 60 * 24 * 7
+        /// <summary>
+        /// Months are fixed at 31 days and years at twelve such months, 372 days, so these are
+        /// approximate calendar spans.
+        /// </summary>
+        Month1 = 2678400,      // 60 * 60 * 24 * 31
+        Month2 = 5356800,      // 60 * 60 * 24 * 31 * 2
+        Month3 = 8035200,      // 60 * 60 * 24 * 31 * 3
+        Month4 = 10713600,     // 60 * 60 * 24 * 31 * 4
+        Month6 = 16070400,     // 60 * 60 * 24 * 31 * 6
+        Year1 = 32140800,      // 60 * 60 * 24 * 31 * 12
+        Year2 = 64281600,      // 60 * 60 * 24 * 31 * 12 * 2
+        Year5 = 160704000,     // 60 * 60 * 24 * 31 * 12 * 5
+        Year10 = 321408000,    // 60 * 60 * 24 * 31 * 12 * 10
+    }
+
+    /// <summary>
+    /// Constants representing time units.
+    /// </summary>
+    [Serializable]
+    public enum PeriodUnit : int
+    {
+        /// <summary>
+        /// Unit values equal their Period counterparts, so a Period divided by a unit gives a
+        /// count, e.g. Minute30 / Minute = 30.
+        /// </summary>
+        Empty = -1,
+        Second = 1,
+        Minute = 60,
+        Hour = 3600,
+        Day = 86400,
+        Week = 604800,
+        Month = 2678400,
+        Year = 32140800,
+
+    }
+}

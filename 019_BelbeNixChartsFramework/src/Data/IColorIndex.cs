@@ -1,0 +1,8 @@
+namespace BelbeNix.ChartsFramework.Data {
+  public interface IColorIndex {
+    int ColorIndex {
+      get;
+      set;
+    }
+  }
+}

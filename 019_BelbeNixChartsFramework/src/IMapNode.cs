@@ -1,0 +1,10 @@
+namespace BelbeNix.ChartsFramework
+{
+	public interface IMapNode
+  {
+		double Area
+		{
+			get;
+		}
+  }
+}

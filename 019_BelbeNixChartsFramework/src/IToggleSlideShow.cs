@@ -1,0 +1,5 @@
+namespace BelbeNix.ChartsFramework {
+  public interface IToggleSlideShow {
+    void ToggleSlideShow();
+  }
+}

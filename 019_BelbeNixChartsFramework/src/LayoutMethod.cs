@@ -1,0 +1,9 @@
+namespace BelbeNix.ChartsFramework {
+  public enum LayoutMethod {
+    None,
+    Horizontal,
+    Vertical,
+    Tile,
+    LinkedScan
+	}
+}

@@ -1,0 +1,310 @@
+using System;
+using System.IO;
+using System.Collections;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+
+
+namespace BelbeNix.Collections
+{
+	/// <summary>
+	/// This class stores a directory with items that implement IDirectoryItem.  Each
+	/// item is stored in a single file in the specified directory.  It also allows you to
+	/// listen for the changes that happen in the directory. It will notify the parent when someone has
+	/// added/changed/removed/renamed the fileS in your directory
+	/// </summary>
+	public abstract class DirectoryListBase : CollectionBase
+	{
+		#region Public Events Members
+		public event EventHandler ChangesDetected;
+
+		public bool ListenForChanges
+		{
+			get	{return _listen;}
+			set
+			{
+			}
+		}
+
+		private void StopListener()
+		{
+			if (_listener != null)
+			{
+				_listener.Changed -= new FileSystemEventHandler(OnChanged);
+				_listener.Created -= new FileSystemEventHandler(OnChanged);
+				_listener.Deleted -= new FileSystemEventHandler(OnChanged);
+				_listener.Renamed -= new RenamedEventHandler(OnRenamed);
+				_listener = null;
+			}
+		}
+		
+		private void ReCreateListener()
+		{
+			if (_listen)
+			{
+				StopListener();
+				try
+				{
+					_listener = new FileSystemWatcher(_path, "*." +  Extension);
+					_listener.Changed += new FileSystemEventHandler(OnChanged);
+					_listener.Created += new FileSystemEventHandler(OnChanged);
+					_listener.Deleted += new FileSystemEventHandler(OnChanged);
+					_listener.Renamed += new RenamedEventHandler(OnRenamed);
+					_listener.NotifyFilter = NotifyFilters.FileName|NotifyFilters.LastWrite;
+					_listener.IncludeSubdirectories = false;
+					_listener.EnableRaisingEvents = true;
+				}
+				catch
+				{
+					_listen = false;	// bad path
+					_listener = null;
+				}
+			}
+		}
+
+		protected void OnChanged(object source, FileSystemEventArgs e)
+		{
+			if(!_ignore && ChangesDetected != null)
+				ChangesDetected(this, EventArgs.Empty);
+		}
+
+		public void OnRenamed(object source, RenamedEventArgs e)
+		{
+			if (!_ignore  && ChangesDetected != null)
+				ChangesDetected(this, EventArgs.Empty);
+		}
+		#endregion Public Events Members
+
+		#region Properties
+		protected string Extension
+		{
+			get	{return _extension;}
+			set
+			{
+				if (_extension == value) return;
+				_extension = value;
+				ReloadAllItems();
+				ReCreateListener();
+			}
+		}
+
+		protected string Path
+		{
+			get	{return _path;}
+			set
+			{
+				if (_path == value) return;
+				_path = value;
+				ReloadAllItems();
+				ReCreateListener();
+			}
+		}
+		#endregion Properties
+
+		#region Protected Override Members
+		protected override void OnClear()
+		{
+			_ignore = true;
+			try
+			{
+				// we can't use the _list.Clear() since, we might still want the data
+				foreach (object obj in InnerList)
+				{
+					File.Delete(ItemToPath(obj));
+				}
+			}
+			finally
+			{
+				_ignore = false;
+			}
+		}
+
+		protected override void OnRemove(int index, object value)
+		{
+			// delete the item
+			_ignore = true;
+			try
+			{
+				File.Delete(ItemToPath(value));
+			}
+			finally
+			{
+				_ignore = false;
+			}
+		}
+
+		protected override void OnInsert(int index, object value)
+		{
+			SaveItem(ItemToPath(value), value);
+		}
+		#endregion Protected Override Members
+
+		#region Private Members
+		private string ItemToPath(object obj)
+		{	// get the path and filename of the item
+			IDirectoryItem item = (IDirectoryItem)obj;
+			if (item.FileName != null
+				&& Utils.Path.FileNameToText(item.FileName) == item.Name)
+				return item.FileName;
+			else
+				return NameToPath(item.Name);
+		}
+
+		private string NameToPath(string name)
+		{
+			name = Utils.Path.TextToFileName(name);
+			return System.IO.Path.Combine(Path, name + "." + Extension);
+		}
+
+		public void ReloadAllItems()
+		{
+			InnerList.Clear();
+			if (Path == null || Extension == null)
+				return;
+			string[] files = Directory.GetFiles(Path, "*." + Extension);
+			foreach (string file in files)
+			{
+				try
+				{
+					object o = LoadItem(file);
+					InnerList.Add(o);
+				}
+				catch
+				{
+					// problem loading a file, skip it and move on
+				}
+			}
+		}
+
+		public void SaveChanges(IDirectoryItem value)
+		{
+			/*
+			 * You won't want to call this all the time.  This will be useful
+			 * if you want to save the information that's in the object without
+			 * renaming it (which will cause the NameChanged event to fire).
+			 */
+			if (!InnerList.Contains(value))
+				throw new System.InvalidOperationException("List doesn't contain item yet");
+			SaveItem(ItemToPath(value), value);
+		}
+
+		public void Rename(IDirectoryItem value, string newName)
+		{
+			/*
+			 * This will change the name of the item and also save its changes.  You will want
+			 * to use this most of the time, since it will allow you to work with the orginal
+			 * file.
+			 */
+			if (value.Name == newName) return;
+
+			if (!InnerList.Contains(value))
+				throw new System.InvalidOperationException("List doesn't contain item yet");
+			// Find old path and new path
+			string oldPath = ItemToPath(value);
+			string newPath = NameToPath(newName);
+
+			/* If the new path is equal to the old path, then there is nothing to do
+			 * and we leave.
+			 */
+			if (oldPath == newPath)
+				return;
+
+			/*
+			 * Change the name of the item, save a copy of the old name, then
+			 * try to save the item to the new path in case an exception is thrown
+			 */
+			string oldName = value.Name;
+			try
+			{
+				value.Name = newName;
+				SaveItem(newPath, value);
+
+				// We were successful if we reached this point, so delete the old file
+				_ignore = true;
+				File.Delete(oldPath);
+			}
+			catch (Exception e)
+			{
+				// Something failed, restore the old name and throw it up
+				value.Name = oldName;
+				throw e;
+			}
+			finally
+			{
+				_ignore = false;
+			}
+		}
+		#endregion Private Members
+
+		#region Load and Save Item
+		protected virtual object LoadItem(string path)
+		{
+			object o;
+
+			using ( Stream _stream = new FileStream(path, FileMode.Open, FileAccess.Read) )
+			{
+				// Create an instance of the BinaryFormatter
+				IFormatter formatter = new BinaryFormatter();
+				// Deserialize the item from the file and close the file stream
+				o = formatter.Deserialize(_stream);
+			}
+			return o;
+		}
+
+		protected virtual void SaveItem(string path, object value)
+		{
+			IgnoreFileChanges = true;
+			try
+			{
+				// Create an instance of the BinaryFormatter to format the serialization
+				IFormatter formatter = new BinaryFormatter();
+				// Create a filestream
+				using (Stream _stream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write))
+				{
+					// Serialize the item
+					formatter.Serialize(_stream, value);
+					// Close the stream
+					_stream.Close();
+				}
+			}
+			finally
+			{
+				IgnoreFileChanges = false;
+			}
+		}
+		#endregion Load and Save Item
+
+		#region Protected Members
+		protected bool IgnoreFileChanges
+		{
+			get {return _ignore;}
+			set {_ignore = value;}
+		}
+		#endregion Protected Members
+
+		#region Methods
+		public virtual FileInfo GetFileInfo(object value)
+		{	//if we don't have the value return null;
+			if (!this.InnerList.Contains(value))
+				return null;
+
+			try
+			{
+				return new FileInfo(ItemToPath(value));
+			}
+			catch
+			{
+				return null;
+			}
+		}
+		#endregion Methods
+
+		#region Fields
+		private FileSystemWatcher _listener;
+		private string _path;
+		private string _extension;
+		private bool _listen;
+		private bool _ignore;
+		#endregion Fields
+	}
+}

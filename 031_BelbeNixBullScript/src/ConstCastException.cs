@@ -1,0 +1,7 @@
+namespace BelbeNix.BullScript
+{
+	public class ConstCastException : NonStaticExpressionException
+	{
+		public ConstCastException() {}
+	}
+}

@@ -1,0 +1,7 @@
+namespace BelbeNix.BullScript
+{
+	public class NeedPreviousException : BullScriptException
+	{
+		public NeedPreviousException() {}
+	}
+}
