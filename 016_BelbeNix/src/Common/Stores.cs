@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.Data.SQLite;
 using System.Xml.Linq;
-using BelbeNix.Data;
 using System.Xml.XPath;
 
 namespace BelbeNix.Common

@@ -34,4 +34,20 @@ namespace BelbeNix.Utils
         public SYSTEMTIME DaylightDate;
     }
 
+    /// <summary>
+    /// The Win32 SYSTEMTIME block: eight 16-bit fields in this order.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct SYSTEMTIME
+    {
+        public Int16 wYear;
+        public Int16 wMonth;
+        public Int16 wDayOfWeek;
+        public Int16 wDay;
+        public Int16 wHour;
+        public Int16 wMinute;
+        public Int16 wSecond;
+        public Int16 wMilliseconds;
+    }
+
 }

@@ -115,7 +115,7 @@ namespace BelbeNix.Utils.Database
 			if (!File.Exists(logFilePath))
 			{
 				// A missing log is first looked for beside the data file, keeping its file name.
-				logFilePath = Path.Combine(Path.GetDirectoryName(dbFilePath), Path.GetFileName(logFilePath));
+				logFilePath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(dbFilePath), System.IO.Path.GetFileName(logFilePath));
 			}
 
 			if (!File.Exists(logFilePath))
