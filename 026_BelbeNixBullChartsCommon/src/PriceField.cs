@@ -48,6 +48,8 @@ namespace BelbeNix.BullCharts.Common
         /// every result to a numeric type.
         /// </summary>
         [DefaultString("Date")]
-        Date
+        Date,
+        [DefaultString("Last")]
+        Last
     }
 }
