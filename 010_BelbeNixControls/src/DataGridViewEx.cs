@@ -6,7 +6,7 @@ using System.Collections;
 using System.Drawing;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-
+using BelbeNix.Common;
 
 
 

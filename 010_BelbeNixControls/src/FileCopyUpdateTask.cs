@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using BelbeNix.Utils;
+using Path = System.IO.Path;
 
 namespace BelbeNix.Controls
 {

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.IO;
 using BelbeNix.Common;
 using BelbeNix.Utils;
+using Path = System.IO.Path;
 
 namespace BelbeNix.Controls
 {

@@ -70,7 +70,7 @@ namespace BelbeNix.Controls.Grid
         {
             // At high DPI the default column width comes from the measured width of a sample text
             // instead of 65. The static field changes for every grid created afterwards.
-            if (Utils.dpiScale > 1)
+            if (Common.Utils.dpiScale > 1)
                 DefaultCellWidth = System.Windows.Forms.TextRenderer.MeasureText("SYMBOL ", this.Font).Width;
 
             _syncRoot = this;

@@ -1,0 +1,71 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+
+namespace BelbeNix.Common
+{
+    /// <summary>
+    /// Shared helpers: screen scale, settings folder, number parsing and file clean-up.
+    /// </summary>
+    public sealed class Utils
+    {
+        private Utils() {}
+
+        /// <summary>
+        /// Factor for sizes drawn in pixels; the main window sets it at start-up, 1 means 96 DPI.
+        /// </summary>
+        public static float dpiScale = 1;
+
+        /// <summary>
+        /// The folder that holds the user's settings files, such as the grids' column widths.
+        /// </summary>
+        public static string defaultSettingPath
+        {
+            get { return System.Windows.Forms.Application.UserAppDataPath; }
+        }
+
+        /// <summary>
+        /// Reads a whole number from text; text that is not one gives 0.
+        /// </summary>
+        public static int getInt(string value)
+        {
+            int result;
+            if (value == null || !int.TryParse(value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out result))
+                return 0;
+            return result;
+        }
+
+        /// <summary>
+        /// Makes the thread's number format use '.' for decimals and ',' for thousands, so the
+        /// comma only ever separates place values in numbers written afterwards.
+        /// </summary>
+        public static void CommaIsPlaceValue()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            if (culture.NumberFormat.NumberDecimalSeparator == "." && culture.NumberFormat.NumberGroupSeparator == ",")
+                return;
+            culture = (CultureInfo)culture.Clone();
+            culture.NumberFormat.NumberDecimalSeparator = ".";
+            culture.NumberFormat.NumberGroupSeparator = ",";
+            culture.NumberFormat.CurrencyDecimalSeparator = ".";
+            culture.NumberFormat.CurrencyGroupSeparator = ",";
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+
+        /// <summary>
+        /// Deletes a folder with everything in it, read-only files included.
+        /// </summary>
+        public static void DeleteDirectory(string path)
+        {
+            foreach (string file in Directory.GetFiles(path))
+            {
+                File.SetAttributes(file, FileAttributes.Normal);
+                File.Delete(file);
+            }
+            foreach (string folder in Directory.GetDirectories(path))
+                DeleteDirectory(folder);
+            Directory.Delete(path, false);
+        }
+    }
+}
