@@ -37,6 +37,18 @@ namespace BelbeNix.Common
         }
 
         /// <summary>
+        /// Reads a decimal from a value of any kind (text, number, JSON value); anything that is
+        /// not a number gives 0.
+        /// </summary>
+        public static decimal getDecimal(object value)
+        {
+            decimal result;
+            if (value == null || !decimal.TryParse(value.ToString().Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result))
+                return 0;
+            return result;
+        }
+
+        /// <summary>
         /// Makes the thread's number format use '.' for decimals and ',' for thousands, so the
         /// comma only ever separates place values in numbers written afterwards.
         /// </summary>
