@@ -5,7 +5,7 @@ using System.Management;
 using Microsoft.Win32;
 using System.Security.Cryptography;
 
-namespace BelbeNix.Activation
+namespace BelbeNix.Controls.Activation
 {
 	public partial class ActivationForm : System.Windows.Forms.Form
 	{

@@ -5,7 +5,7 @@ using Microsoft.Win32;
 using System.Text;
 using System.Security.Cryptography;
 
-namespace BelbeNix.Activation
+namespace BelbeNix.Controls.Activation
 {
 	public class Activator
 	{

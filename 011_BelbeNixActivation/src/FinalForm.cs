@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Threading;
 
-namespace BelbeNix.Activation
+namespace BelbeNix.Controls.Activation
 {
 	public partial class FinalForm : System.Windows.Forms.Form
 	{

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace BelbeNix.Activation
+namespace BelbeNix.Controls.Activation
 {
 	public partial class ProductKeyForm : System.Windows.Forms.Form
 	{
