@@ -30,6 +30,7 @@ namespace DevComponents.DotNetBar
 
 		public string Name { get { return _name; } set { _name = value ?? ""; } }
 		public string GlobalName { get; set; }
+		public int Id { get; set; }
 		public string Category { get; set; }
 		public object Tag { get; set; }
 		public bool BeginGroup { get; set; }
@@ -461,6 +462,11 @@ namespace DevComponents.DotNetBar
 		public void Remove(BaseItem item)
 		{
 			if (List.Contains(item)) List.Remove(item);
+		}
+
+		public void Remove(int index)
+		{
+			RemoveAt(index);
 		}
 
 		public void Remove(string name)

@@ -190,7 +190,7 @@ namespace DevComponents.DotNetBar
 		private void ParentForm_KeyDown(object sender, KeyEventArgs e)
 		{
 			eShortcut key = (eShortcut)e.KeyData;
-			if (AutoDispatchShortcuts.Contains(key) && _parentForm.ActiveControl is TextBoxBase) return;
+			if (AutoDispatchShortcuts.Contains(key) && FocusedControl() is TextBoxBase) return;
 			foreach (BaseItem item in AllItems())
 			{
 				ButtonItem button = item as ButtonItem;
@@ -202,6 +202,13 @@ namespace DevComponents.DotNetBar
 					return;
 				}
 			}
+		}
+
+		private Control FocusedControl()
+		{
+			Control c = _parentForm.ActiveMdiChild ?? (Control)_parentForm;
+			while (c is ContainerControl && ((ContainerControl)c).ActiveControl != null) c = ((ContainerControl)c).ActiveControl;
+			return c;
 		}
 
 		/// <summary>A dialog listing the bars: ticking one shows it. ExitCustomize follows when it closes.</summary>
