@@ -18,6 +18,23 @@ namespace BelbeNix.Common
         public static float dpiScale = 1;
 
         /// <summary>
+        /// Whether daily data fills weekdays with no trading (holidays) with the previous close;
+        /// the active chart sets it from its time axis.
+        /// </summary>
+        public static bool ShowHolidays = true;
+
+        /// <summary>
+        /// The first Monday-to-Friday day after the date; Friday gives the next Monday.
+        /// </summary>
+        public static DateTime getNextWeekDay(DateTime date)
+        {
+            date = date.AddDays(1);
+            while (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday)
+                date = date.AddDays(1);
+            return date;
+        }
+
+        /// <summary>
         /// The folder that holds the user's settings files, such as the grids' column widths.
         /// </summary>
         public static string defaultSettingPath
