@@ -521,6 +521,37 @@ namespace BelbeNix.Agent
 			}
 		}
 
+		public void RequestForInterval(string symbol, Period period, DateTime startDate, DateTime endDate, bool subscribe, Guid requestID)
+		{
+			checkConnection();
+
+			try
+			{
+				IntervalRequest request = new IntervalRequest(_authInfo.SessionID, symbol, period, startDate, endDate, !subscribe);
+				request.RequestID = requestID;
+				_server.Request2(request);
+			}
+			catch(Exception err)
+			{
+				throw new RequestFailedException(err);
+			}
+		}
+
+		public void CancelRequest(Guid requestID)
+		{
+			checkConnection();
+
+			try
+			{
+				CancelRequestDelegate cancel = new CancelRequestDelegate(_server.CancelRequest);
+				cancel.BeginInvoke(requestID, null, null);
+			}
+			catch(Exception err)
+			{
+				throw new RequestFailedException(err);
+			}
+		}
+
 		public void RequestForIntradaySnapshot(Guid requestID, bool snapshot_delay)
 		{
 			checkConnection();

@@ -310,6 +310,69 @@ namespace BelbeNix.Connections.New.TcpChannel
         }
         #endregion
 
+        #region Process Packet
+        /// <summary>
+        /// summary:
+        ///     a packet parsed from a connection: a request goes to the server sink chain on a
+        ///     worker thread, a response wakes the call waiting on it
+        /// </summary>
+        public static void ProcessPacket(TcpHandler tcpHandler, ChannelPacket packet)
+        {
+            if (packet.IsARequestPacket())
+            {
+                ThreadPool.QueueUserWorkItem(delegate { DispatchRequest(tcpHandler, packet); });
+                return;
+            }
+            IDictionary MsgIDtoEvent, MsgIDtoPacket;
+            if (tcpHandler is ClientProtocolHandler)
+            {
+                MsgIDtoEvent = ((ClientProtocolHandler)tcpHandler).MsgIDtoEvent;
+                MsgIDtoPacket = ((ClientProtocolHandler)tcpHandler).MsgIDtoPacket;
+            }
+            else
+            {
+                MsgIDtoEvent = ((ServerProtocolHandler)tcpHandler).MsgIDtoEvent;
+                MsgIDtoPacket = ((ServerProtocolHandler)tcpHandler).MsgIDtoPacket;
+            }
+            object waiting = MsgIDtoEvent[packet.ReplyToMessageID];
+            MsgIDtoEvent.Remove(packet.ReplyToMessageID);
+            if (waiting is ManualResetEvent)
+            {
+                MsgIDtoPacket[packet.ReplyToMessageID] = packet;
+                ((ManualResetEvent)waiting).Set();
+            }
+            else if (waiting is IClientChannelSinkStack)
+            {
+                ((IClientChannelSinkStack)waiting).AsyncProcessResponse(packet.Headers, packet.Body);
+            }
+        }
+
+        private static void DispatchRequest(TcpHandler tcpHandler, ChannelPacket request)
+        {
+            object state = new object[] { tcpHandler, request };
+            ServerChannelSinkStack sinkStack = new ServerChannelSinkStack();
+            sinkStack.Push(TcpServerTransportSink.Instance, state);
+            IMessage resMsg;
+            ITransportHeaders resHeaders;
+            Stream resStream;
+            ServerProcessing processing = _s_serverChannelSink.ProcessMessage(sinkStack, null,
+                request.Headers, request.Body, out resMsg, out resHeaders, out resStream);
+            switch (processing)
+            {
+                case ServerProcessing.Complete:
+                    sinkStack.Pop(TcpServerTransportSink.Instance);
+                    AsyncProcessResponse(null, state, resMsg, resHeaders, resStream);
+                    break;
+                case ServerProcessing.OneWay:
+                    sinkStack.Pop(TcpServerTransportSink.Instance);
+                    break;
+                case ServerProcessing.Async:
+                    sinkStack.StoreAndDispatch(TcpServerTransportSink.Instance, state);
+                    break;
+            }
+        }
+        #endregion
+
         #region Process Response
         /// <summary>
         /// summary:

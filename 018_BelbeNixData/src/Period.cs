@@ -62,6 +62,16 @@ namespace BelbeNix.Data
         Year2 = 64281600,      // 60 * 60 * 24 * 31 * 12 * 2
         Year5 = 160704000,     // 60 * 60 * 24 * 31 * 12 * 5
         Year10 = 321408000,    // 60 * 60 * 24 * 31 * 12 * 10
+
+        // Names callers use for the one-unit periods above.
+        Second = Second1,
+        Minute = Minute1,
+        Hour = Hour1,
+        Day = Day1,
+        OneDay = Day1,
+        Week = Week1,
+        Month = Month1,
+        Year = Year1,
     }
 
     /// <summary>

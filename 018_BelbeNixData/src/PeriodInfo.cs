@@ -20,6 +20,11 @@ namespace BelbeNix.Data
 
 		#endregion
 
+		/// <summary>
+		/// The daily period, the border between intraday and interday data.
+		/// </summary>
+		public const Period IntDaily = Period.Day1;
+
 		#region Public methods
 
 		/// <summary>

@@ -631,14 +631,14 @@ SELECT
             TimeSpan dateDiff = todayDateTime.Subtract(lastInterval.StartTime);
             if (dateDiff.TotalDays > 0)
             {
-                DateTime lastIntervalStartTimeDateTime = Utils.getNextWeekDay(lastInterval.StartTime);
+                DateTime lastIntervalStartTimeDateTime = BelbeNix.Common.Utils.getNextWeekDay(lastInterval.StartTime);
                 string holidaysForSymbol = DButils.getHolidays(lastIntervalStartTimeDateTime);
                 dateDiff = todayDateTime.Subtract(lastIntervalStartTimeDateTime);
                 while (dateDiff.TotalDays > 0 && holidaysForSymbol.IndexOf(lastIntervalStartTimeDateTime.ToString("yyyyMMdd"))>-1)
                 {
                     Interval si2 = createDailyIntervalWithPreviousClose(lastInterval, lastIntervalStartTimeDateTime);
                     ic.Add(si2);
-                    lastIntervalStartTimeDateTime = Utils.getNextWeekDay(lastIntervalStartTimeDateTime);
+                    lastIntervalStartTimeDateTime = BelbeNix.Common.Utils.getNextWeekDay(lastIntervalStartTimeDateTime);
                     dateDiff = todayDateTime.Subtract(lastIntervalStartTimeDateTime);
                 }
             }

@@ -73,7 +73,7 @@ namespace BelbeNix.BullSignal.Interval
 					// zero.
 					while (dataReader.Read() && !Cancelled)
 					{
-						Interval interval = new SymbolInterval(Symbol,
+						BelbeNix.Data.Interval interval = new SymbolInterval(Symbol,
 							dataReader.GetDateTime(0),
 							dataReader.GetDateTime(1),
 							dataReader.GetDecimal(2),

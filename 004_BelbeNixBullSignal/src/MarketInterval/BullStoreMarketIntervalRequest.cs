@@ -11,8 +11,6 @@ namespace BelbeNix.BullSignal.MarketInterval
 	using BelbeNix.BullSignal;
 	using BelbeNix.BullSignal.Interval;
 	using BelbeNix.Common;
-	using BelbeNix.Common.IndicatorFramework;
-	using BelbeNix.Indicators;
 	using BelbeNix.Server;
 
 
@@ -103,15 +101,15 @@ namespace BelbeNix.BullSignal.MarketInterval
 			{
 				this.RunSnapshotRequest();
 			}
-			else if( this.Period == (int)PeriodType.Day )
+			else if( this.Period == (Period)PeriodUnit.Day )
 			{
 				this.RunDailyRequest();
 			}
-			else if( this.Period > (int)PeriodType.Day )
+			else if( this.Period > (Period)PeriodUnit.Day )
 			{
 				this.RunInterDayRequest();
 			}
-			else if( this.Period < (int)PeriodType.Day )
+			else if( this.Period < (Period)PeriodUnit.Day )
 			{
 				this.RunMinuteRequest();
 			}
@@ -1210,7 +1208,7 @@ order by Symbol
 			{
 				cmd.CommandText = "SELECT COUNT(DISTINCT Symbol) FROM Hist_Daily AS h WHERE [Date] BETWEEN " +
 					"   ( SELECT Min([Date]) FROM " +
-					"   ( SELECT TOP " + this.MaxRecords.ToString() + " [Date] FROM Hist_Daily GROUP BY [Date] HAVING [Date] <= @maxDate ORDER BY [Date] DESC ) AS t " +
+					"   ( SELECT [Date] FROM Hist_Daily GROUP BY [Date] HAVING [Date] <= @maxDate ORDER BY [Date] DESC LIMIT " + this.MaxRecords.ToString() + " ) AS t " +
 					"   ) " +
 					"   AND @maxDate";
 				BullStore.AddParam(cmd, "@maxDate", DbType.DateTime, this.MaxDate);

@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Text;
 using BelbeNix.Data;
-using BelbeNix.Server.Share.Attributes;
 
 namespace BelbeNix.BullSignal.MarketInterval
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Threading;
 using System.Windows.Forms;
 using BelbeNix.Data;
-using BelbeNix.Server.Share.Attributes;
 
 namespace BelbeNix.BullSignal.MarketInterval
 {

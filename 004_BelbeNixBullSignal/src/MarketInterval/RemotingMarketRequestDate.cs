@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using BelbeNix.Data;
-using BelbeNix.Server.Share.Attributes;
 
 namespace BelbeNix.BullSignal.MarketInterval
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Threading;
 using BelbeNix.Data;
-using BelbeNix.Server.Share.Attributes;
 
 namespace BelbeNix.BullSignal.MarketInterval
 {

@@ -11,6 +11,7 @@ namespace BelbeNix.Server.SignalE
 	{
 		NONE					= -1,
 		SIGNALE_COMPRESSED_MINI	= 0x11,
+		MYSIGNALE_LIST			= 0x12,
 	}
 
 	/// <summary>

@@ -5,13 +5,6 @@ using System.Runtime.InteropServices;
 namespace BelbeNix.MetaStock
 {
     /// <summary>
-    /// Signature of a window procedure passed to SetWindowLong; the delegate must stay referenced
-    /// for as long as the window uses it, or the garbage collector can free the thunk native code
-    /// still calls.
-    /// </summary>
-    public delegate int MessageProc(IntPtr hwnd, uint uMsg, int lParam, int lpData);
-
-    /// <summary>
     /// Static holder for user32 imports; the private constructor keeps it from being instantiated.
     /// </summary>
     public class User32
@@ -145,15 +138,4 @@ namespace BelbeNix.MetaStock
         {
         }
     }//endclass
-
-    /// <summary>
-    /// Four unsigned edges of a rectangle; unsigned fields cannot hold negative screen coordinates.
-    /// </summary>
-    public struct RECT_STRUCT
-    {
-        public uint left;
-        public uint top;
-        public uint right;
-        public uint bottom;
-    }// RECT_STRUCT
 }
