@@ -12,6 +12,7 @@ using BelbeNix.Agent;
 using BelbeNix.BullSignal;
 using BelbeNix.Common;
 using BelbeNix.Data;
+using RemotingAgent = BelbeNix.BullSignal.RemotingAgent;
 
 namespace BelbeNix.BullCharts.Common
 {

@@ -66,6 +66,15 @@ namespace BelbeNix.Common
         }
 
         /// <summary>
+        /// Turns a JSON reply into an object read with dynamic member and index access: an
+        /// object, an array of objects, or a plain value.
+        /// </summary>
+        public static object ConvertJsonStringToDynamic(string json)
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject(json);
+        }
+
+        /// <summary>
         /// Makes the thread's number format use '.' for decimals and ',' for thousands, so the
         /// comma only ever separates place values in numbers written afterwards.
         /// </summary>
