@@ -223,10 +223,19 @@ namespace DevComponents.DotNetBar
 		}
 	}
 
-	/// <summary>Visual style of an element: colours, border and alignment (kept, drawn plainly).</summary>
+	/// <summary>Style of a progress bar item's back (kept; the item draws as a plain progress bar).</summary>
 	public class ElementStyle
 	{
-		public ElementStyle()
+		public Color BorderColor { get; set; }
+		public eCornerType CornerType { get; set; }
+		public eStyleBorderType Border { get; set; }
+		public eStyleTextAlignment TextAlignment { get; set; }
+	}
+
+	/// <summary>Style of a panel: colours taken from the colour scheme, alignment, gradient (kept, drawn plainly).</summary>
+	public class ItemStyle
+	{
+		public ItemStyle()
 		{
 			BackColor1 = new ColorEx();
 			BorderColor = new ColorEx();
@@ -238,9 +247,6 @@ namespace DevComponents.DotNetBar
 		public ColorEx ForeColor { get; private set; }
 		public StringAlignment Alignment { get; set; }
 		public int GradientAngle { get; set; }
-		public eCornerType CornerType { get; set; }
-		public eStyleBorderType Border { get; set; }
-		public eStyleTextAlignment TextAlignment { get; set; }
 	}
 
 	public class ColorEx

@@ -18,10 +18,10 @@ namespace DevComponents.DotNetBar
 	{
 		public PanelEx()
 		{
-			Style = new ElementStyle();
+			Style = new ItemStyle();
 		}
 
-		public ElementStyle Style { get; private set; }
+		public ItemStyle Style { get; private set; }
 		public eDotNetBarStyle ColorSchemeStyle { get; set; }
 		public Color DisabledBackColor { get; set; }
 	}

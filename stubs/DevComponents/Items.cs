@@ -19,6 +19,8 @@ namespace DevComponents.DotNetBar
 		private bool _enabled = true;
 		private bool _visible = true;
 		internal readonly List<ToolStripItem> Views = new List<ToolStripItem>();
+		/// <summary>Whether the item's views were made as drop-downs (it had sub items then).</summary>
+		internal bool ShownAsDropDown;
 
 		public BaseItem()
 		{
@@ -259,6 +261,7 @@ namespace DevComponents.DotNetBar
 		/// <summary>Wires a drop-down view so that it fills its menu from SubItems when it opens.</summary>
 		internal void AttachDropDown(ToolStripDropDownItem view)
 		{
+			ShownAsDropDown = true;
 			FillMenu(view.DropDownItems);
 			view.DropDownOpening += delegate
 			{
@@ -350,6 +353,7 @@ namespace DevComponents.DotNetBar
 		internal override ToolStripItem CreateView(bool inMenu)
 		{
 			ToolStripItem view;
+			ShownAsDropDown = false;
 			if (inMenu)
 			{
 				ToolStripMenuItem m = new ToolStripMenuItem();
@@ -378,13 +382,15 @@ namespace DevComponents.DotNetBar
 				b.Click += delegate { RaiseClick(); };
 				view = b;
 			}
-			view.Paint += delegate(object sender, PaintEventArgs e)
-			{
-				// DisplayRectangle is in bar coordinates, as the item's own painting expects.
-				e.Graphics.TranslateTransform(-view.Bounds.X, -view.Bounds.Y);
-				Paint(new ItemPaintArgs(e.Graphics));
-				e.Graphics.ResetTransform();
-			};
+			if (GetType().GetMethod("Paint").DeclaringType != typeof(ButtonItem))
+				view.Paint += delegate(object sender, PaintEventArgs e)
+				{
+					// DisplayRectangle is in bar coordinates, as the item's own painting expects.
+					System.Drawing.Drawing2D.GraphicsState state = e.Graphics.Save();
+					e.Graphics.TranslateTransform(-view.Bounds.X, -view.Bounds.Y);
+					Paint(new ItemPaintArgs(e.Graphics));
+					e.Graphics.Restore(state);
+				};
 			return Attach(view);
 		}
 
@@ -527,9 +533,12 @@ namespace DevComponents.DotNetBar
 			}
 		}
 
+		/// <summary>A bar shows its items' sub items as drop-downs: it is built again when either changes.</summary>
 		private void Changed()
 		{
 			if (_bar != null) _bar.ItemsChanged();
+			else if (_parent != null && _parent.OwnerBar != null && _parent.Views.Count > 0 && (Count > 0) != _parent.ShownAsDropDown)
+				_parent.OwnerBar.RebuildLater();
 		}
 	}
 
