@@ -4,13 +4,13 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
-using Session = BelbeNix.StockChartApplication.Session;
 
 using BelbeNix.Common;
 using BelbeNix.Controls;
 using BelbeNix.Data;
 
 namespace BelbeNix.BullScript {
+	using Utils = BelbeNix.Common.Utils;
 	public partial class ArgumentEditor : System.Windows.Forms.UserControl {
 		public event EventHandler ArgumentChanged;
 		public event EventHandler DataSetChanged;
@@ -606,6 +606,12 @@ namespace BelbeNix.BullScript {
 			}
 		}
 
+		private void cmbPlots_SelectedIndexChanged(object sender, EventArgs e) {
+			ListItem item = (ListItem) cmbPlots.SelectedItem;
+			_selectedOutput = item.Value;
+			_selectedOutputName = item.Text;
+			OnSelectedOutputChanged(EventArgs.Empty);
+		}
 		private void cmbDataSets_SelectedIndexChanged(object sender, EventArgs e) {
 			OnDataSetChanged(EventArgs.Empty);
 		}

@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using BelbeNix.StockChartApplication;
-using Session = BelbeNix.StockChartApplication.Session;
 
 using BelbeNix.Data;
 

@@ -62,7 +62,7 @@ namespace BelbeNix.BullScript
         		index = Countback(range, Countback(range, index));
         		if (index == -1)
         			return Double.NaN;
-        		return range[index].High;
+        		return (double)range[index].High;
         		}
 
 		private class CachedValue
@@ -93,7 +93,7 @@ namespace BelbeNix.BullScript
 					double val = CalculateValue(range, cache.Count);
 					// The stored LLV is this bar's low, which is below the running minimum here,
 					// so it becomes the new minimum.
-					cache.Add(new CachedValue(range[cache.Count].Low, val));
+					cache.Add(new CachedValue((double)range[cache.Count].Low, val));
 					}
 				else
 					cache.Add(cache[cache.Count-1]);

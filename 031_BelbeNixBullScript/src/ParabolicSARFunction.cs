@@ -115,9 +115,9 @@ namespace BelbeNix.BullScript
 			if (cache.Count == 0)
 				{
 				info = new SarInfo();
-				info.EP = range[0].Low;
+				info.EP = (double)range[0].Low;
 				info.AF = sarp2;
-				info.SAR = range[0].High;
+				info.SAR = (double)range[0].High;
 				info.Sign = 1;
 				info.Defined = false;
 				cache.Add(info);
@@ -132,8 +132,8 @@ namespace BelbeNix.BullScript
 				SarInfo next = new SarInfo();
 				next.Sign = info.Sign;
 				next.Defined = info.Defined;
-				double hh = (info.Sign == 1 ? range[i].High : range[i].Low);
-				double ll = (info.Sign == 1 ? range[i].Low : range[i].High);
+				double hh = (double)(info.Sign == 1 ? range[i].High : range[i].Low);
+				double ll = (double)(info.Sign == 1 ? range[i].Low : range[i].High);
 				// Math.Sign times Sign checks direction for both trends: the EP keeps the old
 				// extreme unless this bar goes beyond it.
 				if (Math.Sign(info.EP - hh) == info.Sign)
@@ -149,12 +149,12 @@ namespace BelbeNix.BullScript
 				next.SAR = info.SAR + info.AF * (info.EP - info.SAR);
 				// The SAR may not cross the previous two bars' lows in an uptrend or highs in a
 				// downtrend.
-				double dif = (next.Sign == 1 ? range[i-1].Low : range[i-1].High);
+				double dif = (double)(next.Sign == 1 ? range[i-1].Low : range[i-1].High);
 				if (Math.Sign(next.SAR - dif) == next.Sign)
 					next.SAR = dif;
 				if (i > 1)
 					{
-					dif = (next.Sign == 1 ? range[i-2].Low : range[i-2].High);
+					dif = (double)(next.Sign == 1 ? range[i-2].Low : range[i-2].High);
 					if (Math.Sign(next.SAR - dif) == next.Sign)
 						next.SAR = dif;
 					}

@@ -324,7 +324,7 @@ namespace BelbeNix.BullScript
             string regValue = keyName;
             string defaultPath = System.IO.Path.Combine(Application.StartupPath, defValue);
 
-            RegistryKey key = Registry.LocalMachine.CreateSubKey(regName);
+            RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(regName);
             string path = (string)key.GetValue(regValue, defaultPath);
             key.Close();
             return path;
@@ -942,7 +942,7 @@ namespace BelbeNix.BullScript
 		{
 			get
 			{
-				RegistryKey key = Registry.LocalMachine.OpenSubKey(Preferences.RegistryPath,false);
+				RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(Preferences.RegistryPath,false);
 				
 				if (key == null)
 					return false;

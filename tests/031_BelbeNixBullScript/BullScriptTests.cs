@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using BelbeNix.BullScript;
+using BelbeNix.Data;
+using Xunit;
+
+namespace Tests.BelbeNixBullScript
+{
+    public class BullScriptTests
+    {
+        private const int N = 30;
+        private static readonly double[] O = new double[N], H = new double[N], L = new double[N], C = new double[N];
+
+        // Daily bars that rise and fall, so crosses and new highs and lows happen.
+        private static IntervalCollection Bars()
+        {
+            IntervalCollection bars = new IntervalCollection("TEST");
+            for (int i = 0; i < N; i++)
+            {
+                C[i] = Math.Round(10 + 3 * Math.Sin(i * 0.7) + i * 0.1, 2);
+                O[i] = Math.Round(C[i] - 0.5 * Math.Cos(i * 1.3), 2);
+                H[i] = Math.Max(O[i], C[i]) + 0.25;
+                L[i] = Math.Min(O[i], C[i]) - 0.5;
+                DateTime day = new DateTime(2020, 1, 1).AddDays(i);
+                bars.Add(new Interval(day, day.AddDays(1), (decimal)O[i], (decimal)H[i], (decimal)L[i], (decimal)C[i], 1000, 0, 0, 0));
+            }
+            return bars;
+        }
+
+        private static object[,] Run(string script)
+        {
+            IntervalCollection bars = Bars();
+            return Parser.Instance.ParseFormula(script).Evaluate(null, null, bars, null, 0, bars.Count, null);
+        }
+
+        private static void AssertSeries(object[,] result, int output, int firstBar, Func<int, double> expected)
+        {
+            for (int i = 0; i < N; i++)
+            {
+                if (i < firstBar)
+                    Assert.Null(result[output, i]);
+                else
+                    Assert.Equal(expected(i), Convert.ToDouble(result[output, i]), 9);
+            }
+        }
+
+        private static double Avg(double[] x, int i, int n) { return x.Skip(i - n + 1).Take(n).Average(); }
+
+        // A chart's 10-bar simple moving average of the close.
+        [Fact]
+        public void MovingAverageOfClose()
+        {
+            AssertSeries(Run("ma(C,10)"), 0, 9, i => Avg(C, i, 10));
+        }
+
+        // One formula, one output a function: the values each bar gets and where each output starts.
+        [Fact]
+        public void SeriesFunctionsGiveTheirValues()
+        {
+            object[,] r = Run("hhv(H,3); llv(L,3); hist(C,2); ref(C,-1); stdev(C,4); if(C > O, 1, -1); cross(C, ma(C,3))");
+
+            AssertSeries(r, 0, 2, i => Math.Max(H[i], Math.Max(H[i - 1], H[i - 2])));
+            AssertSeries(r, 1, 2, i => Math.Min(L[i], Math.Min(L[i - 1], L[i - 2])));
+            AssertSeries(r, 2, 2, i => C[i - 2]);
+            AssertSeries(r, 3, 1, i => C[i - 1]);
+            AssertSeries(r, 4, 3, i =>
+            {
+                double m = Avg(C, i, 4);
+                return Math.Sqrt(C.Skip(i - 3).Take(4).Sum(c => (c - m) * (c - m)) / 4);
+            });
+            AssertSeries(r, 5, 0, i => C[i] > O[i] ? 1 : -1);
+            AssertSeries(r, 6, 3, i => C[i] > Avg(C, i, 3) && C[i - 1] <= Avg(C, i - 1, 3) ? 1 : 0);
+            Assert.Contains(Enumerable.Range(3, N - 3), i => Convert.ToInt32(r[6, i]) == 1);
+        }
+
+        // Built-in formulas called by name: arguments bind to the called formula's inputs, and
+        // previous() fills in the earlier bars of its statement.
+        [Fact]
+        public void FormulaCallsBindArguments()
+        {
+            object[,] r = Run("keltnertop(5); firstvalue(C); alert(C > O, 2)");
+
+            AssertSeries(r, 0, 4, i =>
+                Enumerable.Range(i - 4, 5).Average(j => (H[j] + L[j] + C[j]) / 3) + Enumerable.Range(i - 4, 5).Average(j => H[j] - L[j]));
+            AssertSeries(r, 1, 0, i => C[0]);
+            AssertSeries(r, 2, 1, i => C[i] > O[i] || C[i - 1] > O[i - 1] ? 1 : 0);
+        }
+
+        // A script with a mistake is refused with the parser's own error and where it is.
+        [Fact]
+        public void ErrorsReportTheirPosition()
+        {
+            ParseException unknown = Assert.Throws<ParseException>(() => Parser.Instance.ParseFormula("C + nosuchfn(C)"));
+            Assert.Equal(ParseException.ErrorType.UnknownFormula, unknown.ID);
+            Assert.Equal(4, unknown.Begin);
+            Assert.Equal(12, unknown.End);
+
+            ParseException bracket = Assert.Throws<ParseException>(() => Parser.Instance.ParseFormula("ma(C,10"));
+            Assert.Equal(ParseException.ErrorType.OpeningBracketNotMatched, bracket.ID);
+            Assert.Equal(2, bracket.Begin);
+        }
+    }
+}
