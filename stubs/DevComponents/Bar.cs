@@ -91,15 +91,20 @@ namespace DevComponents.DotNetBar
 			}
 		}
 
-		public bool Docked { get { return _dockSide != eDockSide.None; } }
+		public bool Docked { get { return DockSide != eDockSide.None; } }
 
 		/// <summary>Moves the bar into the manager's dock site on that side, or into a floating window (None).</summary>
 		public eDockSide DockSide
 		{
-			get { return _dockSide; }
+			get
+			{
+				DockSite site = Parent as DockSite;
+				if (site != null && site.Side != eDockSide.None) return site.Side;
+				return _floatForm != null ? eDockSide.None : _dockSide;
+			}
 			set
 			{
-				if (_dockSide == value) return;
+				if (DockSide == value) return;
 				_dockSide = value;
 				if (Owner != null) Owner.PlaceBar(this);
 			}

@@ -42,12 +42,10 @@ namespace DevComponents.DotNetBar.Controls
 
 namespace DevComponents.Editors
 {
-	/// <summary>An entry of a combo box: shows its Text, carries a Value.</summary>
+	/// <summary>An entry of a combo box: shows its Text.</summary>
 	public class ComboItem : System.ComponentModel.Component
 	{
 		public string Text { get; set; }
-		public object Value { get; set; }
-		public Image Image { get; set; }
 
 		public override string ToString()
 		{

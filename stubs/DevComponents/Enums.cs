@@ -23,7 +23,6 @@ namespace DevComponents.DotNetBar
 	public enum eTabLayoutType { FitContainer, FixedWithNavigationBox }
 	public enum eTabStripAlignment { Top, Bottom, Left, Right }
 	public enum eTabStripStyle { Flat, RoundHeader, SimulatedTheme }
-	public enum eEventSource { Code, Mouse, Keyboard }
 
 	public enum eShortcut
 	{

@@ -110,14 +110,9 @@ namespace DevComponents.DotNetBar
 		/// <summary>Raises Click on the item and then ItemClick on its manager.</summary>
 		public virtual void RaiseClick()
 		{
-			OnClick();
 			if (Click != null) Click(this, EventArgs.Empty);
 			DotNetBarManager manager = Manager;
 			if (manager != null) manager.OnItemClick(this);
-		}
-
-		protected virtual void OnClick()
-		{
 		}
 
 		public virtual BaseItem Copy()
@@ -230,7 +225,6 @@ namespace DevComponents.DotNetBar
 		internal bool OnPopupOpen()
 		{
 			PopupOpenEventArgs e = new PopupOpenEventArgs();
-			if (PopupOpen != null) PopupOpen(this, e);
 			DotNetBarManager manager = Manager;
 			if (manager != null) manager.OnPopupOpen(this, e);
 			ContextMenuBar context = ContainerControl as ContextMenuBar;
@@ -245,8 +239,6 @@ namespace DevComponents.DotNetBar
 			DotNetBarManager manager = Manager;
 			if (manager != null) manager.OnPopupClose(this);
 		}
-
-		internal event DotNetBarManager.PopupOpenEventHandler PopupOpen;
 
 		internal void FillMenu(ToolStripItemCollection target)
 		{
@@ -496,11 +488,6 @@ namespace DevComponents.DotNetBar
 		public bool Contains(BaseItem item)
 		{
 			return List.Contains(item);
-		}
-
-		public bool Contains(string name)
-		{
-			return IndexOf(name) >= 0;
 		}
 
 		protected override void OnInsertComplete(int index, object value)

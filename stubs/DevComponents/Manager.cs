@@ -56,14 +56,14 @@ namespace DevComponents.DotNetBar
 		public string LicenseKey { get; set; }
 		public bool SuspendLayout { get; set; }
 
-		public DockSite LeftDockSite { get { return _left; } set { _left = Site(value, eDockSide.Left); } }
-		public DockSite RightDockSite { get { return _right; } set { _right = Site(value, eDockSide.Right); } }
-		public DockSite TopDockSite { get { return _top; } set { _top = Site(value, eDockSide.Top); } }
-		public DockSite BottomDockSite { get { return _bottom; } set { _bottom = Site(value, eDockSide.Bottom); } }
-		public DockSite ToolbarLeftDockSite { get { return _toolbarLeft; } set { _toolbarLeft = Site(value, eDockSide.Left); } }
-		public DockSite ToolbarRightDockSite { get { return _toolbarRight; } set { _toolbarRight = Site(value, eDockSide.Right); } }
-		public DockSite ToolbarTopDockSite { get { return _toolbarTop; } set { _toolbarTop = Site(value, eDockSide.Top); } }
-		public DockSite ToolbarBottomDockSite { get { return _toolbarBottom; } set { _toolbarBottom = Site(value, eDockSide.Bottom); } }
+		public DockSite LeftDockSite { get { return _left; } set { _left = Site(value); } }
+		public DockSite RightDockSite { get { return _right; } set { _right = Site(value); } }
+		public DockSite TopDockSite { get { return _top; } set { _top = Site(value); } }
+		public DockSite BottomDockSite { get { return _bottom; } set { _bottom = Site(value); } }
+		public DockSite ToolbarLeftDockSite { get { return _toolbarLeft; } set { _toolbarLeft = Site(value); } }
+		public DockSite ToolbarRightDockSite { get { return _toolbarRight; } set { _toolbarRight = Site(value); } }
+		public DockSite ToolbarTopDockSite { get { return _toolbarTop; } set { _toolbarTop = Site(value); } }
+		public DockSite ToolbarBottomDockSite { get { return _toolbarBottom; } set { _toolbarBottom = Site(value); } }
 
 		/// <summary>The form whose keys dispatch the items' shortcuts and that owns floating bars.</summary>
 		public Form ParentForm
@@ -79,9 +79,9 @@ namespace DevComponents.DotNetBar
 			}
 		}
 
-		private DockSite Site(DockSite site, eDockSide side)
+		private DockSite Site(DockSite site)
 		{
-			if (site != null) site.Attach(this, side);
+			if (site != null) site.Attach(this);
 			return site;
 		}
 
@@ -315,25 +315,34 @@ namespace DevComponents.DotNetBar
 		{
 			return List.Contains(bar);
 		}
-
-		public void Remove(Bar bar)
-		{
-			List.Remove(bar);
-		}
 	}
 
 	/// <summary>A docked area of the form that holds bars: rows of tool bars, or panel bars side by side.</summary>
 	public class DockSite : Control
 	{
 		private DotNetBarManager _manager;
-		private eDockSide _side;
 
 		public DocumentDockContainer DocumentDockContainer { get; set; }
 
-		internal void Attach(DotNetBarManager manager, eDockSide side)
+		/// <summary>The side of the form the site is docked to.</summary>
+		internal eDockSide Side
+		{
+			get
+			{
+				switch (Dock)
+				{
+					case DockStyle.Left: return eDockSide.Left;
+					case DockStyle.Right: return eDockSide.Right;
+					case DockStyle.Top: return eDockSide.Top;
+					case DockStyle.Bottom: return eDockSide.Bottom;
+				}
+				return eDockSide.None;
+			}
+		}
+
+		internal void Attach(DotNetBarManager manager)
 		{
 			_manager = manager;
-			_side = side;
 			foreach (Control c in Controls)
 				if (c is Bar) manager.Register((Bar)c);
 		}
@@ -445,15 +454,9 @@ namespace DevComponents.DotNetBar
 
 	public class Events
 	{
-		/// <summary>Click arguments that name where the click came from (mouse or keyboard).</summary>
+		/// <summary>Click arguments of a click made by the user; this stand-in raises plain EventArgs.</summary>
 		public class EventSourceArgs : EventArgs
 		{
-			public EventSourceArgs(eEventSource source)
-			{
-				Source = source;
-			}
-
-			public eEventSource Source { get; private set; }
 		}
 	}
 }

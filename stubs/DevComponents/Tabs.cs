@@ -28,7 +28,6 @@ namespace DevComponents.DotNetBar
 		public Color TextColor { get; set; }
 		public Image Image { get; set; }
 		public Icon Icon { get; set; }
-		public object Tag { get; set; }
 		public bool Visible { get; set; }
 		public string Text { get { return _text; } set { _text = value ?? ""; if (Strip != null) Strip.Invalidate(); } }
 
@@ -110,7 +109,6 @@ namespace DevComponents.DotNetBar
 		}
 
 		public TabItem Tab { get; private set; }
-		public bool Cancel { get; set; }
 	}
 
 	public class TabStripTabMovedEventArgs : EventArgs
@@ -141,8 +139,6 @@ namespace DevComponents.DotNetBar
 
 	public class BackgroundColorBlendCollection : CollectionBase
 	{
-		public BackgroundColorBlend this[int index] { get { return (BackgroundColorBlend)List[index]; } }
-
 		public void AddRange(BackgroundColorBlend[] blends)
 		{
 			foreach (BackgroundColorBlend blend in blends) List.Add(blend);
