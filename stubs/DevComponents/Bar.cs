@@ -198,6 +198,8 @@ namespace DevComponents.DotNetBar
 
 		internal void Build()
 		{
+			// A context menu bar's items are shown only as popup menus.
+			if (this is ContextMenuBar) return;
 			SuspendLayout();
 			if (_layoutType == eLayoutType.DockContainer) BuildDock();
 			else BuildStrip();

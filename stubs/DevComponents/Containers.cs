@@ -89,7 +89,9 @@ namespace DevComponents.DotNetBar
 	{
 		public eBorderType BorderType { get; set; }
 		public bool CanCustomize { get; set; }
-		public Color ForeColor { get; set; }
+		private Color _foreColor;
+
+		public Color ForeColor { get { return _foreColor; } set { _foreColor = value; SyncViews(); } }
 		public Color SingleLineColor { get; set; }
 		public int Height { get; set; }
 		public int Width { get; set; }
@@ -107,8 +109,13 @@ namespace DevComponents.DotNetBar
 			label.Spring = Stretch;
 			label.TextAlign = ContentAlignment.MiddleLeft;
 			if (Width > 0 && !Stretch) { label.AutoSize = false; label.Width = Width; }
-			if (!ForeColor.IsEmpty) label.ForeColor = ForeColor;
 			return Attach(label);
+		}
+
+		internal override void SyncView(ToolStripItem view)
+		{
+			base.SyncView(view);
+			if (!ForeColor.IsEmpty) view.ForeColor = ForeColor;
 		}
 	}
 

@@ -255,16 +255,15 @@ namespace DevComponents.DotNetBar
 		{
 			ShownAsDropDown = true;
 			FillMenu(view.DropDownItems);
+			bool cancelled = false;
 			view.DropDownOpening += delegate
 			{
-				if (!OnPopupOpen())
-				{
-					view.DropDown.BeginInvoke(new MethodInvoker(view.HideDropDown));
-					return;
-				}
+				cancelled = !OnPopupOpen();
+				if (cancelled) return;
 				FillMenu(view.DropDownItems);
 				view.DropDown.ImageList = Images;
 			};
+			view.DropDown.Opening += delegate(object sender, CancelEventArgs e) { if (cancelled) e.Cancel = true; };
 			view.DropDownClosed += delegate { OnPopupClose(); };
 		}
 	}
