@@ -27,7 +27,26 @@ public enum ConditionType
     ShowColumn = 19,
     IsDefined = 20,
     TurnedUp = 21,
-    TurnedDown = 22
+    TurnedDown = 22,
+    // The names the scan criteria and alerts use for the same conditions.
+    CrossAbove = CrossesAbove,
+    CrossBelow = CrossesBelow,
+    Greater = GreaterThan,
+    IsAbove = GreaterThan,
+    GreaterEq = GreaterEqual,
+    Less = LessThan,
+    LessEq = LessEqual,
+    Eq = Equal,
+    NotEq = NotEqual,
+    Increased = Increasing,
+    Decreased = Decreasing,
+    Different = DifferentAtLeast,
+    Within = DifferentAtMost,
+    IsTrue = True,
+    NotTrue = False,
+    Defined = IsDefined,
+    TurnsUp = TurnedUp,
+    TurnsDown = TurnedDown
 }
 public enum AlertScanType
 {
@@ -35,18 +54,41 @@ public enum AlertScanType
     SnapshotScan = 1,
     LiveScan = 2,
     ScanAll = 3,
+    // The names the alert list, scan runner and main window use: Historical scans the end-of-day
+    // alerts, Live (RealTimeNoFund) the real-time ones, and All/Both/Manual every alert.
+    EOD = EODScan,
+    Historical = EODScan,
+    SnapShot = SnapshotScan,
+    Live = LiveScan,
+    RealTimeNoFund = LiveScan,
+    All = ScanAll,
+    ALL = ScanAll,
+    Both = ScanAll,
+    MANUAL = ScanAll,
+    RealTimeFund = 4,
+    Watchlist = 5,
+    LOCAL = 6,
 }
 public enum AlertDataSource
 {
     EOD = 0,
     Snapshot = 1,
-    Live = 2
+    Live = 2,
+    // The names the alerts use: the delayed end-of-day feed and the real-time feed.
+    Delayed = EOD,
+    Cmesignal = EOD,
+    Realtime = Live,
+    RealtimeFund = 3
 }
 public enum AlertType
 {
     PriceAlert = 0,
     VolumnAlert = 1,
-    IndicatorAlert = 2
+    IndicatorAlert = 2,
+    Price = PriceAlert,
+    AlertPrice = PriceAlert,
+    AlertVolume = VolumnAlert,
+    MACD = IndicatorAlert
 }
 [System.Flags]
 public enum AlertMethod
@@ -60,11 +102,12 @@ public enum AlertMethod
     Email = 4,
     Sound = 8,
     Toolbar = 16,
+    PopCharts = Popup,
 }
 /// <summary>
 /// AlertOnce is 0, so it is the value of a default-initialized field.
 /// </summary>
-public enum AlertSetting { AlertOnce = 0, AlertEverytime = 1 }
+public enum AlertSetting { AlertOnce = 0, AlertEverytime = 1, Single = AlertOnce, Each = AlertEverytime }
 public interface IAlertObject
 {
     /// <summary>

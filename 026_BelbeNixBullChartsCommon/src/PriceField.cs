@@ -49,7 +49,30 @@ namespace BelbeNix.BullCharts.Common
         /// </summary>
         [DefaultString("Date")]
         Date,
+        [DefaultString("Percent Gain")]
+        PercentGain,
+        [DefaultString("MACD")]
+        MACD,
+        // The names the scans, alerts and trade planner use for the fields above.
         [DefaultString("Last")]
-        Last
+        Last = Close,
+        [DefaultString("Last")]
+        LastPrice = Close,
+        [DefaultString("Prev Close")]
+        PreviousClose = PrevClose,
+        [DefaultString("Price Change")]
+        Change = PriceChange,
+        [DefaultString("Percent Change")]
+        ChangePercent = PercentChange,
+        [DefaultString("Highest High")]
+        Ticks = HighestHigh,
+        [DefaultString("Lowest Low")]
+        TicksPercent = LowestLow,
+        [DefaultString("TypicalPrice")]
+        Typical = TypicalPrice,
+        [DefaultString("Median")]
+        Mid = Median,
+        [DefaultString("Date")]
+        IntervalEnd = Date
     }
 }

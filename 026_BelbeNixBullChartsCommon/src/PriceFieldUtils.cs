@@ -37,6 +37,10 @@ namespace BelbeNix.BullCharts.Common {
                     return "Median";
                 case PriceField.Date:
                     return "Date";
+                case PriceField.PercentGain:
+                    return "Percent Gain";
+                case PriceField.MACD:
+                    return "MACD";
                 default:
                     throw new ApplicationException("Unknown price field.");
             }

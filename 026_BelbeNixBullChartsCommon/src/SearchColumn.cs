@@ -12,6 +12,11 @@ namespace BelbeNix.BullCharts.Common
         Symbol,
         Description,
         Comment,
-        Note
+        Note,
+        Sector,
+        // The names the search window uses: the company name is the description.
+        CompanyName = Description,
+        Name = Description,
+        Notes = Note
     }
 }

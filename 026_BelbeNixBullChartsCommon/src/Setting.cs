@@ -233,5 +233,340 @@ namespace BelbeNix.BullCharts.Common
         /// </summary>
         [DefaultString("RetracementLabelAlignment")]
         RetracementLabelAlignment,
+
+        // Settings the charts, alerts and main window name; each keeps its own value so its
+        // name stays the key it is saved under.
+        [DefaultString("AlertDataSource")]
+        AlertDataSource,
+
+        [DefaultString("BackgroundColour")]
+        BackgroundColour,
+
+        [DefaultString("BandSizeInfo")]
+        BandSizeInfo,
+
+        [DefaultString("BandTrendSize")]
+        BandTrendSize,
+
+        [DefaultString("BorderColor_HorzLineWidget")]
+        BorderColor_HorzLineWidget,
+
+        [DefaultString("BorderColour")]
+        BorderColour,
+
+        [DefaultString("BorderStyle_HorzLineWidget")]
+        BorderStyle_HorzLineWidget,
+
+        [DefaultString("BorderThickness_HorzLineWidget")]
+        BorderThickness_HorzLineWidget,
+
+        [DefaultString("BulletText")]
+        BulletText,
+
+        [DefaultString("chartsBackColor")]
+        chartsBackColor,
+
+        [DefaultString("chartsPaneColor")]
+        chartsPaneColor,
+
+        [DefaultString("chartsRibbonsPeriod")]
+        chartsRibbonsPeriod,
+
+        [DefaultString("chartsRibbonsShareBg")]
+        chartsRibbonsShareBg,
+
+        [DefaultString("chartsRibbonsShareDivs")]
+        chartsRibbonsShareDivs,
+
+        [DefaultString("chartsRibbonsShareDivWidth")]
+        chartsRibbonsShareDivWidth,
+
+        [DefaultString("Color")]
+        Color,
+
+        [DefaultString("color")]
+        color,
+
+        [DefaultString("ConditionField")]
+        ConditionField,
+
+        [DefaultString("CountOrHighsLows")]
+        CountOrHighsLows,
+
+        [DefaultString("Dashes")]
+        Dashes,
+
+        [DefaultString("DashStyle")]
+        DashStyle,
+
+        [DefaultString("Data")]
+        Data,
+
+        [DefaultString("DefaultLevels")]
+        DefaultLevels,
+
+        [DefaultString("DefaultPeriod")]
+        DefaultPeriod,
+
+        [DefaultString("Dir")]
+        Dir,
+
+        [DefaultString("DisabledStyle")]
+        DisabledStyle,
+
+        [DefaultString("DividerWidth")]
+        DividerWidth,
+
+        [DefaultString("dividerwidth")]
+        dividerwidth,
+
+        [DefaultString("DrawAbove")]
+        DrawAbove,
+
+        [DefaultString("EXTEND_BACKWARD")]
+        EXTEND_BACKWARD,
+
+        [DefaultString("EXTEND_FORWARD")]
+        EXTEND_FORWARD,
+
+        [DefaultString("ExtendEnd_InfiniteLine")]
+        ExtendEnd_InfiniteLine,
+
+        [DefaultString("ExtendEndLV_InfiniteLine")]
+        ExtendEndLV_InfiniteLine,
+
+        [DefaultString("ExtendLineRayBackward")]
+        ExtendLineRayBackward,
+
+        [DefaultString("ExtendLineRayForward")]
+        ExtendLineRayForward,
+
+        [DefaultString("Factor")]
+        Factor,
+
+        [DefaultString("gann_line_rise")]
+        gann_line_rise,
+
+        [DefaultString("gann_line_run")]
+        gann_line_run,
+
+        [DefaultString("HatchStyle")]
+        HatchStyle,
+
+        [DefaultString("hatchstyle")]
+        hatchstyle,
+
+        [DefaultString("Hidden")]
+        Hidden,
+
+        [DefaultString("Icon")]
+        Icon,
+
+        [DefaultString("IconType")]
+        IconType,
+
+        [DefaultString("IncludeStartBar_TimeRuler")]
+        IncludeStartBar_TimeRuler,
+
+        [DefaultString("InitFramePositionSetting")]
+        InitFramePositionSetting,
+
+        [DefaultString("IsEditable")]
+        IsEditable,
+
+        [DefaultString("IWormTriDraw")]
+        IWormTriDraw,
+
+        [DefaultString("IwormTriPen")]
+        IwormTriPen,
+
+        [DefaultString("IWormTriShowSpine")]
+        IWormTriShowSpine,
+
+        [DefaultString("Labels")]
+        Labels,
+
+        [DefaultString("labelstyle")]
+        labelstyle,
+
+        [DefaultString("LabelType")]
+        LabelType,
+
+        [DefaultString("LevelArray")]
+        LevelArray,
+
+        [DefaultString("LevelTemplateName")]
+        LevelTemplateName,
+
+        [DefaultString("LinearRegressionBandFactor")]
+        LinearRegressionBandFactor,
+
+        [DefaultString("LineExtendToNewest")]
+        LineExtendToNewest,
+
+        [DefaultString("LineExtendToOldest")]
+        LineExtendToOldest,
+
+        [DefaultString("LineHandlesShape")]
+        LineHandlesShape,
+
+        [DefaultString("LineShowBeginArrow")]
+        LineShowBeginArrow,
+
+        [DefaultString("LineShowEndArrow")]
+        LineShowEndArrow,
+
+        [DefaultString("LineSmoothAmount")]
+        LineSmoothAmount,
+
+        [DefaultString("linestyle")]
+        linestyle,
+
+        [DefaultString("LineWidth")]
+        LineWidth,
+
+        [DefaultString("LockPosition")]
+        LockPosition,
+
+        [DefaultString("markeralign")]
+        markeralign,
+
+        [DefaultString("markersize")]
+        markersize,
+
+        [DefaultString("None")]
+        None,
+
+        [DefaultString("Orb")]
+        Orb,
+
+        [DefaultString("PanelName")]
+        PanelName,
+
+        [DefaultString("PenInfo")]
+        PenInfo,
+
+        [DefaultString("Period")]
+        Period,
+
+        [DefaultString("period")]
+        period,
+
+        [DefaultString("PlotStyle")]
+        PlotStyle,
+
+        [DefaultString("Ratio")]
+        Ratio,
+
+        [DefaultString("RibbonStateName")]
+        RibbonStateName,
+
+        [DefaultString("SaveInTemplate")]
+        SaveInTemplate,
+
+        [DefaultString("ScriptPeriod")]
+        ScriptPeriod,
+
+        [DefaultString("Selectable")]
+        Selectable,
+
+        [DefaultString("ShowData")]
+        ShowData,
+
+        [DefaultString("showdividers")]
+        showdividers,
+
+        [DefaultString("ShowInDataWindow")]
+        ShowInDataWindow,
+
+        [DefaultString("showlabels")]
+        showlabels,
+
+        [DefaultString("ShowLabels_TimeRuler")]
+        ShowLabels_TimeRuler,
+
+        [DefaultString("ShowVolume")]
+        ShowVolume,
+
+        [DefaultString("Size_IconWidget")]
+        Size_IconWidget,
+
+        [DefaultString("SnapToAlertSignalGrid")]
+        SnapToAlertSignalGrid,
+
+        [DefaultString("StandardColor")]
+        StandardColor,
+
+        [DefaultString("StandardStyle")]
+        StandardStyle,
+
+        [DefaultString("StandardThickness")]
+        StandardThickness,
+
+        [DefaultString("Static")]
+        Static,
+
+        [DefaultString("Style")]
+        Style,
+
+        [DefaultString("SwingTrendLabelSetType")]
+        SwingTrendLabelSetType,
+
+        [DefaultString("TextBoxBackground")]
+        TextBoxBackground,
+
+        [DefaultString("TextBoxBackgroundColor")]
+        TextBoxBackgroundColor,
+
+        [DefaultString("TextBoxBorder")]
+        TextBoxBorder,
+
+        [DefaultString("TextBoxBorderColor")]
+        TextBoxBorderColor,
+
+        [DefaultString("TextBoxShowBackground")]
+        TextBoxShowBackground,
+
+        [DefaultString("TextBoxShowBorder")]
+        TextBoxShowBorder,
+
+        [DefaultString("textcolor")]
+        textcolor,
+
+        [DefaultString("Title")]
+        Title,
+
+        [DefaultString("tooltip")]
+        tooltip,
+
+        [DefaultString("Transparency")]
+        Transparency,
+
+        [DefaultString("TriggeredStyle")]
+        TriggeredStyle,
+
+        [DefaultString("UseHandleSnapToData")]
+        UseHandleSnapToData,
+
+        [DefaultString("uselabelabbreviations")]
+        uselabelabbreviations,
+
+        [DefaultString("visible")]
+        visible,
+
+        [DefaultString("WatchListSortRule")]
+        WatchListSortRule,
+
+        [DefaultString("Width")]
+        Width,
+
+        [DefaultString("width")]
+        width,
+
+        [DefaultString("WormaldInteract")]
+        WormaldInteract,
+
+        [DefaultString("WormaldShowSpine")]
+        WormaldShowSpine,
     }
 }

@@ -20,6 +20,19 @@ namespace BelbeNix.BullCharts.Common
         [DefaultString("Colour")]
         Colour,
         [DefaultString("Comment")]
-        Comment
+        Comment,
+        // The names the watch lists and symbol manager use.
+        [DefaultString("Symbol")]
+        BySymbol = Symbol,
+        [DefaultString("Symbol")]
+        AtoZ = Symbol,
+        [DefaultString("Name")]
+        ByName = Name,
+        [DefaultString("Colour")]
+        ByColor = Colour,
+        [DefaultString("Colour")]
+        Color = Colour,
+        [DefaultString("Comment")]
+        ByComment = Comment
     }
 }
