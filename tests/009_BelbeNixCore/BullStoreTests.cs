@@ -1,0 +1,171 @@
+using System;
+using System.Collections;
+using System.Data.SQLite;
+using System.IO;
+using System.Threading;
+using BelbeNix.BullSignal;
+using BelbeNix.BullSignal.Interval;
+using BelbeNix.BullSignal.MarketInterval;
+using BelbeNix.Common;
+using BelbeNix.Data;
+using Xunit;
+
+namespace BelbeNix.Core.Tests
+{
+    /// <summary>
+    /// A fresh BullStore in a temporary DB folder: its tables made by the code from the shipped
+    /// schema, two securities with ten weekdays of bars each.
+    /// </summary>
+    public class BullStoreFixture : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "bullstore-" + Guid.NewGuid().ToString("N"));
+        public static readonly DateTime FirstDay = new DateTime(2024, 3, 4);
+
+        public BullStoreFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            DButils.DB_Directory = Folder;
+            foreach (string table in new[] { "Hist_Daily", "Data_Chains", "Securities", "Industry_Groups", "Holidays" })
+                DButils.CheckIfNewTableExists(table);
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullStore")))
+            {
+                conn.Open();
+                Exec(conn, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510')");
+                Exec(conn, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('CBA', 'Commonwealth Bank', '4010')");
+                int n = 0;
+                for (DateTime d = FirstDay; n < 10; d = d.AddDays(1))
+                {
+                    if (d.DayOfWeek == DayOfWeek.Saturday || d.DayOfWeek == DayOfWeek.Sunday)
+                        continue;
+                    n++;
+                    Bar(conn, "BHP", d, 40m + n);
+                    Bar(conn, "CBA", d, 100m + n);
+                }
+            }
+        }
+
+        static void Exec(SQLiteConnection conn, string sql)
+        {
+            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+                cmd.ExecuteNonQuery();
+        }
+
+        static void Bar(SQLiteConnection conn, string symbol, DateTime day, decimal close)
+        {
+            using (SQLiteCommand cmd = new SQLiteCommand("INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                "VALUES (@s, @d, @o, @h, @l, @c, 1000, @v, 10, 1)", conn))
+            {
+                cmd.Parameters.AddWithValue("@s", symbol);
+                cmd.Parameters.AddWithValue("@d", day);
+                cmd.Parameters.AddWithValue("@o", close - 1);
+                cmd.Parameters.AddWithValue("@h", close + 1);
+                cmd.Parameters.AddWithValue("@l", close - 2);
+                cmd.Parameters.AddWithValue("@c", close);
+                cmd.Parameters.AddWithValue("@v", close * 1000);
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        public void Dispose()
+        {
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(Folder, true); } catch { }
+        }
+    }
+
+    [Collection("BelbeNixCore")]
+    public class BullStoreTests : IClassFixture<BullStoreFixture>
+    {
+        public BullStoreTests(BullStoreFixture store)
+        {
+            DButils.DB_Directory = store.Folder;
+            // BullStore keeps the last store's availability until another store name is asked.
+            BullStore.DatabaseAvailable("OTHER.X");
+        }
+
+        static SmartIntervalRequest Daily(string symbol, Period period, ArrayList bars, ArrayList fails)
+        {
+            SmartIntervalRequest rq = new SmartIntervalRequest();
+            rq.RunAsync = false;
+            rq.Symbol = symbol;
+            rq.Period = period;
+            rq.NewIntervalData += (s, e) => bars.AddRange(e.IntervalCollection);
+            rq.Fail += (s, e) => fails.Add(e);
+            return rq;
+        }
+
+        [Fact]
+        public void DailyBarsOfASecurityComeFromTheStore()
+        {
+            ArrayList bars = new ArrayList(), fails = new ArrayList();
+            bool complete = false;
+            SmartIntervalRequest rq = Daily("BHP", Period.Day1, bars, fails);
+            rq.SnapshotComplete += (s, e) => complete = true;
+            rq.Start();
+
+            Assert.Empty(fails);
+            Assert.True(complete);
+            Assert.Equal(10, bars.Count);
+            Interval first = (Interval)bars[0], last = (Interval)bars[9];
+            Assert.Equal(BullStoreFixture.FirstDay, first.StartTime);
+            Assert.Equal(41m, first.Close);
+            Assert.Equal(new DateTime(2024, 3, 15), last.StartTime);
+            Assert.Equal(50m, last.Close);
+            Assert.Equal(51m, last.High);
+        }
+
+        [Fact]
+        public void WeeklyBarsAreTheDailyBarsConverted()
+        {
+            ArrayList bars = new ArrayList(), fails = new ArrayList();
+            Daily("CBA", Period.Week1, bars, fails).Start();
+
+            Assert.Empty(fails);
+            Assert.Equal(2, bars.Count);
+            Interval week1 = (Interval)bars[0], week2 = (Interval)bars[1];
+            Assert.Equal(100m, week1.Open);
+            Assert.Equal(105m, week1.Close);
+            Assert.Equal(110m, week2.Close);
+            Assert.Equal(104m, week2.Low);
+        }
+
+        [Fact]
+        public void AMissingSymbolFailsForThatSymbol()
+        {
+            ArrayList bars = new ArrayList(), fails = new ArrayList();
+            Daily("NOPE", Period.Day1, bars, fails).Start();
+
+            Assert.Empty(bars);
+            SymbolFailEventArgs fail = Assert.IsType<SymbolFailEventArgs>(Assert.Single(fails));
+            Assert.Equal("NOPE", fail.Symbol);
+        }
+
+        [Fact]
+        public void AMarketWideDayHasOneBarPerSecurity()
+        {
+            BullStoreMarketIntervalRequest rq = new BullStoreMarketIntervalRequest();
+            DateTime day = new DateTime(2024, 3, 12);
+            rq.MinDate = day;
+            rq.MaxDate = day;
+            rq.MaxRecords = 1;
+            rq.Period = Period.Day1;
+            rq.Securities = new ArrayList { new SymbolSecurity("BHP"), new SymbolSecurity("CBA") };
+            ArrayList collections = new ArrayList(), fails = new ArrayList();
+            ManualResetEvent done = new ManualResetEvent(false);
+            rq.NewMarketIntervalData += (s, e) => { lock (collections) collections.AddRange(e.Intervals); };
+            rq.Fail += (s, e) => { fails.Add(e); done.Set(); };
+            rq.SnapshotComplete += (s, e) => done.Set();
+            rq.Start();
+
+            Assert.True(done.WaitOne(20000));
+            Assert.Empty(fails);
+            Assert.Equal(2, collections.Count);
+            foreach (IntervalCollection ic in collections)
+            {
+                Interval bar = (Interval)Assert.Single(ic);
+                Assert.Equal(day, bar.StartTime);
+                Assert.Equal(ic.Symbol == "BHP" ? 47m : 107m, bar.Close);
+            }
+        }
+    }
+}
