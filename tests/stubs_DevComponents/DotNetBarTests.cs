@@ -140,6 +140,35 @@ namespace Tests.DevComponents
 			}
 		}
 
+		// A shortcut pressed in the main window clicks its item, unless it is one the manager leaves
+		// to a focused edit box (Ctrl+C there copies the box's text, not the chart).
+		[Fact]
+		public void ShortcutClicksItemExceptInEditBox()
+		{
+			using (MainWindow form = new MainWindow())
+			{
+				List<object> clicked = new List<object>();
+				form.Manager.ItemClick += delegate(object sender, EventArgs e) { clicked.Add(sender); };
+				ButtonItem copy = new ButtonItem("GlobalCopy", "&Copy");
+				copy.Shortcuts.Add(eShortcut.CtrlC);
+				form.MenuFile.SubItems.Add(copy);
+				form.Manager.AutoDispatchShortcuts.Add(eShortcut.CtrlC);
+				TextBox box = new TextBox();
+				Button chart = new Button();
+				form.Controls.Add(box);
+				form.Controls.Add(chart);
+				form.Show();
+				System.Reflection.MethodInfo keyDown = typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+				keyDown.Invoke(form, new object[] { new KeyEventArgs(Keys.Control | Keys.O) });
+				form.ActiveControl = box;
+				keyDown.Invoke(form, new object[] { new KeyEventArgs(Keys.Control | Keys.C) });
+				Assert.Equal(new object[] { form.Open }, clicked);
+				form.ActiveControl = chart;
+				keyDown.Invoke(form, new object[] { new KeyEventArgs(Keys.Control | Keys.C) });
+				Assert.Equal(new object[] { form.Open, copy }, clicked);
+			}
+		}
+
 		// The toolbar layout the main window saves on exit comes back on the next start.
 		[Fact]
 		public void SavedLayoutIsLoadedBack()
