@@ -20,7 +20,16 @@ namespace Xceed.Grid
         public string FieldName { get; private set; }
         public Row ParentRow { get; internal set; }
         public Color ForeColor { get; set; }
-        public string FormatSpecifier { get; set; }
+        private string formatSpecifier;
+
+        /// <summary>
+        /// The cell's own format, or else its column's.
+        /// </summary>
+        public string FormatSpecifier
+        {
+            get { return string.IsNullOrEmpty(formatSpecifier) && Column != null ? Column.FormatSpecifier : formatSpecifier; }
+            set { formatSpecifier = value; }
+        }
         public string NullText { get; set; }
         public bool ReadOnly { get; set; }
         public bool Visible { get; set; } = true;
@@ -89,8 +98,7 @@ namespace Xceed.Grid
                 {
                     return NullText ?? "";
                 }
-                string format = string.IsNullOrEmpty(FormatSpecifier) && Column != null ? Column.FormatSpecifier : FormatSpecifier;
-                return string.IsNullOrEmpty(format) ? v.ToString() : string.Format("{0:" + format + "}", v);
+                return string.IsNullOrEmpty(FormatSpecifier) ? v.ToString() : string.Format("{0:" + FormatSpecifier + "}", v);
             }
         }
 

@@ -12,7 +12,7 @@ using Xceed.Grid.Reporting;
 
 namespace Xceed.Grid
 {
-    public class GridControl : Control
+    public class GridControl : Control, System.ComponentModel.ISupportInitialize
     {
         private Row currentRow;
         private DataRow dataRowTemplate;
@@ -90,7 +90,35 @@ namespace Xceed.Grid
         }
 
         public void BeginInit() { }
-        public void EndInit() { RowsChanged(); }
+
+        public void EndInit()
+        {
+            foreach (Row row in FixedHeaderRows.Concat(FixedFooterRows).Concat(GroupTemplates.SelectMany(g => g.HeaderRows.Concat(g.FooterRows))))
+            {
+                AddMissingCells(row);
+            }
+            if (dataRowTemplate != null)
+            {
+                AddMissingCells(dataRowTemplate);
+            }
+            RowsChanged();
+        }
+
+        /// <summary>
+        /// A row gets a cell of its kind for every column it declares none for.
+        /// </summary>
+        internal void AddMissingCells(Row row)
+        {
+            foreach (Column column in Columns)
+            {
+                if (column.FieldName != null && row.Cells[column.FieldName] == null && !(row is GroupManagerRow))
+                {
+                    Cell cell = row is SummaryRow ? new SummaryCell() : row is ColumnManagerRow ? new ColumnManagerCell() : (Cell)new DataCell();
+                    cell.Initialize(column.FieldName);
+                    row.Cells.Add(cell);
+                }
+            }
+        }
 
         internal void RowsChanged()
         {

@@ -13,7 +13,7 @@ namespace Xceed.Grid
         public bool Visible { get; set; } = true;
     }
 
-    public class Row
+    public class Row : System.ComponentModel.ISupportInitialize
     {
         private bool visible = true;
         private bool isSelected;
@@ -165,6 +165,7 @@ namespace Xceed.Grid
         {
             DataRow row = grid.DataRowTemplate == null ? new DataRow() : (DataRow)grid.DataRowTemplate.Clone(grid);
             row.Grid = grid;
+            grid.AddMissingCells(row);
             Add(row);
             return row;
         }
