@@ -19,7 +19,11 @@ namespace BelbeNix.BullCharts.Common
     public static class DynamicDataApiClient  {
 
         #region private members
-        static String server = "https://features.example/";
+        /// <summary>
+        /// The web service's address: the registry value DynamicServer of the BullCharts key when
+        /// set (e.g. a stand-in on this machine), otherwise the vendor's host.
+        /// </summary>
+        static String server { get { return Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\Software\CydeTo\BullCharts", "DynamicServer", null) as String ?? "https://features.example/"; } }
         public static IDataSource _dataSource;
         public static ISecurityInfoProvider _securityInfoProvider;
         private static IUniqueIdProvider _idProvider;
