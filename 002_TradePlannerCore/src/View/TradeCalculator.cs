@@ -1640,16 +1640,16 @@ namespace TradePlanner.Core.View
             DecimalObj qty = GdiHelper.GetDecimalObjFromTextBox(quantityBox);
             // Indexes 0, 2 and 4 (the long types and calls) use a LONG stop. Shorts and puts fall
             // to the SHORT default.
-            StopLoss.STOP_LOSS_TYPE slType = StopLoss.STOP_LOSS_TYPE.LONG;
+            Model.StopLoss.STOP_LOSS_TYPE slType = Model.StopLoss.STOP_LOSS_TYPE.LONG;
             switch (tradeTypeDropDownList.SelectedIndex)
             {
                 case 0: // Shares Long
                 case 2: // CFD Long
                 case 4: // Options - Call
-                    slType = StopLoss.STOP_LOSS_TYPE.LONG;
+                    slType = Model.StopLoss.STOP_LOSS_TYPE.LONG;
                     break;
                 default:
-                    slType = StopLoss.STOP_LOSS_TYPE.SHORT;
+                    slType = Model.StopLoss.STOP_LOSS_TYPE.SHORT;
                     break;
             }
 
