@@ -124,7 +124,7 @@ LIMIT 1
 		public static decimal getTotalCost(int activityType, int positionType, int quantity, decimal price, int sharesMultiplier,
 											decimal fees, decimal gst, decimal otherExpenses)
 		{
-			if (activityType == (int)TRANSACTION_ACTIVITY.Sell)
+			if (activityType == (int)TRANSACTION_ACTIVITY.EXIT)
 			{
 				if (positionType == (int)TRANSACTION_POSITION.Long)
 				{
@@ -528,7 +528,7 @@ WHERE b.Exit_Record_ID = @record_id;
 				removeOldDataDict();
 
 				var apiCallParms = "symbols=" + missingSymbols + "&date=" + date;
-				var results = DynamicDataApiClient.RequestDataFromApi("getQuotes",apiCallParms);
+				dynamic results = DynamicDataApiClient.RequestDataFromApi("getQuotes",apiCallParms);
 				if (results != null)
 				{
 					foreach (var item in results)
@@ -552,7 +552,7 @@ WHERE b.Exit_Record_ID = @record_id;
 				removeOldDataDict();
 
 				var apiCallParms = "symbols=" + missingSymbols + "&timeRange=" + TimeRanges + "&date=" + date;
-				var results = DynamicDataApiClient.RequestDataFromApi("getPerformance", apiCallParms);
+				dynamic results = DynamicDataApiClient.RequestDataFromApi("getPerformance", apiCallParms);
 				if (results != null)
 				{
 					foreach (var item in results)
@@ -736,7 +736,7 @@ SELECT Position_Type_ID
 			removeOldDataDict();
 
 			var apiCallParms = "";
-			var results = DynamicDataApiClient.RequestDataFromApi("getLastQuoteDateTime", apiCallParms);
+			dynamic results = DynamicDataApiClient.RequestDataFromApi("getLastQuoteDateTime", apiCallParms);
 			if (results != null)
 			{
 				DateTime lastQuoteDateTime = DButils.getDateTime(results.lastQuoteDateTime, "yyyyMMddHHmmss");

@@ -2,7 +2,6 @@ namespace PortfolioManager.Core {
 	using System.Data.SQLite;
 	using System.Drawing;
 	using Xceed.Grid;
-	using BullCharts.Common.Settings;
 	using BelbeNix.Common;
 	using BelbeNix.Data;
 

@@ -3,7 +3,6 @@ namespace PortfolioManager.Core.Model {
 	using System.Collections.Generic;
 	using System.Collections.ObjectModel;
 	using System.Data.SQLite;
-	using BullCharts.Common.Settings;
 
 	public class Cgt {
 		public string TaxRule;

@@ -46,3 +46,15 @@ namespace PortfolioManager.Core.Model {
         EXIT_ENTRY = 3
     }
 }
+
+namespace PortfolioManager.Core.Model {
+    /// <summary>
+    /// The record kinds BullStoreHelper.getValuesForDeleteTransactionActivity restores a parent
+    /// entry for: FirstEnter (1) is an exit, whose sold copies point at it; Exist (0) is the sold
+    /// copy itself.
+    /// </summary>
+    public static class TRANSACTION_ACTIVITIES_TYPE {
+        public const int Exist = 0;
+        public const int FirstEnter = 1;
+    }
+}

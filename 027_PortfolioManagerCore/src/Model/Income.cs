@@ -3,7 +3,6 @@ namespace PortfolioManager.Core.Model {
 	using System.Collections.ObjectModel;
 	using System.Data;
 	using System.Data.SQLite;
-	using BullCharts.Common.Settings;
 	using BelbeNix.Data;
 
 	public class Income {
@@ -158,7 +157,7 @@ UPDATE P_Incomes SET
 		/// from every portfolio.
 		/// </summary>
 		public static Collection<Income> GetAllIncomes(int portfolioid, DateTime startDate, DateTime stopDate) {
-			String statement = "SELECT * FROM P_Incomes_Vw WHERE Payment_Date >= @startDate AND Payment_Date <= @stopDate";
+			String statement = "SELECT * FROM P_Incomes_Vw WHERE Payment_Date >= @startDate AND Payment_Date <= @stopDate AND Portfolio_ID = @portfolio_id";
 			var list = new Collection<Income>();
 
 			using (var sqlite = new SQLiteConnection(Settings.PortfolioDSN)) {
@@ -169,6 +168,7 @@ UPDATE P_Incomes SET
 				using (var command = new SQLiteCommand(String.Format(statement,portfolioid), sqlite)) {
 					command.Parameters.AddWithValue("@startDate",startDate);
 					command.Parameters.AddWithValue("@stopDate",stopDate);
+					command.Parameters.AddWithValue("@portfolio_id", portfolioid);
 
 					using (var reader = command.ExecuteReader()) {
 						while (reader.Read()) {

@@ -2,7 +2,6 @@ namespace PortfolioManager.Core.Model {
 	using System;
 	using System.Collections.ObjectModel;
 	using System.Data.SQLite;
-	using BullCharts.Common.Settings;
 
 	[Serializable]
 	public class MarketValuation {

@@ -723,9 +723,9 @@ Order by Activity_Date DESC
         /// </summary>
         public static Collection<TransactionActivity> RetriveTransacttionActivitiesByDate(int portID, DateTime dateTime)
         {
-            // The date is bound as a yyyyMMdd string, so only rows stored in that exact text form
-            // match.
-            string activityDate = dateTime.ToString("yyyyMMdd");
+            // The day is bound as a DateTime, the form the activities are written in, so the
+            // activities of that day match.
+            DateTime activityDate = dateTime.Date;
             Collection<TransactionActivity> transactionActivities = new Collection<TransactionActivity>();
 
             using (SQLiteConnection conn = new SQLiteConnection(Settings.PortfolioDSN))

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using PortfolioManager.Core.Model;
-using PortfolioManager.Core.DataAccessObject;
 using PortfolioManager.Core.Exception;
 using BelbeNix.Common.Controls;
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
-using PortfolioManager.Core.Classes;
 using System.Drawing.Drawing2D;
 using System.Drawing;
 using Xceed.Grid;

@@ -3,9 +3,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Xceed.Editors;
 using Xceed.Grid;
-using Xceed.Grid.Editors;
 using Xceed.Grid.Reporting;
 using PortfolioManager.Core.Model;
 using BelbeNix.Common;

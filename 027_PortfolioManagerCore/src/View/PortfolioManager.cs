@@ -481,6 +481,14 @@ namespace PortfolioManager.Core.View
 			}
 		}
 
+		/// <summary>
+		/// The portfolio window offers the two items ItemClick handles: CSV export and print.
+		/// </summary>
+		public bool CanSeeItem(string itemName, object item)
+		{
+			return itemName.StartsWith("GlobalSaveAsCSV") || itemName.StartsWith("FormPrint");
+		}
+
 		public void UpdateButtonStates()
 		{
 		}

@@ -1,6 +1,4 @@
 using Xceed.Grid;
-using Xceed.Utils.Data;
-using Xceed.Grid.Editors;
 
 namespace PortfolioManager.Core.View
 {

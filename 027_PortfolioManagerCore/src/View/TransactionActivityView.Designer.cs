@@ -4,8 +4,8 @@ namespace PortfolioManager.Core.View
     {
         public int TransactionID { get { return transactionId; } set { transactionId = value; } }
         public string Symbol { get { return symbol; } set { symbol = value; } }
-        public PortfolioManager.Core.Model.TRANSACTION_TYPE Type { get { return type; } set { type = value; } }
-        public PortfolioManager.Core.Model.TRANSACTION_POSITION Position { get { return position; } set { position = value; } }
+        public global::PortfolioManager.Core.Model.TRANSACTION_TYPE Type { get { return type; } set { type = value; } }
+        public global::PortfolioManager.Core.Model.TRANSACTION_POSITION Position { get { return position; } set { position = value; } }
         public BelbeNix.BullCharts.Common.IDataSource DataSource { get { return _dataSource; } set { _dataSource = value; } }
 
         public bool IsUpdated { get { return isUpdated; } }
@@ -27,15 +27,15 @@ namespace PortfolioManager.Core.View
         public void Uninit()
         { 
             this.SaveView();
-            PortfolioManager.Core.Model.Transaction.SaveNote(transactionId, notesEditor.NotesText);
+            global::PortfolioManager.Core.Model.Transaction.SaveNote(transactionId, notesEditor.NotesText);
         }
 
 
         private int previousTabIndex = -1;
         private int transactionId;
         private string symbol;
-        private PortfolioManager.Core.Model.TRANSACTION_TYPE type;
-        private PortfolioManager.Core.Model.TRANSACTION_POSITION position;
+        private global::PortfolioManager.Core.Model.TRANSACTION_TYPE type;
+        private global::PortfolioManager.Core.Model.TRANSACTION_POSITION position;
         private bool isUpdated;
         
          /// <summary> 
