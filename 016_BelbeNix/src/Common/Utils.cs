@@ -105,5 +105,30 @@ namespace BelbeNix.Common
                 DeleteDirectory(folder);
             Directory.Delete(path, false);
         }
+
+        /// <summary>
+        /// A copy of the image list with its images drawn at the given size (for high-DPI screens).
+        /// </summary>
+        public static System.Windows.Forms.ImageList resizeImagelist(System.Windows.Forms.ImageList images, System.Drawing.Size size)
+        {
+            System.Windows.Forms.ImageList result = new System.Windows.Forms.ImageList();
+            result.ColorDepth = images.ColorDepth;
+            result.TransparentColor = images.TransparentColor;
+            result.ImageSize = size;
+            foreach (System.Drawing.Image image in images.Images)
+                result.Images.Add(new System.Drawing.Bitmap(image, size));
+            return result;
+        }
+
+        /// <summary>
+        /// Text colour that reads on the background: dark on light colours, light on dark ones;
+        /// selected text is set a little apart (grey 90 or white instead of black or grey 200).
+        /// </summary>
+        public static System.Drawing.Color ContrastColor(System.Drawing.Color background, bool selected)
+        {
+            double darkness = 1 - (0.299 * background.R + 0.587 * background.G + 0.114 * background.B) / 255;
+            int value = darkness < 0.5 ? (selected ? 90 : 0) : (selected ? 255 : 200);
+            return System.Drawing.Color.FromArgb(value, value, value);
+        }
     }
 }
