@@ -1,0 +1,136 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using BelbeNix.Agent;
+using BelbeNix.BullSignal;
+using BelbeNix.BullSignal.Interval;
+using BelbeNix.Data;
+using BelbeNix.Server.AgentProtocol;
+using Xunit;
+
+namespace BelbeNix.Stubs.DataServer.Tests
+{
+    /// <summary>
+    /// The data server stand-in on a free port of 127.0.0.1 with a users file and price files.
+    /// </summary>
+    public class ServerFixture : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "dataserver-" + Guid.NewGuid().ToString("N"));
+        public readonly int Port;
+        private Process _server;
+
+        public ServerFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            File.WriteAllText(Path.Combine(Folder, "users.txt"), "ann,secret,Data.Live.MarketSnapshot=Y\n");
+            File.WriteAllText(Path.Combine(Folder, "BHP.d.csv"),
+                "2024-03-11,40,42,39,41,1000\n2024-03-12,41,43,40,42,1100\n2024-03-13,42,44,41,43,1200\n");
+            File.WriteAllText(Path.Combine(Folder, "BHP.5min.csv"),
+                "2024-03-13 10:00,42,42.5,41.8,42.2,300\n2024-03-13 10:05,42.2,42.6,42.1,42.4,200\n");
+            File.WriteAllText(Path.Combine(Folder, "market.csv"),
+                "BHP,2024-03-12,41,43,40,42,1100\nCBA,2024-03-12,101,103,100,102,500\nBHP,2024-03-13,42,44,41,43,1200\nCBA,2024-03-13,102,104,101,103,600\n");
+            File.WriteAllText(Path.Combine(Folder, "snapshot.csv"),
+                "BHP,2024-03-14 11:30,43,44,42.5,43.5,700\nCBA,2024-03-14 11:30,103,104,102,103.5,300\n");
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Start();
+        }
+
+        /// <summary>
+        /// The agent the main window uses, pointed at the stand-in with the given login.
+        /// </summary>
+        public DataAgent Agent(string user, string password)
+        {
+            DataAgent agent = BelbeNix.BullSignal.RemotingAgent.DataAgent;
+            agent.Host = "127.0.0.1";
+            agent.Port = Port;
+            agent.UserID = user;
+            agent.PassWD = password;
+            agent.ConnectOnStartup = true;
+            return agent;
+        }
+
+        public void Start()
+        {
+            string exe = new Uri(typeof(DataServer).Assembly.CodeBase).LocalPath;
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + Port + " \"" + Path.Combine(Folder, "users.txt") + "\" \"" + Folder + "\"");
+            psi.UseShellExecute = false;
+            psi.RedirectStandardInput = true;
+            psi.RedirectStandardOutput = true;
+            _server = Process.Start(psi);
+            Assert.StartsWith("listening", _server.StandardOutput.ReadLine());
+        }
+
+        public void Stop()
+        {
+            _server.Kill();
+            _server.WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            try { Stop(); } catch { }
+            try { Directory.Delete(Folder, true); } catch { }
+        }
+    }
+
+    [Collection("BelbeNixCore")]
+    public class DataAgentTests : IClassFixture<ServerFixture>
+    {
+        private readonly ServerFixture _server;
+
+        public DataAgentTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
+        static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+                Thread.Sleep(50);
+            return condition();
+        }
+
+        [Fact]
+        public void TheAgentLogsInAndGetsASecuritysDailyAndFiveMinuteBars()
+        {
+            DataAgent agent = _server.Agent("ann", "secret");
+            agent.Start();
+            Assert.True(WaitFor(() => agent.LoggedIn));
+            Assert.False(agent.IsServerDown);
+            Assert.Equal("Y", agent.AccessDetails["Data.Live.MarketSnapshot"]);
+
+            IntervalCollection daily = Bars(Period.Day1);
+            Assert.Equal(3, daily.Count);
+            Assert.Equal(new DateTime(2024, 3, 13), daily[2].StartTime);
+            Assert.Equal(43m, daily[2].Close);
+
+            IntervalCollection fiveMin = Bars(Period.Minute5);
+            Assert.Equal(new DateTime(2024, 3, 13, 10, 5, 0), fiveMin[1].StartTime);
+            Assert.Equal(42.4m, fiveMin[1].Close);
+        }
+
+        static IntervalCollection Bars(Period period)
+        {
+            RemotingIntervalRequest rq = new RemotingIntervalRequest();
+            rq.Symbol = "BHP";
+            rq.Period = period;
+            rq.PadIntraday = false;
+            IntervalCollection got = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            rq.NewIntervalData += (s, e) => got = e.IntervalCollection;
+            rq.SnapshotComplete += (s, e) => done.Set();
+            rq.Fail += (s, e) => done.Set();
+            rq.Start();
+            Assert.True(done.WaitOne(10000));
+            Assert.NotNull(got);
+            return got;
+        }
+    }
+}
