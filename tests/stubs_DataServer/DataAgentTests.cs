@@ -8,6 +8,8 @@ using System.Threading;
 using BelbeNix.Agent;
 using BelbeNix.BullSignal;
 using BelbeNix.BullSignal.Interval;
+using BelbeNix.BullSignal.MarketInterval;
+using System.Windows.Forms;
 using BelbeNix.Data;
 using BelbeNix.Server.AgentProtocol;
 using Xunit;
@@ -97,12 +99,22 @@ namespace BelbeNix.Stubs.DataServer.Tests
             return condition();
         }
 
+        DataAgent LoggedIn()
+        {
+            DataAgent agent = _server.Agent("ann", "secret");
+            if (!agent.LoggedIn)
+            {
+                agent.Disconnect();
+                agent.Start();
+            }
+            Assert.True(WaitFor(() => agent.LoggedIn));
+            return agent;
+        }
+
         [Fact]
         public void TheAgentLogsInAndGetsASecuritysDailyAndFiveMinuteBars()
         {
-            DataAgent agent = _server.Agent("ann", "secret");
-            agent.Start();
-            Assert.True(WaitFor(() => agent.LoggedIn));
+            DataAgent agent = LoggedIn();
             Assert.False(agent.IsServerDown);
             Assert.Equal("Y", agent.AccessDetails["Data.Live.MarketSnapshot"]);
 
@@ -131,6 +143,82 @@ namespace BelbeNix.Stubs.DataServer.Tests
             Assert.True(done.WaitOne(10000));
             Assert.NotNull(got);
             return got;
+        }
+
+        [Fact]
+        public void TheLatestMarketDayACompressedDayAndTheLiveSnapshotArrive()
+        {
+            LoggedIn();
+            RemotingMarketRequestDate latest = new RemotingMarketRequestDate();
+            latest.RunAsync = false;
+            latest.Start();
+            Assert.True(latest.IsOK);
+            Assert.Equal(new DateTime(2024, 3, 13), latest.Date);
+
+            RemotingMarketIntervalRequest market = new RemotingMarketIntervalRequest();
+            market.RunAsync = false;
+            market.MinDate = market.MaxDate = new DateTime(2024, 3, 12);
+            market.LiveSnapshot = true;
+            ArrayList days = new ArrayList();
+            market.NewMarketIntervalData += (s, e) => days.Add(e);
+            market.Start();
+
+            Assert.Equal(2, days.Count);
+            NewMarketIntervalDataEventArgs day = (NewMarketIntervalDataEventArgs)days[0], live = (NewMarketIntervalDataEventArgs)days[1];
+            Assert.False(day.Error);
+            Assert.Equal(new DateTime(2024, 3, 12), day.Date);
+            Assert.Equal(new[] { 42m, 102m }, Closes(day.Intervals));
+            Assert.Equal(new DateTime(2024, 3, 14), live.Date);
+            Assert.Equal(new[] { 43.5m, 103.5m }, Closes(live.Intervals));
+        }
+
+        static decimal[] Closes(ICollection bars)
+        {
+            ArrayList closes = new ArrayList();
+            foreach (SymbolInterval bar in bars)
+                closes.Add(bar.Close);
+            return (decimal[])closes.ToArray(typeof(decimal));
+        }
+
+        [Fact]
+        public void AWrongPasswordBringsTheLoginFormBack()
+        {
+            DataAgent agent = _server.Agent("ann", "wrong");
+            agent.Disconnect();
+            agent.Start();
+            Assert.True(WaitFor(() => agent.FormLoginVisible));
+            Assert.False(agent.LoggedIn);
+
+            Form login = null;
+            foreach (Form f in Application.OpenForms)
+                if (f is FormLogin)
+                    login = f;
+            Assert.Equal("Could not log into server. Please check your login details and try again.", ((FormLogin)login).Message);
+            login.Invoke(new MethodInvoker(() => login.DialogResult = DialogResult.Cancel));
+            Assert.True(WaitFor(() => !agent.ConnectInvoked));
+        }
+
+        [Fact]
+        public void ADroppedServerIsReportedAsAConnectionLost()
+        {
+            DataAgent agent = LoggedIn();
+            ServerDownEventArgs down = null;
+            ServerDownEventHandler handler = (s, e) => down = e;
+            agent.ServerDown += handler;
+            try
+            {
+                _server.Stop();
+                Assert.True(WaitFor(() => down != null));
+                Assert.False(down.ForcedDisconnect);
+                Assert.Equal("Connection lost", down.Message);
+                Assert.True(agent.IsServerDown);
+            }
+            finally
+            {
+                agent.ServerDown -= handler;
+                _server.Start();
+            }
+            Assert.True(WaitFor(() => agent.LoggedIn));
         }
     }
 }
