@@ -3,6 +3,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Net.Sockets;
 using System.Threading;
 using BelbeNix.Agent;
@@ -189,11 +190,8 @@ namespace BelbeNix.Stubs.DataServer.Tests
             Assert.True(WaitFor(() => agent.FormLoginVisible));
             Assert.False(agent.LoggedIn);
 
-            Form login = null;
-            foreach (Form f in Application.OpenForms)
-                if (f is FormLogin)
-                    login = f;
-            Assert.Equal("Could not log into server. Please check your login details and try again.", ((FormLogin)login).Message);
+            FormLogin login = (FormLogin)typeof(DataAgent).GetField("_frmLogin", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(agent);
+            Assert.Equal("Could not log into server. Please check your login details and try again.", login.Message);
             login.Invoke(new MethodInvoker(() => login.DialogResult = DialogResult.Cancel));
             Assert.True(WaitFor(() => !agent.ConnectInvoked));
         }
