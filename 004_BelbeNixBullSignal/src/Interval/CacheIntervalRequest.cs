@@ -247,7 +247,7 @@ order by [Date]
                 { 
                     // Dates are joined into the SQL text, not passed as parameters, so the text
                     // dbDateFormat produces must be valid inside the query.
-                    extraWhere = " AND [Date] Between " + MinDate.ToString(DButils.dbDateFormat) + " AND " + MaxDate.ToString(DButils.dbDateFormat);
+                    extraWhere = " AND [Date] Between '" + MinDate.ToString(DButils.dbDateFormat) + "' AND '" + MaxDate.ToString(DButils.dbDateFormat) + "'";
                 }
 
                 intraSql = String.Format(intraSql, extraWhere);
