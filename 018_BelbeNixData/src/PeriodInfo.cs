@@ -597,5 +597,10 @@ namespace BelbeNix.Data
 		}
 
 		#endregion
+
+		/// <summary>
+		/// The daily period, as the charts compare against it (030 ChartControl).
+		/// </summary>
+		public const Period OneDay = Period.Day1;
 	}
 }

@@ -10,6 +10,14 @@ using BelbeNix.Utils;
 
 namespace BelbeNix.ChartsFramework
 {
+    /// <summary>
+    /// Base of the state a docking panel saves in the workspace file (see IDockingControl).
+    /// </summary>
+    [Serializable()]
+    public class SerialiseInfo
+    {
+    }
+
     [Serializable()] 
     public class SearchManagerSerialiseInfo : SerialiseInfo
     {

@@ -568,5 +568,18 @@ namespace BelbeNix.BullCharts.Common
 
         [DefaultString("WormaldShowSpine")]
         WormaldShowSpine,
+
+        // Settings of the Gann fan and fan widgets (030).
+        [DefaultString("gann_fan_extend")]
+        gann_fan_extend,
+
+        [DefaultString("gann_fan_levels")]
+        gann_fan_levels,
+
+        [DefaultString("gann_fan_show_labels")]
+        gann_fan_show_labels,
+
+        [DefaultString("LevelItems")]
+        LevelItems,
     }
 }

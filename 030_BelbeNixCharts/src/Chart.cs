@@ -20,14 +20,10 @@ using BelbeNix.Collections;
 using BelbeNix.Collections.Commands;
 using BelbeNix.Controls;
 using BelbeNix.Data;
-using BelbeNix.Data.Connections;
-using BelbeNix.Data.Typers;
-using BelbeNix.Notes;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Charts.Data;
 using BelbeNix.Charts.Widgets;
 using BelbeNix.Utils;
-using BelbeNix.Utils.Query;
 
 #endregion  /* Using Directives */
 
@@ -1845,7 +1841,7 @@ namespace BelbeNix.Charts
 		private bool CheckChartStyle(string itemName, PlotStyle style)
 			{
 			/* See if indicator has a preferred PlotStyle */
-			if (style != PlotStyle.Unknown && style != PrimaryPricePlot.PlotStyle)
+			if (style != PlotStyle.Empty && style != PrimaryPricePlot.PlotStyle)
 				{
 				/* Ask what to do about changing period */
 				DialogResult result = MessageBox.Show(string.Format(

@@ -9,7 +9,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using BelbeNix.Charts.Data;
-using BelbeNix.Charts.Utility;
 using BelbeNix.Charts.Widgets;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.BullAlert;
@@ -18,7 +17,6 @@ using BelbeNix.BullSignal;
 using BelbeNix.Collections;
 using BelbeNix.Data;
 using System.Reflection;
-using BelbeNix.Symbols;
 
 
 namespace BelbeNix.Charts
@@ -3190,8 +3188,8 @@ namespace BelbeNix.Charts
                             return irow.Close;
                     }
                 }
-                else if (snapTo is StyledPlot && snapTo.DataColumn is IntervalCol
-                        && ((IntervalCol) snapTo.DataColumn) == IntervalCol.Volume) {
+                else if (snapTo is StyledPlot
+                        && snapTo.DataColumn == IntervalCol.Volume) {
                     if (snapKey == 'V' || snapKey == 'S') {
                         return irow.Volume;
                     }
@@ -3882,7 +3880,7 @@ namespace BelbeNix.Charts
             SetPopupVisible("PopupChartFlipHorz", isSelectedOne && w is IPropertyFlipHorz && !(w is GannGridWidget));
             SetPopupVisible("PopupChartFlipVert", isSelectedOne && w is IPropertyFlipVert);
             SetPopupVisible("PopupChartMinimiseNote", isSelectedOne && w is TextWidget);
-            SetPopupVisible("PopupChartSwapDataSources", isSelectedOne && w is StyledPlot && ((StyledPlot)w).DataSet is SpreadDataSet && ((SpreadDataSet)((StyledPlot)_rightClickWidget).DataSet).SpreadType != SpreadType.Simple);
+            SetPopupVisible("PopupChartSwapDataSources", isSelectedOne && w is StyledPlot && ((StyledPlot)w).DataSet is SpreadDataSet && ((SpreadDataSet)((StyledPlot)_rightClickWidget).DataSet).SpreadType != SpreadType.Addition);
             SetPopupChecked("PopupChartMinimiseNote", isSelectedOne && w is TextWidget && ((TextWidget) w).Minimised);
             SetPopupVisible("PopupChartClockwise", isSelectedOne && w is SpiralWidget);
             SetPopupChecked("PopupChartClockwise", isSelectedOne && w is SpiralWidget && ((SpiralWidget) w).Direction == SpiralDirection.Clockwise);

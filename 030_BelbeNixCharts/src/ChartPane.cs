@@ -12,10 +12,10 @@ using System.Security.Permissions;
 using BelbeNix;
 using BelbeNix.Common;
 using BelbeNix.Data;
+using Period = BelbeNix.Data.Period;
 using BelbeNix.Controls;
 using BelbeNix.Utils;
 using BelbeNix.Charts.Data;
-using BelbeNix.Charts.Drawing;
 using BelbeNix.Charts.Widgets;
 
 #endregion
@@ -73,8 +73,8 @@ namespace BelbeNix.Charts
 			if (chart.PricePane != null)
 			{
 				BackColor = chart.PricePane.BackColor;
-				_leftAxisPainter.GridPen = (Pen)chart.PricePane.LeftAxisPainter.GridPen.Clone();
-				_rightAxisPainter.GridPen = (Pen)chart.PricePane.RightAxisPainter.GridPen.Clone();
+				_leftAxisPainter.GridPen = (PenInfo)chart.PricePane.LeftAxisPainter.GridPen.Clone();
+				_rightAxisPainter.GridPen = (PenInfo)chart.PricePane.RightAxisPainter.GridPen.Clone();
 			}
 
 			_stackable = true;

@@ -3,6 +3,7 @@ using BelbeNix.Controls;
 using BelbeNix.Collections;
 using BelbeNix.Common;
 using BelbeNix.Data;
+using Period = BelbeNix.Data.Period;
 
 namespace BelbeNix.Charts
 {
@@ -53,7 +54,7 @@ namespace BelbeNix.Charts
                 string str = arr[1];
 
                 string unit = str.Substring(0, 1);
-                int range = Utils.getInt(str.Substring(1));
+                int range = Common.Utils.getInt(str.Substring(1));
 
                 if(range >= 0)
                 {

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 using BelbeNix.Common;
 using BelbeNix.Data;
+using Period = BelbeNix.Data.Period;
 using BelbeNix.Controls;
 using BelbeNix.Collections;
 using BelbeNix.Charts.Data;

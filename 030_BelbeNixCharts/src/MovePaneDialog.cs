@@ -4,22 +4,14 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Runtime.Remoting;
 
-using BelbeNix.AlertSignal;
-using BelbeNix.AlertSignal.AlertTypes;
 using BelbeNix.Data;
-using BelbeNix.Data.Interface;
 using BelbeNix.Charts.Properties;
 using BelbeNix.Controls;
 using BelbeNix.Collections;
 using BelbeNix.Charts;
-using BelbeNix.Charts.Collections;
-using BelbeNix.Charts.Collections.Commands;
 using BelbeNix.Charts.Data;
-using BelbeNix.Charts.IndicatorTypes;
-using BelbeNix.Security;
 using BelbeNix.Utils;
 using BelbeNix.Collections.Commands;
-using bullscript;
 namespace BelbeNix.Charts
 {
 	public class MovePaneDialog : System.Windows.Forms.Form
@@ -190,7 +182,7 @@ namespace BelbeNix.Charts
 			// The text item is not a Pane, so choosing it becomes "insert after the last listed
 			// pane".
 			command.RefPane = listBox.SelectedIndex == count -1 ? (Pane)listBox.Items[count -2]: (Pane)listBox.SelectedItem;
-			command.Position = listBox.SelectedIndex == count -1 ? MovePosition.insertAfter : MovePosition.insertBefore;
+			command.Position = listBox.SelectedIndex == count -1 ? MovePosition.After : MovePosition.Before;
 			_chartCtl.Chart.Run(command);
 			Close();
 		}

@@ -5,7 +5,6 @@ using System.Security.Permissions;
 using System.Windows.Forms;
 
 
-using BelbeNix.Charts.Collections;
 using BelbeNix.Charts.Data;
 using BelbeNix.Utils;
 using System.IO;

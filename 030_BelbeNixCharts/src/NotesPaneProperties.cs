@@ -3,10 +3,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using BelbeNix.Charts.Collections;
 using BelbeNix.Collections.Commands;
 using BelbeNix.Controls;
-using BelbeNix.Charts.Collections.Commands;
 using BelbeNix.Charts;
 using BelbeNix.Utils;
 using BelbeNix.Charts.Data;

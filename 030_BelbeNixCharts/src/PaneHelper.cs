@@ -5,14 +5,10 @@ using BelbeNix.Charts;
 using BelbeNix.Charts.Widgets;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Collections;
-using BullScript;
-using IndicatorParameters = BelbeNix.BullCharts.Common.IndicatorParameters;
 
 // Indicators
-using BelbeNix.BullCharts.Indicators;
 
 // FormulaEngines
-using BullScript.Indicators.Engines;
 
 
 namespace BelbeNix.Charts

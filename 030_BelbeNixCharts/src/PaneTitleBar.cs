@@ -12,7 +12,6 @@ using BelbeNix.Charts.Data;
 using BelbeNix.Charts.Widgets;
 using BelbeNix.Common;
 using BelbeNix.Data;
-using BelbeNix.Interfaces;
 using BelbeNix.Utils;
 using System.Linq;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using BelbeNix.BullCharts.Common;
-using BelbeNix.Charts.Formula.Functions;
 
 namespace BelbeNix.Charts
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using BelbeNix.Data;
+using Period = BelbeNix.Data.Period;
 using BelbeNix.Charts.Widgets;
 using BelbeNix.Utils;
 using BelbeNix.Common;

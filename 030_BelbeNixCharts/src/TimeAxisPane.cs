@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using BelbeNix.Controls;
 using BelbeNix.Data;
+using Period = BelbeNix.Data.Period;
 using BelbeNix.Collections;
 using BelbeNix.Common;
 using BelbeNix.Utils;

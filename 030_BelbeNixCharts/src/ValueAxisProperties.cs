@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using BullCharts.Common;
 using BelbeNix.Collections.Commands;
 using BelbeNix.Controls;
 using BelbeNix.Utils;

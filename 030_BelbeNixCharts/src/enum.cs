@@ -40,7 +40,8 @@ namespace BelbeNix.Charts
 	public enum TimeDelta
 	{
 		Bars,
-		Calendar
+		Calendar,
+		Month
 	}
 
 	/// <summary>
@@ -78,6 +79,7 @@ namespace BelbeNix.Charts
 	/// </summary>
 	public enum IconSize
 	{
+		Undefined = 0,
 		Tiny = 11,
 		Small = 13,
 		Medium = 16,

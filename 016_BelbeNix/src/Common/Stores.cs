@@ -11,7 +11,8 @@ namespace BelbeNix.Common
     /// </summary>
     public enum BCSettings 
     {
-        TrainingMode
+        TrainingMode,
+        trainingmode = TrainingMode
     }
 #pragma warning restore CA1707
 

@@ -8,7 +8,7 @@ namespace BelbeNix.Common
     /// <summary>
     /// Shared helpers: screen scale, settings folder, number parsing and file clean-up.
     /// </summary>
-    public sealed class Utils
+    public sealed partial class Utils
     {
         private Utils() {}
 

@@ -12,6 +12,7 @@ using System.IO;
 using BelbeNix.Collections;
 using BelbeNix.Common;
 using BelbeNix.Data;
+using Period = BelbeNix.Data.Period;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.BullSignal;
 using BelbeNix.BullSignal.Interval;

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using BelbeNix.BullCharts.Common;
-using BelbeNix.Interfaces;
-using BelbeNix.DataSource;
 using BelbeNix.Utils;
 
 namespace BelbeNix.Charts.Widgets

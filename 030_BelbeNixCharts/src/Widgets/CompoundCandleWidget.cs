@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Security.Permissions;
 using BelbeNix.Charts.Data;
 using BelbeNix.Data;
-using BelbeNix.Charts.Storage;
 using BelbeNix.Utils;
 using BelbeNix.BullCharts.Common;
 

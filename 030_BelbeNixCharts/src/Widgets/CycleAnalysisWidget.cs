@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Utils;
-using BelbeNix.Widgets;
 
 namespace BelbeNix.Charts.Widgets
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 
-using BullCharts;
 using BelbeNix.Utils;
 
 namespace BelbeNix.Charts.Widgets

@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 
-using BullCharts;
 using BelbeNix.Utils;
 
 namespace BelbeNix.Charts.Widgets

@@ -3,16 +3,11 @@ using System.Drawing;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using DevComponents;
-using DevComponents.DotNetBar.Controls;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Controls;
 using BelbeNix.Data;
-using BelbeNix.Interfaces;
 using BelbeNix.Utils;
-using BelbeNix.Utils.Colors;
 using BelbeNix.Common;
-using ColorPicker=DevComponents.DotNetBar.Controls.ColorPicker;
 #pragma warning disable 169
 
 namespace BelbeNix.Charts.Widgets

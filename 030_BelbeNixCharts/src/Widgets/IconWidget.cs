@@ -4,16 +4,11 @@ using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using DevComponents;
-using DevComponents.DotNetBar.Controls;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Controls;
 using BelbeNix.Data;
-using BelbeNix.Interfaces;
 using BelbeNix.Utils;
-using BelbeNix.Utils.Colors;
 using BelbeNix.Common;
-using ColorPicker=DevComponents.DotNetBar.Controls.ColorPicker;
 #pragma warning disable 169
 
 namespace BelbeNix.Charts.Widgets
@@ -185,7 +180,7 @@ namespace BelbeNix.Charts.Widgets
 		{
             Point p = GetPosition(_point);
 
-            int distance = Geometry.Distance(p, testPoint);
+            int distance = (int)Geometry.Distance(p, testPoint);
 
             // The hit area is five times the usual radius, so the whole glyph can be grabbed and
             // not just its centre.

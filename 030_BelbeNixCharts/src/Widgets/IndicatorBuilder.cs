@@ -195,7 +195,7 @@ namespace BelbeNix.Charts.Widgets {
                     // given.
                     int transparency = GetTransparency(attribs);
                     plot = new BoxPlot(dataSet, output, output + 1, output + 2, output + 3);
-                    plot.Transparency = transparency;
+                    ((BoxPlot)plot).Transparency = transparency;
                     i += 3; // consume outputs
 
                 }
@@ -757,7 +757,7 @@ namespace BelbeNix.Charts.Widgets {
                     if (args[i] is ExpressionArgument) {
                         string type = "";
                         string value = "";
-                        ExpressionArgument.GetArgAsStrings(args[i], ref type, ref value);
+                        ExpressionArgument.GetArgAsStrings(args[i], out type, out value);
                         value = value.ToLower();
                         if (type == "expression" && specials.Contains(value)) {
                             // A volume argument moves a price target to the volume pane; trades or

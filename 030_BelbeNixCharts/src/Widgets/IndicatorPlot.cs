@@ -8,14 +8,12 @@ using System.Runtime.Serialization;
 using System.Security.Permissions;
 using System.Windows.Forms;
 
-using BelbeNix.Widgets;
 using BelbeNix.Utils;
 using BelbeNix.Data;
 using BelbeNix.Collections;
 using BelbeNix.Charts.Data;
 using BelbeNix.BullCharts.Common;
 using static BelbeNix.Charts.Widgets.Widget;
-using static BelbeNix.Charts.Widgets.TitleBarButton;
 
 namespace BelbeNix.Charts.Widgets
 {

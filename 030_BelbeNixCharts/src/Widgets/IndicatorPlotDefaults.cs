@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using BelbeNix.BullScript;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Controls;
-using BelbeNix.Interfaces;
-using BelbeNix.BullCharts.Dialogs;
 using Microsoft.Win32;
 using BelbeNix.Collections;
 

@@ -6,9 +6,6 @@ using BelbeNix.Controls;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using BelbeNix.Utils;
-using DevComponents.DotNetBar.Controls;
-using BelbeNix.Utils.Colors;
-using Label=DevComponents.DotNetBar.LabelX;
 
 namespace BelbeNix.Charts.Widgets
 {

@@ -173,7 +173,7 @@ namespace BelbeNix.Charts.Widgets
             this.lblThickness = new System.Windows.Forms.Label();
             this.label1 = new System.Windows.Forms.Label();
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
-            this.plotStyleBox = new BelbeNix.Charts.Widgets.PlotStyleBox();
+            this.plotStyleBox = new BelbeNix.Charts.PlotStyleBox();
             this.tabControl1.SuspendLayout();
             this.tabData.SuspendLayout();
             this.tabColor.SuspendLayout();
@@ -550,8 +550,8 @@ namespace BelbeNix.Charts.Widgets
             // 
             this.plotStyleBox.Location = new System.Drawing.Point(16, 32);
             this.plotStyleBox.Name = "plotStyleBox";
-            this.plotStyleBox.PlotStyle = BelbeNix.Charts.Widgets.PlotStyle.SolidLine;
-            this.plotStyleBox.PlotStyleList = BelbeNix.Charts.Widgets.PlotStyleBox.StyleList.IntervalStyles;
+            this.plotStyleBox.PlotStyle = BelbeNix.Charts.PlotStyle.SolidLine;
+            this.plotStyleBox.PlotStyleList = BelbeNix.Charts.PlotStyleBox.StyleList.IntervalStyles;
             this.plotStyleBox.Size = new System.Drawing.Size(113, 24);
             this.plotStyleBox.TabIndex = 13;
             this.plotStyleBox.PlotStyleChanged += new System.EventHandler(this.plotStyleBox_PlotStyleChanged);
@@ -915,7 +915,7 @@ namespace BelbeNix.Charts.Widgets
             {
                 // Single colouring draws the pen in the up colour. Other methods use a colour that
                 // contrasts with the pane background.
-                if (((ColoredStyle)_plot.Style).ColorInfo.Method == IntervalColorMethod.SinglePlotColoring)
+                if (((ColoredStyle)_plot.Style).ColorInfo.Method == IntervalColorMethod.Simple)
                     _plot.Pen.Color = ((ColoredStyle)_plot.Style).ColorInfo.Up;
                 else
                     _plot.Pen.Color = DrawInfo.ContrastColorRaw(_plot.Pane.BackColor);

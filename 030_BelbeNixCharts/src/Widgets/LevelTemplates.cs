@@ -337,7 +337,7 @@ namespace BelbeNix.Charts.Widgets {
 					default:
 						break;
 				}
-				BelbeNix.Utils.Registry.DeleteWithPrefix("LT ");
+				BelbeNix.Charts.Registry.DeleteWithPrefix("LT ");
 				UpdateUI();
 			}
 		}
@@ -496,10 +496,10 @@ namespace BelbeNix.Charts.Widgets {
 		/// </summary>
 		public static string GetDefaultTemplateName(Widget widget, string defTemplate) {
 			string oldkey = "LT " + widget.Name;
-			string diskVal = BelbeNix.Utils.Registry.GetSetting(oldkey, "");
+			string diskVal = BelbeNix.Charts.Registry.GetSetting(oldkey, "");
 			if (diskVal != "") {
 				SetDefaultTemplateName(widget, diskVal);
-				BelbeNix.Utils.Registry.DeleteWithPrefix(oldkey);
+				BelbeNix.Charts.Registry.DeleteWithPrefix(oldkey);
 				return diskVal;
 			} else {
 				return Defaults.GetDefault(widget.WidgetRegistryPath, widget.DefaultsRegKey,

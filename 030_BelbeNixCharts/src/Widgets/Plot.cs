@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.Serialization;
 using BelbeNix.Charts.Data;
-using BelbeNix.Charts.Util;
 using BelbeNix.Controls;
 using BelbeNix.Data;
 using BelbeNix.Utils;
-using BelbeNix.Utils.Extensions;
 
 namespace BelbeNix.Charts.Widgets
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
-using BullCharts.Common;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Utils;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using BelbeNix.BullScript;
 using BelbeNix.BullCharts.Common;
-using BelbeNix.BullCharts.Common.StockSymbol;
 
 namespace BelbeNix.Charts.Widgets
 {

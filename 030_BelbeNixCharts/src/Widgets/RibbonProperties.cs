@@ -15,6 +15,7 @@ using BelbeNix.Collections.Commands;
 using BelbeNix.Common;
 using BelbeNix.Controls;
 using BelbeNix.Data;
+using Period = BelbeNix.Data.Period;
 
 namespace BelbeNix.Charts.Widgets
 {

@@ -5,16 +5,12 @@ using Rectangle = System.Drawing.Rectangle;
 using Point = System.Drawing.Point;
 using Color = System.Drawing.Color;
 using Pen = System.Drawing.Pen;
-using FCPen = BullCharts.Common.Pen;
-using BullPens = BullCharts.Common.Pens;
-using BullColors = BullCharts.Common.Colors;
 using Brush = System.Drawing.Brush;
 using Brushes = System.Drawing.Brushes;
 using SystemColors = System.Drawing.SystemColors;
 using LinearGradientBrush = System.Drawing.Drawing2D.LinearGradientBrush;
 
 using System.Runtime.Serialization;
-using BullCharts.Common;
 
 
 namespace BelbeNix.Charts.Widgets

@@ -187,7 +187,7 @@ namespace BelbeNix.Charts.Widgets
 			{
 				base.Color = value;
 				// With the Custom colour method, the up colour follows the plot colour.
-				if (_style != null  &&  _style is ColoredStyle  &&  ((ColoredStyle)_style).ColorInfo.Method == IntervalColorMethod.Custom)
+				if (_style != null  &&  _style is ColoredStyle  &&  ((ColoredStyle)_style).ColorInfo.Method == IntervalColorMethod.CustomColoring)
 					((ColoredStyle)_style).ColorInfo.Up = value;
 			}
 		}

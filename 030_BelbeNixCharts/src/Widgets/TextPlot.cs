@@ -85,6 +85,16 @@ namespace BelbeNix.Charts.Widgets
 			set { _vertAlign = value; }
 		}
 
+		/// <summary>
+		/// Values of PaneVerAlignmentMode: at the data value, at the top or at the bottom of the pane.
+		/// </summary>
+		public sealed class PaneVerAlignmentModes
+		{
+			public const int Data = 0;
+			public const int Top = 1;
+			public const int Bottom = 2;
+		}
+
 		public int PaneVerAlignmentMode
 		{
 			get { return paneVertAlignMode; }

@@ -1,14 +1,10 @@
 using System;
-using BullCharts.Common;
 using BelbeNix.Charts.Data;
 using BelbeNix.Controls;
 using Rectangle = System.Drawing.Rectangle;
 using Point = System.Drawing.Point;
 using Color = System.Drawing.Color;
 using Pen = System.Drawing.Pen;
-using FCPen = BullCharts.Common.Pen;
-using BullPens = BullCharts.Common.Pens;
-using BullColors = BullCharts.Common.Colors;
 using Brush = System.Drawing.Brush;
 using Brushes = System.Drawing.Brushes;
 using SystemColors = System.Drawing.SystemColors;

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Runtime.Serialization;
-using BelbeNix.BrariBex.Common;
+using BelbeNix.BullCharts.Common;
 using BelbeNix.Utils;
 using Point = System.Drawing.Point;
 

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
-using BelbeNix.BrariBex.Common;
+using BelbeNix.BullCharts.Common;
 using BelbeNix.Utils;
 
 namespace BelbeNix.Charts.Widgets

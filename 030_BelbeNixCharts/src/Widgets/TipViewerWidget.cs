@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Runtime.Serialization;
 using BelbeNix.Utils;
+using BelbeNix.BullCharts.Common;
 
 namespace BelbeNix.Charts.Widgets
 {

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Charts.Data;
 using BelbeNix.Utils;
-using BelbeNix.Charts.Utils;
 
 namespace BelbeNix.Charts.Widgets
 {

@@ -5,13 +5,8 @@ using System.Security.Permissions;
 using System.Text;
 using System.Windows.Forms;
 
-using BullCharts.Common.Signals;
 using BelbeNix.BullCharts.Common;
-using BelbeNix.BullCharts.Common.Configuration;
-using BelbeNix.Charts.Drawing;
 using BelbeNix.Utils;
-using BelbeNix.Charts.Utils;
-using RENVIRO.Utils;
 
 namespace BelbeNix.Charts.Widgets
 {

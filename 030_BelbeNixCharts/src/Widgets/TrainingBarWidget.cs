@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using BelbeNix.BullCharts.Common;
-using BelbeNix.Charts.Drawing;
-using BelbeNix.Charts.Utils;
 using BelbeNix.Charts.Widgets;
 using BelbeNix.Utils;
 

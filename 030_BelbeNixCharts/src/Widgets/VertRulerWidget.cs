@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
 
-using BullCharts.Common;
 
 using BelbeNix.Utils;
 

@@ -95,6 +95,17 @@ namespace BelbeNix.Charts.Widgets
 
 	#endregion
 
+	#region IPropertyNoValueScale
+
+	/// <summary>
+	/// Marks a widget that is not tied to a value scale, so its properties dialog shows no scale choice.
+	/// </summary>
+	public interface IPropertyNoValueScale
+	{
+	}
+
+	#endregion
+
 	#region IPropertyFlipHorz
 
 	public interface IPropertyFlipHorz

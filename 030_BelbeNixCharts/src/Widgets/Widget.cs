@@ -6,7 +6,6 @@ using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters;
 using System.Windows.Forms;
-using BullScript;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Controls;
 using BelbeNix.Utils;

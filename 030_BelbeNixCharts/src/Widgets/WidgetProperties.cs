@@ -10,7 +10,6 @@ using BelbeNix.BullCharts.Common;
 using BelbeNix.Controls;
 using BelbeNix.Charts;
 using BelbeNix.Data;
-using BelbeNix.Data.MetaStockFileReader;
 
 using FontInfo = BelbeNix.Utils.FontInfo;
 using PenInfo = BelbeNix.Utils.PenInfo;
