@@ -1,7 +1,9 @@
 // Stand-in for the data server the data agent (001 DataAgent) reaches at
 // belbenix_tcp://{Host}:{Port}/DataServer. Start: DataServer.exe <port> <users file> <prices folder>
 using System;
+using System.Net;
 using System.Runtime.Remoting;
+using System.Threading;
 using System.Runtime.Remoting.Channels;
 using BelbeNix.Connections.New.TcpChannel;
 
@@ -11,7 +13,7 @@ namespace BelbeNix.Stubs.DataServer
     {
         /// <summary>
         /// Listens on 127.0.0.1:port through the project's own TCP channel (heartbeat on) until
-        /// its standard input closes.
+        /// the process is stopped.
         /// </summary>
         public static int Main(string[] args)
         {
@@ -20,14 +22,13 @@ namespace BelbeNix.Stubs.DataServer
                 Console.Error.WriteLine("usage: DataServer.exe <port> <users file> <prices folder>");
                 return 2;
             }
+            BelbeNix.Connections.New.Tcp.TcpListener.BindAddress = IPAddress.Loopback;
             TcpServerChannel channel = new TcpServerChannel(int.Parse(args[0]), true);
             ChannelServices.RegisterChannel(channel, false);
             RemotingServices.Marshal(new DataServer(args[1], args[2]), "DataServer");
             Console.WriteLine("listening " + args[0]);
             Console.Out.Flush();
-            while (Console.In.ReadLine() != null)
-            {
-            }
+            Thread.Sleep(Timeout.Infinite);
             return 0;
         }
     }

@@ -64,7 +64,6 @@ namespace BelbeNix.Stubs.DataServer.Tests
             string exe = new Uri(typeof(DataServer).Assembly.CodeBase).LocalPath;
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + Port + " \"" + Path.Combine(Folder, "users.txt") + "\" \"" + Folder + "\"");
             psi.UseShellExecute = false;
-            psi.RedirectStandardInput = true;
             psi.RedirectStandardOutput = true;
             _server = Process.Start(psi);
             Assert.StartsWith("listening", _server.StandardOutput.ReadLine());

@@ -286,6 +286,11 @@ namespace BelbeNix.Connections.New.Tcp
         protected object systemData;
         private Socket _listener = null;
 
+        /// <summary>
+        /// Address the listeners bind to; all of the machine's addresses unless set before.
+        /// </summary>
+        public static IPAddress BindAddress = IPAddress.Any;
+
         public TcpListener(object systemData)
         {
             this.systemData = systemData;
@@ -295,7 +300,7 @@ namespace BelbeNix.Connections.New.Tcp
         {
             _listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             _listener.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            _listener.Bind(new IPEndPoint(IPAddress.Any, port));
+            _listener.Bind(new IPEndPoint(BindAddress, port));
             _listener.Listen(100);
             Thread t = new Thread(new ThreadStart(AcceptLoop));
             t.IsBackground = true;
