@@ -1,4 +1,3 @@
-using BullSignal;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -11,7 +10,6 @@ using System.Windows.Forms;
 using System.Web.Script.Serialization;
 using BellaTor.Objects;
 using System.Globalization;
-using BullCharts;
 using System.Xml.Linq;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Common;

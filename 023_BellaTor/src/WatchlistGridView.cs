@@ -313,6 +313,10 @@ namespace BellaTor
                 PromptSaveAsCSV();
             }
         }
+        public bool CanSeeItem(string itemName, object item)
+        {
+            return itemName.StartsWith("GlobalSaveAsCSV");
+        }
         public string ParentFolder
         {
             get

@@ -66,6 +66,22 @@ namespace BelbeNix.Common
         }
 
         /// <summary>
+        /// Writes a large number in short form with the given decimals: K for thousands, M for
+        /// millions, B for billions (1234567 with one decimal gives "1.2M").
+        /// </summary>
+        public static string AbbrevNumber(decimal value, int decimals)
+        {
+            string[] suffixes = { "", "K", "M", "B", "T" };
+            int i = 0;
+            while (Math.Abs(value) >= 1000 && i < suffixes.Length - 1)
+            {
+                value /= 1000;
+                i++;
+            }
+            return Math.Round(value, decimals).ToString("N" + decimals, CultureInfo.InvariantCulture) + suffixes[i];
+        }
+
+        /// <summary>
         /// Turns a JSON reply into an object read with dynamic member and index access: an
         /// object, an array of objects, or a plain value.
         /// </summary>
