@@ -53,7 +53,7 @@ namespace BelbeNix.BullSignal
 		/// Every overload ignores its timeout and pooling arguments and opens the same SQLite
 		/// connection for the symbol.
 		/// </summary>
-		public static IDbConnection CreateConnection(string symbol)
+		public static IDbConnection CreateConnection(string symbol = "")
         {
             return CreateLiteConnection(symbol);
         }
@@ -104,7 +104,7 @@ namespace BelbeNix.BullSignal
         /// Caches one existence result for the last database name seen; a different name forces a
         /// new file check.
         /// </summary>
-        public static bool DatabaseAvailable(string symbol)
+        public static bool DatabaseAvailable(string symbol = "")
         {
             string dbName = DButils.getDbName(symbol);
             // The name check and store run outside the lock, so concurrent calls with different

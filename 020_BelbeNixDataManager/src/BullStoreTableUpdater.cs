@@ -9,6 +9,7 @@ using BelbeNix.Common;
 using BelbeNix.Controls;
 using BelbeNix.BullSignal;
 using BelbeNix.Data;
+using RemotingAgent = BelbeNix.BullSignal.RemotingAgent;
 
 namespace BelbeNix.DataManager
 {
@@ -529,7 +530,7 @@ namespace BelbeNix.DataManager
 					BullStore.AddParam(cmd, "@tableName", DbType.String, _table.SqlTableName);
 					// The version is written only after every batch is committed, so a failure
 					// before this point makes the server resend the same changes next time.
-					BullStore.AddParam(cmd, "@dataVer", DbType.Int32, info.DataVersion);
+					BullStore.AddParam(cmd, "@dataVer", DbType.Int64, info.DataVersion);
 					cmd.ExecuteNonQuery();
 				}
 			}

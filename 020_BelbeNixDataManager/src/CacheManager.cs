@@ -14,17 +14,12 @@ namespace BelbeNix.DataManager
             if (!BullStore.DatabaseAvailable())
                 return;
 
-            IDbConnection conn = BullStore.CreateConnection();
+            // The cache lives in its own SQLite store; the store's ClearCache empties it.
             try
             {
-                conn.Open();
-                IDbCommand cmd = conn.CreateCommand();
-                cmd.CommandText = "EXEC Clear_Cache";
-                cmd.ExecuteNonQuery();
-                cmd.Dispose();
+                BullStore.ClearCache();
             }
             catch {}
-            finally { conn.Close(); }
         }
 
         public static void PromptClearCache()

@@ -13,6 +13,8 @@ namespace BelbeNix.DataManager
 	using BelbeNix.BullSignal;
 	using BelbeNix.Data;
 	using BelbeNix.Utils.Database;
+	using RemotingAgent = BelbeNix.BullSignal.RemotingAgent;
+	using Registry = Microsoft.Win32.Registry;
 
 	public class FormDataManager : System.Windows.Forms.Form
 	{
@@ -82,6 +84,14 @@ namespace BelbeNix.DataManager
 		private GenericFormProgress _formProgress;
 		private RestoreManager _rmgr;
 		private RestoreManager.RestoreProgress _rcb;
+
+		/// <summary>
+		/// The stand-alone manager: every page, collecting allowed.
+		/// </summary>
+		public FormDataManager()
+			:this(Page.BACKUPPAGE, false, false)
+		{
+		}
 
 		public FormDataManager(Page startupPage, bool singleMode, bool nodownload)
 			:this(startupPage,singleMode,nodownload,null)
@@ -1029,7 +1039,8 @@ namespace BelbeNix.DataManager
 		private void backupBrowseButton_Click(object sender, EventArgs e)
 		{
 				//brosing for folder is not supported by .NET
-				string path = FolderBrowser.ShowDialog().Trim();
+				FolderBrowser browser = new FolderBrowser();
+				string path = browser.ShowDialog() == DialogResult.OK ? browser.Path.Trim() : string.Empty;
 				if (path != string.Empty) 
 					this.backupDestinationFolderTextBox.Text = path;
 		}
@@ -1037,7 +1048,8 @@ namespace BelbeNix.DataManager
 		private void restoreFolderBrowseButton_Click(object sender, EventArgs e)
 		{
 			//browsing for folder is not supported by .NET
-			string path = FolderBrowser.ShowDialog().Trim();
+			FolderBrowser browser = new FolderBrowser();
+			string path = browser.ShowDialog() == DialogResult.OK ? browser.Path.Trim() : string.Empty;
 			if (path != string.Empty) 
 				this.restoreFolderTextBox.Text = path;
 		}

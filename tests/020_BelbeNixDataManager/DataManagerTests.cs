@@ -1,0 +1,205 @@
+using System;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using BelbeNix.BullSignal;
+using BelbeNix.Common;
+using BelbeNix.Controls;
+using BelbeNix.DataManager;
+using BelbeNix.Stubs.DataServer.Tests;
+using Xunit;
+
+namespace BelbeNix.DataManager.Tests
+{
+    /// <summary>
+    /// The data manager's jobs on a fresh BullStore in a temporary DB folder; table updates come
+    /// from the data server stand-in.
+    /// </summary>
+    [Collection("BelbeNixCore")]
+    public class DataManagerTests : IClassFixture<ServerFixture>, IDisposable
+    {
+        private readonly ServerFixture _server;
+        private readonly string _db = Path.Combine(Path.GetTempPath(), "datamanager-" + Guid.NewGuid().ToString("N"));
+
+        public DataManagerTests(ServerFixture server)
+        {
+            _server = server;
+            Directory.CreateDirectory(_db);
+            DButils.DB_Directory = _db;
+            DButils.DbPassword = "";
+            DButils.CheckIfNewTableExists("Hist_Daily");
+            // BullStore keeps the last store's existence answer until another store is asked for.
+            BullStore.DatabaseAvailable("OTHER.X");
+        }
+
+        public void Dispose()
+        {
+            DButils.DbPassword = "";
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(_db, true); } catch { }
+        }
+
+        /// <summary>
+        /// A table the server hands over: the columns given as "name:type", then HistAction.
+        /// </summary>
+        void ServerTable(string name, string columns, params object[][] rows)
+        {
+            DataTable table = new DataTable(name);
+            foreach (string column in columns.Split(','))
+                table.Columns.Add(column.Split(':')[0], Type.GetType("System." + column.Split(':')[1]));
+            table.Columns.Add("HistAction", typeof(int));
+            foreach (object[] row in rows)
+                table.Rows.Add(row);
+            string file = Path.Combine(_server.Folder, name + ".xml");
+            table.WriteXml(file, XmlWriteMode.WriteSchema);
+        }
+
+        object Scalar(string sql)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullStore")))
+            {
+                conn.Open();
+                using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+                    return cmd.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// As the Collect button runs it: the progress dialog over the tables' updater.
+        /// </summary>
+        static string RunInProgressDialog(IUpdateTask task)
+        {
+            using (FormProgress dialog = new FormProgress())
+            using (System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer())
+            {
+                dialog.ClosingMessage = "Update complete!";
+                dialog.UpdateTask = task;
+                // An error box or a task that never ends must fail the test, not hang it.
+                watchdog.Interval = 30000;
+                watchdog.Tick += (s, e) =>
+                {
+                    foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                        form.Close();
+                };
+                watchdog.Start();
+                dialog.ShowDialog();
+                return dialog.ClosingMessage;
+            }
+        }
+
+        void LogIn()
+        {
+            // The agent is shared: it may still be logged in to another test's server.
+            var agent = _server.Agent("ann", "secret");
+            agent.Disconnect();
+            agent.Start();
+            for (int i = 0; i < 200 && !agent.LoggedIn; i++)
+                Thread.Sleep(50);
+            Assert.True(agent.LoggedIn);
+        }
+
+        [Fact]
+        public void TheReferenceTablesAreSyncedFromTheServerAndLaterChangesApplied()
+        {
+            ServerTable("Securities", "Symbol:String,Description:String,IndustryID:String,Security_Type:Int32",
+                new object[] { "BHP", "BHP Group", "1510", 1, 0 }, new object[] { "CBA", "Commonwealth Bank", "4010", 1, 0 });
+            ServerTable("Industry_Groups", "IndustryID:String,Name:String,Short_Name:String",
+                new object[] { "1510", "Materials", "MAT", 0 });
+            ServerTable("Security_Types", "Security_Type:Int32,Name:String,Plural:String",
+                new object[] { 1, "Ordinary", "Ords", 0 });
+            ServerTable("Index_Composition", "Index:String,Symbol:String",
+                new object[] { "XJO", "BHP", 0 }, new object[] { "XJO", "CBA", 0 });
+            ServerTable("Data_Chains", "Symbol:String,Change_Date:DateTime,Data_Symbol:String,Dilution_Factor:Decimal,Description:String",
+                new object[] { "BHP", new DateTime(2022, 6, 1), "BLT", 1m, "Name change", 0 });
+            long version = long.Parse(File.GetLastWriteTime(Path.Combine(_server.Folder, "Securities.xml")).ToString("yyyyMMddHHmmss"));
+            LogIn();
+
+            string message = RunInProgressDialog(new MultiTaskUpdater(null, true, false));
+
+            Assert.Contains("Updated 2 changes for Security Info.", message);
+            Assert.Contains("Updated 1 change for Corporate Actions.", message);
+            Assert.Equal("Commonwealth Bank", Scalar("SELECT Description FROM Securities WHERE Symbol='CBA'"));
+            Assert.Equal("Materials", Scalar("SELECT Name FROM Industry_Groups WHERE IndustryID='1510'"));
+            Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM Index_Composition WHERE [Index]='XJO'"));
+            Assert.Equal("Ords", Scalar("SELECT Plural FROM Security_Types"));
+            Assert.Equal(new DateTime(2022, 6, 1), Scalar("SELECT Change_Date FROM Data_Chains WHERE Symbol='BHP'"));
+            Assert.Equal(5L, Scalar("SELECT COUNT(*) FROM Table_Versions"));
+            Assert.Equal(version, Scalar("SELECT Data_Version FROM Table_Versions WHERE Table_Name='Securities'"));
+
+            // A later delta: CBA deleted (HistAction 1), BHP renamed; an unchanged table reports so.
+            Thread.Sleep(1100);
+            ServerTable("Securities", "Symbol:String,Description:String,IndustryID:String,Security_Type:Int32",
+                new object[] { "CBA", "", "", 0, 1 }, new object[] { "BHP", "BHP Billiton", "1510", 1, 0 });
+            message = RunInProgressDialog(new MultiTaskUpdater(null, true, false));
+
+            Assert.Contains("Updated 2 changes for Security Info.", message);
+            Assert.Contains("No updates made to Industry Groups", message);
+            Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM Securities"));
+            Assert.Equal("BHP Billiton", Scalar("SELECT Description FROM Securities WHERE Symbol='BHP'"));
+        }
+
+        [Fact]
+        public void AnEncryptedStoreIsBackedUpAndRestoredWithItsPassword()
+        {
+            DButils.DbPassword = "store-password";
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "Portfolio")))
+            {
+                conn.Open();
+                using (SQLiteCommand cmd = new SQLiteCommand("CREATE TABLE P (Name TEXT); INSERT INTO P VALUES ('kept');", conn))
+                    cmd.ExecuteNonQuery();
+            }
+            string backup = Path.Combine(_db, "backup", "Portfolio.sqlite");
+            Directory.CreateDirectory(Path.GetDirectoryName(backup));
+
+            MultiTaskUpdater job = new MultiTaskUpdater();
+            job.AddTask(new SqlDBBackupRestore(DButils.DB_Directory, "Portfolio", backup, BackupRestore.Backup, "Backing up..."), 10);
+            Assert.Contains("Portfolio Database backed up.", RunInProgressDialog(job));
+
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "Portfolio")))
+            {
+                conn.Open();
+                using (SQLiteCommand cmd = new SQLiteCommand("DELETE FROM P", conn))
+                    cmd.ExecuteNonQuery();
+            }
+            SQLiteConnection.ClearAllPools();
+            Assert.Throws<SQLiteException>(() =>
+            {
+                using (SQLiteConnection plain = new SQLiteConnection("Data Source=\"" + backup + "\";"))
+                {
+                    plain.Open();
+                    new SQLiteCommand("SELECT COUNT(*) FROM P", plain).ExecuteScalar();
+                }
+            });
+
+            job = new MultiTaskUpdater();
+            job.AddTask(new SqlDBBackupRestore(DButils.DB_Directory, "Portfolio", backup, BackupRestore.Restore, "Restoring..."), 10);
+            Assert.Contains("Portfolio Database restored.", RunInProgressDialog(job));
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "Portfolio")))
+            {
+                conn.Open();
+                Assert.Equal("kept", new SQLiteCommand("SELECT Name FROM P", conn).ExecuteScalar());
+            }
+        }
+
+        [Fact]
+        public void ClearingTheCacheEmptiesTheIntradayCacheStore()
+        {
+            DButils.CheckIfNewTableExists("Cache_Intervals");
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullCache")))
+            {
+                conn.Open();
+                new SQLiteCommand("INSERT INTO Cache_Intervals (Interval, Symbol, StartDate) VALUES (300, 'BHP', '2024-03-13 10:00:00')", conn).ExecuteNonQuery();
+            }
+
+            CacheManager.ClearCache();
+
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullCache")))
+            {
+                conn.Open();
+                Assert.Equal(0L, new SQLiteCommand("SELECT COUNT(*) FROM Cache_Intervals", conn).ExecuteScalar());
+            }
+        }
+    }
+}
