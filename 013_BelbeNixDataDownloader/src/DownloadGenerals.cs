@@ -8,6 +8,6 @@ namespace BelbeNix.Data.Downloader
 	public delegate void DownloadNotificationEventHandler(string runningInformation, int percentCompleted, bool bLastEvent, DownloadNotificationEventStatus status, string desciption);
 	public enum DownloadNotificationEventStatus { SUCCESS, ERROR, WARNING, INFO}
 
-	public enum SnapshotMode { NONE, HOURLY, LIVE, FivePM }
+	public enum SnapshotMode { NONE, HOURLY, LIVE, FivePM, SNAPSHOT_INTERVAL = HOURLY, SNAPSHOT_DEFAULT = LIVE, SNAPSHOT_CLOCKTIMER = FivePM }
 
 }

@@ -12,6 +12,7 @@ using Microsoft.Win32;
 using BelbeNix.Data.Downloader.MetaLibLibrary;
 using System.Windows.Forms;
 using System.Timers;
+using BelbeNix.Controls;
 
 namespace BelbeNix.Data.Downloader
 {

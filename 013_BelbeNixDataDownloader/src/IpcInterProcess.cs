@@ -45,7 +45,7 @@ namespace BelbeNix.Data.Downloader
                 IDictionary properties = new Hashtable();
                 properties["portName"] = "LiveConnectMediaPlayer";
                 properties["exclusiveAddressUse"] = false;
-                channel = new IpcServerChannel(properties, null, null);
+                channel = new IpcServerChannel(properties, null);
             }
 
             ChannelServices.RegisterChannel(channel, false);

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using System.Xml;
 using System.Text;
 using Microsoft.Win32;
-using Downloader;
 
 namespace BelbeNix.Data.Downloader
 {
@@ -408,6 +407,10 @@ namespace BelbeNix.Data.Downloader
 		private string name;
 		private DateTime dateTime;
 		private bool _shownOnLog = true;
+		public Timing(string name) : this(name, true)
+		{
+		}
+
 		public Timing(string name, bool shownOnLog)
 		{
 			this.name = name;

@@ -1,7 +1,6 @@
 using System;
 using System.Timers;
 using System.Windows.Forms;
-using BelbeNix.Data.Downloader.Bsm_atk;
 
 namespace BelbeNix.Data.Downloader
 {

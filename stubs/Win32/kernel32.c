@@ -1,5 +1,6 @@
 /* Stands in for the kernel32 entry points Mono lacks on Linux that the jobs call:
-   GetVersionEx (BelbeNix.Agent.OS.GetServicePack, run by every DataAgent). */
+   GetVersionEx (BelbeNix.Agent.OS.GetServicePack, run by every DataAgent), and the file-mapping
+   calls that pass the MetaStock library its key. */
 #include <string.h>
 
 typedef struct {
@@ -20,5 +21,35 @@ short GetVersionEx(OSVERSIONINFO_HEAD *info)
     info->dwBuildNumber = 9200;
     info->dwPlatformId = 2;
     memset(info->szCSDVersion, 0, sizeof info->szCSDVersion);
+    return 1;
+}
+
+/* The named memory block MSFLApis.InitMSFL hands the MetaStock library key through
+   (CreateFileMappingA on no file, MapViewOfFile, UnmapViewOfFile): plain process memory here. */
+#include <stdlib.h>
+
+typedef struct { char name[64]; void *block; } MAPPING;
+static MAPPING mappings[16];
+
+void *CreateFileMappingA(unsigned int file, void *attributes, int protect, int sizeHigh, int sizeLow, const char *name)
+{
+    for (int i = 0; i < 16; i++) {
+        if (mappings[i].block && name && strcmp(mappings[i].name, name) == 0) return &mappings[i];
+        if (!mappings[i].block) {
+            mappings[i].block = calloc(1, sizeLow > 0 ? sizeLow : 1);
+            strncpy(mappings[i].name, name ? name : "", sizeof mappings[i].name - 1);
+            return &mappings[i];
+        }
+    }
+    return 0;
+}
+
+void *MapViewOfFile(void *mapping, int access, int offsetHigh, int offsetLow, int bytes)
+{
+    return mapping ? ((MAPPING *)mapping)->block : 0;
+}
+
+int UnmapViewOfFile(void *address)
+{
     return 1;
 }

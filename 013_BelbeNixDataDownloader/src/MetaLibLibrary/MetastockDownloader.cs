@@ -14,6 +14,7 @@ using BelbeNix.MetaStock.MSFL;
 using System;
 using System.Linq;
 using Helpers = BelbeNix.MetaStock.Helpers;
+using MSFL = BelbeNix.MetaStock.MSFL;
 
 namespace BelbeNix.Data.Downloader.MetaLibLibrary
 {
@@ -1646,7 +1647,7 @@ Order by Change_date";
                 int count = 0;
 
                 // This call is essential before GetSecurityInfo can be invoked
-                result = MSFL.MSFL1.GetSecurityCount(cDirNumber, ref count);
+                result = MSFL.MSFL1.GetSecurityCount(cDirNumber, out count);
                 result = MSFL.MSFL1.GetFirstSecurityInfo(cDirNumber, ref secInfo);
 
                 if (latestDate == DateTime.MinValue)
@@ -1961,7 +1962,7 @@ Order by Change_date";
         public static bool canceled = false;
         public static long dataVersion = 0;
 
-        public static string serverUrl = "https://datahost.example/";
+        public static string serverUrl = System.Configuration.ConfigurationManager.AppSettings["MetastockServerUrl"] ?? "https://datahost.example/";
         private static string _DB = "";
         private static bool downloading = false;
 

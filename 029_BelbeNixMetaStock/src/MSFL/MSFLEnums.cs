@@ -180,7 +180,10 @@ namespace BelbeNix.MetaStock.MSFL
         MSFL_FIND_CLOSEST_PREV = 0x00000000,
         MSFL_FIND_CLOSEST_NEXT = 0x00000001,
         MSFL_FIND_EXACT_MATCH = 0x00000002,
-        MSFL_FIND_USE_CURRENT_POS = 0x00000003
+        MSFL_FIND_USE_CURRENT_POS = 0x00000003,
+        // Names the data downloader uses.
+        FIND_NEXT = MSFL_FIND_CLOSEST_NEXT,
+        FIND_EXACT = MSFL_FIND_EXACT_MATCH
     }
 
     /// <summary>
@@ -202,7 +205,12 @@ namespace BelbeNix.MetaStock.MSFL
     {
         MSFL_LOCK_PREV_WRITE_LOCK = 0x10,
         MSFL_LOCK_WRITE_LOCK = 0x20,
-        MSFL_LOCK_FULL_LOCK = 0x80
+        MSFL_LOCK_FULL_LOCK = 0x80,
+        // Names the data downloader uses: reading, writing prices, changing the security itself.
+        READ_ONLY = MSFL_LOCK_PREV_WRITE_LOCK,
+        FILE = MSFL_LOCK_PREV_WRITE_LOCK,
+        NORMAL = MSFL_LOCK_WRITE_LOCK,
+        STRUCTURE = MSFL_LOCK_FULL_LOCK
     }
 
     public enum MSFL_Bool
@@ -244,7 +252,10 @@ namespace BelbeNix.MetaStock.MSFL
         MSFL_DIR_MERGE_DUP_SECS = 0x08,
         MSFL_DIR_REMOVE_EMPTY_FILES = 0x10,
         MSFL_DIR_CREATE_DOP_FILES = 0x20,
-        MSFL_DIR_ALLOW_MULTI_OPEN = 0x40
+        MSFL_DIR_ALLOW_MULTI_OPEN = 0x40,
+        // Names the data downloader uses; a read-only open takes no write locks.
+        OPEN_NORMAL = MSFL_DIR_NO_FLAGS,
+        OPEN_READONLY = 0x80
     }
 
     /// <summary>

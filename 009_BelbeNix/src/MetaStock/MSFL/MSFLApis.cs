@@ -37,7 +37,6 @@ namespace BelbeNix.MetaStock.MSFL
             hKey.dwReserved2 = 0;
             hKey.szKey = key;
 
-            IntPtr MyStructSize = Marshal.ReadIntPtr(hKey, 0);
             // The key must be in the shared block before Initialize runs, since Initialize is
             // called straight after.
             Marshal.StructureToPtr(hKey, MapBuffer, false);
@@ -46,7 +45,7 @@ namespace BelbeNix.MetaStock.MSFL
             int retVal = MSFL1.Initialize(appName, userName, Constants.MSFL_DLL_INTERFACE_VERSION);
 
             // Runs after Initialize, so the key stays visible for the whole call.
-            Kernel32.UnmapViewOfFile(MyStructSize);
+            Kernel32.UnmapViewOfFile(MapBuffer);
 
             return (retVal >= 0);
         }
