@@ -101,13 +101,14 @@ namespace BelbeNix.Charts
 		}
 #region "Create Cursor"
           /// <summary>
-          /// SizeNESW is the fallback cursor. It stays in place on Win32Windows platforms or if
-          /// building the composite cursor fails.
+          /// SizeNESW is the fallback cursor. It stays in place on Win32Windows platforms, under Mono
+          /// on Unix (whose Icon.FromHandle cannot read a cursor handle), or if building the
+          /// composite cursor fails.
           /// </summary>
           public void CreateMoveCursor()
           {
        	    _curMove = Cursors.SizeNESW;
-               if (System.Environment.OSVersion.Platform == PlatformID.Win32Windows)
+               if (System.Environment.OSVersion.Platform == PlatformID.Win32Windows || System.Environment.OSVersion.Platform == PlatformID.Unix)
                {
                	return;
                }

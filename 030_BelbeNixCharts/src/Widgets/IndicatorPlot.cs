@@ -802,6 +802,8 @@ namespace BelbeNix.Charts.Widgets
 		{
 			if (setting == Setting.Title)
 				return true;
+			if (setting == Setting.SecuritySpecific)
+				return false;
 			return base.GetFactoryDefaultSetting(setting);
 		}
 

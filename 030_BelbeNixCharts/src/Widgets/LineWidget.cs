@@ -268,6 +268,9 @@ namespace BelbeNix.Charts.Widgets
           return false;
         case Setting.LineShowEndArrow:
           return false;
+        case Setting.ExtendLineRayForward:
+        case Setting.ExtendLineRayBackward:
+          return false;
         default:
           return base.GetFactoryDefaultSetting (setting);
       }

@@ -545,10 +545,12 @@ namespace BelbeNix.Charts.Widgets
 					return false;
 				case Setting.ShowInDataWindow:
 					return true;
+				case Setting.MultiPane:
+					return false;
 
 				default:
-					// Settings not listed here, such as Opacity and MultiPane, throw unless a
-					// subclass supplies them. LoadDefaults asks for them only when the widget
+					// Settings not listed here, such as Opacity, throw unless a subclass
+					// supplies them. LoadDefaults asks for them only when the widget
 					// implements the matching interface.
 					throw new ApplicationException("Setting \"" + setting.ToString() + "\" unsupported for \"" + GetType().Name +"\"");  
 			}
