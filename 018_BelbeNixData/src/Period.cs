@@ -116,6 +116,14 @@ namespace BelbeNix.Data
         YEAR = Year1,
         Yearly = Year1,
         OneMonth12 = Year1,
+        // The names of the main window's period list.
+        OneMinute = Minute1,
+        TwoMinute = Minute2,
+        FiveMinute = Minute5,
+        TenMinute = Minute10,
+        FifteenMinute = Minute15,
+        ThirtyMinute = Minute30,
+        TwoHourly = Hour2,
     }
 
     /// <summary>

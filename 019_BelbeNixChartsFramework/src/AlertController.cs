@@ -10,9 +10,9 @@ using BelbeNix.Charts.Widgets;
 using BelbeNix.ChartsFramework.Data;
 using BelbeNix.Common;
 using BelbeNix.Controls;
-using BelbeNix.Controls.DataGridViewHelpers;
 using BelbeNix.Controls.MessageList;
 using BelbeNix.Utils;
+using Message = BelbeNix.Controls.MessageList.Message;
 
 namespace BelbeNix.ChartsFramework
 {

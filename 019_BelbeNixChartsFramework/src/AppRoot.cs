@@ -9,21 +9,14 @@ namespace BelbeNix.ChartsFramework
 	using System.Threading;
 	using DevComponents.DotNetBar;
 
-	using BelbeNix.AssemblyVersion;
 	using BelbeNix.BullScan;
 	using BelbeNix.BullCharts.Common;
 	using BelbeNix.BullScript;
 	using BelbeNix.Common;
-	using BelbeNix.Common.Utilities;
 	using BelbeNix.Charts;
 	using BelbeNix.Charts.Widgets;
 	using BelbeNix.Connections;
 	using BelbeNix.MetaStock;
-	using BelbeNix.Server.Metastock;
-	using BelbeNix.BullCharts.DynamicWatchList;
-	using BelbeNix.BullCharts.DynamicWatchList.Expressions;
-	using BelbeNix.BullCharts.DynamicWatchList.Functions;
-	using VELDETO.Licensing.BullCharts;
 	using RemoteObjects;
 	using BelbeNix.BullAlert;
 	using RemoteObjectForDownloader;

@@ -16,6 +16,7 @@ using BelbeNix.Agent;
 using BelbeNix.BullSignal;
 using DevComponents.DotNetBar;
 using Microsoft.Web.WebView2.Core;
+using RemotingAgent = BelbeNix.BullSignal.RemotingAgent;
 
 namespace BelbeNix.ChartsFramework
 {

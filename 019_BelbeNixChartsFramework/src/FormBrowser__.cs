@@ -20,7 +20,7 @@ using _IDocHostUIHandler = MsHtmlCustomization.IDocHostUIHandler;
 using mshtml;
 using System.Xml;
 using BelbeNix.BullCharts.Common;
-using Activation = BelbeNix.BullCharts.Common.Activation;
+using Activation = BelbeNix.ChartsFramework.Activation;
 using BelbeNix.Common;
 using Image = System.Drawing.Image;
 using Microsoft.Web.WebView2.Core;

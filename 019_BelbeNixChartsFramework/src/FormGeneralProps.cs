@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Controls;
 using BelbeNix.Common;
-using BelbeNix.Framework;
 using BelbeNix.Data;
 
 namespace BelbeNix.ChartsFramework

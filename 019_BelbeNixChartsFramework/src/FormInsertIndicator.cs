@@ -175,7 +175,7 @@ namespace BelbeNix.ChartsFramework
 				// once explicitly, so it happens a single time and only when there was a saved
 				// name.
 				_suppressSearchChanged = true;
-				txtSearch.Text = BelbeNix.Utils.Registry.GetSetting("Last Indicator", "");
+				txtSearch.Text = Registry.GetSetting("Last Indicator", "");
 
 				if (txtSearch.Text.Length > 0)
 				{
@@ -197,7 +197,7 @@ namespace BelbeNix.ChartsFramework
 			MakeBuilder(_mode);
 			tabControl_SelectedIndexChanged(tabControl, EventArgs.Empty);
 
-			argEditor.MarkerChecked = BelbeNix.Utils.Registry.GetSetting("Show Markers", true);
+			argEditor.MarkerChecked = Registry.GetSetting("Show Markers", true);
 
 			BelbeNix.Controls.Themes.ApplyThemes(this);
 			outerPanel.BackColor = tabPageBuilder.BackColor;
@@ -1068,7 +1068,7 @@ namespace BelbeNix.ChartsFramework
 					// A stored category of the form "attribute|value" becomes an AttribValue
 					// again, matching the format written by SaveDialogSettings. A missing value or
 					// a saved separator falls back to "All Indicators".
-					string lastCat = BelbeNix.Utils.Registry.GetSetting("Last Category", null);
+					string lastCat = Registry.GetSetting("Last Category", null);
 					if (lastCat == null  ||  lastCat== "-")
 						lastCat = "All Indicators";
 
@@ -1625,7 +1625,7 @@ namespace BelbeNix.ChartsFramework
 	
 		private void SaveDialogSettings(bool dialogClosing)
 		{
-			BelbeNix.Utils.Registry.SaveSetting("Last Indicator", txtSearch.Text);
+			Registry.SaveSetting("Last Indicator", txtSearch.Text);
 
 			object category = lstCategories.SelectedItem;
 			if (category == null)
@@ -1634,12 +1634,12 @@ namespace BelbeNix.ChartsFramework
 			if (category is AttribValue)
 				category = ((AttribValue)category).Attribute + "|" + ((AttribValue)category).Value;
 			
-			BelbeNix.Utils.Registry.SaveSetting("Last Category", category.ToString());
+			Registry.SaveSetting("Last Category", category.ToString());
 
 			// The marker choice is saved only on closing, and only while the marker option is
 			// shown.
 			if (dialogClosing && argEditor.MarkerOptionVisible)
-				BelbeNix.Utils.Registry.SaveSetting("Show Markers", argEditor.MarkerChecked);
+				Registry.SaveSetting("Show Markers", argEditor.MarkerChecked);
 
 			if (FavoritesChanged)
 				SaveFavorites();

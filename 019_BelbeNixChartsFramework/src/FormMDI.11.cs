@@ -6,24 +6,6 @@ using System.ComponentModel;
 using System.Threading;//needed for threading
 using System.Management;//needed for CPU hardware ID
 
-using BullCommon;
-using BullControls;
-using BullCharts;
-using BullMetaStock;
-using BullChartAnalyser;
-using BullDraw;
-using BullXML;
-using BullData;
-using BullScan;
-using BullScript;
-using BullSignal;
-using BullAlert;
-using BullOldWatchListFormat;
-using BullStats;
-using BullScanFile;
-using BullOption;
-using BullOverlays;
-using BullCommonControls;
 
 //DotNetBar namespace
 using DevComponents.Editors;
@@ -34,31 +16,17 @@ using DevComponents.Tree;
 
 
 using RemoteObjectForDownloader;
-using DataManager;
 
 using BarStyle = DevComponents.DotNetBar.eBarStyle;
 
-using FlowBreakException =BullScript.BullScriptExceptions.FlowBreakException;
-using ExitException =BullScript.BullScriptExceptions.ExitException;
 using BelbeNix.Common;
-using BelbeNix.Common.PreferencesPages;
-using BelbeNix.Communications.BullCommunicationBase;
 using BelbeNix.Controls;
 using BelbeNix.Data;
-using static BullScan.BullScanConstant;
 
-using BullConvert;
-using BullTimeZone;
 using Microsoft.Web.WebView2.WinForms;
 using DevComponents.WinForms.BreadcrumbBar;
-using BullSurveillance;
-using BullCommon.Bindings;
-using BullHighscore;
 using DevComponents.WinForms.DragDrop;
-using BullScanQ;
-using BullFeatureSwitch;
 using Newtonsoft.Json;
-using static BullCommon.DashBoardType;
 
 
 namespace BelbeNix.ChartsFramework

@@ -867,18 +867,6 @@ namespace BelbeNix.ChartsFramework
 
 		#region Buttons
 
-		private DevComponents.DotNetBar.ButtonItem ChartRightAxisProps; 
-		private DevComponents.DotNetBar.ButtonItem ChartLeftAxisProps; 
-		private DevComponents.DotNetBar.ButtonItem ChartTimeAxisProps; 
-		private DevComponents.DotNetBar.ButtonItem ChartTimeAxisMargin;
-		private DevComponents.DotNetBar.ButtonItem ChartPaneProps; 
-		private DevComponents.DotNetBar.ButtonItem ChartPercent; 
-		private DevComponents.DotNetBar.ButtonItem ChartChartProps; 
-		private DevComponents.DotNetBar.ButtonItem ChartApplyTemplate; 
-		private DevComponents.DotNetBar.ButtonItem ChartSetDefaultTemplate; 
-		private DevComponents.DotNetBar.ButtonItem FormMenuWatchlistFormat; 
-		private DevComponents.DotNetBar.ButtonItem CurrentViewItem; 
-		private DevComponents.DotNetBar.ButtonItem CurrentSchemeItem; 
 
 		#endregion
 	}

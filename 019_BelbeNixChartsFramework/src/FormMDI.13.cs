@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using BelbeNix.Agent;
 using BelbeNix.ChartsFramework;
-using BullCharts.Common;
 using DevComponents.DotNetBar;
 using Microsoft.Web.WebView2.WinForms;
 

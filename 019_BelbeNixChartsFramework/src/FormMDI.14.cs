@@ -2,11 +2,8 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using BullCharts.Common.DynamicOptions;
 using DevComponents.DotNetBar;
 using DevComponents.Editors;
-using BullCharts.Framework.UI.Control;
-using DevComponents.DotNetBar.TabStrip;
 
 
 namespace BelbeNix.ChartsFramework

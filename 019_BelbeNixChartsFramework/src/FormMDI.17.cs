@@ -9,24 +9,16 @@ using System.Drawing;
 
 using DevComponents.DotNetBar;
 using DevComponents.DotNetBar.Rendering;
-using BelbeNix.Alert;
 using BelbeNix.BullAlert;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Charts;
 using BelbeNix.Collections;
 using BelbeNix.Controls;
 using BelbeNix.Data;
-using BelbeNix.Drawing;
 using BelbeNix.BullScan;
-using BelbeNix.Scan;
 using BelbeNix.BullSignal;
-using BelbeNix.Signal;
-using BelbeNix.Services.DataManager;
 using BelbeNix.Common;
 using System.Collections.Generic;
-using BullCharts;
-using BelbeNix.Services.BullChartsDynamicWL;
-using BullCharts.DotNetBar;
 using BelbeNix.MetaStock;
 using Microsoft.Web.WebView2.WinForms;
 

@@ -10,17 +10,13 @@ using System.Data.OleDb;
 using DevComponents.DotNetBar;
 using DevComponents.DotNetBar.Controls;
 using BelbeNix.Charts;
-using BelbeNix.ChartsFramework.UI;
 using BelbeNix.Common;
 using BelbeNix.Controls;
-using BelbeNix.ChartsFramework.UI.Sources;
 using System.Threading;
 using System.Management;
 using System.Collections.Generic;
 using Microsoft.Web.WebView2.Core;
-using BullAlert;
 using BelbeNix.BullCharts.Common;
-using BelbeNix.Server.Cache.Messgae;
 using System.Runtime.InteropServices;
 using BellaTor;
 using BelbeNix.ChartsFramework.Data;
@@ -28,11 +24,11 @@ using Newtonsoft.Json;
 using Timer = System.Windows.Forms.Timer;
 using System.Web;
 using System.Globalization;
-using static BelbeNix.ChartsFramework.UI.LayerManager;
 using System.Runtime.CompilerServices;
 
 namespace BelbeNix.ChartsFramework
 {
+    using Utils = BelbeNix.Common.Utils;
     using System.Runtime.InteropServices;
     using System.Threading;
     public partial class FormMDI : OfficeForm
@@ -109,7 +105,7 @@ namespace BelbeNix.ChartsFramework
             }
             catch {}
 
-            Logger.MaintainLogSize(Preferences.BullChartsExePath);
+            Logger.MaintainLogSize();
 
             //
             //DB Directory Initialization
@@ -554,7 +550,7 @@ namespace BelbeNix.ChartsFramework
 
             // The opening of files, workspaces or a new chart is deferred by 300 ms through a
             // one-shot timer, so it runs after the form has finished showing.
-            _hackTimer = new Timer();
+            _hackTimer = new System.Windows.Forms.Timer();
             _hackTimer.Tick += new EventHandler(OnLoad2);
             _hackTimer.Interval = 300;
             _hackTimer.Enabled = true;
@@ -916,19 +912,6 @@ namespace BelbeNix.ChartsFramework
         /// </summary>
         string[] servicesUsingWebView2 = new string[]{ "DynamicDepth2", "NewsDesk", "NewsSearch", "NewsDiary", "SecuritySummary", "NewsPDF"};
 
-        struct LastClickedItem
-        {
-            public LastClickedItem(string itemName, DateTime clickAt, bool longClick)
-            {
-                ItemName = itemName;
-                ClickAt = clickAt;
-                LongClick = longClick;
-            }
-
-            public string ItemName;
-            public DateTime ClickAt;
-            public bool LongClick;
-        };
         /// <summary>
         /// DateTime.MinValue means no item has been clicked yet.
         /// </summary>

@@ -5,8 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
-using BelbeNix.BullCharts.Common.Chart;
-using BelbeNix.BullSignal.RemotingAgent;
 using BelbeNix.Charts;
 using BelbeNix.ChartsFramework.Data;
 using BelbeNix.Data;
@@ -139,7 +137,7 @@ namespace BelbeNix.ChartsFramework
 
         private void AgentReal_OnServerUp(object sender, BelbeNix.Server.AgentProtocol.ServerUpEventArgs e)
         {
-            if (SourceManager.Source != DataSource.InMemory)
+            if (SourceManager.Source != Source.CydeTo)
                 return;
 
             _appRoot.InvalidateCachedAccessDetails();
@@ -175,7 +173,7 @@ namespace BelbeNix.ChartsFramework
 
         private void AgentReal_OnServerDown(object sender, BelbeNix.Server.AgentProtocol.ServerDownEventArgs e)
         {
-            if (SourceManager.Source != DataSource.InMemory)
+            if (SourceManager.Source != Source.CydeTo)
                 return;
 
             try
@@ -214,7 +212,7 @@ namespace BelbeNix.ChartsFramework
 
         private void AgentReal_OnServerMessage(object sender, BelbeNix.Server.AgentProtocol.ServerMessageEventArgs e)
         {
-            if (SourceManager.Source != DataSource.InMemory)
+            if (SourceManager.Source != Source.CydeTo)
                 return;
 
             try
@@ -242,7 +240,7 @@ namespace BelbeNix.ChartsFramework
             }
             catch
             {
-                DataAgent.MessageHistoryBox(this);
+                BelbeNix.BullSignal.RemotingAgent.DataAgent.MessageHistoryBox(this);
             }
 
         }
@@ -251,7 +249,7 @@ namespace BelbeNix.ChartsFramework
         {
             DevComponents.DotNetBar.Balloon b = sender as DevComponents.DotNetBar.Balloon;
             if (b != null) b.Close();
-            DataAgent.MessageHistoryBox(this);
+            BelbeNix.BullSignal.RemotingAgent.DataAgent.MessageHistoryBox(this);
         }
         #endregion
 
@@ -308,7 +306,7 @@ namespace BelbeNix.ChartsFramework
         {
             _appRoot.CheckConnection("download daily data");
 
-            if (DataAgent.IsServerDown)
+            if (BelbeNix.BullSignal.RemotingAgent.DataAgent.IsServerDown)
             {
                 MessageBox.Show(
                     "You are currently not connected to the server. Please check the connection and try again.",

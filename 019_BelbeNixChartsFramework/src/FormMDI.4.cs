@@ -19,16 +19,14 @@ using BelbeNix.Common;
 using BelbeNix.Controls;
 using BelbeNix.Controls.Grid;
 using BelbeNix.Data;
-using BelbeNix.ChartsFramework.AppRelatedClasses;
 using BelbeNix.ChartsFramework.Helpers;
 using BelbeNix.ChartsFramework;
-using BullAlert;
-using BelbeNix.ChartsFramework.Forms;
 
 using File = System.IO.File;
 
 namespace BelbeNix.ChartsFramework
 {
+	using Utils = BelbeNix.Common.Utils;
 	/// <summary>
 	/// This is the primary form of the charting framework application
 	/// </summary>
@@ -422,7 +420,7 @@ namespace BelbeNix.ChartsFramework
 			}
 			if (doDefaultOk)
 			{
-				using (FormPercent dialog = new BelbeNix.ChartsFramework.Helpers.FormPercent(_appRoot))
+				using (BelbeNix.ChartsFramework.Helpers.FormPercent dialog = new BelbeNix.ChartsFramework.Helpers.FormPercent(_appRoot))
 				{
 					dialog.AppRoot = _appRoot;
 					dialog.ShowDialog(this);
@@ -609,19 +607,19 @@ namespace BelbeNix.ChartsFramework
 			switch (item.Name.Replace("ChartBarPeriod", "").ToUpper())
 			{
 				case "DAY":
-					_controlManager.Period = Data.Period.Day;
+					_controlManager.Period = BelbeNix.Data.Period.Day;
 					break;
 				case "WEEK":
-					_controlManager.Period = Data.Period.Week;
+					_controlManager.Period = BelbeNix.Data.Period.Week;
 					break;
 				case "MONTH":
-					_controlManager.Period = Data.Period.Month;
+					_controlManager.Period = BelbeNix.Data.Period.Month;
 					break;
 				case "QUARTER":
-					_controlManager.Period = Data.Period.Quarter;
+					_controlManager.Period = BelbeNix.Data.Period.Quarter;
 					break;
 				case "YEAR":
-					_controlManager.Period = Data.Period.Year;
+					_controlManager.Period = BelbeNix.Data.Period.Year;
 					break;
 			}
 			controlManager_PeriodChanged(null, null);

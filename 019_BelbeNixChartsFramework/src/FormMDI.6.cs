@@ -11,31 +11,21 @@ using System.Text;
 using System.Web;
 using System.Windows.Forms;
 using System.Xml;
-using BullScan;
 using BellaTor;
 using System.Web.Script.Serialization;
 using DevComponents.DotNetBar;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.BullScript;
 using BelbeNix.BullSignal;
-using BelbeNix.BullSignal.RemotingAgent;
 using BelbeNix.ChartsFramework;
-using BelbeNix.ChartsFramework.Extensibility;
-using BelbeNix.ChartsFramework.Layers;
-using BelbeNix.ChartsFramework.Translations;
 using BelbeNix.Charts;
 using BelbeNix.Common;
-using BelbeNix.Common.TradePlanner;
 using DevComponents.DotNetBar.Layout;
 using DotNetBarHelper = BelbeNix.ChartsFramework.Helpers.DotNetBar;
 using BelbeNix.ChartsFramework.Helpers;
 using BelbeNix.ChartsFramework.Data;
-using BelbeNix.ChartsFramework.MetaStock;
-using BelbeNix.Connections.MetaStock;
-using BelbeNix.Common.MetaStock;
 using Microsoft.Win32;
 using DevComponents.DotNetBar.Widgets;
-using BelbeNix.Common.MessageCenter;
 using Microsoft.Web.WebView2.WinForms;
 using Microsoft.Web.WebView2.Core;
 using System.Runtime.InteropServices.ComTypes;
@@ -43,6 +33,7 @@ using DevComponents.DotNetBar.Super;
 
 namespace BelbeNix.ChartsFramework
 {
+    using Utils = BelbeNix.Common.Utils;
     public partial class FormMDI : OfficeForm
     {
         #region Event Handlers
@@ -893,7 +884,7 @@ namespace BelbeNix.ChartsFramework
         }
         private void MDIArea_Changed(object sender, EventArgs e)
         {
-            if (MdiLayout != BelbeNix.Charts.Layout.Cascade)
+            if (MdiLayout != LayoutMethod.Cascade)
             {
                 LayoutWindows();
             }
@@ -969,7 +960,7 @@ namespace BelbeNix.ChartsFramework
             {
                 this.Focus();
             }
-            if (MdiLayout != BelbeNix.Charts.Layout.Cascade)
+            if (MdiLayout != LayoutMethod.Cascade)
             {
                 LayoutWindows();
             }

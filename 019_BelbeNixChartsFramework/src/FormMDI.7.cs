@@ -11,6 +11,7 @@ using BelbeNix.Common;
 
 namespace BelbeNix.ChartsFramework
 {
+    using Utils = BelbeNix.Common.Utils;
     #region FormMDI
     public partial class FormMDI : OfficeForm
     {
@@ -211,7 +212,7 @@ namespace BelbeNix.ChartsFramework
                 {
                     if (_WatchListReportWindowBar != null)
                         _WatchListReportWindowBar.Visible = false;
-                    if (MdiLayout != MdiLayout.Cascade)
+                    if (MdiLayout != LayoutMethod.Cascade)
                         LayoutWindows();
                 }
                 else if (_WatchListReportWindow != null && _WatchListReportWindowBar != null)
@@ -260,7 +261,7 @@ namespace BelbeNix.ChartsFramework
                     if (frm != null && !frm.TopMost)
                         frm.TopMost = true;
                 }
-                if (MdiLayout != MdiLayout.Cascade)
+                if (MdiLayout != LayoutMethod.Cascade)
                     LayoutWindows();
             }
         }
@@ -357,7 +358,7 @@ namespace BelbeNix.ChartsFramework
                 {
                     if (_infoWindowBar != null)
                         _infoWindowBar.Visible = false;
-                    if (MdiLayout != MdiLayout.Cascade)
+                    if (MdiLayout != LayoutMethod.Cascade)
                         LayoutWindows();
                 }
                 else if (_infoWindow != null && _infoWindowBar != null)
@@ -399,7 +400,7 @@ namespace BelbeNix.ChartsFramework
 
                     dotNetBarManager.SuspendLayout = false;
                 }
-                if (MdiLayout != MdiLayout.Cascade)
+                if (MdiLayout != LayoutMethod.Cascade)
                     LayoutWindows();
             }
         }
@@ -458,7 +459,7 @@ namespace BelbeNix.ChartsFramework
             if (manager != null)
                 manager.Visible = !manager.Visible;
 
-            if (_mdiLayout != MdiLayout.Cascade)
+            if (_mdiLayout != LayoutMethod.Cascade)
                 LayoutWindows();
         }
 
@@ -556,7 +557,7 @@ namespace BelbeNix.ChartsFramework
             if (buttonName != null)
                 SetItemChecked(buttonName, visible);
 
-            if (_mdiLayout != MdiLayout.Cascade)
+            if (_mdiLayout != LayoutMethod.Cascade)
                 LayoutWindows();
         }
 

@@ -12,16 +12,12 @@ using DevComponents.DotNetBar;
 using DevComponents.DotNetBar.Controls;
 using BelbeNix.Data;
 using BelbeNix.Controls;
-using BullScan;
 using BelbeNix.Charts;
 using System.Drawing.Printing;
 using BellaTor;
-using DataManager;
 using PortfolioManager.Core;
 using TradePlanner.Core;
 using ToolTip = System.Windows.Forms.ToolTip;
-using OAHelper = BelbeNix.ChartsFramework.AddInOfficeAutomationHelper;
-using Shortcuts = BelbeNix.ChartsFramework.KeyboardShortcuts.ShortcutDescription;
 using Widgets = BelbeNix.Charts.Widgets;
 using System.IO.Compression;
 
@@ -790,7 +786,7 @@ namespace BelbeNix.ChartsFramework {
 
     #region Dynamic watchlist
 
-    public void refreshDynamicWatchlist(string action, string symbols, SecurityGroup sg, WatchlistGridView DoNotUpdateThisGridView) {
+    public void refreshDynamicWatchlist(string action, string symbols, SecurityGroup sg, WatchlistGridView DoNotUpdateThisGridView = null) {
       //function used to update the Dynamic watchlist when the watchlist of a popped up chart is updated
       List<WatchlistGridView> relevantDynamicWatchlistForms = (List<WatchlistGridView>)FindDynamicWatchlistForms(sg.Name);
       // Split always returns at least one element, so count2 is never below zero and

@@ -8,22 +8,14 @@ using System.IO;
 using System.Text;
 using DevComponents.DotNetBar;
 using BelbeNix.ChartsFramework;
-using BelbeNix.BullAlertExtension;
-using BelbeNix.BullScreen;
 using BelbeNix.Common;
 using BelbeNix.Connections;
 using BelbeNix.DataManager;
-using BelbeNix.Server.Share;
-using BelbeNix.Server.Share.Utils;
-using BelbeNix.Util;
 using BelbeNix.BullScan;
 using BelbeNix.Controls;
 using BelbeNix.BullCharts;
 using BelbeNix.BullCharts.Common;
 using BellaTor;
-using BullProgress;
-using Bullion;
-using MyCookieMgr;
 using DotNetBar = DevComponents.DotNetBar;
 
 

@@ -8,13 +8,13 @@ using BellaTor;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.BullScan;
 using BelbeNix.ChartsFramework.Data;
-using BelbeNix.ChartsFramework.Internationalisation;
 using BelbeNix.Common;
 using BelbeNix.DataManager;
 using BelbeNix.MetaStock;
 
 namespace BelbeNix.ChartsFramework
 {
+	using Utils = BelbeNix.Common.Utils;
 	/// <summary>
 	/// Contains all the Event Handlers associated with a MDI Container
 	/// </summary>
@@ -449,7 +449,7 @@ namespace BelbeNix.ChartsFramework
 							// _allForms while the loop is still going.
 							for (int i = _allForms.Count - 1; i >= 0; i--)
 							 if (_allForms[i] != ActiveMdiChildEx)
-							   _allForms[i].Close();
+							   ((Form)_allForms[i]).Close();
 							break;
 						case "MdiCloseWorkspace":
 							// The workspace name is cleared only if every window actually closed,
@@ -626,7 +626,7 @@ namespace BelbeNix.ChartsFramework
 							}
 							break;
 						case "MdiHelpBullScript":
-							ShowChmHelp("BullScript.chm");
+							ShowChmHelp("BullScript.chm", null);
 							break;
 						case "MdiWhatIsNew":
 							try
@@ -707,7 +707,7 @@ namespace BelbeNix.ChartsFramework
 								frmTest.ShowDialog(this);
 							break;
 						case "MdiHelpAbout":
-							using (FormAbout frmAbout = new FormAbout())
+							using (BelbeNix.Controls.FormAbout frmAbout = new BelbeNix.Controls.FormAbout())
 								frmAbout.ShowDialog(this);
 							break;
 						case "MdiDiagnosticsSystemSummary":

@@ -1,8 +1,5 @@
 using DevComponents.DotNetBar;
 using DevComponents.Editors;
-using BullCharts;
-using BullCharts.Common;
-using BullCharts.Widget;
 
 using RemoteObjectForDownloader;
 
@@ -18,20 +15,13 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 using BelbeNix;
-using BelbeNix.Chart;
-using BelbeNix.Toolbars;
 using BelbeNix.BullCharts.Common;
-using BelbeNix.BullCharts.Common.UI;
-using BelbeNix.AppTemplates;
 using BelbeNix.Collections;
 using BelbeNix.Common;
 using BelbeNix.Connections;
 using BelbeNix.Controls;
 using BelbeNix.Data;
 using BelbeNix.MetaStock;
-using BelbeNix.Scan;
-using BelbeNix.Server.Share;
-using BelbeNix.Toolbars;
 
 namespace BelbeNix.ChartsFramework
 {

@@ -4,7 +4,6 @@ namespace BelbeNix.ChartsFramework
     using System;
     using System.Drawing;
     using System.Windows.Forms;
-    using BelbeNix.ChartsFramework.Controls.WidgetHost;
 
     public partial class FormMDI
     {

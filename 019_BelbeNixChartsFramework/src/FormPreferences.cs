@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BelbeNix.BullScript;
-using BelbeNix.BullSignal.RemotingAgent;
 using BelbeNix.BullScan;
 using BelbeNix.Charts;
 using BelbeNix.Controls;
@@ -2030,7 +2029,7 @@ namespace BelbeNix.ChartsFramework
        
         private void cmdConnectionDetails_Click(object sender, EventArgs e)
         {
-            DataAgent.PropertyBox();
+            BelbeNix.BullSignal.RemotingAgent.DataAgent.PropertyBox();
         }
 
         private void chkShowTicks_CheckedChanged(object sender, EventArgs e)
@@ -2182,7 +2181,7 @@ namespace BelbeNix.ChartsFramework
                                     // The registry and the in-memory DB_Directory are both
                                     // updated, so the current session and the next start use the
                                     // new folder.
-                                    BelbeNix.Common.Registry.SaveSetting("DbDirectory", selectedFolder);
+                                    Registry.SaveSetting("DbDirectory", selectedFolder);
                                     BelbeNix.Common.DButils.DB_Directory = selectedFolder;
                                     TextBox tbx = locationTextBxList.Find(item => item.Tag.ToString().IndexOf("Database") > -1);
                                     if (tbx != null) tbx.Text = selectedFolder;

@@ -18,6 +18,7 @@ using System.Data.SQLite;
 
 namespace BelbeNix.ChartsFramework
 {
+   using Utils = BelbeNix.Common.Utils;
    public class FormScanProps : Form
    {
       public FormScanProps(AppRoot appRoot)
@@ -1908,7 +1909,7 @@ namespace BelbeNix.ChartsFramework
          // Refreshes _anySecuritiesSelected from the current list without marking it dirty.
          SymbolListChanged(true);
 
-         if (Data.SourceManager.Source == Data.SourceType.ASX && !_anySecuritiesSelected)
+         if (Data.SourceManager.Source == Data.Source.CydeTo && !_anySecuritiesSelected)
          {
             if (MessageBox.Show("Warning: Your scan does not include any securities.",
                                 Preferences.AppName,
@@ -2034,7 +2035,7 @@ namespace BelbeNix.ChartsFramework
       {
          get
          {
-            if (Data.SourceManager.Source != Data.SourceType.ASX)
+            if (Data.SourceManager.Source != Data.Source.CydeTo)
             {
                return false;
             }

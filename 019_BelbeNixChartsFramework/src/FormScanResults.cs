@@ -20,9 +20,7 @@ using BelbeNix.ChartsFramework;
 using System.Runtime.Serialization;
 using System.IO;
 using System.Data.SQLite;
-using static BelbeNix.ChartsFramework.FormProperty;
 using BelbeNix.Data;
-using static BelbeNix.ChartsFramework.FormMDIUI;
 using System.Security.Principal;
 using BelbeNix.BullSignal;
 using System.Management.Instrumentation;
@@ -540,7 +538,7 @@ namespace BelbeNix.ChartsFramework
             set { _titleBarClicked = value; }
         }
         // Allows different actions on different child windows on clicking the titlebar.
-        protected override void WndProc(ref Message m)
+        protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             base.WndProc(ref m);
             // 0xA1 is WM_NCLBUTTONDOWN, and WParam holds the hit-test area. base.WndProc runs
@@ -1536,14 +1534,14 @@ namespace BelbeNix.ChartsFramework
         {
             get
             {
-                if (SourceManager.Source != DataSource.CydeTo)
+                if (SourceManager.Source != Source.CydeTo)
                 {
                     return false;
                 }
                 // Live scans apply only to the interday period, or to longer periods when the user
                 // subscribes to interday. _scan must not be null here.
-                if (! (this._scan.Period == PeriodInfo.INTERDAY
-                    || (this._scan.Period > PeriodInfo.INTERDAY && Preferences.SubscribeInterday)))
+                if (! (this._scan.Period == PeriodInfo.IntDaily
+                    || (this._scan.Period > PeriodInfo.IntDaily && Preferences.SubscribeInterday)))
                 {
                     return false;
                 }
@@ -1554,12 +1552,12 @@ namespace BelbeNix.ChartsFramework
         {
             get
             {
-                if (SourceManager.Source != DataSource.CydeTo)
+                if (SourceManager.Source != Source.CydeTo)
                 {
                     return false;
                 }
-                if (!(this._scan.Period == PeriodInfo.INTERDAY
-                    || (this._scan.Period > PeriodInfo.INTERDAY && Preferences.SubscribeInterday)))
+                if (!(this._scan.Period == PeriodInfo.IntDaily
+                    || (this._scan.Period > PeriodInfo.IntDaily && Preferences.SubscribeInterday)))
                 {
                     return false;
                 }

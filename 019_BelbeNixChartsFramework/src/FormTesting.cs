@@ -19,7 +19,6 @@ using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Serialization.Formatters;
 
 using Microsoft.Win32;
-using BelbeNix.ChartsFramework.Symbols;
 
 
 namespace BelbeNix.ChartsFramework
@@ -60,8 +59,8 @@ namespace BelbeNix.ChartsFramework
       lblCounter.Text = Counter.ToString();
       try
       {
-        txtWidth.Text = AppRoot.Root.SelectedForm.Width.ToString();
-        txtHeight.Text = AppRoot.Root.SelectedForm.Height.ToString();
+        txtWidth.Text = ((Form)AppRoot.Root.SelectedForm).Width.ToString();
+        txtHeight.Text = ((Form)AppRoot.Root.SelectedForm).Height.ToString();
       } catch {}
     }
 
@@ -202,8 +201,8 @@ namespace BelbeNix.ChartsFramework
     {
       try
       {
-        AppRoot.Root.SelectedForm.Width = int.Parse(txtWidth.Text);
-        AppRoot.Root.SelectedForm.Height = int.Parse(txtHeight.Text);
+        ((Form)AppRoot.Root.SelectedForm).Width = int.Parse(txtWidth.Text);
+        ((Form)AppRoot.Root.SelectedForm).Height = int.Parse(txtHeight.Text);
       } catch {}
     }
 

@@ -6,6 +6,7 @@ using System.IO;
 using BelbeNix.Utils;
 using BelbeNix.Controls;
 using DevComponents.DotNetBar;
+using Path = System.IO.Path;
 
 namespace BelbeNix.ChartsFramework
 {

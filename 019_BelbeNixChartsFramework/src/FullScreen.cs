@@ -7,7 +7,6 @@ using BelbeNix.BullCharts.Common;
 using System.Collections;
 using BelbeNix.Controls;
 using BelbeNix.ChartsFramework.Data;
-using BelbeNix.Connectivity;
 
 
 namespace BelbeNix.ChartsFramework

@@ -64,7 +64,7 @@ namespace BelbeNix.ChartsFramework
 		public static TreeNode CreateRootNode()
 		{
 			TreeNode node = new TreeNode();
-			node.Tag = new IndexCompositionGroup(null);
+			node.Tag = new IndexCompositionGroup((string)null);
 
 			TreeHelper.AddDummyNode(node);
 			return node;

@@ -5,7 +5,6 @@ using DevComponents.DotNetBar;
 
 using BelbeNix.Agent;
 using BelbeNix.BullCharts.Common;
-using BelbeNix.Controls.Menus;
 using BelbeNix.ChartsFramework;
 
 namespace BelbeNix.ChartsFramework

@@ -282,7 +282,7 @@ namespace BelbeNix.ChartsFramework
 			// and only when the cursor date is exactly a bar's start time.
 			if (_timeAxis != null && _timeAxis == _chartCtl.Chart.PrimaryPricePlot.TimeAxis)
 			{
-				if( _timeAxis.Period == PeriodCode.W1 || PeriodInfo.IsIntraDay( _timeAxis.Period ) )
+				if( _timeAxis.Period == Period.Week1 || PeriodInfo.IsIntraDay( _timeAxis.Period ) )
 				{
 					// If FindTime returns -1 or the row lookup throws, the exception is swallowed
 					// and only the "To:" row is left out.

@@ -36,7 +36,7 @@ namespace BelbeNix.ChartsFramework
 			InitializeComponent();
 
 
-            Icon = BelbeNix.BullCharts.Common.Preferences.AppIcon;
+            Icon = Preferences.AppIcon;
  
    			// Apply skins
 			BelbeNix.Controls.Themes.ApplyThemes(this );

@@ -4,6 +4,8 @@ namespace BelbeNix.ChartsFramework {
     Horizontal,
     Vertical,
     Tile,
-    LinkedScan
+    LinkedScan,
+    // Windows cascaded or placed by hand: no layout is kept.
+    Cascade = None
 	}
 }

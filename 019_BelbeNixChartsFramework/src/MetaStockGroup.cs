@@ -368,10 +368,10 @@ namespace BelbeNix.ChartsFramework
             {
                 MetaStock.Helpers.InitMetaStock();
 
-                int ret = MetaStock.MSFL.MSFL1.OpenDirectory(path, ref descriptor, 0);
+                int ret = MetaStock.MSFL.MSFL1.OpenDirectory(path, out descriptor, 0);
                 if (ret == MetaStock.MsflErrors.EMetaStockVersionMismatch)
                 {
-                    ret = MetaStock.MSFL.MSFL1.OpenDirectory(path, ref descriptor, MetaStock.MSFL.OpenDirFlags.NoCurrentFormat);
+                    ret = MetaStock.MSFL.MSFL1.OpenDirectory(path, out descriptor, MetaStock.MSFL.OpenDirFlags.NoCurrentFormat);
                 }
 
                 if (ret == 0) // Success?
@@ -386,7 +386,7 @@ namespace BelbeNix.ChartsFramework
                         try
                         {
                             // Daily only securities will have the value 86400
-                            if (si.Period == 86400)
+                            if ((int)si.Period == 86400)
                             {
                                 var sec = new BelbeNix.ChartsFramework.Data.MetaStockSecurity(new BelbeNix.MetaStock.MSSymbolRef()
                                 {

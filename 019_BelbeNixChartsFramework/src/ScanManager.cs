@@ -14,6 +14,7 @@ using DevComponents.DotNetBar;
 using BelbeNix.Controls;
 
 namespace BelbeNix.ChartsFramework {
+	using Utils = BelbeNix.Common.Utils;
 	public class ScanManager : UserControl {
 		[DllImport("user32.dll")] 
 		private static extern int SendMessage(IntPtr hWnd, int wMsg, int wParam, int lParam);

@@ -37,7 +37,7 @@ namespace BelbeNix.ChartsFramework
 			node.Tag = new AllSymbolsGroup();
 			// Only a remote source gets the dummy child, so only then can the node expand into
 			// sub-groups.
-			if(SourceManager.Source==DataSource.Remote)
+			if(SourceManager.Source==Source.CydeTo)
 			{
 				TreeHelper.AddDummyNode(node);
 			}
@@ -104,7 +104,7 @@ namespace BelbeNix.ChartsFramework
 			if(node.Parent == null && TreeHelper.HasDummyNode(node))
 			{
 				node.Nodes.Clear();
-				if (SourceManager.Source == DataSource.Remote)
+				if (SourceManager.Source == Source.CydeTo)
 				{
 					// Index
 					AddRootNode(node, IndexCompositionGroup.CreateRootNode());

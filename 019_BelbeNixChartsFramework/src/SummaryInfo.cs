@@ -6,14 +6,13 @@ using System.Threading;
 using BelbeNix.Controls;
 using BelbeNix.Agent;
 using BelbeNix.BullCharts.Common;
-using BelbeNix.Data.Symbols;
 using BelbeNix.ChartsFramework.Data;
-using BelbeNix.Quarazo.UI;
 using BelbeNix.Common;
 using BelbeNix.Connections;
 
 namespace BelbeNix.ChartsFramework
 {
+	using Utils = BelbeNix.Common.Utils;
 	public class SummaryInfo : System.Windows.Forms.UserControl
 	{
     private static string _cachedSysInfo = null;
@@ -64,7 +63,7 @@ namespace BelbeNix.ChartsFramework
       string name = "";
       try
       {
-        if (SourceManager.Source == DataSource.BullCharts)
+        if (SourceManager.Source == Source.CydeTo)
           name = " for " + DataAgent.RegistryUserID();
       }
       catch { }

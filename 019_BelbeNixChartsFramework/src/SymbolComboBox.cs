@@ -12,6 +12,7 @@ using BelbeNix.ChartsFramework.Data;
 
 namespace BelbeNix.ChartsFramework
 {
+    using Utils = BelbeNix.Common.Utils;
     /// <summary>
     /// Combo box holding a header row at index 0 followed by the most recently used securities,
     /// newest first. The list is saved to the registry under "Symbol" after every add or delete.
@@ -511,7 +512,7 @@ namespace BelbeNix.ChartsFramework
                 // press.
                 if (e.X < 0 || e.Y < 0 || e.X > Width || e.Y > Height)
                 {
-                    if (Helpers.CanStartDrag(_dragStart, e.X, e.Y))
+                    if (BelbeNix.Controls.Helpers.CanStartDrag(_dragStart, e.X, e.Y))
                     {
                         _dragArmed = true;
 

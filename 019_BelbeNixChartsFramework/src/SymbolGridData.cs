@@ -13,6 +13,11 @@ namespace BelbeNix.ChartsFramework
 {
     public class SymbolGridData : IGridData, IGridFormat
     {
+        /// <summary>
+        /// The grid's columns in order (see GetCell and GetColumnName).
+        /// </summary>
+        public enum Columns { Symbol, Name, Comment, WLName }
+
         private SecurityList _securities = null;
         private CellFormat _formatNormal;
         private CellFormat _formatGray;

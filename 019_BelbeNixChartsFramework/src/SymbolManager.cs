@@ -1422,27 +1422,27 @@ namespace BelbeNix.ChartsFramework
                         break;
                     case Keys.D2:
                     case Keys.NumPad2:
-                        color = Color.FromArgb(_appRoot.ColorList[0]);
+                        color = Color.FromArgb((int)_appRoot.ColorList[0]);
                         break;
                     case Keys.D3:
                     case Keys.NumPad3:
-                        color = Color.FromArgb(_appRoot.ColorList[1]);
+                        color = Color.FromArgb((int)_appRoot.ColorList[1]);
                         break;
                     case Keys.D4:
                     case Keys.NumPad4:
-                        color = Color.FromArgb(_appRoot.ColorList[2]);
+                        color = Color.FromArgb((int)_appRoot.ColorList[2]);
                         break;
                     case Keys.D5:
                     case Keys.NumPad5:
-                        color = Color.FromArgb(_appRoot.ColorList[3]);
+                        color = Color.FromArgb((int)_appRoot.ColorList[3]);
                         break;
                     case Keys.D6:
                     case Keys.NumPad6:
-                        color = Color.FromArgb(_appRoot.ColorList[4]);
+                        color = Color.FromArgb((int)_appRoot.ColorList[4]);
                         break;
                     case Keys.D7:
                     case Keys.NumPad7:
-                        color = Color.FromArgb(_appRoot.ColorList[5]);
+                        color = Color.FromArgb((int)_appRoot.ColorList[5]);
                         break;
                 }
 

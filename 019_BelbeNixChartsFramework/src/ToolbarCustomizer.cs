@@ -6,6 +6,7 @@ using System.Collections;
 using BelbeNix.Utils;
 using DevComponents.DotNetBar;
 using BelbeNix.Controls;
+using Path = System.IO.Path;
 
 namespace BelbeNix.ChartsFramework
 {

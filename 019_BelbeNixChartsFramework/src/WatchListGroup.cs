@@ -14,8 +14,6 @@ using BelbeNix.Collections;
 using BelbeNix.Common;
 using BelbeNix.Controls;
 using BelbeNix.Data;
-using BelbeNix.Server.Share;
-using BelbeNix.Symbols;
 using BelbeNix.Utils;
 
 #pragma warning disable 1591

@@ -884,7 +884,7 @@ namespace BelbeNix.ChartsFramework
 				// already be unique; otherwise CreateNewFolder would pick a different one and
 				// FindNode would miss it.
 				CreateNewFolder(newParent, name);
-				TreeNode newNode = newParent.FindNode(name);
+				TreeNode newNode = TreeUtils.FindNode(newParent, name);
 				if (newNode == null)
 					return;	// should never happen..
 

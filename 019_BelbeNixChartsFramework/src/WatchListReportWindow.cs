@@ -1,4 +1,3 @@
-using BullCharts.Common;
 using DevComponents.DotNetBar;
 using Newtonsoft.Json;
 using System;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization;
@@ -8,7 +9,6 @@ using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Charts;
 using BelbeNix.Utils;
-using BelbeNix.Utils.Collections;
 using BelbeNix.ChartsFramework.Data;
 
 namespace BelbeNix.ChartsFramework

@@ -5,7 +5,6 @@ using System.Runtime.Serialization.Formatters;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Management;
-using BullCharts.Common;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.Remoting;

@@ -9,6 +9,9 @@ namespace BelbeNix.Controls.Grid
 			None,
 			SingleCell,
 			Row,
-			Column
+			Column,
+			// Names the managers' grids use: Row mode selects several rows with Ctrl and Shift.
+			Multiple = Row,
+			MultiRow = Row
 		}
 }

@@ -7,6 +7,8 @@ namespace BelbeNix.Controls.Grid
 			/// </summary>
 			None,       
 			Ascending,  
-			Descending
+			Descending,
+			// The name the symbol search uses for ascending order.
+			Up = Ascending
 		}
 }

@@ -8,7 +8,6 @@ using BelbeNix.BullSignal;
 using BelbeNix.BullSignal.Interval;
 
 using BelbeNix.BullSignal.MarketInterval;
-using BelbeNix.BullSignal.MarketInterval.Requests;
 
 using BelbeNix.Data;
 using BelbeNix.Utils;

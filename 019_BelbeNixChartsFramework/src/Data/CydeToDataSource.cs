@@ -5,19 +5,14 @@ using System.Data;
 using System.IO;
 using System.Windows.Forms;
 
-using EmbeddedSql;
 
-using BullScan;
-using BullScan.Handler.Quote;
 
 using DevComponents.DotNetBar;
 
-using ErrorReporting;
 
 using BelbeNix.Agent;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.BullSignal;
-using BelbeNix.BullSignal.Analysis;
 using BelbeNix.BullSignal.Interval;
 
 using BelbeNix.DataManager;
@@ -28,7 +23,6 @@ using BelbeNix.MetaStock;
 
 using BelbeNix.BullSignal.MarketInterval;
 
-using BelbeNix.BullSignal.MarketInterval.Requests;
 
 using BelbeNix.BullSignal.Trades;
 
@@ -36,12 +30,11 @@ using BelbeNix.Data;
 using BelbeNix.Utils;
 using BelbeNix.Common;
 
-using BullAlert;
 
 using System.Collections.Generic;
+using RemotingAgent = BelbeNix.BullSignal.RemotingAgent;
+using SmartIntervalRequest = BelbeNix.BullSignal.Interval.SmartIntervalRequest;
 
-using BelbeNix.ChartsFramework.BcWatchList;
-using SDK.ChartsFramework.Enums.BcWatchList;
 
 namespace BelbeNix.ChartsFramework.Data
 {
@@ -289,7 +282,7 @@ namespace BelbeNix.ChartsFramework.Data
         /// </summary>
         public static bool CheckMode()
         {
-            if (SourceManager.Source != DataSourceMode.DataAgent)
+            if (SourceManager.Source != Source.CydeTo)
             {
                 MessageBox.Show("This feature is for use when you have your data source" +
                     "\r\nset as CydeTo. This can be changed in preferences.",

@@ -7,7 +7,6 @@ using BelbeNix.BullCharts.Common;
 using BelbeNix.BullSignal.Interval;
 
 using BelbeNix.BullSignal.MarketInterval;
-using BelbeNix.BullSignal.MarketInterval.Requests;
 using BelbeNix.Data;
 using BelbeNix.Utils;
 

@@ -18,7 +18,7 @@ using BelbeNix.Data;
 using BelbeNix.Utils;
 using BelbeNix.MetaStock;
 using DevComponents.DotNetBar;
-using DataManager;
+using SmartIntervalRequest = BelbeNix.MetaStock.SmartIntervalRequest;
 
 namespace BelbeNix.ChartsFramework.Data
 {
@@ -171,7 +171,7 @@ namespace BelbeNix.ChartsFramework.Data
                     return;
                 }
 
-                sbyte periodicity = Helpers.PeriodToApi(Period.Daily);
+                sbyte periodicity = BelbeNix.MetaStock.Helpers.PeriodToApi(Period.Daily);
                 // _allSymbols is assigned before it is filled, so another thread passing the
                 // unlocked check can see a partly built list.
                 _allSymbols = new SecurityList();

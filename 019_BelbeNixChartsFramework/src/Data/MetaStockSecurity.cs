@@ -228,7 +228,7 @@ namespace BelbeNix.ChartsFramework.Data
         protected override string IntelliChartsPath(string extension, bool addTimePeriod, string timePeriod)
         {
             string symbol = Symbol + (addTimePeriod ? "_" + timePeriod : "");
-            symbol = Misc.MakeValidIntelliChartsFileName(symbol);
+            symbol = BelbeNix.BullCharts.Common.Misc.MakeValidIntelliChartsFileName(symbol);
             // Files go in a subfolder of the symbol's data folder, e.g. symbol BHP with period
             // Weekly and extension xml gives "BHP_Weekly.xml" after name cleanup.
             return System.IO.Path.Combine(_symbolRef.Path, "BullCharts IntelliCharts\\" + symbol + "." + extension);

@@ -1,7 +1,5 @@
 using System;
-using BelbeNix.BullScan.Projects;
 using BelbeNix.BullCharts.Common;
-using BelbeNix.BullScan.DynamicWatchList;
 using BelbeNix.Charts;
 
 namespace BelbeNix.ChartsFramework.Data

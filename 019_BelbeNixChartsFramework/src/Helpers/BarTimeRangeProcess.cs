@@ -1,6 +1,5 @@
 using DevComponents.DotNetBar;
 using BelbeNix.Charts;
-using BullCharts.Common;
 
 namespace BelbeNix.ChartsFramework.Helpers
 {
