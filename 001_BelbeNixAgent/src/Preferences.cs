@@ -19,5 +19,9 @@ namespace BelbeNix.Agent
 		public static Icon AppIcon = null;
 		public static string RegistryPath = "Software\\CydeTo\\DataAgent.NET";
 		public static string BrariBexRegistryPath = "Software\\CydeTo\\BrariBex";
+		/// <summary>
+		/// The main program's key, where it keeps its recent symbols (Symbol000...).
+		/// </summary>
+		public static string BullChartsRegistryPath = "Software\\CydeTo\\BullCharts";
 	}
 }

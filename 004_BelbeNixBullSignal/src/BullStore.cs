@@ -289,6 +289,8 @@ namespace BelbeNix.BullSignal
                             dr.Read();
 
                             rval.End = getDateTime(dr["MaxDate"], SQLiteDateFormats);
+                            // An open reader keeps the store locked after the connection closes.
+                            dr.Close();
                         }
                         catch (Exception ex)
                         {

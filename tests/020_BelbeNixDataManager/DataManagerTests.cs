@@ -1,13 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BelbeNix.BullSignal;
 using BelbeNix.Common;
 using BelbeNix.Controls;
 using BelbeNix.DataManager;
+using BelbeNix.DataManager.TableDefinitionManagement;
 using BelbeNix.Stubs.DataServer.Tests;
 using Xunit;
 
@@ -69,12 +72,12 @@ namespace BelbeNix.DataManager.Tests
         /// <summary>
         /// As the Collect button runs it: the progress dialog over the tables' updater.
         /// </summary>
-        static string RunInProgressDialog(IUpdateTask task)
+        static string RunInProgressDialog(IUpdateTask task, string closingMessage = "Update complete!")
         {
             using (FormProgress dialog = new FormProgress())
             using (System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer())
             {
-                dialog.ClosingMessage = "Update complete!";
+                dialog.ClosingMessage = closingMessage;
                 dialog.UpdateTask = task;
                 // An error box or a task that never ends must fail the test, not hang it.
                 watchdog.Interval = 30000;
@@ -84,8 +87,10 @@ namespace BelbeNix.DataManager.Tests
                         form.Close();
                 };
                 watchdog.Start();
+                string error = null;
+                task.ExceptionThrown += (s, e) => error = e.Exception.ToString();
                 dialog.ShowDialog();
-                return dialog.ClosingMessage;
+                return dialog.ClosingMessage ?? error;
             }
         }
 
@@ -200,6 +205,29 @@ namespace BelbeNix.DataManager.Tests
                 conn.Open();
                 Assert.Equal(0L, new SQLiteCommand("SELECT COUNT(*) FROM Cache_Intervals", conn).ExecuteScalar());
             }
+        }
+            [Fact]
+        public void TheTableStructureCheckReadsTheCacheStoresColumnsOnSQLite()
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullCache")))
+            {
+                conn.Open();
+                new SQLiteCommand("CREATE TABLE Cache_Intervals ([Interval] int NOT NULL, [Symbol] varchar(10) NOT NULL, [Open] decimal(9, 3) NOT NULL)", conn).ExecuteNonQuery();
+            }
+            List<ColumnDefinition> matching = new List<ColumnDefinition>();
+            matching.Add(new ColumnDefinition("Interval", "int", 10, 0, false));
+            matching.Add(new ColumnDefinition("Symbol", "varchar", 10, -1, false));
+            matching.Add(new ColumnDefinition("Open", "decimal", 9, 3, false));
+            MultiTaskUpdater fix = new MultiTaskUpdater();
+            fix.AddTask(new TableDefinitionUpdater("Cache_Intervals", matching), 30);
+            Assert.Equal("Update table definition", RunInProgressDialog(fix, "Update table definition"));
+
+            List<ColumnDefinition> wider = new List<ColumnDefinition>(matching);
+            wider[1] = new ColumnDefinition("Symbol", "varchar", 20, -1, false);
+            TableDefinitionUpdater check = new TableDefinitionUpdater("Cache_Intervals", wider);
+            check.CheckDiff();
+            List<ColumnDefinition> diff = (List<ColumnDefinition>)typeof(TableDefinitionUpdater).GetField("_diff", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(check);
+            Assert.Equal("Symbol", Assert.Single(diff).COLUMN_NAME);
         }
     }
 }

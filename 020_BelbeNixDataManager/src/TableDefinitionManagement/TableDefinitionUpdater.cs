@@ -37,13 +37,17 @@ namespace BelbeNix.DataManager.TableDefinitionManagement
         /// </summary>
         public void CheckDiff()
         {
-            IDbConnection conn = BullStore.CreateConnection("");
+            IDbConnection conn = CreateConnection();
 
             IDbCommand cmd = conn.CreateCommand();
-            // sp_columns returns one row per column of the table, with COLUMN_NAME, TYPE_NAME,
-            // PRECISION, SCALE and IS_NULLABLE.
-            cmd.CommandText = "sp_columns";
-            cmd.CommandType = System.Data.CommandType.StoredProcedure;
+            // One row per column of the table, with COLUMN_NAME, TYPE_NAME, PRECISION, SCALE and
+            // IS_NULLABLE as sp_columns names them: a declared type "decimal(9,3)" gives the type
+            // name "decimal", precision 9 and scale 3.
+            cmd.CommandText = "SELECT name AS COLUMN_NAME, " +
+                "lower(trim(substr(type, 1, CASE WHEN instr(type, '(') > 0 THEN instr(type, '(') - 1 ELSE length(type) END))) AS TYPE_NAME, " +
+                "CAST(substr(type, instr(type, '(') + 1) AS INTEGER) * (instr(type, '(') > 0) AS PRECISION, " +
+                "CAST(substr(type, instr(type, ',') + 1) AS INTEGER) * (instr(type, ',') > 0) AS SCALE, " +
+                "CASE WHEN \"notnull\" = 1 THEN 'NO' ELSE 'YES' END AS IS_NULLABLE FROM pragma_table_info(@table_name)";
 
             IDbDataParameter ptable = cmd.CreateParameter();
 
@@ -81,7 +85,7 @@ namespace BelbeNix.DataManager.TableDefinitionManagement
                 // No SQL is sent when every column already matches.
                 if (_diff.Count > 0)
                 {
-                    IDbConnection conn = BullStore.CreateConnection("");
+                    IDbConnection conn = CreateConnection();
                     IDbCommand cmd = conn.CreateCommand();
                     cmd.CommandText = GenerateSqlText();
                     // The timeout is 1800 seconds (30 minutes), since altering columns on a large
@@ -144,6 +148,14 @@ namespace BelbeNix.DataManager.TableDefinitionManagement
             return sb.ToString();
         }
 
+        /// <summary>
+        /// Cache_Intervals is kept in the cache store, every other table in BullStore.
+        /// </summary>
+        private IDbConnection CreateConnection()
+        {
+            return BullStore.CreateConnection(_tableName == "Cache_Intervals" ? "BullCache" : "");
+        }
+
         private ColumnDefinition Find(string columnName)
         {
             foreach (ColumnDefinition cd in _columnList)
@@ -168,12 +180,12 @@ namespace BelbeNix.DataManager.TableDefinitionManagement
             {
                 case "varchar":
                     // For varchar, sp_columns reports the character length in PRECISION.
-                    if (columnDefinition.PRECISION == (Int32)reader["PRECISION"])
+                    if (columnDefinition.PRECISION == Convert.ToInt32(reader["PRECISION"]))
                         return columnDefinition.IS_NULLABLE == isNullable;
                     break;
 
                 case "decimal":
-                    if (columnDefinition.PRECISION == (Int32)reader["PRECISION"] &&
+                    if (columnDefinition.PRECISION == Convert.ToInt32(reader["PRECISION"]) &&
                         columnDefinition.SCALE == Convert.ToInt32(reader["SCALE"]))
                         return columnDefinition.IS_NULLABLE == isNullable;
                     break;
