@@ -134,6 +134,7 @@ namespace PortfolioManager.Core.Tests
             Assert.Equal(1450m, Cell(holdings, 0, "Total Cost"));             // 1414 + 36
             Assert.Equal(3.10m, Cell(holdings, 0, "Last Price"));             // the latest close on or before the as-of date
             Assert.Equal(766.50m, Cell(holdings, 0, "Profit"));
+            Assert.Equal(766.50m, holdings.FixedFooterRows[0].Cells["Profit"].Value);  // the total row sums it
 
             GridControl open = Show(new OpenPositionsView(portfolio.Id), AsOf, AsOf, AsOf);
             Assert.Equal(new[] { 700, 15 }, open.DataRows.Select(r => (int)r.Cells["Quantity"].Value).OrderByDescending(q => q));

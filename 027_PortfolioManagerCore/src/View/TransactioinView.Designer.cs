@@ -431,6 +431,10 @@ namespace PortfolioManager.Core.View
             this.totalRow.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.totalRow.ForeColor = System.Drawing.Color.Black;
             this.totalRow.TextFormat = "Total";
+            this.totalRow.Cells.Add(this.cellTotalRowQuantity);
+            this.totalRow.Cells.Add(this.cellTotalRowTotalCost);
+            this.totalRow.Cells.Add(this.cellTotalRowMarketValue);
+            this.totalRow.Cells.Add(this.cellTotalRowProfit);
             // 
             // cellTotalRowQuantity
             // 
@@ -439,24 +443,28 @@ namespace PortfolioManager.Core.View
             this.cellTotalRowQuantity.HorizontalAlignment = Xceed.Grid.HorizontalAlignment.Right;
             this.cellTotalRowQuantity.ResultDataType = typeof(decimal);
             this.cellTotalRowQuantity.StatFunction = Xceed.Grid.StatFunction.Sum;
+            this.cellTotalRowQuantity.Initialize("Quantity");
             // 
             // cellTotalRowTotalCost
             // 
             this.cellTotalRowTotalCost.ForeColor = System.Drawing.Color.Black;
             this.cellTotalRowTotalCost.HorizontalAlignment = Xceed.Grid.HorizontalAlignment.Right;
             this.cellTotalRowTotalCost.StatFunction = Xceed.Grid.StatFunction.Sum;
+            this.cellTotalRowTotalCost.Initialize("Total Cost");
             // 
             // cellTotalRowMarketValue
             // 
             this.cellTotalRowMarketValue.ForeColor = System.Drawing.Color.Black;
             this.cellTotalRowMarketValue.HorizontalAlignment = Xceed.Grid.HorizontalAlignment.Right;
             this.cellTotalRowMarketValue.StatFunction = Xceed.Grid.StatFunction.Sum;
+            this.cellTotalRowMarketValue.Initialize("Market Value");
             // 
             // cellTotalRowProfit
             // 
             this.cellTotalRowProfit.ForeColor = System.Drawing.Color.Black;
             this.cellTotalRowProfit.HorizontalAlignment = Xceed.Grid.HorizontalAlignment.Right;
             this.cellTotalRowProfit.StatFunction = Xceed.Grid.StatFunction.Sum;
+            this.cellTotalRowProfit.Initialize("Profit");
             // 
             // editBt
             // 
