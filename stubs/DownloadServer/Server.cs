@@ -33,6 +33,10 @@ namespace DownloadServer
 		private readonly string folder;
 		private readonly HashSet<string> sessions = new HashSet<string>();
 		public readonly int Port;
+		/// <summary>
+		/// "type stock date" of each Download.aspx request taken, oldest first.
+		/// </summary>
+		public readonly List<string> Requests = new List<string>();
 
 		public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
 
@@ -160,6 +164,8 @@ namespace DownloadServer
 				db = "ASX";
 			string type = query["type"];
 			string date = (query["date"] ?? "").TrimStart('_');
+			lock (Requests)
+				Requests.Add(type + " " + db + " " + date);
 			switch (type)
 			{
 				case "LatestAvailableDate":
