@@ -219,7 +219,7 @@ namespace BullCharts.BullTools
         {
             // The second argument of each task is passed straight through. This handler is wired
             // to a button that the designer sets hidden and disabled.
-            MultiTaskRunnerer mt = new MultiTaskRunnerer();
+            MultiTaskUpdater mt = new MultiTaskUpdater();
             mt.AddTask(GetCash_Intervals(), 30);
             mt.AddTask(GetHist_Daily(), 150);
             mt.AddTask(GetLive_Snapshot(), 10);
@@ -254,7 +254,7 @@ namespace BullCharts.BullTools
             definitions.Add(new BelbeNix.DataManager.TableDefinitionManagement.ColumnDefinition("Value", "decimal", 32, 3, false));
             definitions.Add(new BelbeNix.DataManager.TableDefinitionManagement.ColumnDefinition("Trades", "decimal", 9, 3, false));
 
-            return new BelbeNix.DataManager.TableDefinitionManagement.TableDefinitionUpdater("Data_Chains", definitions);
+            return new BelbeNix.DataManager.TableDefinitionManagement.TableDefinitionUpdater("Cache_Intervals", definitions);
         }
 
         private BelbeNix.DataManager.TableDefinitionManagement.TableDefinitionUpdater GetHist_Daily()
