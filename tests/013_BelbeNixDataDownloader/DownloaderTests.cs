@@ -28,7 +28,8 @@ namespace BelbeNix.Data.Downloader.Tests
 		public readonly DownloadServer.Server Server;
 		public Downloader Form;
 		private readonly string oldDbDirectory = DButils.DB_Directory;
-		private readonly bool hadConfig = File.Exists(Bin + "config.dat");
+		private readonly bool hadConfig = File.Exists(Bin + "config.dat"), hadSettings = File.Exists(Bin + "BCDataDowloader.exe.settings.xml");
+		private readonly object oldUser = Settings.getRegistry("UserID"), oldPassword = Settings.getRegistry("PassWD");
 
 		public static readonly string[] Eod0104 = { "BHP,40.10,41.00,39.90,40.50,1000000,40500000,5000", "CBA,100.00,101.50,99.50,101.00,500000,50500000,3000" };
 		public static readonly string[] Eod0105 = { "BHP,40.50,42.00,40.20,41.80,1200000,50160000,6000", "CBA,101.00,102.00,100.50,101.20,400000,40480000,2500" };
@@ -130,6 +131,12 @@ namespace BelbeNix.Data.Downloader.Tests
 			DButils.DB_Directory = oldDbDirectory;
 			if (!hadConfig)
 				File.Delete(Bin + "config.dat");
+			if (!hadSettings)
+				File.Delete(Bin + "BCDataDowloader.exe.settings.xml");
+			RegistryKey agent = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET");
+			agent.SetValue("UserID", oldUser);
+			agent.SetValue("PassWD", oldPassword);
+			agent.Flush();
 			try { Directory.Delete(Root, true); } catch (IOException) { }
 		}
 	}
