@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using BullScript.CoreExceptions;
-using BullSignal.TradingSystems;
 using BelbeNix.BullScript;
 using BelbeNix.Utils;
 using System.Xml;

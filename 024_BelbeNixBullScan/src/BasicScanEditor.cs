@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using BullScript.CoreExceptions;
-using BullSignal.TradingSystems;
 using BelbeNix.BullScript;
 using BelbeNix.Utils;
 using BelbeNix.Controls;

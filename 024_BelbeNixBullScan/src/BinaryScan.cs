@@ -70,7 +70,7 @@ namespace BelbeNix.BullScan
 			createdScan.BarsToLoad = _barsToLoad;
 			createdScan.MatchAll = _matchAll;
 			createdScan.Period = _period;
-			createdScan.InterdayMode = _includeCurrentPeriod ? InterdayMode.IncludePartial : InterdayMode.BarsEnding;
+			createdScan.InterdayMode = _includeCurrentPeriod ? InterdayMode.IncludePartial : InterdayMode.LastComplete;
 
 			if(_symbolGroups != null)
 				createdScan.SymbolGroups = _symbolGroups;

@@ -1,8 +1,6 @@
 using System;
 using System.Xml;
 using System.Collections;
-using BullScript;
-using BullScript.CoreExceptions;
 using BelbeNix.BullScript;
 using BelbeNix.Utils;
 

@@ -11,6 +11,7 @@ using BelbeNix.BullScript;
 
 namespace BelbeNix.BullScan
 {
+	using Utils = BelbeNix.Common.Utils;
 	// ====================================
 	// CriteriaListEditor Class Declaration
 	// ====================================

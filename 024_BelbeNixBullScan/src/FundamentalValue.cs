@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Collections;
 using BelbeNix.BullScript;
-using BelbeNix.Io;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using BelbeNix.Utils;

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Collections;
 using BelbeNix.BullScript;
-using BelbeNix.Io;
 using System.Collections.Specialized;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
@@ -482,7 +481,7 @@ namespace BelbeNix.BullScan
 					DaysAgo += dayOffset;
 				if (percentOffset != decimal.Zero)
 				{
-					ChangeType = percentOffset>decimal.Zero ? ChangeType.Larger : ChangeType.Smaller;
+					ChangeType = percentOffset>decimal.Zero ? ChangeType.Plus : ChangeType.Minus;
 					Percent = true;
 					// The sign of the percent picks the direction, and the amount is stored as a
 					// positive number.

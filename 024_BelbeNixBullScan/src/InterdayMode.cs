@@ -10,6 +10,10 @@ namespace BelbeNix.BullScan
 		/// </summary>
 		LastComplete	=	0,
 		IncludePartial	=	1,
-		Rolling			=	2
+		Rolling			=	2,
+		// The names the main window's scan properties use for the same modes.
+		CompletedIntervals			=	LastComplete,
+		IncludeIncompleteInterval	=	IncludePartial,
+		RollingInterval				=	Rolling
 	}
 }

@@ -9,6 +9,7 @@ using BelbeNix.Controls;
 using BelbeNix.Utils;
 using BelbeNix.BullSignal;
 using Path = BelbeNix.Utils.Path;
+using MessageList = BelbeNix.Controls.MessageList;
 
 namespace BelbeNix.BullScan
 {

@@ -8,7 +8,7 @@ namespace BelbeNix.BullScan
 	/// <summary>
 	/// Args for symbol changed events
 	/// </summary>
-	public class SymbolChangedEventArgs : System.EventArgs
+	public partial class SymbolChangedEventArgs : System.EventArgs
 	{
 		private Security _security;
 
@@ -23,6 +23,8 @@ namespace BelbeNix.BullScan
 		}
 	}
 	#endregion
+
+	public delegate void CellContextMenuEventHandler(object sender, CellContextMenuEventArgs e);
 
 	#region CellContextMenuEventArgs
 	/// <summary>
@@ -69,6 +71,8 @@ namespace BelbeNix.BullScan
 	}
 	#endregion
 
+	public delegate void DictArrayEventHandler(object sender, DictArrayEventArgs e);
+
 	#region DictArrayEventArgs
 	/// <summary>
 	/// A simple eventargs to pass an array of dictionaries
@@ -82,6 +86,8 @@ namespace BelbeNix.BullScan
 		}
 	}
 	#endregion
+
+	public delegate void RowFoundEventHandler(object sender, RowFoundEventArgs e);
 
 	#region RowFoundEventArgs
 	/// <summary>
@@ -110,6 +116,8 @@ namespace BelbeNix.BullScan
 		#endregion
 	}
 	#endregion
+
+	public delegate void RejectFoundEventHandler(object sender, RejectFoundEventArgs e);
 
 	#region RejectFoundEventArgs
 	/// <summary>
@@ -160,6 +168,8 @@ namespace BelbeNix.BullScan
 	}
 	#endregion
 
+	public delegate void ScanProgressEventHandler(object sender, ProgressEventArgs e);
+
 	#region ProgressEventArgs
 	/// <summary>
 	/// The EventArgs class for reporting progress
@@ -204,6 +214,8 @@ namespace BelbeNix.BullScan
 	}
 	#endregion
 
+	public delegate void ProcessScanEventHandler(object sender, ProcessScanEventArgs e);
+
 	#region ProcessScanEventArgs
 	/// <summary>
 	///  The event args for starting a scan
@@ -235,6 +247,15 @@ namespace BelbeNix.BullScan
 		#endregion
 	}
 	#endregion
+
+	public delegate void ScanCompleteEventHandler(object sender, ScanCompleteEventArgs e);
+
+	public enum ScanCompleteReason
+	{
+		Completed		=	0,
+		Cancelled		=	1,
+		UserCancelled	=	Cancelled
+	}
 
 	#region ScanCompleteEventArgs
 	/// <summary>

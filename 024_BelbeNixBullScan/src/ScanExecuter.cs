@@ -442,7 +442,7 @@ namespace BelbeNix.BullScan
 
 			if(filterList.Count == 0)
 				throw new BelbeNix.BullScript.ParseException(
-					BelbeNix.BullScript.ParseException.ErrorType.BADINCLUDEARG,
+					BelbeNix.BullScript.ParseException.ErrorType.EmptyFormula,
 					"The script contains no columns or conditions.");
 			
 			_resultMap = (int[]) filterList.ToArray(typeof(int));

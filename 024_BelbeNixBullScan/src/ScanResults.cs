@@ -17,6 +17,7 @@ using DevComponents.DotNetBar;
 
 namespace BelbeNix.BullScan
 {
+	using Utils = BelbeNix.Common.Utils;
 	public class ScanResults : UserControl
 	{
 		
@@ -587,7 +588,7 @@ namespace BelbeNix.BullScan
 			// Only periods longer than a day in complete-candle mode are rounded. Midnight dates
 			// are moved forward a day, rounded down to the period start, then moved back to the
 			// previous weekday, so the date falls on the last complete candle.
-			if (period > Period.Day && interdayMode == InterdayMode.CompleteCandle)
+			if (period > Period.Day && interdayMode == InterdayMode.LastComplete)
 			{
 				// the scan dates start as midnight.  In order to round street level into natural levels, we first need to
 				// advance the date by 1 day, round to the appropriate natural level, and then decrease by 1 day again
@@ -836,8 +837,10 @@ namespace BelbeNix.BullScan
 				{
 					AddRow((RowFoundEventArgs)_queueWaitingForTypeInfo[i]);
 				}
-				
-				// Don't ned to add rejects rows as they MUST be blank
+				else
+				{
+					AddRejectsRow((RejectFoundEventArgs)_queueWaitingForTypeInfo[i]);
+				}
 			}
 
 
@@ -1095,11 +1098,11 @@ namespace BelbeNix.BullScan
 
 		private void scanner_ScanComplete(object sender, ScanCompleteEventArgs e)
 		{			
-			// Spooled rows are flushed first and then the pending queue, so rows still waiting
-			// when the scan stops are not lost. This runs before _isScanning is cleared, because
-			// the Process_ methods ignore rows once it is false.
-			this.ClearWaitingForTypeQueue();
+			// The pending queue is processed first and then the spooled rows are flushed, so rows
+			// still waiting when the scan stops are not lost. This runs before _isScanning is
+			// cleared, because the Process_ methods ignore rows once it is false.
 			this.ProcessQueue();
+			this.ClearWaitingForTypeQueue();
 
 			this._isScanning = false;
 

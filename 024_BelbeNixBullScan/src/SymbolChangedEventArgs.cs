@@ -6,7 +6,7 @@ namespace BelbeNix.BullScan
 	public delegate void SymbolChangedEventHandler(object sender, SymbolChangedEventArgs e);
 	public delegate void WCKeyDownEventHandler(object sender, KeyEventArgs e);
 
-	public class SymbolChangedEventArgs:EventArgs
+	public partial class SymbolChangedEventArgs:EventArgs
 	{
 		private string _symbol;
 		private bool _logMessage;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections;
 using System.Windows.Forms;
 using BelbeNix.Controls;
-using BelbeNix.Interfaces;
 using BelbeNix.BullCharts.Common;
 using System.Text;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Xml;
-using BullCharts.Common;
+using BelbeNix.BullCharts.Common;
 using BelbeNix.BullScript;
 using BelbeNix.BullScript.MSX;
 using BelbeNix.Utils;

@@ -26,7 +26,7 @@ namespace BelbeNix.BullScan.TradeSim
 		private System.Windows.Forms.Panel panelType;
 		private System.Windows.Forms.RadioButton radioBullScript;
 		private System.Windows.Forms.RadioButton radioCriteria;
-		private BelbeNix.BullScan.TradeSim.CriteriaListEditor criteriaEditor;
+		private BelbeNix.BullScan.CriteriaListEditor criteriaEditor;
 		private BelbeNix.BullScript.SyntaxTextBox scriptTrigger;
 
 		/// <summary> 
@@ -67,7 +67,7 @@ namespace BelbeNix.BullScan.TradeSim
 			this.radioCriteria = new System.Windows.Forms.RadioButton();
 			this.radioBullScript = new System.Windows.Forms.RadioButton();
 			this.scriptTrigger = new BelbeNix.BullScript.SyntaxTextBox();
-			this.criteriaEditor = new BelbeNix.BullScan.TradeSim.CriteriaListEditor();
+			this.criteriaEditor = new BelbeNix.BullScan.CriteriaListEditor();
 			this.panelType.SuspendLayout();
 			this.SuspendLayout();
 			// 
