@@ -126,7 +126,7 @@ namespace BelbeNix.Data.Downloader.Tests
 
 		public void Dispose()
 		{
-			Form.Invoke(new MethodInvoker(Application.ExitThread));
+			Form.Invoke(new MethodInvoker(() => { Form.Dispose(); Application.ExitThread(); }));
 			Server.Dispose();
 			DButils.DB_Directory = oldDbDirectory;
 			if (!hadConfig)
