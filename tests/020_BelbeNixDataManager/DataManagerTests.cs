@@ -229,5 +229,43 @@ namespace BelbeNix.DataManager.Tests
             List<ColumnDefinition> diff = (List<ColumnDefinition>)typeof(TableDefinitionUpdater).GetField("_diff", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(check);
             Assert.Equal("Symbol", Assert.Single(diff).COLUMN_NAME);
         }
+    
+
+        [Fact]
+        public void TheHostsCollectButtonBringsTheTablesAndTheMissingDaysIntoTheStore()
+        {
+            ServerTable("Securities", "Symbol:String,Description:String",
+                new object[] { "BHP", "BHP Group", 0 }, new object[] { "CBA", "Commonwealth Bank", 0 });
+            ServerTable("Industry_Groups", "IndustryID:String,Name:String,Short_Name:String");
+            ServerTable("Security_Types", "Security_Type:Int32,Name:String,Plural:String");
+            ServerTable("Index_Composition", "Index:String,Symbol:String");
+            ServerTable("Data_Chains", "Symbol:String,Change_Date:DateTime");
+            LogIn();
+            List<string> shown = new List<string>();
+            using (FormDataManager manager = new FormDataManager())
+            using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer())
+            {
+                manager.Show();
+                ((CheckBox)typeof(FormDataManager).GetField("chkAdditionalTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager)).Checked = true;
+                closer.Interval = 300;
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                        if (form.GetType().Name == "MessageBoxForm")
+                        {
+                            shown.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+                            form.Close();
+                        }
+                };
+                closer.Start();
+                typeof(FormDataManager).GetMethod("cmdCollect_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, new object[] { null, EventArgs.Empty });
+            }
+
+            string message = Assert.Single(shown);
+            Assert.Contains("Updated 2 changes for Security Info.", message);
+            Assert.Contains("4 EOD records updated.", message);
+            Assert.Equal("Commonwealth Bank", Scalar("SELECT Description FROM Securities WHERE Symbol='CBA'"));
+            Assert.Equal(103.0, Convert.ToDouble(Scalar("SELECT [Close] FROM Hist_Daily WHERE Symbol='CBA' AND [Date]='2024-03-13 00:00:00'")));
+        }
     }
 }
