@@ -25,7 +25,9 @@ namespace BelbeNix.DataManager
 			DOWNLOADPAGE,
 			CACHEPAGE,
 			AGENTPAGE,
-			FILLDATAGAP
+			FILLDATAGAP,
+			// The main window opens the gap page under this name.
+			ViewDatabaseGaps = FILLDATAGAP
 		}
 
 		private readonly string _dbserver = System.Environment.OSVersion.Platform == PlatformID.Win32Windows ? "(local)" : "(local)";
