@@ -92,9 +92,9 @@ namespace BelbeNix.Stubs.DataServer.Tests
             _server = server;
         }
 
-        static bool WaitFor(Func<bool> condition)
+        static bool WaitFor(Func<bool> condition, int tries = 200)
         {
-            for (int i = 0; i < 200 && !condition(); i++)
+            for (int i = 0; i < tries && !condition(); i++)
                 Thread.Sleep(50);
             return condition();
         }
@@ -186,12 +186,19 @@ namespace BelbeNix.Stubs.DataServer.Tests
             DataAgent agent = _server.Agent("ann", "wrong");
             agent.Disconnect();
             agent.Start();
-            Assert.True(WaitFor(() => agent.FormLoginVisible));
-            Assert.False(agent.LoggedIn);
-
-            FormLogin login = (FormLogin)typeof(DataAgent).GetField("_frmLogin", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(agent);
-            Assert.Equal("Could not log into server. Please check your login details and try again.", login.Message);
-            login.Invoke(new MethodInvoker(() => login.DialogResult = DialogResult.Cancel));
+            FieldInfo form = typeof(DataAgent).GetField("_frmLogin", BindingFlags.NonPublic | BindingFlags.Instance);
+            try
+            {
+                Assert.True(WaitFor(() => agent.FormLoginVisible, 600));
+                Assert.False(agent.LoggedIn);
+                Assert.Equal("Could not log into server. Please check your login details and try again.", ((FormLogin)form.GetValue(agent)).Message);
+            }
+            finally
+            {
+                FormLogin login = (FormLogin)form.GetValue(agent);
+                if (login != null && WaitFor(() => login.IsHandleCreated, 600))
+                    login.Invoke(new MethodInvoker(() => login.DialogResult = DialogResult.Cancel));
+            }
             Assert.True(WaitFor(() => !agent.ConnectInvoked));
         }
 
