@@ -42,8 +42,14 @@ namespace BelbeNix.Data.Downloader
             DailyRunScheduler.Instance.Schedule(this);
             SnapshotRunScheduler.Instance.Schedule(this);
 
-            downloader.Shown += delegate { downloader.BeginInvoke(new MethodInvoker(downloader.firstLoading)); };
-            downloader.Show();
+            // The window works hidden in the tray until it is opened; without a login it opens at
+            // once on its Login tab.
+            downloader.Handle.ToString();
+            if (Settings.Instance.UserID.Length == 0 || Settings.Instance.Password.Length == 0)
+            {
+                downloader.Show();
+            }
+            downloader.BeginInvoke(new MethodInvoker(downloader.firstLoading));
         }
 
         public void Run(RunMode runMode, string db)
