@@ -478,8 +478,8 @@ namespace BelbeNix.Data.Downloader
                     Execute(conn, "CREATE TABLE [" + tableName + "] (" + String.Join(",", definitions.ToArray()) + ")");
                     columns = ColumnsOf(conn, tableName);
                 }
-                List<string> keys = ColumnsOf(conn, tableName, true);
                 List<string> shared = columns.FindAll(c => dataTable.Table.Columns.Contains(c));
+                List<string> keys = ColumnsOf(conn, tableName, true).FindAll(c => shared.Contains(c));
                 if (keys.Count == 0)
                 {
                     keys = shared;
