@@ -1007,7 +1007,7 @@ namespace BelbeNix.ChartsFramework
 				SetItemEnabled("FormPrintPreview", SHDocVw.OLECMDID.OLECMDID_PRINTPREVIEW);
 				SetItemEnabled("FormPrint", SHDocVw.OLECMDID.OLECMDID_PRINT);
 				SetItemEnabled("FormPageSetup", SHDocVw.OLECMDID.OLECMDID_PAGESETUP);
-				SetItemEnabled("BrowserRefresh", SHDocVw.OLECMDID.OLECMDID_HTTPEQUIV);
+				SetItemEnabled("BrowserRefresh", SHDocVw.OLECMDID.OLECMDID_REFRESH);
 			}
 			else
 			{

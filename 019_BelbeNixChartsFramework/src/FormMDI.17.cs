@@ -109,7 +109,7 @@ namespace BelbeNix.ChartsFramework
 			string installIdentifier = "";
 			// CreateSubKey opens the key, or creates it if it is missing, so bcKey is never null
 			// here.
-			Microsoft.Win32.RegistryKey bcKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WLPA");
+			Microsoft.Win32.RegistryKey bcKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ELROMEX");
 			if(bcKey.GetValue("BCINSTD") != null)
 			{
 				installIdentifier = (string)bcKey.GetValue("BCINSTD");

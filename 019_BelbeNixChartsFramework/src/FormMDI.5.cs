@@ -352,7 +352,7 @@ namespace BelbeNix.ChartsFramework
             }
         }
 
-        public void AddSymbolToChartPane(Chart _chart, Security security, ChartPane targetPane, TargetScale targetScale, Period period, Color penColor, bool isSectorIndex)
+        public void AddSymbolToChartPane(Chart _chart, Security security, ChartPane targetPane, TargetScale targetScale, Period period, Color penColor, bool isSectorIndex = false)
         {
             if (_chart == null) return;
             bool newPane = targetPane == null;

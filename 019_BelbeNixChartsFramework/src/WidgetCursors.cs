@@ -21,12 +21,13 @@ namespace BelbeNix.ChartsFramework
         /// <param name="widgets">Image list containts all the widgets.</param>
         public WidgetCursors(ImageList widgets)
         {
-            // Every slot starts as the default pointer, so on Win32Windows platforms or any
-            // exception each index still holds a usable cursor.
+            // Every slot starts as the default pointer, so on Win32Windows platforms, under Mono on
+            // Unix (whose Icon.FromHandle cannot read a cursor handle) or on any exception each
+            // index still holds a usable cursor.
             this.Cursors = new Cursor[widgets.Images.Count];
             for (int i = 0; i < widgets.Images.Count; i++) this.Cursors[i] = System.Windows.Forms.Cursors.Default;
 
-            if (Environment.OSVersion.Platform == PlatformID.Win32Windows) return;
+            if (Environment.OSVersion.Platform == PlatformID.Win32Windows || Environment.OSVersion.Platform == PlatformID.Unix) return;
 
             try
             {

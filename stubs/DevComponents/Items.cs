@@ -38,7 +38,7 @@ namespace DevComponents.DotNetBar
 		public bool BeginGroup { get; set; }
 		public eOrientation Orientation { get; set; }
 		public BaseItem Parent { get; internal set; }
-		public SubItemsCollection SubItems { get; private set; }
+		public SubItemsCollection SubItems { get; internal set; }
 		public bool Expanded { get; internal set; }
 
 		/// <summary>The bar whose Items hold this item or its top parent.</summary>
@@ -310,7 +310,7 @@ namespace DevComponents.DotNetBar
 
 		public bool IsOnBar
 		{
-			get { return Parent == null && ContainerControl is Bar && !(ContainerControl is ContextMenuBar); }
+			get { return (Parent == null || Parent is BarItemsContainer) && ContainerControl is Bar && !(ContainerControl is ContextMenuBar); }
 		}
 
 		/// <summary>Where the item is shown on screen, relative to its bar; empty while it is not shown.</summary>
@@ -415,6 +415,16 @@ namespace DevComponents.DotNetBar
 	}
 
 	/// <summary>Sub items of an item, or the items of a bar: kept in order, found by index or by name.</summary>
+	/// <summary>The Parent of a bar's items, as in the library: its SubItems are the bar's Items.</summary>
+	internal sealed class BarItemsContainer : BaseItem
+	{
+		internal BarItemsContainer(Bar bar, SubItemsCollection items)
+		{
+			OwnerBar = bar;
+			SubItems = items;
+		}
+	}
+
 	public class SubItemsCollection : CollectionBase
 	{
 		private readonly BaseItem _parent;
@@ -428,6 +438,7 @@ namespace DevComponents.DotNetBar
 		internal SubItemsCollection(Bar bar)
 		{
 			_bar = bar;
+			_parent = new BarItemsContainer(bar, this);
 		}
 
 		public BaseItem this[int index] { get { return (BaseItem)List[index]; } }

@@ -147,7 +147,7 @@ namespace DevComponents.DotNetBar
 		public BaseItem GetItem(string name, bool subItems)
 		{
 			foreach (BaseItem item in AllItems())
-				if (item.Name == name && (subItems || item.Parent == null)) return item;
+				if (item.Name == name && (subItems || item.Parent == null || item.Parent is BarItemsContainer)) return item;
 			return null;
 		}
 

@@ -53,3 +53,27 @@ int UnmapViewOfFile(void *address)
 {
     return 1;
 }
+
+/* The error mode is only kept: there are no system error boxes to suppress here. Returns the
+   previous mode, as Windows does. */
+static unsigned int error_mode;
+
+unsigned int SetErrorMode(unsigned int mode)
+{
+    unsigned int previous = error_mode;
+    error_mode = mode;
+    return previous;
+}
+
+/* The pseudo handle Windows gives for "this process". */
+void *GetCurrentProcess(void)
+{
+    return (void *)-1;
+}
+
+/* The working set is the kernel's to manage here; the request is accepted. */
+int SetProcessWorkingSetSize(void *process, int minimum, int maximum)
+{
+    (void)process; (void)minimum; (void)maximum;
+    return 1;
+}
