@@ -9,6 +9,7 @@ using BelbeNix.BullCharts.Common;
 using BelbeNix.BullScan;
 using BelbeNix.Controls;
 using BelbeNix.Utils;
+using Path = System.IO.Path;
 
 namespace BelbeNix.BullAlert
 {

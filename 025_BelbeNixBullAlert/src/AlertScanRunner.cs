@@ -273,6 +273,10 @@ result;";
 
 			Scan scan = alert.TransferToScan();
 			scan.Period = scanP;
+			// A price alert loads the bars its script reads: a Close condition is read as of the
+			// bar before, so one bar alone leaves it undefined.
+			if (alert.Period == -1)
+				barsToLoad = scan.EffectiveBarsToLoad(_parser);
 			
 			string bullScript = scan.GetBullScript();
             // Commas are swapped for decimal points only when the script has no slope text; a

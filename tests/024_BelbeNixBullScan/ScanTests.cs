@@ -229,6 +229,14 @@ namespace Tests.BelbeNixBullScan
             Assert.StartsWith("RISE,BullScript: ", rejects[2]);
         }
 
+        // Without the TradeSim plug-in in the external function folder a TradeSim scan is refused.
+        [Fact]
+        public void ATradeSimScanIsRefusedWithoutThePlugIn()
+        {
+            string refusal = new BelbeNix.BullScan.TradeSim.TradeSimScan().ValidateScan(Parser.Instance);
+            Assert.StartsWith("The TradeSim DLL could not be found.", refusal);
+        }
+
         // A scan saved by the scan library goes to its .sc file and loads back the same scan.
         [Fact]
         public void AScanIsSavedToItsFileAndLoadedBack()

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Threading;
+using BelbeNix.BullAlert;
+using BelbeNix.BullCharts.Common;
+using BelbeNix.BullSignal;
+using BelbeNix.BullSignal.Interval;
+using BelbeNix.BullSignal.MarketInterval;
+using BelbeNix.Data;
+using Tests.BelbeNixBullScan;
+using Xunit;
+using Preferences = BelbeNix.BullAlert.Preferences;
+
+namespace Tests.BelbeNixBullAlert
+{
+    /// <summary>
+    /// The BullCharts data source as the alert scan reads it: the local store's securities, its
+    /// daily range and trading days (the main window's source asks BullStore the same).
+    /// </summary>
+    class StoreSource : IDataSource, IUniqueIdProvider, ISecurityInfoProvider
+    {
+        int _id;
+        public DateTime Latest;
+        public void Init() { }
+        public void ShutDown() { }
+        public string GetAboutText() { return ""; }
+        public void OnStatusIconClicked() { }
+        public SecurityList AllSecurities { get { return new SecurityList(); } }
+        public Security GetSecurity(string symbol) { return new StoreSecurity(symbol); }
+        public Security CreateGenericSecurity(string symbol) { return new StoreSecurity(symbol); }
+        public string GetSecurityName(string symbol) { return symbol; }
+        public ISecurityGroup DefaultSecurityGroup { get { return null; } }
+        public SecurityList SearchSecurityByName(string term, SearchColumn searchColumn) { return new SecurityList(); }
+        public SecurityList SearchSecurityBySymbolList(string symList) { return new SecurityList(); }
+        public IntervalRequest CreateIntervalRequest() { return new SmartIntervalRequest(); }
+        public bool SupportsIntradayIntervals { get { return false; } }
+        public MarketIntervalRequest CreateMarketIntervalRequest() { return new BullStoreMarketIntervalRequest(); }
+        public MarketIntervalRequest CreateMarketIntervalRequest(string name) { return new BullStoreMarketIntervalRequest(); }
+        public DateRange DailyDataRange(string symbol = "") { return BullStore.DailyDataRange(symbol); }
+        public StringCollection GetDateList(DateTime startDate, DateTime endDate) { return BullStore.GetDateList(startDate, endDate); }
+        public DateTime GetSnapshotTime() { return DateTime.MinValue; }
+        public int GetNextId() { return ++_id; }
+        public object GetPriceFieldInfo(Security security, PriceField field) { return null; }
+        public object GetPriceFieldInfo2(Security security, PriceField field, bool wait) { return null; }
+        public object GetPriceFieldInfoByDate(Security security, PriceField field, DateTime date) { return null; }
+        public DateTime LatestDateInDB { get { return Latest; } }
+        public void Clear() { }
+    }
+
+    [Collection("BelbeNixCore")]
+    public class AlertTests : IClassFixture<ScanStore>, IDisposable
+    {
+        readonly ScanStore _store;
+        readonly StoreSource _source = new StoreSource();
+        readonly bool _madeFolder;
+
+        public AlertTests(ScanStore store)
+        {
+            _store = store;
+            store.Use();
+            // The alerts were last scanned three trading days before the store's last day.
+            _source.Latest = store.LastDay.AddDays(-3);
+            Preferences.Instance.DataSource = _source;
+            Preferences.Instance.IdProvider = _source;
+            Preferences.Instance.PriceInfoProvider = _source;
+            Preferences.Instance.TriggeredHistory = new AlertHistory();
+            _madeFolder = !Directory.Exists(Preferences.BullAlertPath);
+            Directory.CreateDirectory(Preferences.BullAlertPath);
+        }
+
+        public void Dispose()
+        {
+            if (_madeFolder)
+                Directory.Delete(Preferences.BullAlertPath, true);
+        }
+
+        // A new alert as the alert editor makes it, saved as the alert controller adds it.
+        static Alert NewAlert(string symbol, double target)
+        {
+            Alert alert = Alert.BuildDefaultAlert(symbol, target);
+            alert.AttachBasicCriteria(PriceField.Close, ConditionType.GreaterThan, target);
+            alert.CurrentAlertMethod = AlertMethod.Toolbar;
+            alert.Serialize();
+            return alert;
+        }
+
+        // Runs the alert scan as the main window's alert controller does, recording what triggers.
+        static AlertHistory Scan(AlertList alerts)
+        {
+            AlertHistory history = Preferences.Instance.TriggeredHistory;
+            AlertScanRunner runner = new AlertScanRunner(alerts, Preferences.Instance.DataSource);
+            ManualResetEvent done = new ManualResetEvent(false);
+            runner.UpdateComplete += (s, e) => done.Set();
+            runner.AlertTriggered += (s, e) =>
+            {
+                e.TriggeredAlert.Trigger(DateTime.Now, e.TriggeredValue);
+                e.TriggeredAlert.Serialize();
+                AlertHistoryItem item = new AlertHistoryItem(e.TriggeredAlert);
+                item.TriggeredDataTime = e.TriggeredAlert.LastScannedDataTime;
+                item.TriggeredValue = e.TriggeredAlert.TriggeredValue;
+                history.Add(item);
+            };
+            runner.StartUpdate();
+            Assert.True(done.WaitOne(60000));
+            return history;
+        }
+
+        // Over the three days since the last scan, RISE's close (as of the bar before, as a Close
+        // value reads) passes 37.5 on the second: the once-only alert triggers, leaves one history
+        // entry and is disabled; FALL never reaches 100 and only records its last value.
+        [Fact]
+        public void AnAlertTriggersOnceOverTheDaysSinceTheLastScanAndPersists()
+        {
+            Alert rise = NewAlert("RISE", 37.5);
+            Alert fall = NewAlert("FALL", 100);
+            AlertList alerts = new AlertList();
+            alerts.Add(rise);
+            alerts.Add(fall);
+
+            AlertHistory history = Scan(alerts);
+
+            AlertHistoryItem item = Assert.Single(history);
+            Assert.Equal("RISE", item.Symbol);
+            Assert.Equal(_store.LastDay.AddDays(-1), item.TriggeredDataTime);
+            Assert.Equal(38, item.TriggeredValue);
+            Assert.True(rise.Triggered);
+            Assert.False(rise.Enabled);
+            Assert.False(fall.Triggered);
+            Assert.Equal(_store.LastDay, fall.LastScannedDataTime);
+            Assert.Equal(21, fall.LastScanValue);
+
+            Alert riseBack = Alert.Deserialize(rise.FileName);
+            Assert.True(riseBack.Triggered);
+            Assert.False(riseBack.Enabled);
+            Assert.Equal(37.5, riseBack.AlertTargetValue);
+            Assert.Equal(rise.TriggeredValue, riseBack.TriggeredValue);
+            Alert fallBack = Alert.Deserialize(fall.FileName);
+            Assert.False(fallBack.Triggered);
+            Assert.True(fallBack.Enabled);
+            Assert.Equal(21, fallBack.LastScanValue);
+            Assert.Equal(Path.Combine(Preferences.BullAlertPath, "FALL0.al"), fall.FileName);
+            Assert.Single(AlertHistory.Deserialize());
+        }
+    }
+}
