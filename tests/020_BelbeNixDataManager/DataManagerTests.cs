@@ -94,6 +94,30 @@ namespace BelbeNix.DataManager.Tests
             }
         }
 
+        /// <summary>
+        /// Runs the action; the message boxes it shows are read and closed.
+        /// </summary>
+        static List<string> MessagesWhile(Action action)
+        {
+            List<string> shown = new List<string>();
+            using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer())
+            {
+                closer.Interval = 300;
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                        if (form.GetType().Name == "MessageBoxForm")
+                        {
+                            shown.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+                            form.Close();
+                        }
+                };
+                closer.Start();
+                action();
+            }
+            return shown;
+        }
+
         void LogIn()
         {
             // The agent is shared: it may still be logged in to another test's server.
@@ -241,24 +265,12 @@ namespace BelbeNix.DataManager.Tests
             ServerTable("Index_Composition", "Index:String,Symbol:String");
             ServerTable("Data_Chains", "Symbol:String,Change_Date:DateTime");
             LogIn();
-            List<string> shown = new List<string>();
+            List<string> shown;
             using (FormDataManager manager = new FormDataManager())
-            using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer())
             {
                 manager.Show();
                 ((CheckBox)typeof(FormDataManager).GetField("chkAdditionalTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager)).Checked = true;
-                closer.Interval = 300;
-                closer.Tick += (s, e) =>
-                {
-                    foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
-                        if (form.GetType().Name == "MessageBoxForm")
-                        {
-                            shown.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
-                            form.Close();
-                        }
-                };
-                closer.Start();
-                typeof(FormDataManager).GetMethod("cmdCollect_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, new object[] { null, EventArgs.Empty });
+                shown = MessagesWhile(() => typeof(FormDataManager).GetMethod("cmdCollect_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, new object[] { null, EventArgs.Empty }));
             }
 
             string message = Assert.Single(shown);
@@ -266,6 +278,25 @@ namespace BelbeNix.DataManager.Tests
             Assert.Contains("4 EOD records updated.", message);
             Assert.Equal("Commonwealth Bank", Scalar("SELECT Description FROM Securities WHERE Symbol='CBA'"));
             Assert.Equal(103.0, Convert.ToDouble(Scalar("SELECT [Close] FROM Hist_Daily WHERE Symbol='CBA' AND [Date]='2024-03-13 00:00:00'")));
+        }
+    
+
+        [Fact]
+        public void TheLiveSnapshotReplacesTheStoredOne()
+        {
+            DButils.CheckIfNewTableExists("Live_Snapshot");
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullStore")))
+            {
+                conn.Open();
+                new SQLiteCommand("INSERT INTO Live_Snapshot (Symbol, AsxDate, [Close]) VALUES ('OLD', '2024-03-13 16:00:00', 1)", conn).ExecuteNonQuery();
+            }
+            LogIn();
+
+            List<string> shown = MessagesWhile(() => Assert.True(FormDataManager.CollectLiveSnapshot(false)));
+
+            Assert.Contains("2 snapshot records updated.", Assert.Single(shown));
+            Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM Live_Snapshot"));
+            Assert.Equal(103.5, Convert.ToDouble(Scalar("SELECT [Close] FROM Live_Snapshot WHERE Symbol='CBA' AND AsxDate='2024-03-14 11:30:00'")));
         }
     }
 }
