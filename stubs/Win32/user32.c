@@ -1,8 +1,9 @@
 /* Stands in for the user32 entry points Mono lacks on Linux that the main window calls at
-   start-up and while it runs: RegisterWindowMessage, LockWindowUpdate and GetAsyncKeyState.
-   (SendMessage is Mono's own.) */
+   start-up and while it runs: RegisterWindowMessage, LockWindowUpdate, GetAsyncKeyState,
+   GetForegroundWindow and GetWindowThreadProcessId. (SendMessage is Mono's own.) */
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
 
 /* Each distinct name gets its own message number from 0xC000 up, and the same name always gets
    the same number, as on Windows. */
@@ -35,4 +36,22 @@ short GetAsyncKeyState(int key)
 {
     (void)key;
     return 0;
+}
+
+/* Which window has the user's input is the X server's to know, not asked here: no window is
+   reported as the foreground one. */
+void *GetForegroundWindow(void)
+{
+    return NULL;
+}
+
+/* Every window of the program is made on its one UI thread; the process id stands for it. No
+   window (NULL) has none. */
+long GetWindowThreadProcessId(void *window, long *process)
+{
+    if (window == NULL)
+        return 0;
+    if (process != NULL)
+        *process = (long)getpid();
+    return (long)getpid();
 }
