@@ -9,7 +9,7 @@ using Xunit;
 namespace BelbeNix.Core.Tests
 {
     [Collection("BelbeNixCore")]
-    public class AgentTests
+    public class AgentTests : IClassFixture<BullStoreFixture>
     {
         [Fact]
         public void ARemoteRequestWithoutAConnectionFailsAsNotConnected()
