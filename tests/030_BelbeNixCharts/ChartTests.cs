@@ -1,0 +1,357 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using BelbeNix.BullCharts.Common;
+using BelbeNix.BullSignal.Interval;
+using BelbeNix.Charts;
+using BelbeNix.Charts.Widgets;
+using BelbeNix.Data;
+using Xunit;
+
+namespace Tests.BelbeNixCharts
+{
+    // A security whose bars come from a FauxIntervalRequest, as a data source hands them to a chart.
+    [Serializable]
+    public class BarSecurity : Security
+    {
+        private readonly string _symbol;
+        public BarSecurity(string symbol) { _symbol = symbol; }
+        public override string Symbol { get { return _symbol; } }
+        public override string Name { get { return _symbol + " Ltd"; } }
+        public override string SerializeAsString() { return _symbol; }
+        public override bool SupportsIntradayIntervals { get { return false; } }
+        public override IntervalRequest CreateIntervalRequest()
+        {
+            FauxIntervalRequest request = new FauxIntervalRequest();
+            request.RunAsync = false;
+            request.Result = ChartTests.Bars(_symbol);
+            return request;
+        }
+        public override BelbeNix.BullSignal.MarketInterval.MarketIntervalRequest CreateMarketIntervalRequest(SecurityList securities)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
+    public class ChartTests
+    {
+        public const int N = 60;
+        public static readonly DateTime First = new DateTime(2024, 1, 1);   // a Monday
+
+        // Weekday bars: each week three rising and two falling candles, prices climbing overall.
+        public static IntervalCollection Bars(string symbol)
+        {
+            IntervalCollection bars = new IntervalCollection(symbol, Period.Day1);
+            DateTime day = First;
+            for (int i = 0; i < N; i++)
+            {
+                decimal open = 20 + i * 0.2m;
+                decimal close = i % 5 < 3 ? open + 1 : open - 1;
+                bars.Add(new Interval(day, day.AddDays(1), open, Math.Max(open, close) + 0.5m, Math.Min(open, close) - 0.5m, close, (ulong)(1000 + 100 * (i % 7)), 0, 0, 0));
+                day = day.AddDays(day.DayOfWeek == DayOfWeek.Friday ? 3 : 1);
+            }
+            return bars;
+        }
+
+        public static ChartControl NewChart(Form form)
+        {
+            ChartControl ctl = new ChartControl();
+            ctl.Size = new Size(900, 600);
+            form.Controls.Add(ctl);
+            Chart chart = Chart.CreateDefault();
+            chart.SetChartSecurity(new BarSecurity("TST"));
+            ctl.Chart = chart;
+            ctl.Chart.TimeAxis.SetRange(First.AddDays(-1), First.AddDays(90));
+            return ctl;
+        }
+
+        // The chart painted as the window paints it (formulas are calculated on that paint), then
+        // captured as the exported image.
+        public static Bitmap Paint(ChartControl ctl)
+        {
+            using (Bitmap screen = new Bitmap(ctl.Width, ctl.Height))
+            using (Graphics g = Graphics.FromImage(screen))
+                for (int i = 0; i < 40 && (i == 0 || ctl.CalculatingItems); i++)
+                {
+                    ctl.PaintGraphic(new DrawInfo(g));
+                    System.Threading.Thread.Sleep(50);
+                }
+            return ctl.GetBitmap(false);
+        }
+
+        public static void Mouse(Control c, string name, MouseButtons button, Point p)
+        {
+            typeof(Control).GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(c, new object[] { new MouseEventArgs(button, 1, p.X, p.Y, 0) });
+        }
+
+        private static Point At(Chart chart, int bar, double price)
+        {
+            return new Point(chart.TimeAxis.TransformTime(((Interval)Bars("TST")[bar]).StartTime),
+                chart.PrimaryPricePlot.ValueAxis.TransformValue(price));
+        }
+
+        private static int Dark(Bitmap bmp, Rectangle r)
+        {
+            int n = 0;
+            for (int x = r.Left; x < r.Right; x++)
+                for (int y = r.Top; y < r.Bottom; y++)
+                    if (bmp.GetPixel(x, y).GetBrightness() < 0.5f)
+                        n++;
+            return n;
+        }
+
+        // Candles: a falling bar's body is filled in the pen colour, a rising one is hollow; volume
+        // bars stand in the volume pane and the time axis carries its labels. Then OHLC, line and
+        // Kagi draw, Kagi through the non-linear time axis.
+        [Fact]
+        public void DrawsPriceChartInEachStyle()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                chart.PrimaryPricePlot.PlotStyle = PlotStyle.Candle;
+                Bitmap candle = Paint(ctl);
+                Point down = At(chart, 13, 22.6);     // bar 13 opens 22.6, closes 21.6
+                Point up = At(chart, 10, 22.5);       // bar 10 opens 22, closes 23
+                Assert.Equal(Color.Black.ToArgb(), candle.GetPixel(down.X, down.Y).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), candle.GetPixel(up.X, up.Y).ToArgb());
+                Assert.Equal(Color.Black.ToArgb(), candle.GetPixel(up.X, chart.PrimaryPricePlot.ValueAxis.TransformValue(23.4)).ToArgb());
+
+                Rectangle volume = chart.VolumePane.DrawArea;
+                Assert.Equal(Color.Blue.ToArgb(), candle.GetPixel(up.X, volume.Bottom - 5).ToArgb());
+                Rectangle time = chart.TimePane.DrawArea;
+                Assert.True(Dark(candle, new Rectangle(time.Left, time.Top + 2, time.Width, 26)) > 100);
+                // Weekends are hidden: Friday and Monday stand one bar apart.
+                Assert.InRange(At(chart, 5, 20).X - At(chart, 4, 20).X - (At(chart, 4, 20).X - At(chart, 3, 20).X), -1, 1);
+
+                Rectangle price = chart.PricePane.DrawArea;
+                foreach (PlotStyle style in new[] { PlotStyle.OHLC, PlotStyle.SolidLine, PlotStyle.Kagi })
+                {
+                    chart.PrimaryPricePlot.PlotStyle = style;
+                    Assert.True(Dark(Paint(ctl), price) > 200, style.ToString());
+                }
+                Assert.True(chart.PrimaryPricePlot.IsNonLinear);
+                Assert.Same(chart.PrimaryPricePlot, chart.TimeAxis.NonLinearProvider);
+            }
+        }
+
+        private static IndicatorPlot AddAverage(ChartControl ctl)
+        {
+            ctl.Parser = BelbeNix.BullScript.Parser.Instance;
+            BelbeNix.BullScript.Formula formula = ctl.Parser["Five Bar Average"] ?? ctl.Parser.ParseFormula("Five Bar Average", "ma(C,5)");
+            IndicatorPlot indicator = IndicatorBuilder.BuildIndicator(formula, ctl.Parser, ctl.Chart);
+            ctl.Chart.AddIndicator(indicator);
+            return indicator;
+        }
+
+        // An indicator from a formula gets its own pane, its plot holds the formula's values
+        // (the 5-bar average of the close) and it is drawn.
+        [Fact]
+        public void AddsIndicatorFromFormula()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                IndicatorPlot indicator = AddAverage(ctl);
+                Bitmap bmp = Paint(ctl);
+
+                BelbeNix.Charts.Data.DataSet values = indicator.FormulaDataSet;
+                IntervalCollection bars = Bars("TST");
+                Assert.Equal(N, values.Count);
+                Assert.Null(values[3, 1]);
+                for (int i = 4; i < N; i++)
+                {
+                    decimal sum = 0;
+                    for (int j = i - 4; j <= i; j++)
+                        sum += bars[j].Close;
+                    Assert.Equal((double)sum / 5, Convert.ToDouble(values[i, 1]), 9);
+                }
+                Pane pane = indicator.Pane;
+                Assert.NotSame(ctl.Chart.PricePane, pane);
+                Point p = new Point(ctl.Chart.TimeAxis.TransformTime(bars[30].StartTime),
+                    ((Plot)indicator.Plots[0]).ValueAxis.TransformValue(Convert.ToDouble(values[30, 1])));
+                Assert.True(Blue(bmp, new Rectangle(p.X - 1, p.Y - 1, 3, 3)));
+            }
+        }
+
+        // The trend line and the Fibonacci retracement are placed as the toolbar places them: the
+        // tool is dropped on the chart, then pressed, dragged and released over the price pane.
+        [Fact]
+        public void DrawsTrendLineAndFibonacciByMouse()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                Paint(ctl);
+                LineWidget line = new LineWidget();
+                PriceRetracementWidget fib = new PriceRetracementWidget("Fibonacci Retracement", "Fibonacci",
+                    new LevelCollection(LevelCollection.FibLevels, true));
+                Drag(ctl, line, At(chart, 7, 21), At(chart, 40, 30));
+                Drag(ctl, fib, At(chart, 2, 19), At(chart, 30, 28));
+
+                Assert.True(chart.PricePane.Widgets.Contains(line));
+                Assert.True(chart.PricePane.Widgets.Contains(fib));
+                Bitmap bmp = Paint(ctl);
+                Point a = At(chart, 7, 21), b = At(chart, 40, 30);
+                Point mid = new Point((a.X + b.X) / 2, (a.Y + b.Y) / 2);
+                Assert.True(Blue(bmp, new Rectangle(mid.X - 2, mid.Y - 2, 5, 5)));
+                // The 50 % level lies halfway between the two prices the drag snapped to.
+                double half = (fib.End.Y + fib.Start.Y) / 2;
+                int y = chart.PrimaryPricePlot.ValueAxis.TransformValue(half);
+                Assert.True(Blue(bmp, new Rectangle(At(chart, 20, 0).X, y - 1, 3, 3)));
+            }
+        }
+
+        private static void Drag(ChartControl ctl, Widget widget, Point from, Point to)
+        {
+            ctl.DropNewWidget(widget);
+            Mouse(ctl, "OnMouseMove", MouseButtons.None, from);
+            Mouse(ctl, "OnMouseDown", MouseButtons.Left, from);
+            Mouse(ctl, "OnMouseMove", MouseButtons.Left, new Point((from.X + to.X) / 2, (from.Y + to.Y) / 2));
+            Mouse(ctl, "OnMouseMove", MouseButtons.Left, to);
+            Mouse(ctl, "OnMouseUp", MouseButtons.Left, to);
+        }
+
+        private static bool Blue(Bitmap bmp, Rectangle r)
+        {
+            for (int x = r.Left; x < r.Right; x++)
+                for (int y = r.Top; y < r.Bottom; y++)
+                {
+                    Color c = bmp.GetPixel(x, y);
+                    if (c.B > 120 && c.R < 120 && c.G < 120)
+                        return true;
+                }
+            return false;
+        }
+
+        // A saved chart (BinaryFormatter, as the window saves it) loads back with its security,
+        // period, indicator and widgets, and its indicator is calculated again.
+        [Fact]
+        public void SavesAndLoadsChart()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "chart-test.bc");
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                chart.PrimaryPricePlot.PlotStyle = PlotStyle.Candle;
+                AddAverage(ctl);
+                Paint(ctl);
+                Drag(ctl, new LineWidget(), At(chart, 7, 21), At(chart, 40, 30));
+                chart.SaveChart(file, SaveChartType.Normal);
+            }
+
+            Chart loaded;
+            using (System.IO.Stream stream = System.IO.File.OpenRead(file))
+                loaded = (Chart)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
+            using (Form form = new Form())
+            {
+                ChartControl ctl = new ChartControl();
+                ctl.Size = new Size(900, 600);
+                form.Controls.Add(ctl);
+                ctl.Parser = BelbeNix.BullScript.Parser.Instance;
+                ctl.Chart = loaded;
+                Paint(ctl);
+
+                Assert.Equal("TST", loaded.Security.Symbol);
+                Assert.Equal(Period.Day1, loaded.Period);
+                Assert.Equal(N, loaded.PrimaryDataSet.Count);
+                Assert.Equal(PlotStyle.Candle, loaded.PrimaryPricePlot.PlotStyle);
+                IndicatorPlot indicator = null;
+                LineWidget line = null;
+                foreach (Pane pane in loaded.Panes)
+                    if (pane is ChartPane)
+                        foreach (Widget w in ((ChartPane)pane).Widgets)
+                        {
+                            if (w is IndicatorPlot) indicator = (IndicatorPlot)w;
+                            if (w is LineWidget) line = (LineWidget)w;
+                        }
+                Assert.Equal("Five Bar Average", indicator.FormulaDataSet.Formula.Name);
+                Assert.Equal(20.6, Convert.ToDouble(indicator.FormulaDataSet[4, 1]), 9);
+                Assert.Equal(((Interval)Bars("TST")[7]).StartTime.Date, line.Start.X.Date);
+            }
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+        }
+
+        // Runs the action on the dialog of type T as soon as it is open (the test stands in for
+        // the user's clicks).
+        private static void WhenOpen<T>(Action<T> act) where T : Form
+        {
+            EventHandler handler = null;
+            handler = delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f is T && f.Visible)
+                    {
+                        Application.Idle -= handler;
+                        act((T)f);
+                        return;
+                    }
+            };
+            Application.Idle += handler;
+        }
+
+        // The chart properties dialog shows the left scale and the pane properties dialog sets a
+        // pane colour, each applied with OK.
+        [Fact]
+        public void PropertiesDialogsApplyChange()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                Assert.False(chart.LeftMargin.Visible);
+                WhenOpen<ChartProperties>(dlg =>
+                {
+                    Field<CheckBox>(dlg, "chkShowLeftScale").Checked = true;
+                    Field<Button>(dlg, "cmdOk").PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, chart.ShowProperties(form));
+                Assert.True(chart.LeftMargin.Visible);
+                Assert.True(chart.TimeAxis.PhysicalLeft > 0);
+
+                WhenOpen<PaneProperties>(dlg =>
+                {
+                    Field<BelbeNix.Controls.ColorBox>(dlg, "colorBackground").Color = Color.LightYellow;
+                    Field<Button>(dlg, "cmdOk").PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, chart.PricePane.ShowProperties(form));
+                Assert.Equal(Color.LightYellow, chart.PricePane.BackColor);
+                WhenOpen<TimeAxisProperties>(dlg =>
+                {
+                    Field<CheckBox>(dlg, "chkHideWeekends").Checked = false;
+                    Field<Button>(dlg, "cmdOk").PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, chart.TimeAxis.ShowProperties(form));
+                Assert.True(chart.TimeAxis.ShowWeekends);
+
+                Bitmap bmp = Paint(ctl);
+                Point empty = At(chart, 50, 20);
+                Assert.Equal(Color.LightYellow.ToArgb(), bmp.GetPixel(empty.X + 3, empty.Y + 3).ToArgb());
+            }
+        }
+
+        // The price plot's data saves as CSV (the chart menu's "save as CSV"), one row a bar.
+        [Fact]
+        public void ExportsPlotDataAsCsv()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Paint(ctl);
+                System.IO.StringWriter csv = new System.IO.StringWriter();
+                ctl.Chart.PrimaryPricePlot.WriteCsvData(csv, ",");
+                string[] lines = csv.ToString().Trim().Split('\n');
+                Assert.Equal(N + 1, lines.Length);
+                Assert.Equal("TST,20240102,20.2,21.7,19.7,21.2,1100", lines[2].Trim());
+            }
+        }
+    }
+}
