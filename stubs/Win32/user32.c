@@ -1,6 +1,6 @@
 /* Stands in for the user32 entry points Mono lacks on Linux that the main window calls at
    start-up and while it runs: RegisterWindowMessage, LockWindowUpdate, GetAsyncKeyState,
-   GetForegroundWindow and GetWindowThreadProcessId. (SendMessage is Mono's own.) */
+   GetForegroundWindow, GetWindowThreadProcessId and SendMessage. */
 #include <stdlib.h>
 #include <string.h>
 #include <unistd.h>
@@ -54,4 +54,12 @@ long GetWindowThreadProcessId(void *window, long *process)
     if (process != NULL)
         *process = (long)getpid();
     return (long)getpid();
+}
+
+/* Window messages of Windows Forms under Mono go through its own queue, not a native window
+   procedure: a message sent here reaches none and gives 0, as Mono's own stand-in does. */
+long SendMessage(void *window, unsigned int message, void *wparam, void *lparam)
+{
+    (void)window; (void)message; (void)wparam; (void)lparam;
+    return 0;
 }
