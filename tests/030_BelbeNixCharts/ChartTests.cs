@@ -353,5 +353,79 @@ namespace Tests.BelbeNixCharts
                 Assert.Equal("TST,20240102,20.2,21.7,19.7,21.2,1100", lines[2].Trim());
             }
         }
+
+        private static ChartControl CandleChart(Form form)
+        {
+            ChartControl ctl = NewChart(form);
+            ctl.Chart.PrimaryPricePlot.PlotStyle = PlotStyle.Candle;
+            Paint(ctl);
+            return ctl;
+        }
+
+        // The chart saved as an image as the window's "save as image" does it (GetBitmap with the
+        // copyright line, saved as PNG) reads back as the chart: its width, candles and copyright line.
+        [Fact]
+        public void ExportsChartAsImage()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = CandleChart(form);
+                string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "chart-test.png");
+                using (Bitmap bitmap = ctl.GetBitmap(true))
+                    bitmap.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+                using (Bitmap png = new Bitmap(file))
+                {
+                    Assert.Equal(System.Drawing.Imaging.ImageFormat.Png.Guid, png.RawFormat.Guid);
+                    Assert.Equal(ctl.Width + 2, png.Width);
+                    int bottom = png.Height - 10;
+                    Assert.InRange(bottom, ctl.Chart.VolumePane.DrawArea.Bottom, ctl.Height);
+                    // A week of candles: the falling ones filled, the rising ones hollow.
+                    IntervalCollection bars = Bars("TST");
+                    for (int i = 10; i < 15; i++)
+                    {
+                        Point body = At(ctl.Chart, i, (double)(bars[i].Open + bars[i].Close) / 2);
+                        Assert.Equal((bars[i].Close < bars[i].Open ? Color.Black : Color.White).ToArgb(), png.GetPixel(body.X, body.Y).ToArgb());
+                    }
+                    Assert.True(Dark(png, new Rectangle(ctl.Width / 2, bottom, ctl.Width / 2, 10)) > 30);
+                }
+            }
+        }
+
+        // The print preview (as the window's print preview opens it on the chart's PrintDocument)
+        // renders one page holding the chart with its candles.
+        [Fact]
+        public void PrintPreviewRendersChartPage()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = CandleChart(form);
+                System.Drawing.Printing.PreviewPageInfo[] pages = null;
+                Bitmap page = null;
+                using (PrintPreviewDialog dlg = new PrintPreviewDialog())
+                {
+                    WhenOpen<PrintPreviewDialog>(d =>
+                    {
+                        d.PrintPreviewControl.Refresh();
+                        pages = Field<System.Drawing.Printing.PreviewPageInfo[]>(d.PrintPreviewControl, "page_infos");
+                        page = new Bitmap(pages[0].Image);
+                        d.Close();
+                    });
+                    dlg.Document = ctl.PrintDocument;
+                    dlg.ShowDialog();
+                }
+                Assert.Single(pages);
+                // A filled (falling) candle body: eight side by side columns, each dark over 20 pixels.
+                int wide = 0, widest = 0;
+                using (page)
+                    for (int x = 0; x < page.Width; x++)
+                    {
+                        int run = 0, longest = 0;
+                        for (int y = 0; y < page.Height; y++)
+                            longest = Math.Max(longest, run = page.GetPixel(x, y).GetBrightness() < 0.5f ? run + 1 : 0);
+                        widest = Math.Max(widest, wide = longest >= 20 ? wide + 1 : 0);
+                    }
+                Assert.InRange(widest, 8, 40);
+            }
+        }
     }
 }
