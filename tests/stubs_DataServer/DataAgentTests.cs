@@ -224,5 +224,21 @@ namespace BelbeNix.Stubs.DataServer.Tests
             }
             Assert.True(WaitFor(() => agent.LoggedIn));
         }
+
+        [Fact]
+        public void TheServersHeartbeatKeepsAnIdleAgentsConnectionUp()
+        {
+            DataAgent agent = LoggedIn();
+            Thread.Sleep(1000);
+            // the time the client's monitor drops the connection from (120 s after it), reset by what the client hears
+            object client = typeof(BelbeNix.Connections.New.TcpChannel.ConnectionManager)
+                .GetField("_s_tcpClient", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            FieldInfo lastHeard = client.GetType().GetField("_lastHeartbeatDT", BindingFlags.NonPublic | BindingFlags.Instance);
+            DateTime idleSince = (DateTime)lastHeard.GetValue(client);
+
+            Assert.True(WaitFor(() => (DateTime)lastHeard.GetValue(client) > idleSince, 300));
+            Assert.True(agent.LoggedIn);
+            Assert.False(agent.IsServerDown);
+        }
     }
 }
