@@ -129,6 +129,13 @@ namespace BelbeNix.Charts
 		Renko,
 		PriceColor,	
 		VertMarker,
-		Box
+		Box,
+		// Line style of a sector index line: a solid line with an arrow head at its last point.
+		LineWithArrowHead,
+		// Names the chart framework uses.
+		None = Empty,
+		Line = SolidLine,
+		LinearRegression = SolidLine,
+		Candlestick = Candle
 	}
 }

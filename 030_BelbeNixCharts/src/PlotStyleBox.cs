@@ -38,7 +38,11 @@ namespace BelbeNix.Charts
             /// <summary>
             /// Sector index styles
             /// </summary>
-            SectorStyles
+            SectorStyles,
+
+            // Names the chart framework uses for the price styles.
+            Price = IntervalStyles,
+            OHLC = IntervalStyles
         }
 
         private bool _useWords;

@@ -24,7 +24,14 @@ namespace BelbeNix.Charts
 		PaneOrderChange,
 		ChartChange,
 		PeriodChange,
-		SelectionChange
+		SelectionChange,
+		// Names the chart framework uses: a pane removed rebuilds its layer tree, a pane reorder
+		// repopulates it, a new security or rebuilt studies change the whole chart.
+		SelectionChanged = SelectionChange,
+		IndexChanged = PaneOrderChange,
+		Removed = DeletePane,
+		SecurityChanged = ChartChange,
+		Refresh = ChartChange
 	}
 
 	public enum ScaleSelect
@@ -53,7 +60,9 @@ namespace BelbeNix.Charts
 		Exact,
 		AtOrAfter,
 		Before,
-		After
+		After,
+		// Name the chart framework uses; the index is Count when no bar lies at or after the time.
+		Nearest = AtOrAfter
 	}
 
 	public enum YesNoEither
@@ -72,6 +81,12 @@ namespace BelbeNix.Charts
 		DragHandle,
 		DragSplitter,
 		DrawContinueWidget,
+		// Names the chart framework uses: the select arrow is the plain translate mode, the zoom box
+		// button the box zoom.
+		None = TranslateScale,
+		Pointer = TranslateScale,
+		ZoomBox = ZoomScale,
+		NewWidget = DropNewWidget,
 	}
 
 	/// <summary>
@@ -89,7 +104,9 @@ namespace BelbeNix.Charts
 	public enum IndicatorViewMode
 	{
 		Tiled,
-		Stacked
+		Stacked,
+		// Name the chart framework uses.
+		Multi = Stacked
 	}
 
 	public enum MovePosition
@@ -105,18 +122,28 @@ namespace BelbeNix.Charts
 
 	public enum ChartStatus
 	{
-		Normal, ChangingSecurity, ApplyingIntelliChart
+		Normal, ChangingSecurity, ApplyingIntelliChart,
+		// Names the chart framework uses for the two states in which the chart is being rebuilt.
+		Loading = ChangingSecurity, Loaded = ApplyingIntelliChart
 	}
 
 	public enum SaveChartType
 	{
 		AsIntelliChart,
 		AsTemplate,
-		Normal
+		Normal,
+		// Names the chart framework uses.
+		IntelliChart = AsIntelliChart,
+		Template = AsTemplate,
+		PromptSaveTemplateOption = AsTemplate,
+		PromptSaveChartOption = Normal
 	}
 
 	public enum TargetScale
 	{
-		MergeLeft, MergeRight, NewLeft, NewRight, Overlay
+		MergeLeft, MergeRight, NewLeft, NewRight, Overlay,
+		// Names the chart framework uses: Left and Right put a plot on the axis that side already
+		// shows.
+		New = NewLeft, Left = MergeLeft, Right = MergeRight
 	}
 }

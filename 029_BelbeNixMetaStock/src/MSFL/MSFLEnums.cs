@@ -255,7 +255,9 @@ namespace BelbeNix.MetaStock.MSFL
         MSFL_DIR_ALLOW_MULTI_OPEN = 0x40,
         // Names the data downloader uses; a read-only open takes no write locks.
         OPEN_NORMAL = MSFL_DIR_NO_FLAGS,
-        OPEN_READONLY = 0x80
+        OPEN_READONLY = 0x80,
+        // Name the chart framework uses to open a directory of another format version.
+        NoCurrentFormat = MSFL_DIR_FORCE_USER_IN
     }
 
     /// <summary>

@@ -268,11 +268,11 @@ namespace BelbeNix.Charts.Widgets
 			_timeAxis = _plot.TimeAxis;
 			_valueAxis = _plot.ValueAxis;
 			
-			// On a solid-line plot a dotted, dashed or long-dashed style set on this style is
-			// kept; any other plot style overrides it.
+			// On a solid-line plot a dotted, dashed, long-dashed or arrow-headed style set on this
+			// style is kept; any other plot style overrides it.
 			if (_plot.PlotStyle == PlotStyle.SolidLine)
 			{
-				if (_style != PlotStyle.DottedLine && _style != PlotStyle.DashLine && _style != PlotStyle.LongDashLine)
+				if (_style != PlotStyle.DottedLine && _style != PlotStyle.DashLine && _style != PlotStyle.LongDashLine && _style != PlotStyle.LineWithArrowHead)
 				{
 					_style = _plot.PlotStyle;
 				}

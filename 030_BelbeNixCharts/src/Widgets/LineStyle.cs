@@ -83,6 +83,9 @@ namespace BelbeNix.Charts.Widgets
 			int prevX = 0;
 			int prevY = 0;
 			bool startLinePaint = false;
+			// Ends of the last segment drawn, for the arrow head of LineWithArrowHead.
+			Point segStart = Point.Empty, segEnd = Point.Empty;
+			bool segDrawn = false;
 
 			if (_end > _dataSet.Count)
 				return;
@@ -151,13 +154,21 @@ namespace BelbeNix.Charts.Widgets
 					pen.Color = di.GetColor(GetColor(i, prev, last, _dataSet));
 
 					if (startLinePaint)
+					{
 						g.DrawLine(pen, prevX, prevY, currX, currY);
+						segStart = new Point(prevX, prevY);
+						segEnd = new Point(currX, currY);
+						segDrawn = true;
+					}
 
 					prevX = currX;
 					prevY = currY;
 					startLinePaint = true;
 					last = prev;
 				}
+
+				if (this.Line_Style == PlotStyle.LineWithArrowHead && segDrawn)
+					DrawArrowHead(g, pen.Color, segStart, segEnd, pen.Width);
 			}
 			finally
 			{
@@ -167,6 +178,28 @@ namespace BelbeNix.Charts.Widgets
 
 			// Leaves antialiasing off for whatever draws next on this Graphics.
 			g.SmoothingMode = SmoothingMode.None;
+		}
+
+		/// <summary>
+		/// Fills a triangle pointing along from-&gt;to with its tip on to; a zero-length segment gets
+		/// none.
+		/// </summary>
+		private static void DrawArrowHead(Graphics g, Color color, Point from, Point to, float penWidth)
+		{
+			double dx = to.X - from.X, dy = to.Y - from.Y;
+			double len = Math.Sqrt(dx * dx + dy * dy);
+			if (len == 0)
+				return;
+			dx /= len;
+			dy /= len;
+			double size = 6 + 2 * penWidth;
+			double bx = to.X - dx * size, by = to.Y - dy * size;
+			PointF[] head = new PointF[] {
+				to,
+				new PointF((float)(bx - dy * size / 2), (float)(by + dx * size / 2)),
+				new PointF((float)(bx + dy * size / 2), (float)(by - dx * size / 2)) };
+			using (Brush brush = new SolidBrush(color))
+				g.FillPolygon(brush, head);
 		}
 
 		#endregion

@@ -22,7 +22,10 @@ namespace BelbeNix.Charts.Widgets
       None,
       Raff,
       StdErr,
-      StdDev
+      StdDev,
+      // Names the chart framework uses.
+      Linear = None,
+      StdError = StdErr
     }
 
     private ChannelType _mode;

@@ -14,7 +14,9 @@ namespace BelbeNix.Charts.Widgets
 		HighLowTrend,
 		CloseVsOpen,
 		CustomColoring,
-		Alternate
+		Alternate,
+		// Name the chart framework uses for the one pen colour of each inserted symbol.
+		ByTime = Simple
 	}
 
 	/// <summary>
@@ -51,7 +53,9 @@ namespace BelbeNix.Charts.Widgets
 
 	public enum LevelStyle
 	{
-		Retracement, StaticExtension, FloatingExtension
+		Retracement, StaticExtension, FloatingExtension,
+		// Names the chart framework uses for its Time Retracement and Time Extension tools.
+		Time = Retracement, PriceTime = FloatingExtension
 	}
 
 	public enum PFMethod
