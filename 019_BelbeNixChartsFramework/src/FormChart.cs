@@ -762,11 +762,11 @@ namespace BelbeNix.ChartsFramework
 
         public void addSymbolsToChartByString(string insertedSymbols)
         {
-            var targetScaleType = TargetScale.Percent;
+            var targetScaleType = TargetScale.Overlay;
 
             if (Chart.isPercentMode)
             {
-                targetScaleType = TargetScale.Price;
+                targetScaleType = TargetScale.Right;
             }
 
             string[] symbolList = insertedSymbols.Split(',');

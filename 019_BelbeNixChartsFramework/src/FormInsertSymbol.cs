@@ -422,8 +422,8 @@ namespace BelbeNix.ChartsFramework
             // 
             this.plotStyleBox.Location = new System.Drawing.Point(16, 26);
             this.plotStyleBox.Name = "plotStyleBox";
-            this.plotStyleBox.PlotStyle = BelbeNix.Charts.PlotStyle.Candlestick;
             this.plotStyleBox.PlotStyleList = BelbeNix.Charts.PlotStyleBox.StyleList.Price;
+            this.plotStyleBox.PlotStyle = BelbeNix.Charts.PlotStyle.Candlestick;
             this.plotStyleBox.Size = new System.Drawing.Size(113, 24);
             this.plotStyleBox.TabIndex = 20;
             this.plotStyleBox.PlotStyleChanged += new System.EventHandler(this.plotStyleBox_PlotStyleChanged);

@@ -3416,10 +3416,10 @@ namespace BelbeNix.ChartsFramework
                 Security security;
 
                 FormChart frmChart = (FormChart)_appRoot.SelectedChartForm;
-                TargetScale defaultQuotesScale = TargetScale.Linear;
+                TargetScale defaultQuotesScale = TargetScale.Overlay;
 
                 if (frmChart.Chart.isPercentMode)
-                    defaultQuotesScale = TargetScale.PercentChng;
+                    defaultQuotesScale = TargetScale.Right;
 
                 // For the selected node, grid rows are added in display order. Otherwise the
                 // node's group list is used. Invalid CydeTo symbols are skipped, and symbols

@@ -113,6 +113,7 @@ namespace BelbeNix.BullAlert
                     writer.WriteStartDocument();
                     Serialize(writer);
                     writer.WriteEndDocument();
+                    writer.Flush();
                 }
             }
             catch
