@@ -44,7 +44,10 @@ namespace BelbeNix.Connections.New.TcpChannel
         }
         protected override void OnDisconnect(DISCONNECT_REASON reason)
         {            
-            _connections.Remove(ClientGuid);
+            // A client that reconnects keeps its GUID: only this connection's own entry goes.
+            lock (_connections.SyncRoot)
+                if (_connections[ClientGuid] == this)
+                    _connections.Remove(ClientGuid);
             foreach (DictionaryEntry item in MsgIDtoEvent)
             {
                 object obj = item.Value;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using BelbeNix.Agent;
 using BelbeNix.BullSignal;
 using BelbeNix.BullSignal.Interval;
@@ -11,6 +12,13 @@ namespace BelbeNix.Core.Tests
     [Collection("BelbeNixCore")]
     public class AgentTests : IClassFixture<BullStoreFixture>
     {
+        public AgentTests()
+        {
+            // The agent logs each request in C:\temp, which it makes itself; under MONO_IOMAP the log
+            // file's path reaches the disk as C:/temp, which the folder made with backslashes is not.
+            Directory.CreateDirectory(Path.Combine("C:", "temp"));
+        }
+
         [Fact]
         public void ARemoteRequestWithoutAConnectionFailsAsNotConnected()
         {

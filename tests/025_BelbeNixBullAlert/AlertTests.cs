@@ -53,7 +53,7 @@ namespace Tests.BelbeNixBullAlert
     {
         readonly ScanStore _store;
         readonly StoreSource _source = new StoreSource();
-        readonly bool _madeFolder;
+        readonly string _aside;
 
         public AlertTests(ScanStore store)
         {
@@ -65,14 +65,20 @@ namespace Tests.BelbeNixBullAlert
             Preferences.Instance.IdProvider = _source;
             Preferences.Instance.PriceInfoProvider = _source;
             Preferences.Instance.TriggeredHistory = new AlertHistory();
-            _madeFolder = !Directory.Exists(Preferences.BullAlertPath);
+            // The alerts folder sits beside the runner; one left by an earlier run is put aside meanwhile.
+            if (Directory.Exists(Preferences.BullAlertPath))
+            {
+                _aside = Preferences.BullAlertPath + "-" + Guid.NewGuid().ToString("N");
+                Directory.Move(Preferences.BullAlertPath, _aside);
+            }
             Directory.CreateDirectory(Preferences.BullAlertPath);
         }
 
         public void Dispose()
         {
-            if (_madeFolder)
-                Directory.Delete(Preferences.BullAlertPath, true);
+            Directory.Delete(Preferences.BullAlertPath, true);
+            if (_aside != null)
+                Directory.Move(_aside, Preferences.BullAlertPath);
         }
 
         // A new alert as the alert editor makes it, saved as the alert controller adds it.
