@@ -8,6 +8,7 @@ using DevComponents.DotNetBar;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Agent;
 using BelbeNix.BullSignal;
+using RemotingAgent = BelbeNix.BullSignal.RemotingAgent;
 using BelbeNix.ChartsFramework.Data;
 using AxSHDocVw;
 using SHDocVw;
@@ -80,6 +81,13 @@ namespace BelbeNix.ChartsFramework.Browser
 			this.webBrowser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(webBrowser_DocumentCompleted);
 			this.webBrowser.NewWindow += new System.ComponentModel.CancelEventHandler(webBrowser_NewWindow);
 			this.Text = LOADING_TEXT;
+		}
+
+		// Once the page has loaded, the window takes the page's title in place of the loading text.
+		private void webBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
+		{
+			if (webBrowser.DocumentTitle.Length > 0)
+				this.Text = webBrowser.DocumentTitle;
 		}
 
 		private void webBrowser_NewWindow(object sender, System.ComponentModel.CancelEventArgs e)
