@@ -1,0 +1,240 @@
+using System;
+using System.Data.SQLite;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BelbeNix.BullCharts.Common;
+using BelbeNix.Common;
+using BelbeNix.Controls.Grid;
+using Microsoft.Win32;
+using Xunit;
+
+namespace BelbeNix.ChartsFramework.Tests
+{
+    /// <summary>
+    /// The main window started offline on a folder of its own: BullUser.sqlite from the shipped
+    /// schema, a BullStore with BHP and CBA (forty days of bars each), and the watchlists folder.
+    /// </summary>
+    public class ManagerJobsFixture : IDisposable
+    {
+        public readonly string Home = Path.Combine(Path.GetTempPath(), "bc-mgr-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+        public FormMDI Mdi;
+        // The portfolio's quote web service stand-in (it refuses the sign-in, so prices come from the store).
+        private readonly DynamicService.DynamicService _quotes = new DynamicService.DynamicService(DownloadServer.Server.FreePort());
+
+        public ManagerJobsFixture()
+        {
+            Directory.CreateDirectory(Home);
+            // The dynamic watchlist's quote poll finds its Windows time zone in the folder beside the program.
+            Environment.SetEnvironmentVariable("TZDIR", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "zoneinfo"));
+            string schema = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ManagerJobsFixture).Assembly.CodeBase).LocalPath), "BullUser.sql");
+            Sql("Data Source=\"" + Home + "BullUser.sqlite\"", File.ReadAllText(schema));
+            DButils.DB_Directory = Home;
+            DButils.CheckIfNewTableExists("Securities");
+            DButils.CheckIfNewTableExists("Hist_Daily");
+            DButils.CheckIfNewTableExists("Live_Snapshot");
+            string store = DButils.DataSource(false, "BullStore");
+            Sql(store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510'), ('CBA', 'Commonwealth Bank', '4010')");
+            DateTime day = new DateTime(2024, 5, 1);
+            for (int n = 0; n < 40; day = day.AddDays(1))
+                if (day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday)
+                    Sql(store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                        "SELECT Symbol, @d, 20, 22, 19, 21 + @n, 800, 0, 3, 1 FROM Securities", day, ++n);
+            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts"))
+            {
+                key.SetValue("DbDirectory", Home);
+                key.SetValue("WatchListPath", Home + "WatchLists");
+                key.SetValue("LastWorkspacePath", Home + "LastWorkspace.bw");
+                key.SetValue("ToolbarLayoutPath", Home + "ToolbarLayout.dnb");
+                key.SetValue("DataSource", "");
+                key.SetValue("DynamicServer", _quotes.Url);
+            }
+            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET"))
+                key.SetValue("ConnectOnStartup", 0);
+            Preferences.SetRegistryPath("CydeTo", "BullCharts");
+            Mdi = new FormMDI();
+            Mdi.Show();
+            Pump(3000);
+        }
+
+        static void Sql(string connection, string sql, params object[] values)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(connection))
+            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+            {
+                conn.Open();
+                if (values.Length > 0)
+                {
+                    cmd.Parameters.AddWithValue("@d", values[0]);
+                    cmd.Parameters.AddWithValue("@n", values[1]);
+                }
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        public static void Pump(int ms)
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(20))
+                Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Clicks an item of the main window's menus, tool bars or context menus, as the user does.
+        /// </summary>
+        public void Click(string item)
+        {
+            if (Mdi.GetItem(item) != null)
+                Mdi.ItemClick(item);
+            else
+                Mdi.ContextMenuBar.GetItem(item).RaiseClick();
+            Pump(1000);
+        }
+
+        /// <summary>
+        /// Clicks an item that opens a modal dialog of type T, fills in the named text box and
+        /// presses the button of that text once the dialog shows; a message box it raises is answered OK.
+        /// </summary>
+        public T ClickThrough<T>(string item, string box, string text, string button) where T : Form
+        {
+            T dialog = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += delegate
+            {
+                Form open = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                if (open != null && open.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm")
+                    open.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                else if (dialog == null && open is T)
+                {
+                    dialog = (T)open;
+                    if (box != null)
+                        dialog.Controls.Find(box, true)[0].Text = text;
+                    // Pressed after this tick, so the timer goes on while the button's handler runs.
+                    Button press = Buttons(dialog).First(b => b.Text == button);
+                    dialog.BeginInvoke((MethodInvoker)press.PerformClick);
+                }
+            };
+            timer.Start();
+            Click(item);
+            timer.Dispose();
+            return dialog;
+        }
+
+        static System.Collections.Generic.IEnumerable<Button> Buttons(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+                foreach (Button b in (c is Button ? new[] { (Button)c } : Buttons(c)))
+                    yield return b;
+        }
+
+        public void Dispose()
+        {
+            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts"))
+            {
+                key.DeleteValue("WatchListPath", false);
+                key.DeleteValue("DynamicServer", false);
+            }
+            Mdi.Close();
+            Pump(500);
+            Mdi.Dispose();
+            foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
+                f.Dispose();
+            AppRoot.Root = null;
+            BelbeNix.Common.Utils.AppRoot = null;
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            SQLiteConnection.ClearAllPools();
+            _quotes.Dispose();
+            try { Directory.Delete(Home, true); } catch { }
+        }
+    }
+
+    [Collection("BelbeNixCore")]
+    public class ManagerJobsTests : IClassFixture<ManagerJobsFixture>
+    {
+        private readonly ManagerJobsFixture _app;
+
+        public ManagerJobsTests(ManagerJobsFixture app)
+        {
+            _app = app;
+        }
+
+        string[] Symbols(WatchListGroup list)
+        {
+            return list.GetSecurities().Cast<Security>().Select(s => s.Symbol).ToArray();
+        }
+
+        [Fact]
+        public void WatchlistFromTheMenuTakesSecuritiesLosesOneAndOpensAChart()
+        {
+            SymbolManager manager = _app.Mdi.SymbolManager;
+            _app.Click("MdiWatchList");
+            TreeNode node = manager.SymTreeView.SelectedNode;
+            node.EndEdit(true);
+            WatchListGroup list = Assert.IsType<WatchListGroup>(node.Tag);
+            Assert.Equal(_app.Home + "WatchLists" + Path.DirectorySeparatorChar + "New WatchList.wl", list.PhysicalPath);
+            Assert.Empty(Symbols(list));
+
+            // Two symbols pasted into the watchlist's grid.
+            Grid grid = (Grid)typeof(SymbolManager).GetField("symbolGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+            grid.Focus();
+            Clipboard.SetText("BHP\r\nCBA\r\n");
+            _app.Click("GlobalPaste_SymList_buttonItem");
+            Assert.Equal(new[] { "BHP", "CBA" }, Symbols(list));
+
+            // The first row deleted.
+            grid.Selection = new Point(0, 0);
+            _app.Click("MdiSymManDeleteSymbol");
+            Assert.Equal(new[] { "CBA" }, Symbols(list));
+
+            // A double click on the row left opens its chart.
+            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { EventArgs.Empty });
+            ManagerJobsFixture.Pump(2000);
+            Assert.Equal("CBA", AppRoot.Root.SelectedChart.Symbol);
+        }
+
+        [Fact]
+        public void ScanAlertPortfolioTradePlannerAndDynamicWatchlistOpenFromTheMainWindow()
+        {
+            FormMDI mdi = _app.Mdi;
+            // A new market scan named and saved in its dialog (kept without criteria when asked)
+            // joins "My Scans".
+            string name = "Scan " + Guid.NewGuid().ToString("N");
+            Assert.NotNull(_app.ClickThrough<FormScanProps>("MdiMarketScan", "txtScanName", name, "OK"));
+            Assert.Contains(BelbeNix.BullScan.ScanCollection.Scans.Cast<BelbeNix.BullScan.Scan>(), s => s.Name == name && s.Category == "My Scans");
+
+            // An alert set on the selected chart's security, then the alert centre.
+            mdi.NewChartWindow(null, new BelbeNix.ChartsFramework.Data.GenericSecurity("BHP"));
+            ManagerJobsFixture.Pump(2000);
+            int alerts = mdi.AlController.AlertList.Count;
+            Assert.NotNull(_app.ClickThrough<BelbeNix.BullAlert.FormAlertProps>("MdiAlertSetAlert", null, null, "OK"));
+            Assert.Equal(alerts + 1, mdi.AlController.AlertList.Count);
+            _app.Click("MdiAlertCentre");
+            Assert.NotEmpty(mdi.MdiChildrenEx.Cast<Form>().OfType<FormAlertManager>());
+
+            // A new portfolio in the portfolios folder, then the portfolio manager on it.
+            mdi.SymbolManager.SymTreeView.SelectedNode = mdi.SymbolManager.PortfolioWatchListNode;
+            _app.Click("MdiSymManNewPortfolio");
+            mdi.SymbolManager.SymTreeView.SelectedNode.EndEdit(true);
+            _app.Click("MdiPortfolioManager");
+            Assert.NotEmpty(mdi.MdiChildrenEx.Cast<Form>().OfType<PortfolioManager.Core.View.PortfolioManager>());
+
+            _app.Click("MdiTradePlanner");
+            Assert.Contains(Application.OpenForms.Cast<Form>(), f => f is TradePlanner.Core.View.TradeCalculator && f.Visible);
+
+            // The dynamic watchlist of a watchlist saved into the folder (Banks, holding CBA), once
+            // the folder is refreshed.
+            SecurityList banks = new SecurityList();
+            banks.Add(new BelbeNix.ChartsFramework.Data.GenericSecurity("CBA"));
+            WatchListGroup.WriteWatchListFile(Path.Combine(_app.Home + "WatchLists", "Banks.wl"), banks, SortRule.BySymbol);
+            mdi.SymbolManager.SymTreeView.SelectedNode = mdi.SymbolManager.WatchListNode;
+            _app.Click("MdiSymManRefresh");
+            TreeNode group = mdi.SymbolManager.WatchListNode.Nodes.Cast<TreeNode>().Single(n => n.Text == "Banks");
+            mdi.SymbolManager.SymTreeView.SelectedNode = group;
+            _app.Click("MdiSymManViewWatchlistNode");
+            Assert.Equal(group.Text, mdi.MdiChildrenEx.Cast<Form>().OfType<BellaTor.WatchlistGridView>().Single().watchlistName);
+        }
+    }
+}
