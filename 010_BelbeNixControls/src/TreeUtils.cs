@@ -303,7 +303,8 @@ namespace BelbeNix.Controls
 		/// <returns></returns>
 		public static String GetSelectedNodePath(TreeView tree)
 		{
-			if(tree == null || tree.SelectedNode == null){return("");}
+			// A selected node that was removed from the tree (Mono keeps it as SelectedNode) is none.
+			if(tree == null || tree.SelectedNode == null || tree.SelectedNode.TreeView == null){return("");}
 			return(tree.SelectedNode.FullPath);
 		}
 
