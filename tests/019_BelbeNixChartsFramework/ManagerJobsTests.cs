@@ -29,7 +29,7 @@ namespace BelbeNix.ChartsFramework.Tests
         {
             Directory.CreateDirectory(Home);
             // The dynamic watchlist's quote poll finds its Windows time zone in the folder beside the program.
-            Environment.SetEnvironmentVariable("TZDIR", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "zoneinfo"));
+            Environment.SetEnvironmentVariable("TZDIR", Path.Combine(Path.GetDirectoryName(typeof(ManagerJobsTests).Assembly.Location), "zoneinfo"));
             string schema = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ManagerJobsFixture).Assembly.CodeBase).LocalPath), "BullUser.sql");
             Sql("Data Source=\"" + Home + "BullUser.sqlite\"", File.ReadAllText(schema));
             DButils.DB_Directory = Home;

@@ -1,0 +1,294 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BelbeNix.BullCharts.Common;
+using BelbeNix.ChartsFramework.Data;
+using BelbeNix.Common;
+using Microsoft.Win32;
+using Xunit;
+using Timer = System.Windows.Forms.Timer;
+
+namespace BelbeNix.ChartsFramework.Tests
+{
+    /// <summary>
+    /// The main window started offline on a database folder of its own: BullUser.sqlite from the
+    /// shipped schema and a BullStore with 60 daily bars of BHP.
+    /// </summary>
+    public class ToolJobsFixture : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "tools-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+        public FormMDI Window;
+        private readonly RegistryKey _key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts");
+        private readonly string[] _names = { "DbDirectory", "DataSource", "LastWorkspacePath", "ToolbarLayoutPath", "RecentFiles" };
+        private readonly object[] _saved = new object[5];
+
+        public ToolJobsFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            string schema = Path.Combine(Path.GetDirectoryName(new Uri(GetType().Assembly.CodeBase).LocalPath), "BullUser.sql");
+            Sql("Data Source=\"" + Folder + "BullUser.sqlite\"", File.ReadAllText(schema), 0, null);
+            DButils.DB_Directory = Folder;
+            DButils.CheckIfNewTableExists("Hist_Daily");
+            DButils.CheckIfNewTableExists("Securities");
+            string store = DButils.DataSource(false, "BullStore");
+            Sql(store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')", 0, null);
+            for (int n = 0; n < 60; n++)
+                Sql(store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                    "VALUES ('BHP', @d, @c - 1, @c + 1, @c - 2, @c, 1000, 0, 10, 1)", 40m + n % 7, new DateTime(2024, 1, 1).AddDays(n));
+
+            object[] values = { Folder, null, Folder + "LastWorkspace.bw", Folder + "ToolbarLayout.dnb" };
+            for (int i = 0; i < _names.Length; i++)
+            {
+                _saved[i] = _key.GetValue(_names[i]);
+                if (i < values.Length && values[i] != null)
+                    _key.SetValue(_names[i], values[i]);
+            }
+            using (RegistryKey agent = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET"))
+                agent.SetValue("ConnectOnStartup", 0);
+            Preferences.SetRegistryPath("CydeTo", "BullCharts");
+            Start();
+        }
+
+        // A start of the program: no data source chosen, so no downloader is looked for.
+        public void Start()
+        {
+            _key.SetValue("DataSource", "");
+            Window = new FormMDI();
+            Window.Show();
+            Pump(3000);
+        }
+
+        // Lets go of the window and of the controls its tool bars host, which Mono does not
+        // dispose with it (left to the finalizer, they fail once the display is gone).
+        public void Release()
+        {
+            Pump(500);
+            foreach (DevComponents.DotNetBar.Bar bar in Window.DotNetBar.Bars)
+                Release(bar.Items);
+            Release(Window);
+            Window.Dispose();
+        }
+
+        // The same for the controls the window's tool strips host.
+        private static void Release(Control control)
+        {
+            ToolStrip strip = control as ToolStrip ?? control.ContextMenuStrip;
+            if (strip != null)
+                foreach (ToolStripItem item in new System.Collections.ArrayList(strip.Items))
+                    if (item is ToolStripControlHost)
+                        item.Dispose();
+            foreach (Control child in control.Controls)
+                Release(child);
+        }
+
+        private static void Release(DevComponents.DotNetBar.SubItemsCollection items)
+        {
+            foreach (DevComponents.DotNetBar.BaseItem item in items)
+            {
+                DevComponents.DotNetBar.ControlContainerItem host = item as DevComponents.DotNetBar.ControlContainerItem;
+                if (host != null && host.Control != null)
+                {
+                    Release(host.Control);
+                    host.Control.Dispose();
+                }
+                Release(item.SubItems);
+            }
+        }
+
+        private static void Sql(string connection, string sql, decimal close, object day)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(connection))
+            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+            {
+                conn.Open();
+                cmd.Parameters.AddWithValue("@d", day);
+                cmd.Parameters.AddWithValue("@c", close);
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        public static void Pump(int milliseconds)
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < end; Thread.Sleep(20))
+                Application.DoEvents();
+        }
+
+        public void Dispose()
+        {
+            for (int i = 0; i < _names.Length; i++)
+                if (_saved[i] == null)
+                    _key.DeleteValue(_names[i], false);
+                else
+                    _key.SetValue(_names[i], _saved[i]);
+            Release();
+            foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                form.Dispose();
+            AppRoot.Root = null;
+            BelbeNix.Common.Utils.AppRoot = null;
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(Folder, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// The tool jobs of the main window through its menu items and their dialogs.
+    /// </summary>
+    public class ToolJobsTests : IClassFixture<ToolJobsFixture>
+    {
+        private readonly ToolJobsFixture _app;
+
+        public ToolJobsTests(ToolJobsFixture app)
+        {
+            _app = app;
+        }
+
+        private FormChart OpenBHP()
+        {
+            FormChart form = _app.Window.NewChartWindow(null, new GenericSecurity("BHP"));
+            ToolJobsFixture.Pump(2000);
+            return form;
+        }
+
+        private static object Field(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (field != null)
+                    return field.GetValue(owner);
+            }
+            return null;
+        }
+
+        // Clicks a menu item; the step runs on the first shown form it accepts (a modal dialog).
+        private void Click(string item, Func<Form, bool> step)
+        {
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += delegate
+                {
+                    timer.Stop();
+                    foreach (Form open in new System.Collections.ArrayList(Application.OpenForms))
+                        if (open.Visible && step(open))
+                            return;
+                    timer.Start();
+                };
+                if (step != null)
+                    timer.Start();
+                _app.Window.DotNetBar.GetItem(item).RaiseClick();
+                ToolJobsFixture.Pump(500);
+            }
+        }
+
+        // Mono's save dialog: the file name is typed and Save pressed.
+        private static Func<Form, bool> SaveAs(FileDialog dialog, string file)
+        {
+            return open =>
+            {
+                if (Field(dialog, "form") != open)
+                    return false;
+                ((ComboBox)Field(dialog, "fileNameComboBox")).Text = file;
+                typeof(FileDialog).GetMethod("OnClickOpenSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                return true;
+            };
+        }
+
+        [Fact]
+        public void PreferencesChangedInTheDialogAreKept()
+        {
+            int recent = Preferences.RecentFiles == 7 ? 8 : 7;
+            Click("MdiPreferences", open =>
+            {
+                if (!(open is FormPreferences))
+                    return false;
+                ((NumericUpDown)Field(open, "numRecentFiles")).Value = recent;
+                ((Button)Field(open, "cmdOk")).PerformClick();
+                return true;
+            });
+            Assert.Equal(recent, Preferences.RecentFiles);
+        }
+
+        [Fact]
+        public void PrintPreviewDrawsTheChartsPage()
+        {
+            FormChart chart = OpenBHP();
+            int pages = 0;
+            chart.PrintDocument.PrintPage += delegate { pages++; };
+            Click("FormPrintPreview", open =>
+            {
+                if (!(open is PrintPreviewDialog))
+                    return false;
+                ToolJobsFixture.Pump(1000);
+                open.Close();
+                return true;
+            });
+            Assert.True(pages > 0);
+            chart.Close();
+        }
+
+        [Fact]
+        public void ChartExportsItsBarsAsCsvAndItsImageAsPng()
+        {
+            FormChart chart = OpenBHP();
+            string csv = _app.Folder + "bhp.csv", png = _app.Folder + "bhp.png";
+            Click("GlobalSaveAsCSV", SaveAs((FileDialog)Field(chart, "saveCsvDialog"), csv));
+            Assert.Equal(chart.Chart.PrimaryDataSet.Count + 1, File.ReadAllLines(csv).Length);
+            Click("ChartSaveAsImage", SaveAs((FileDialog)Field(chart, "saveImageDialog"), png));
+            using (System.Drawing.Image image = System.Drawing.Image.FromFile(png))
+                Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, image.RawFormat);
+            chart.Close();
+        }
+
+        [Fact]
+        public void LayerManagerShowsTheSelectedChartsLayers()
+        {
+            FormChart chart = OpenBHP();
+            Click("MdiLayerManager", null);
+            LayerManager layers = _app.Window.LayerManager;
+            Assert.True(layers.Visible);
+            Assert.Same(chart, layers.CurrentFormChart);
+            Assert.NotEmpty(layers.LastDisplayLeafNodes);
+            chart.Close();
+        }
+
+        [Fact]
+        public void FullScreenHidesTheBarsAndComesBack()
+        {
+            int shown = VisibleBars();
+            Click("MdiFullScreen", null);
+            Assert.True(VisibleBars() < shown);
+            Click("MdiFullScreen", null);
+            Assert.Equal(shown, VisibleBars());
+        }
+
+        private int VisibleBars()
+        {
+            int n = 0;
+            foreach (DevComponents.DotNetBar.Bar bar in _app.Window.DotNetBar.Bars)
+                if (bar.Visible)
+                    n++;
+            return n;
+        }
+
+        [Fact]
+        public void ExitSavesTheWorkspaceWithItsChart()
+        {
+            OpenBHP();
+            string last = _app.Folder + "LastWorkspace.bw";
+            File.Delete(last);
+            Click("MdiExit", null);
+            ToolJobsFixture.Pump(1000);
+            Assert.True(_app.Window.IsDisposed || !_app.Window.Visible);
+            Assert.Contains("BHP", File.ReadAllText(last));
+            _app.Release();
+            _app.Start();
+        }
+    }
+}
