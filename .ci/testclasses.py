@@ -32,12 +32,14 @@ def code_only(text):
     return "".join(out)
 
 root = sys.argv[1] if len(sys.argv) > 1 else "tests"
+removed = set(os.path.normpath(os.path.join(root, m)) for m in
+              re.findall(r'<Compile Remove="([^"]+)"', open(os.path.join(root, "Tests.csproj")).read()))
 found = set()
 for d, _, files in os.walk(root):
     if "/bin" in d or "/obj" in d:
         continue
     for f in files:
-        if not f.endswith(".cs"):
+        if not f.endswith(".cs") or os.path.normpath(os.path.join(d, f)) in removed:
             continue
         text = code_only(open(os.path.join(d, f), encoding="utf-8-sig", errors="replace").read())
         ns = re.search(r"^\s*namespace\s+([\w.]+)", text, re.M)
