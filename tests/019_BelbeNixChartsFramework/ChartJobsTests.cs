@@ -1,0 +1,227 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using BelbeNix.BullCharts.Common;
+using BelbeNix.Common;
+using BelbeNix.Charts;
+using BelbeNix.Charts.Widgets;
+using BelbeNix.ChartsFramework.Data;
+using DevComponents.DotNetBar;
+using Microsoft.Win32;
+using Xunit;
+using Period = BelbeNix.Data.Period;
+using PeriodInfo = BelbeNix.Data.PeriodInfo;
+using Timer = System.Windows.Forms.Timer;
+
+namespace BelbeNix.ChartsFramework.Tests
+{
+    /// <summary>
+    /// The main window started offline on a database folder of its own: BullUser.sqlite from the
+    /// shipped schema and a BullStore with 250 daily bars of BHP (closes 40 + n % 20).
+    /// </summary>
+    public class ChartJobsFixture : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "charts-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+        public readonly FormMDI Window;
+        private readonly RegistryKey _key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts");
+        private readonly string[] _names = { "DbDirectory", "DataSource", "LastWorkspacePath", "ToolbarLayoutPath" };
+        private readonly object[] _saved = new object[4];
+
+        public ChartJobsFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            string schema = Path.Combine(Path.GetDirectoryName(new Uri(GetType().Assembly.CodeBase).LocalPath), "BullUser.sql");
+            Exec("Data Source=\"" + Folder + "BullUser.sqlite\"", File.ReadAllText(schema), 0, null);
+            DButils.DB_Directory = Folder;
+            DButils.CheckIfNewTableExists("Hist_Daily");
+            DButils.CheckIfNewTableExists("Securities");
+            string store = DButils.DataSource(false, "BullStore");
+            Exec(store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')", 0, null);
+            DateTime day = new DateTime(2024, 1, 1);
+            for (int n = 0; n < 250; day = day.AddDays(1))
+                if (day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday)
+                    Exec(store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                        "VALUES ('BHP', @d, @c - 1, @c + 1, @c - 2, @c, 1000, 0, 10, 1)", 40m + ++n % 20, day);
+
+            // A first start on this folder: no data source chosen, the agent offline.
+            object[] values = { Folder, "", Folder + "LastWorkspace.bw", Folder + "ToolbarLayout.dnb" };
+            for (int i = 0; i < _names.Length; i++)
+            {
+                _saved[i] = _key.GetValue(_names[i]);
+                _key.SetValue(_names[i], values[i]);
+            }
+            using (RegistryKey agent = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET"))
+                agent.SetValue("ConnectOnStartup", 0);
+            Preferences.SetRegistryPath("CydeTo", "BullCharts");
+            Window = new FormMDI();
+            Window.Show();
+            Pump(3000);
+        }
+
+        private static void Exec(string connection, string sql, decimal close, object day)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(connection))
+            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+            {
+                conn.Open();
+                cmd.Parameters.AddWithValue("@d", day);
+                cmd.Parameters.AddWithValue("@c", close);
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        public static void Pump(int milliseconds)
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < end; Thread.Sleep(20))
+                Application.DoEvents();
+        }
+
+        public void Dispose()
+        {
+            for (int i = 0; i < _names.Length; i++)
+                if (_saved[i] == null)
+                    _key.DeleteValue(_names[i], false);
+                else
+                    _key.SetValue(_names[i], _saved[i]);
+            Window.Close();
+            Pump(500);
+            foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
+                form.Dispose();
+            Window.Dispose();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(Folder, true); } catch { }
+        }
+    }
+
+    /// <summary>
+    /// The chart jobs of the main window through its tool bars and dialogs.
+    /// </summary>
+    public class ChartJobsTests : IClassFixture<ChartJobsFixture>
+    {
+        private readonly ChartJobsFixture _app;
+
+        public ChartJobsTests(ChartJobsFixture app)
+        {
+            _app = app;
+        }
+
+        private FormChart OpenBHP()
+        {
+            FormChart form = _app.Window.NewChartWindow(null, new GenericSecurity("BHP"));
+            ChartJobsFixture.Pump(3000);
+            return form;
+        }
+
+        private void Click(string item)
+        {
+            _app.Window.DotNetBar.GetItem(item).RaiseClick();
+            ChartJobsFixture.Pump(300);
+        }
+
+        private Control Box(string item)
+        {
+            return ((ControlContainerItem)_app.Window.DotNetBar.GetItem(item)).Control;
+        }
+
+        private static void ClickButton(object form, string name)
+        {
+            form.GetType().GetMethod(name + "_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+
+        // The user's clicks in a modal dialog: the step runs once a dialog of its type shows.
+        private static void WhenShown<T>(Timer timer, Action<T> step) where T : Form
+        {
+            EventHandler tick = null;
+            tick = delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                    if (open is T && open.Visible)
+                    {
+                        timer.Tick -= tick;
+                        open.BeginInvoke(step, open);
+                        return;
+                    }
+            };
+            timer.Tick += tick;
+        }
+
+        [Fact]
+        public void ChartFromTheLocalStoreZoomScrollPeriodAndStyle()
+        {
+            Chart chart = OpenBHP().Chart;
+            TimeAxis axis = chart.TimeAxis;
+            Assert.Equal(250, chart.PrimaryDataSet.Count);
+
+            TimeSpan shown = axis.EndTime - axis.StartTime;
+            Click("ChartZoomTimeIn");
+            Assert.True(axis.EndTime - axis.StartTime < shown);
+            Click("ChartGotoStart");
+            Assert.True(axis.StartTime <= new DateTime(2024, 1, 1));
+            DateTime start = axis.StartTime;
+            Click("ChartMoveRight");
+            Assert.True(axis.StartTime > start);
+
+            // The period box of the chart bar: monthly bars of the same store rows.
+            ComboBox period = (ComboBox)Box("ChartPeriod").Controls[0];
+            period.SelectedIndex = period.FindStringExact(PeriodInfo.ToString(Period.Month1));
+            ChartJobsFixture.Pump(2000);
+            Assert.Equal(Period.Month1, chart.Period);
+            Assert.Equal(12, chart.PrimaryDataSet.Count);
+
+            Assert.NotEqual(PlotStyle.SolidLine, chart.PrimaryPricePlot.PlotStyle);
+            ((PlotStyleBox)Box("ChartStyle")).PlotStyle = PlotStyle.SolidLine;
+            ChartJobsFixture.Pump(300);
+            Assert.Equal(PlotStyle.SolidLine, chart.PrimaryPricePlot.PlotStyle);
+        }
+
+        [Fact]
+        public void CustomFormulaWrittenInTheInsertIndicatorDialogIsApplied()
+        {
+            Chart chart = OpenBHP().Chart;
+            // The dialog saves a new formula in the custom indicator folder the settings name.
+            string folder = Path.Combine(_app.Folder, "CustomIndicators");
+            Directory.CreateDirectory(folder);
+            using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(BelbeNix.BullScript.Preferences.RegistryPath))
+                key.SetValue("CustomIndicatorPath", folder);
+
+            FormInsertIndicator dialog = null;
+            DateTime giveUp = DateTime.Now.AddSeconds(60);
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                // A dialog the steps never close (a message box, a step that failed) is closed
+                // after a minute, so the test fails instead of hanging.
+                timer.Tick += delegate
+                {
+                    if (DateTime.Now > giveUp)
+                        foreach (Form open in Application.OpenForms)
+                            if (open.Modal)
+                                open.DialogResult = DialogResult.Cancel;
+                };
+                WhenShown<FormInsertIndicator>(timer, d => { dialog = d; ClickButton(d, "cmdNew"); });
+                WhenShown<BelbeNix.BullScript.ScriptHelper>(timer, s =>
+                {
+                    s.ScriptName = "Daily Change";
+                    s.Script = "C - hist(C,1)";
+                    ClickButton(s, "cmdOK");
+                    WhenShown<FormInsertIndicator>(timer, d => ClickButton(d, "cmdFinish"));
+                });
+                timer.Start();
+                Click("ChartInsertIndicator");
+            }
+
+            Assert.True(File.Exists(Path.Combine(folder, "Daily Change.bss")));
+            IndicatorPlot indicator = dialog.IndicatorPlot;
+            Assert.Equal("Daily Change", indicator.FormulaDataSet.Formula.Name);
+            Assert.Same(chart, indicator.Pane.Chart);
+            // Each day's change of the closes is 1, or -19 where 40 + n % 20 wraps.
+            Assert.Null(indicator.FormulaDataSet[0, 1]);
+            Assert.Equal(1.0, Convert.ToDouble(indicator.FormulaDataSet[1, 1]), 9);
+            Assert.Equal(-19.0, Convert.ToDouble(indicator.FormulaDataSet[19, 1]), 9);
+        }
+    }
+}
