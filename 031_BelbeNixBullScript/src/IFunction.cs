@@ -61,8 +61,9 @@ namespace BelbeNix.BullScript
 		Indicator,
 		CustomIndicator,
 		Scan,
-		IndicatorFormula,
-		Continuation
+		Continuation,
+		// The main window's name for the indicators of the library folder.
+		IndicatorFormula = Indicator
 	}
 
 	public enum HighLowType
