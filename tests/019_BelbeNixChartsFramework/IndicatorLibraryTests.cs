@@ -31,12 +31,12 @@ namespace BelbeNix.ChartsFramework.Tests
                 Parser parser = Parser.Instance;
                 parser.RefreshIndicatorsAndSignals();
 
-                // The dialog with no chart open (builder mode), "All Indicators".
+                // The dialog with no chart open (builder mode), "All Indicators": the library names the default favourites tool bar opens.
                 using (FormInsertIndicator dialog = new FormInsertIndicator(new AppRoot(null), FormInsertIndicator.InsertIndicatorMode.BuilderMode))
                 {
                     ListBox list = (ListBox)typeof(FormInsertIndicator).GetField("lstIndicator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
                     string[] listed = list.Items.Cast<object>().Select(i => i.ToString()).ToArray();
-                    Assert.Subset(listed.ToHashSet(), new[] { "Moving Average", "Relative Strength Index", "MACD", "Bollinger Bands" }.ToHashSet());
+                    Assert.Subset(listed.ToHashSet(), new[] { "Moving Average", "Relative Strength Index", "MACD", "Bollinger Bands", "Momentum", "Parabolic SAR", "On Balance Volume", "Stochastic Oscillator" }.ToHashSet());
                 }
 
                 // The RSI with its default 14 bars, built as the dialog's insert path builds it and added as the chart window adds it.
