@@ -1259,9 +1259,7 @@ namespace BelbeNix.ChartsFramework
 					}
 					else if (item.Text == "BullUser Database")
 					{
-						// BullUser restore passes the application base directory as its first
-						// argument, where the other databases pass DB_Directory.
-						updater.AddTask(new SqlDBBackupRestore(LocalServer, "BullUser", directory + SqlDBBackupRestore.BullUserDataBackupFile, BackupRestore.Restore, "Restoring BullUser database..."), 10);
+						updater.AddTask(new SqlDBBackupRestore(Common.DButils.DB_Directory, "BullUser", directory + SqlDBBackupRestore.BullUserDataBackupFile, BackupRestore.Restore, "Restoring BullUser database..."), 10);
 					}
 					else if (item.Text.ToLower() == "metastock data")
 					{
@@ -1355,11 +1353,6 @@ namespace BelbeNix.ChartsFramework
 			Application.Exit();
 		}
 
-		/// <summary>
-		/// This holds the application's base directory. It is used only as the server argument for
-		/// the BullUser restore.
-		/// </summary>
-		private static string LocalServer = System.AppDomain.CurrentDomain.BaseDirectory;
 		#endregion
 		#region Copy methods
 
@@ -1403,7 +1396,7 @@ namespace BelbeNix.ChartsFramework
 					// backslashes are stripped because Path.Combine would treat "\x\y" as rooted
 					// and drop dest.
 					string subPath = directory.Substring(srcDirectory.Length);
-					while (subPath.StartsWith("\\"))
+					while (subPath.StartsWith("\\") || subPath.StartsWith(Path.DirectorySeparatorChar.ToString()))
 					{
 						subPath = subPath.Substring(1);
 					}

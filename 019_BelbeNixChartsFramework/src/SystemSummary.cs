@@ -224,6 +224,8 @@ namespace BelbeNix.ChartsFramework
 
                 return (uint)queryObj["DriveType"] == 3;
             }
+            // Mono has no WMI; there the drive type comes from the file system.
+            catch (NotImplementedException) { return new System.IO.DriveInfo(drive).DriveType == System.IO.DriveType.Fixed; }
             catch { }
 
             return false;

@@ -1,0 +1,95 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BelbeNix.Common;
+using BelbeNix.DataManager;
+using Xunit;
+
+namespace BelbeNix.ChartsFramework.Tests
+{
+    /// <summary>
+    /// Backup and restore as the main window's menu opens them, on the running main window of
+    /// ManagerJobsFixture (a database folder with BullUser.sqlite, BullStore.sqlite and WatchLists).
+    /// </summary>
+    [Collection("BelbeNixCore")]
+    public class BackupJobsTests : IClassFixture<ManagerJobsFixture>
+    {
+        private readonly ManagerJobsFixture _app;
+
+        public BackupJobsTests(ManagerJobsFixture app)
+        {
+            _app = app;
+        }
+
+        static object Scalar(string db, string sql)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, db)))
+            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+            {
+                conn.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// Opens the dialog in the given mode, keeps the named rows checked, presses its OK button
+        /// and answers the message boxes it raises (Yes to the restore question, then OK).
+        /// </summary>
+        static void Run(BackupRestore mode, string folder, params string[] rows)
+        {
+            Timer answer = new Timer { Interval = 300 };
+            answer.Tick += delegate
+            {
+                Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+                if (box != null)
+                    box.Controls.OfType<Button>().First(b => b.Text == "Yes" || b.Text == "OK").PerformClick();
+            };
+            answer.Start();
+            FormBackup form = new FormBackup(mode);
+            form.Show();
+            ListView list = (ListView)form.Controls.Find("lstFiles", true)[0];
+            if (folder != null)
+                form.Controls.Find("txtDirectory", true)[0].Text = folder;
+            foreach (ListViewItem item in list.Items)
+                item.Checked = rows.Contains(item.Text);
+            Assert.Equal(rows, list.CheckedItems.Cast<ListViewItem>().Select(i => i.Text).ToArray());
+            ((Button)form.Controls.Find("cmdOk", true)[0]).PerformClick();
+            ManagerJobsFixture.Pump(1000);
+            answer.Dispose();
+            form.Dispose();
+        }
+
+        [Fact]
+        public void BackupThenRestoreBringsBackTheDatabasesAndWatchlists()
+        {
+            string target = _app.Home + "target";
+            string watchlist = Path.Combine(_app.Home + "WatchLists", "Banks", "Big4.wl");
+            Directory.CreateDirectory(Path.GetDirectoryName(watchlist));
+            File.WriteAllText(watchlist, "CBA");
+            string[] stores = { "BullStore", "BullUser" };
+            foreach (string db in stores)
+                Scalar(db, "CREATE TABLE Kept (Name TEXT); INSERT INTO Kept VALUES ('mine')");
+            string[] rows = { "WatchList", "Stock Database", "BullUser Database" };
+            Run(BackupRestore.Backup, target, rows);
+
+            string backup = Path.Combine(target, "BullCharts Backup");
+            Assert.True(File.Exists(Path.Combine(backup, "BullStore.sqlite")));
+            Assert.True(File.Exists(Path.Combine(backup, "BullUser.sqlite")));
+            Assert.True(File.Exists(Path.Combine(backup, "WatchLists", "Banks", "Big4.wl")));
+
+            // The live copies changed, then the restore from the folder the backup left as last.
+            File.Delete(watchlist);
+            foreach (string db in stores)
+                Scalar(db, "DROP TABLE Kept");
+            // A stock database is restored only with every chart closed.
+            _app.Click("MdiCloseWorkspace");
+            Run(BackupRestore.Restore, null, rows);
+
+            Assert.Equal("CBA", File.ReadAllText(watchlist));
+            foreach (string db in stores)
+                Assert.Equal("mine", Scalar(db, "SELECT Name FROM Kept"));
+        }
+    }
+}
