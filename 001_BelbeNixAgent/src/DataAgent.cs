@@ -291,6 +291,8 @@ namespace BelbeNix.Agent
 			{
 				_connectCalled = false;
 				clearChannel();
+				// The channel reports nothing for a close asked for here, so the agent goes offline itself.
+				ConnectionEventNtf(CONNECTIONSTATUS.DISCONNECTED_AUTOMATIC, DISCONNECT_REASON.FORCE_TO_DISCONNECT, "Offline");
 			}			
 		}
 

@@ -38,6 +38,9 @@ namespace BelbeNix.ChartsFramework.Tests
             DButils.CheckIfNewTableExists("Live_Snapshot");
             string store = DButils.DataSource(false, "BullStore");
             Sql(store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510'), ('CBA', 'Commonwealth Bank', '4010')");
+            // The table's version row, as in a store the program keeps: without it the start rebuilds the table empty.
+            DButils.CheckIfNewTableExists("Table_Versions");
+            Sql(store, "INSERT INTO Table_Versions (Table_Name, Schema_Version, Data_Version) VALUES ('Securities', 2, 1)");
             DateTime day = new DateTime(2024, 5, 1);
             for (int n = 0; n < 40; day = day.AddDays(1))
                 if (day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday)
@@ -193,6 +196,18 @@ namespace BelbeNix.ChartsFramework.Tests
             typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { EventArgs.Empty });
             ManagerJobsFixture.Pump(2000);
             Assert.Equal("CBA", AppRoot.Root.SelectedChart.Symbol);
+        }
+
+        [Fact]
+        public void QuickSearchFindsASecurityByPartOfItsName()
+        {
+            _app.Click("MdiQuickSearchManager");
+            SearchManager search = _app.Mdi.SearchManager;
+            TextBox box = (TextBox)search.Controls.Find("txtSearchTerm", true)[0];
+            box.Text = "bank";
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+            SymbolGridData found = (SymbolGridData)typeof(SearchManager).GetField("_gridData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(search);
+            Assert.Equal(new[] { "CBA" }, found.SymbolList.Cast<Security>().Select(s => s.Symbol).ToArray());
         }
 
         [Fact]
