@@ -657,6 +657,7 @@ namespace BelbeNix.ChartsFramework
 						lastClickedItem.containEvent = false;
 						return false;
 					}
+					lastClickedItem.containEvent = e is DevComponents.DotNetBar.Events.EventSourceArgs;
 				}
 
 

@@ -107,10 +107,11 @@ namespace DevComponents.DotNetBar
 			SyncViews();
 		}
 
-		/// <summary>Raises Click on the item and then ItemClick on its manager.</summary>
+		/// <summary>Raises Click on the item, with EventSourceArgs as the user's click, and then ItemClick on
+		/// its manager, with plain EventArgs (a handler on both takes the second as the repeat).</summary>
 		public virtual void RaiseClick()
 		{
-			if (Click != null) Click(this, EventArgs.Empty);
+			if (Click != null) Click(this, new Events.EventSourceArgs());
 			DotNetBarManager manager = Manager;
 			if (manager != null) manager.OnItemClick(this);
 		}

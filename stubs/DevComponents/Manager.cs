@@ -454,7 +454,7 @@ namespace DevComponents.DotNetBar
 
 	public class Events
 	{
-		/// <summary>Click arguments of a click made by the user; this stand-in raises plain EventArgs.</summary>
+		/// <summary>Arguments of an item's Click made by the user (mouse, key or RaiseClick).</summary>
 		public class EventSourceArgs : EventArgs
 		{
 		}
