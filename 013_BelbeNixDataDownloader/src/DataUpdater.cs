@@ -196,7 +196,7 @@ namespace BelbeNix.Data.Downloader
         private static void SetDataVersion(SQLiteConnection conn, string tableName, long version, long version2)
         {
             EnsureTable(conn, "Table_Versions");
-            using (SQLiteCommand cmd = new SQLiteCommand("INSERT OR REPLACE INTO Table_Versions (Table_Name, Schema_Version, Data_Version, Data_Version2) VALUES (@name, 1, @version, @version2)", conn))
+            using (SQLiteCommand cmd = new SQLiteCommand("INSERT OR REPLACE INTO Table_Versions (Table_Name, Schema_Version, Data_Version, Data_Version2) VALUES (@name, COALESCE((SELECT Schema_Version FROM Table_Versions WHERE Table_Name = @name), 1), @version, @version2)", conn))
             {
                 cmd.Parameters.AddWithValue("@name", tableName);
                 cmd.Parameters.AddWithValue("@version", version);

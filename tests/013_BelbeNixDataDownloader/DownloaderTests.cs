@@ -254,7 +254,8 @@ namespace BelbeNix.Data.Downloader.Tests
 			using (SQLiteConnection conn = DataUpdater.CreateConnection("US"))
 			{
 				conn.Open();
-				new SQLiteCommand(DButils.TableSchema("BullStore", "Securities") + "; " + DButils.TableSchema("BullStore", "Table_Versions") + "; INSERT OR REPLACE INTO Securities (Symbol, Description) VALUES ('OLD', 'Delisted Co')", conn).ExecuteNonQuery();
+				new SQLiteCommand(DButils.TableSchema("BullStore", "Securities") + "; " + DButils.TableSchema("BullStore", "Table_Versions") + "; INSERT OR REPLACE INTO Securities (Symbol, Description) VALUES ('OLD', 'Delisted Co'); " +
+					"INSERT INTO Table_Versions (Table_Name, Schema_Version, Data_Version) VALUES ('Securities', 2, 0)", conn).ExecuteNonQuery();
 			}
 			DateTime day = new DateTime(2024, 1, 5);
 			string result = DownloaderFixture.Run(cb => DownloadEngine.Instance.Download("US", day, day, cb));
@@ -263,6 +264,8 @@ namespace BelbeNix.Data.Downloader.Tests
 			Assert.Equal(new[] { "AAPL,2020-08-31 00:00:00,0.25,4:1,20200831120000000", "TSLA,2022-08-25 00:00:00,0.333333,3:1,20220825120000000" },
 				DownloaderFixture.Rows(db, "US", "SELECT Symbol,Change_Date,Dilution_Factor,Ratio,TimeStamp FROM Data_Chains ORDER BY Symbol"));
 			Assert.Equal(new[] { "AAPL,Apple Inc" }, DownloaderFixture.Rows(db, "US", "SELECT Symbol,Description FROM Securities"));
+			// The main window's table check keeps the schema version it wrote, so it keeps the rows.
+			Assert.Equal(new[] { "2" }, DownloaderFixture.Rows(db, "US", "SELECT Schema_Version FROM Table_Versions WHERE Table_Name = 'Securities'"));
 		}
 
 		/// <summary>
