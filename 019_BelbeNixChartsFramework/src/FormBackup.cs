@@ -1045,7 +1045,8 @@ namespace BelbeNix.ChartsFramework
 					{
 						if (item.Checked)
 						{
-							updater.AddTask(new RegistryKeyExporter("currentuser", @"SOFTWARE\Cydeto\BullCharts\", directory + BullChartsRegistryFile, "Backing up Registry...", "BullCharts Registry backed up."), 5);
+							// No backslash before the key's closing quote: Mono splits the arguments as a shell does.
+							updater.AddTask(new RegistryKeyExporter("currentuser", @"SOFTWARE\Cydeto\BullCharts", directory + BullChartsRegistryFile, "Backing up Registry...", "BullCharts Registry backed up."), 5);
 						}
 						Preferences.BackupRegistryKeys = item.Checked;
 					}

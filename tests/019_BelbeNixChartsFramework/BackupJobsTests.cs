@@ -47,6 +47,9 @@ namespace BelbeNix.ChartsFramework.Tests
                     box.Controls.OfType<Button>().First(b => b.Text == "Yes" || b.Text == "OK").PerformClick();
             };
             answer.Start();
+            // Mono starts regedit.exe from the current folder: the program's, as when started from there.
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetDirectoryName(typeof(FormBackup).Assembly.Location);
             FormBackup form = new FormBackup(mode);
             form.Show();
             ListView list = (ListView)form.Controls.Find("lstFiles", true)[0];
@@ -57,12 +60,19 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal(rows, list.CheckedItems.Cast<ListViewItem>().Select(i => i.Text).ToArray());
             ((Button)form.Controls.Find("cmdOk", true)[0]).PerformClick();
             ManagerJobsFixture.Pump(1000);
+            Environment.CurrentDirectory = cwd;
             answer.Dispose();
             form.Dispose();
         }
 
+        static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 50 && !done(); i++)
+                ManagerJobsFixture.Pump(100);
+        }
+
         [Fact]
-        public void BackupThenRestoreBringsBackTheDatabasesAndWatchlists()
+        public void BackupThenRestoreBringsBackTheDatabasesWatchlistsAndRegistryKeys()
         {
             string target = _app.Home + "target";
             string watchlist = Path.Combine(_app.Home + "WatchLists", "Banks", "Big4.wl");
@@ -71,10 +81,17 @@ namespace BelbeNix.ChartsFramework.Tests
             string[] stores = { "BullStore", "BullUser" };
             foreach (string db in stores)
                 Scalar(db, "CREATE TABLE Kept (Name TEXT); INSERT INTO Kept VALUES ('mine')");
-            string[] rows = { "WatchList", "Stock Database", "BullUser Database" };
+            string[] rows = { "WatchList", "Registry Keys", "Stock Database", "BullUser Database" };
+            // An indicator's saved defaults: a subkey, which the test process reads afresh once deleted
+            // (Mono keeps each key it opened in memory, so a value changed by regedit in the key itself stays unseen here).
+            string defaults = @"Software\CydeTo\BullCharts\IndDefaults\MA";
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(defaults))
+                key.SetValue("Periods", "21");
             Run(BackupRestore.Backup, target, rows);
 
             string backup = Path.Combine(target, "BullCharts Backup");
+            // regedit runs on its own: the restore lists the registry row once its file is there.
+            WaitFor(() => File.Exists(Path.Combine(backup, "BullCharts.reg")));
             Assert.True(File.Exists(Path.Combine(backup, "BullStore.sqlite")));
             Assert.True(File.Exists(Path.Combine(backup, "BullUser.sqlite")));
             Assert.True(File.Exists(Path.Combine(backup, "WatchLists", "Banks", "Big4.wl")));
@@ -83,11 +100,15 @@ namespace BelbeNix.ChartsFramework.Tests
             File.Delete(watchlist);
             foreach (string db in stores)
                 Scalar(db, "DROP TABLE Kept");
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(defaults);
             // A stock database is restored only with every chart closed.
             _app.Click("MdiCloseWorkspace");
             Run(BackupRestore.Restore, null, rows);
 
+            WaitFor(() => System.Diagnostics.Process.GetProcessesByName("regedit").Length == 0);
             Assert.Equal("CBA", File.ReadAllText(watchlist));
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(defaults))
+                Assert.Equal("21", key.GetValue("Periods"));
             foreach (string db in stores)
                 Assert.Equal("mine", Scalar(db, "SELECT Name FROM Kept"));
         }
