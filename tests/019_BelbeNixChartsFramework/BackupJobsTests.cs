@@ -74,8 +74,8 @@ namespace BelbeNix.ChartsFramework.Tests
         [Fact]
         public void BackupThenRestoreBringsBackTheDatabasesWatchlistsAndRegistryKeys()
         {
-            string target = _app.Home + "target";
-            string watchlist = Path.Combine(_app.Home + "WatchLists", "Banks", "Big4.wl");
+            string target = _app.Folder + "target";
+            string watchlist = Path.Combine(_app.Folder + "WatchLists", "Banks", "Big4.wl");
             Directory.CreateDirectory(Path.GetDirectoryName(watchlist));
             File.WriteAllText(watchlist, "CBA");
             string[] stores = { "BullStore", "BullUser" };

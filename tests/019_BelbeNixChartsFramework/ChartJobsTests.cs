@@ -1,8 +1,6 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Common;
@@ -19,82 +17,19 @@ using Timer = System.Windows.Forms.Timer;
 namespace BelbeNix.ChartsFramework.Tests
 {
     /// <summary>
-    /// The main window started offline on a database folder of its own: BullUser.sqlite from the
-    /// shipped schema and a BullStore with 250 daily bars of BHP (closes 40 + n % 20).
+    /// The main window on a BullStore with 250 daily bars of BHP (closes 40 + n % 20).
     /// </summary>
-    public class ChartJobsFixture : IDisposable
+    public class ChartJobsFixture : MainWindowFixture
     {
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "charts-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-        public readonly FormMDI Window;
-        private readonly RegistryKey _key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts");
-        private readonly string[] _names = { "DbDirectory", "DataSource", "LastWorkspacePath", "ToolbarLayoutPath" };
-        private readonly object[] _saved = new object[4];
-
-        public ChartJobsFixture()
+        public ChartJobsFixture() : base("Hist_Daily", "Securities")
         {
-            Directory.CreateDirectory(Folder);
-            string schema = Path.Combine(Path.GetDirectoryName(new Uri(GetType().Assembly.CodeBase).LocalPath), "BullUser.sql");
-            Exec("Data Source=\"" + Folder + "BullUser.sqlite\"", File.ReadAllText(schema), 0, null);
-            DButils.DB_Directory = Folder;
-            DButils.CheckIfNewTableExists("Hist_Daily");
-            DButils.CheckIfNewTableExists("Securities");
-            string store = DButils.DataSource(false, "BullStore");
-            Exec(store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')", 0, null);
+            Sql(Store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')");
             DateTime day = new DateTime(2024, 1, 1);
             for (int n = 0; n < 250; day = day.AddDays(1))
                 if (day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday)
-                    Exec(store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
-                        "VALUES ('BHP', @d, @c - 1, @c + 1, @c - 2, @c, 1000, 0, 10, 1)", 40m + ++n % 20, day);
-
-            // A first start on this folder: no data source chosen, the agent offline.
-            object[] values = { Folder, "", Folder + "LastWorkspace.bw", Folder + "ToolbarLayout.dnb" };
-            for (int i = 0; i < _names.Length; i++)
-            {
-                _saved[i] = _key.GetValue(_names[i]);
-                _key.SetValue(_names[i], values[i]);
-            }
-            using (RegistryKey agent = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET"))
-                agent.SetValue("ConnectOnStartup", 0);
-            Preferences.SetRegistryPath("CydeTo", "BullCharts");
-            Window = new FormMDI();
-            Window.Show();
-            Pump(3000);
-        }
-
-        private static void Exec(string connection, string sql, decimal close, object day)
-        {
-            using (SQLiteConnection conn = new SQLiteConnection(connection))
-            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
-            {
-                conn.Open();
-                cmd.Parameters.AddWithValue("@d", day);
-                cmd.Parameters.AddWithValue("@c", close);
-                cmd.ExecuteNonQuery();
-            }
-        }
-
-        public static void Pump(int milliseconds)
-        {
-            for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < end; Thread.Sleep(20))
-                Application.DoEvents();
-        }
-
-        public void Dispose()
-        {
-            for (int i = 0; i < _names.Length; i++)
-                if (_saved[i] == null)
-                    _key.DeleteValue(_names[i], false);
-                else
-                    _key.SetValue(_names[i], _saved[i]);
-            Window.Close();
-            Pump(500);
-            foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
-                form.Dispose();
-            Window.Dispose();
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(Folder, true); } catch { }
+                    Sql(Store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                        "VALUES ('BHP', @d, @c - 1, @c + 1, @c - 2, @c, 1000, 0, 10, 1)", "@c", 40m + ++n % 20, "@d", day);
+            Start();
         }
     }
 

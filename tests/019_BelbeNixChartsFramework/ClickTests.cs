@@ -18,12 +18,12 @@ namespace BelbeNix.ChartsFramework.Tests
         [Fact]
         public void EachMenuPickRunsItsCommandOnce()
         {
-            string folder = _app.Home + "WatchLists";
+            string folder = _app.Folder + "WatchLists";
             for (int pick = 1; pick <= 2; pick++)
             {
-                _app.Mdi.GetItem("MdiWatchList").RaiseClick();
+                _app.Window.GetItem("MdiWatchList").RaiseClick();
                 ManagerJobsFixture.Pump(1000);
-                _app.Mdi.SymbolManager.SymTreeView.SelectedNode.EndEdit(true);
+                _app.Window.SymbolManager.SymTreeView.SelectedNode.EndEdit(true);
                 Assert.Equal(pick, Directory.GetFiles(folder, "*.wl").Length);
             }
         }

@@ -1,10 +1,8 @@
 using System;
-using System.Data.SQLite;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Common;
@@ -15,73 +13,32 @@ using Xunit;
 namespace BelbeNix.ChartsFramework.Tests
 {
     /// <summary>
-    /// The main window started offline on a folder of its own: BullUser.sqlite from the shipped
-    /// schema, a BullStore with BHP and CBA (forty days of bars each), and the watchlists folder.
+    /// The main window on a BullStore with BHP and CBA (forty days of bars each), and the watchlists folder.
     /// </summary>
-    public class ManagerJobsFixture : IDisposable
+    public class ManagerJobsFixture : MainWindowFixture
     {
-        public readonly string Home = Path.Combine(Path.GetTempPath(), "bc-mgr-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-        public FormMDI Mdi;
         // The portfolio's quote web service stand-in (it refuses the sign-in, so prices come from the store).
         private readonly DynamicService.DynamicService _quotes = new DynamicService.DynamicService(DownloadServer.Server.FreePort());
 
-        public ManagerJobsFixture()
+        public ManagerJobsFixture() : base("Securities", "Hist_Daily", "Live_Snapshot")
         {
-            Directory.CreateDirectory(Home);
             // The dynamic watchlist's quote poll finds its Windows time zone in the folder beside the program.
             Environment.SetEnvironmentVariable("TZDIR", Path.Combine(Path.GetDirectoryName(typeof(ManagerJobsTests).Assembly.Location), "zoneinfo"));
-            string schema = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ManagerJobsFixture).Assembly.CodeBase).LocalPath), "BullUser.sql");
-            Sql("Data Source=\"" + Home + "BullUser.sqlite\"", File.ReadAllText(schema));
-            DButils.DB_Directory = Home;
-            DButils.CheckIfNewTableExists("Securities");
-            DButils.CheckIfNewTableExists("Hist_Daily");
-            DButils.CheckIfNewTableExists("Live_Snapshot");
-            string store = DButils.DataSource(false, "BullStore");
-            Sql(store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510'), ('CBA', 'Commonwealth Bank', '4010')");
+            Sql(Store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510'), ('CBA', 'Commonwealth Bank', '4010')");
             // The table's version row, as in a store the program keeps: without it the start rebuilds the table empty.
             DButils.CheckIfNewTableExists("Table_Versions");
-            Sql(store, "INSERT INTO Table_Versions (Table_Name, Schema_Version, Data_Version) VALUES ('Securities', 2, 1)");
+            Sql(Store, "INSERT INTO Table_Versions (Table_Name, Schema_Version, Data_Version) VALUES ('Securities', 2, 1)");
             DateTime day = new DateTime(2024, 5, 1);
             for (int n = 0; n < 40; day = day.AddDays(1))
                 if (day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday)
-                    Sql(store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
-                        "SELECT Symbol, @d, 20, 22, 19, 21 + @n, 800, 0, 3, 1 FROM Securities", day, ++n);
+                    Sql(Store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                        "SELECT Symbol, @d, 20, 22, 19, 21 + @n, 800, 0, 3, 1 FROM Securities", "@d", day, "@n", ++n);
             using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts"))
             {
-                key.SetValue("DbDirectory", Home);
-                key.SetValue("WatchListPath", Home + "WatchLists");
-                key.SetValue("LastWorkspacePath", Home + "LastWorkspace.bw");
-                key.SetValue("ToolbarLayoutPath", Home + "ToolbarLayout.dnb");
-                key.SetValue("DataSource", "");
+                key.SetValue("WatchListPath", Folder + "WatchLists");
                 key.SetValue("DynamicServer", _quotes.Url);
             }
-            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET"))
-                key.SetValue("ConnectOnStartup", 0);
-            Preferences.SetRegistryPath("CydeTo", "BullCharts");
-            Mdi = new FormMDI();
-            Mdi.Show();
-            Pump(3000);
-        }
-
-        static void Sql(string connection, string sql, params object[] values)
-        {
-            using (SQLiteConnection conn = new SQLiteConnection(connection))
-            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
-            {
-                conn.Open();
-                if (values.Length > 0)
-                {
-                    cmd.Parameters.AddWithValue("@d", values[0]);
-                    cmd.Parameters.AddWithValue("@n", values[1]);
-                }
-                cmd.ExecuteNonQuery();
-            }
-        }
-
-        public static void Pump(int ms)
-        {
-            for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(20))
-                Application.DoEvents();
+            Start();
         }
 
         /// <summary>
@@ -89,10 +46,10 @@ namespace BelbeNix.ChartsFramework.Tests
         /// </summary>
         public void Click(string item)
         {
-            if (Mdi.GetItem(item) != null)
-                Mdi.ItemClick(item);
+            if (Window.GetItem(item) != null)
+                Window.ItemClick(item);
             else
-                Mdi.ContextMenuBar.GetItem(item).RaiseClick();
+                Window.ContextMenuBar.GetItem(item).RaiseClick();
             Pump(1000);
         }
 
@@ -132,25 +89,15 @@ namespace BelbeNix.ChartsFramework.Tests
                     yield return b;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts"))
             {
                 key.DeleteValue("WatchListPath", false);
                 key.DeleteValue("DynamicServer", false);
             }
-            Mdi.Close();
-            Pump(500);
-            Mdi.Dispose();
-            foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
-                f.Dispose();
-            AppRoot.Root = null;
-            BelbeNix.Common.Utils.AppRoot = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            SQLiteConnection.ClearAllPools();
+            base.Dispose();
             _quotes.Dispose();
-            try { Directory.Delete(Home, true); } catch { }
         }
     }
 
@@ -172,12 +119,12 @@ namespace BelbeNix.ChartsFramework.Tests
         [Fact]
         public void WatchlistFromTheMenuTakesSecuritiesLosesOneAndOpensAChart()
         {
-            SymbolManager manager = _app.Mdi.SymbolManager;
+            SymbolManager manager = _app.Window.SymbolManager;
             _app.Click("MdiWatchList");
             TreeNode node = manager.SymTreeView.SelectedNode;
             node.EndEdit(true);
             WatchListGroup list = Assert.IsType<WatchListGroup>(node.Tag);
-            Assert.Equal(_app.Home + "WatchLists" + Path.DirectorySeparatorChar + "New WatchList.wl", list.PhysicalPath);
+            Assert.Equal(_app.Folder + "WatchLists" + Path.DirectorySeparatorChar + "New WatchList.wl", list.PhysicalPath);
             Assert.Empty(Symbols(list));
 
             // Two symbols pasted into the watchlist's grid.
@@ -202,7 +149,7 @@ namespace BelbeNix.ChartsFramework.Tests
         public void QuickSearchFindsASecurityByPartOfItsName()
         {
             _app.Click("MdiQuickSearchManager");
-            SearchManager search = _app.Mdi.SearchManager;
+            SearchManager search = _app.Window.SearchManager;
             TextBox box = (TextBox)search.Controls.Find("txtSearchTerm", true)[0];
             box.Text = "bank";
             typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
@@ -213,7 +160,7 @@ namespace BelbeNix.ChartsFramework.Tests
         [Fact]
         public void ScanAlertPortfolioTradePlannerAndDynamicWatchlistOpenFromTheMainWindow()
         {
-            FormMDI mdi = _app.Mdi;
+            FormMDI mdi = _app.Window;
             // A new market scan named and saved in its dialog (kept without criteria when asked)
             // joins "My Scans".
             string name = "Scan " + Guid.NewGuid().ToString("N");
@@ -243,7 +190,7 @@ namespace BelbeNix.ChartsFramework.Tests
             // the folder is refreshed.
             SecurityList banks = new SecurityList();
             banks.Add(new BelbeNix.ChartsFramework.Data.GenericSecurity("CBA"));
-            WatchListGroup.WriteWatchListFile(Path.Combine(_app.Home + "WatchLists", "Banks.wl"), banks, SortRule.BySymbol);
+            WatchListGroup.WriteWatchListFile(Path.Combine(_app.Folder + "WatchLists", "Banks.wl"), banks, SortRule.BySymbol);
             mdi.SymbolManager.SymTreeView.SelectedNode = mdi.SymbolManager.WatchListNode;
             _app.Click("MdiSymManRefresh");
             TreeNode group = mdi.SymbolManager.WatchListNode.Nodes.Cast<TreeNode>().Single(n => n.Text == "Banks");

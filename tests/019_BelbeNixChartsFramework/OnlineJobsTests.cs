@@ -18,76 +18,16 @@ using Period = BelbeNix.Data.Period;
 namespace BelbeNix.ChartsFramework.Tests
 {
     /// <summary>
-    /// The main window as the program starts it on a fresh database folder (BullUser.sqlite from
-    /// the shipped schema, BHP in the store's securities), with the agent not connecting at start.
+    /// The main window on a BullStore with BHP in its securities and two daily bars.
     /// </summary>
-    public class OnlineWindowFixture : IDisposable
+    public class OnlineWindowFixture : MainWindowFixture
     {
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "bullonline-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-        public readonly FormMDI Window;
-
-        public OnlineWindowFixture()
+        public OnlineWindowFixture() : base("Hist_Daily", "Securities", "Live_Snapshot")
         {
-            Directory.CreateDirectory(Folder);
-            using (SQLiteConnection conn = new SQLiteConnection("Data Source=\"" + Folder + "BullUser.sqlite\""))
-            {
-                conn.Open();
-                Exec(conn, File.ReadAllText(Path.Combine(Path.GetDirectoryName(new Uri(typeof(OnlineWindowFixture).Assembly.CodeBase).LocalPath), "BullUser.sql")));
-            }
-            DButils.DB_Directory = Folder;
-            foreach (string table in new[] { "Hist_Daily", "Securities", "Live_Snapshot" })
-                DButils.CheckIfNewTableExists(table);
-            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullStore")))
-            {
-                conn.Open();
-                Exec(conn, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510')");
-                Exec(conn, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
-                    "VALUES ('BHP', '2024-03-12 00:00:00', 41, 43, 40, 42, 1100, 0, 10, 1), ('BHP', '2024-03-13 00:00:00', 42, 44, 41, 43, 1200, 0, 10, 1)");
-            }
-            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts"))
-            {
-                key.SetValue("DbDirectory", Folder);
-                key.SetValue("DataSource", "");
-                key.SetValue("LastWorkspacePath", Folder + "LastWorkspace.bw");
-                key.SetValue("ToolbarLayoutPath", Folder + "ToolbarLayout.dnb");
-            }
-            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET"))
-                key.SetValue("ConnectOnStartup", 0);
-            Preferences.SetRegistryPath("CydeTo", "BullCharts");
-            Window = new FormMDI();
-            Window.Show();
-            Pump(3000);
-        }
-
-        static void Exec(SQLiteConnection conn, string sql)
-        {
-            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
-                cmd.ExecuteNonQuery();
-        }
-
-        public static void Pump(int milliseconds)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
-        public void Dispose()
-        {
-            Window.Close();
-            Pump(500);
-            Window.Dispose();
-            foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
-                form.Dispose();
-            AppRoot.Root = null;
-            BelbeNix.Common.Utils.AppRoot = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(Folder, true); } catch { }
+            Sql(Store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510')");
+            Sql(Store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                "VALUES ('BHP', '2024-03-12 00:00:00', 41, 43, 40, 42, 1100, 0, 10, 1), ('BHP', '2024-03-13 00:00:00', 42, 44, 41, 43, 1200, 0, 10, 1)");
+            Start();
         }
     }
 

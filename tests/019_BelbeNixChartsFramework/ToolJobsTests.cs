@@ -1,64 +1,27 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.ChartsFramework.Data;
 using BelbeNix.Common;
-using Microsoft.Win32;
 using Xunit;
 using Timer = System.Windows.Forms.Timer;
 
 namespace BelbeNix.ChartsFramework.Tests
 {
     /// <summary>
-    /// The main window started offline on a database folder of its own: BullUser.sqlite from the
-    /// shipped schema and a BullStore with 60 daily bars of BHP.
+    /// The main window on a BullStore with 60 daily bars of BHP.
     /// </summary>
-    public class ToolJobsFixture : IDisposable
+    public class ToolJobsFixture : MainWindowFixture
     {
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "tools-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-        public FormMDI Window;
-        private readonly RegistryKey _key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts");
-        private readonly string[] _names = { "DbDirectory", "DataSource", "LastWorkspacePath", "ToolbarLayoutPath", "RecentFiles" };
-        private readonly object[] _saved = new object[5];
-
-        public ToolJobsFixture()
+        public ToolJobsFixture() : base("Hist_Daily", "Securities")
         {
-            Directory.CreateDirectory(Folder);
-            string schema = Path.Combine(Path.GetDirectoryName(new Uri(GetType().Assembly.CodeBase).LocalPath), "BullUser.sql");
-            Sql("Data Source=\"" + Folder + "BullUser.sqlite\"", File.ReadAllText(schema), 0, null);
-            DButils.DB_Directory = Folder;
-            DButils.CheckIfNewTableExists("Hist_Daily");
-            DButils.CheckIfNewTableExists("Securities");
-            string store = DButils.DataSource(false, "BullStore");
-            Sql(store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')", 0, null);
+            Sql(Store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')");
             for (int n = 0; n < 60; n++)
-                Sql(store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
-                    "VALUES ('BHP', @d, @c - 1, @c + 1, @c - 2, @c, 1000, 0, 10, 1)", 40m + n % 7, new DateTime(2024, 1, 1).AddDays(n));
-
-            object[] values = { Folder, null, Folder + "LastWorkspace.bw", Folder + "ToolbarLayout.dnb" };
-            for (int i = 0; i < _names.Length; i++)
-            {
-                _saved[i] = _key.GetValue(_names[i]);
-                if (i < values.Length && values[i] != null)
-                    _key.SetValue(_names[i], values[i]);
-            }
-            using (RegistryKey agent = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET"))
-                agent.SetValue("ConnectOnStartup", 0);
-            Preferences.SetRegistryPath("CydeTo", "BullCharts");
+                Sql(Store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                    "VALUES ('BHP', @d, @c - 1, @c + 1, @c - 2, @c, 1000, 0, 10, 1)", "@c", 40m + n % 7, "@d", new DateTime(2024, 1, 1).AddDays(n));
             Start();
-        }
-
-        // A start of the program: no data source chosen, so no downloader is looked for.
-        public void Start()
-        {
-            _key.SetValue("DataSource", "");
-            Window = new FormMDI();
-            Window.Show();
-            Pump(3000);
         }
 
         // Lets go of the window and of the controls its tool bars host, which Mono does not
@@ -98,42 +61,10 @@ namespace BelbeNix.ChartsFramework.Tests
             }
         }
 
-        private static void Sql(string connection, string sql, decimal close, object day)
+        public override void Dispose()
         {
-            using (SQLiteConnection conn = new SQLiteConnection(connection))
-            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
-            {
-                conn.Open();
-                cmd.Parameters.AddWithValue("@d", day);
-                cmd.Parameters.AddWithValue("@c", close);
-                cmd.ExecuteNonQuery();
-            }
-        }
-
-        public static void Pump(int milliseconds)
-        {
-            for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < end; Thread.Sleep(20))
-                Application.DoEvents();
-        }
-
-        public void Dispose()
-        {
-            for (int i = 0; i < _names.Length; i++)
-                if (_saved[i] == null)
-                    _key.DeleteValue(_names[i], false);
-                else
-                    _key.SetValue(_names[i], _saved[i]);
             Release();
-            foreach (Form form in new System.Collections.ArrayList(Application.OpenForms))
-                form.Dispose();
-            AppRoot.Root = null;
-            BelbeNix.Common.Utils.AppRoot = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(Folder, true); } catch { }
+            base.Dispose();
         }
     }
 

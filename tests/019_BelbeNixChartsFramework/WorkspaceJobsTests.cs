@@ -1,108 +1,36 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Charts;
 using BelbeNix.Charts.Widgets;
 using BelbeNix.ChartsFramework.Data;
 using BelbeNix.Common;
-using Microsoft.Win32;
 using Xunit;
 
 namespace BelbeNix.ChartsFramework.Tests
 {
     /// <summary>
-    /// The main window started offline on a database folder of its own (BullUser.sqlite from the
-    /// shipped schema, a BullStore with BHP's daily bars), its last workspace kept in that folder.
+    /// The main window on a BullStore with BHP's daily bars.
     /// </summary>
-    public class WorkspaceJobsFixture : IDisposable
+    public class WorkspaceJobsFixture : MainWindowFixture
     {
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), "bc-ws-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
         public readonly List<DateTime> Days = new List<DateTime>();
-        public FormMDI Mdi;
 
-        public WorkspaceJobsFixture()
+        public WorkspaceJobsFixture() : base("Securities", "Hist_Daily")
         {
-            Directory.CreateDirectory(Dir);
-            string sql = Path.Combine(Path.GetDirectoryName(new Uri(typeof(WorkspaceJobsFixture).Assembly.CodeBase).LocalPath), "BullUser.sql");
-            Run("Data Source=\"" + Dir + "BullUser.sqlite\"", File.ReadAllText(sql), null);
-            DButils.DB_Directory = Dir;
-            DButils.CheckIfNewTableExists("Securities");
-            DButils.CheckIfNewTableExists("Hist_Daily");
-            string store = DButils.DataSource(false, "BullStore");
-            Run(store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510')", null);
+            Sql(Store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510')");
             for (DateTime d = new DateTime(2024, 1, 1); Days.Count < 120; d = d.AddDays(1))
                 if (d.DayOfWeek != DayOfWeek.Saturday && d.DayOfWeek != DayOfWeek.Sunday)
                 {
                     Days.Add(d);
-                    Run(store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
-                        "VALUES ('BHP', @d, @p, @p + 2, @p - 2, @p + 1, 5000, 0, 5, 1)", new object[] { d, 50m + Days.Count % 10 });
+                    Sql(Store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                        "VALUES ('BHP', @d, @p, @p + 2, @p - 2, @p + 1, 5000, 0, 5, 1)", "@d", d, "@p", 50m + Days.Count % 10);
                 }
-            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts"))
-            {
-                key.SetValue("DbDirectory", Dir);
-                key.SetValue("LastWorkspacePath", Dir + "LastWorkspace.bw");
-                key.SetValue("ToolbarLayoutPath", Dir + "ToolbarLayout.dnb");
-            }
-            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET"))
-                key.SetValue("ConnectOnStartup", 0);
-            Preferences.SetRegistryPath("CydeTo", "BullCharts");
             Start();
-        }
-
-        static void Run(string connection, string sql, object[] values)
-        {
-            using (SQLiteConnection conn = new SQLiteConnection(connection))
-            using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
-            {
-                conn.Open();
-                if (values != null)
-                {
-                    cmd.Parameters.AddWithValue("@d", values[0]);
-                    cmd.Parameters.AddWithValue("@p", values[1]);
-                }
-                cmd.ExecuteNonQuery();
-            }
-        }
-
-        // A start of the program: no data source chosen (so no downloader is looked for).
-        public void Start()
-        {
-            using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts"))
-                key.SetValue("DataSource", "");
-            Mdi = new FormMDI();
-            Mdi.Show();
-            Wait(3000);
-        }
-
-        public static void Wait(int ms)
-        {
-            for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(20))
-                Application.DoEvents();
-        }
-
-        public void Dispose()
-        {
-            if (!Mdi.IsDisposed)
-            {
-                Mdi.Close();
-                Wait(500);
-                Mdi.Dispose();
-            }
-            foreach (Form f in new System.Collections.ArrayList(Application.OpenForms))
-                f.Dispose();
-            AppRoot.Root = null;
-            BelbeNix.Common.Utils.AppRoot = null;
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            GC.Collect();
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(Dir, true); } catch { }
         }
     }
 
@@ -117,8 +45,8 @@ namespace BelbeNix.ChartsFramework.Tests
 
         void Click(string item)
         {
-            _app.Mdi.DotNetBar.GetItem(item).RaiseClick();
-            WorkspaceJobsFixture.Wait(300);
+            _app.Window.DotNetBar.GetItem(item).RaiseClick();
+            WorkspaceJobsFixture.Pump(300);
         }
 
         static void Mouse(Control c, string name, MouseButtons button, Point p)
@@ -152,8 +80,8 @@ namespace BelbeNix.ChartsFramework.Tests
 
         FormChart OpenBhp()
         {
-            FormChart form = _app.Mdi.NewChartWindow(null, new GenericSecurity("BHP"));
-            WorkspaceJobsFixture.Wait(2000);
+            FormChart form = _app.Window.NewChartWindow(null, new GenericSecurity("BHP"));
+            WorkspaceJobsFixture.Pump(2000);
             return form;
         }
 
@@ -214,42 +142,42 @@ namespace BelbeNix.ChartsFramework.Tests
         {
             FormChart weekly = OpenBhp();
             Click("ChartBarPeriodWeek");
-            weekly.FileName = _app.Dir + "bhp.bc";
+            weekly.FileName = _app.Folder + "bhp.bc";
             Click("FormSave");
-            _app.Mdi.OpenFile(_app.Dir + "bhp.bc", false);
-            WorkspaceJobsFixture.Wait(2000);
+            _app.Window.OpenFile(_app.Folder + "bhp.bc", false);
+            WorkspaceJobsFixture.Pump(2000);
             FormChart opened = AppRoot.Root.SelectedChartForm;
             Assert.NotSame(weekly, opened);
             Assert.Equal("BHP", opened.Chart.Symbol);
             Assert.Equal(BelbeNix.Data.Period.Week1, opened.Chart.Period);
 
             opened.Chart.PrimaryPricePlot.PlotStyle = PlotStyle.Candle;
-            Answer(opened, "saveChartDialog", _app.Dir + "bars.bct");
+            Answer(opened, "saveChartDialog", _app.Folder + "bars.bct");
             Click("ChartSaveAsTemplate");
-            Assert.True(File.Exists(_app.Dir + "bars.bct"));
+            Assert.True(File.Exists(_app.Folder + "bars.bct"));
             FormChart other = OpenBhp();
             Assert.NotEqual(PlotStyle.Candle, other.Chart.PrimaryPricePlot.PlotStyle);
-            Answer(other, "openFileDialog", _app.Dir + "bars.bct");
+            Answer(other, "openFileDialog", _app.Folder + "bars.bct");
             Click("ChartApplyTemplate");
-            WorkspaceJobsFixture.Wait(2000);
+            WorkspaceJobsFixture.Pump(2000);
             Assert.Equal(PlotStyle.Candle, other.Chart.PrimaryPricePlot.PlotStyle);
             Assert.Equal("BHP", other.Chart.Symbol);
 
-            int windows = _app.Mdi.MdiChildrenEx.Count;
-            _app.Mdi.SaveWorkspace(_app.Dir + "three.bw", true);
-            Assert.True(_app.Mdi.CloseAllWindows(false));
-            WorkspaceJobsFixture.Wait(500);
-            Assert.Empty(_app.Mdi.MdiChildrenEx);
-            _app.Mdi.OpenFile(_app.Dir + "three.bw", false);
-            WorkspaceJobsFixture.Wait(2000);
-            Assert.Equal(windows, _app.Mdi.MdiChildrenEx.Count);
+            int windows = _app.Window.MdiChildrenEx.Count;
+            _app.Window.SaveWorkspace(_app.Folder + "three.bw", true);
+            Assert.True(_app.Window.CloseAllWindows(false));
+            WorkspaceJobsFixture.Pump(500);
+            Assert.Empty(_app.Window.MdiChildrenEx);
+            _app.Window.OpenFile(_app.Folder + "three.bw", false);
+            WorkspaceJobsFixture.Pump(2000);
+            Assert.Equal(windows, _app.Window.MdiChildrenEx.Count);
 
-            _app.Mdi.Close();
-            WorkspaceJobsFixture.Wait(500);
-            _app.Mdi.Dispose();
+            _app.Window.Close();
+            WorkspaceJobsFixture.Pump(500);
+            _app.Window.Dispose();
             _app.Start();
-            Assert.Equal(windows, _app.Mdi.MdiChildrenEx.Count);
-            foreach (FormChart chart in _app.Mdi.MdiChildrenEx)
+            Assert.Equal(windows, _app.Window.MdiChildrenEx.Count);
+            foreach (FormChart chart in _app.Window.MdiChildrenEx)
                 Assert.Equal("BHP", chart.Chart.Symbol);
         }
     }
