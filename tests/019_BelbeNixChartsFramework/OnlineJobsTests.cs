@@ -2,7 +2,6 @@ using System;
 using System.Data.SQLite;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -174,10 +173,7 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Empty(Browsers());
 
             // The service XML and the report pages on 127.0.0.1; each page's title counts the hits.
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            string root = "http://127.0.0.1:" + DownloadServer.Server.FreePort() + "/";
             System.Collections.Generic.List<string> asked = new System.Collections.Generic.List<string>();
             using (HttpListener server = new HttpListener())
             {

@@ -25,7 +25,7 @@ namespace PortfolioManager.Core.Tests
         private readonly string dir = Path.Combine(Path.GetTempPath(), "portfolio" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
         private static readonly DateTime AsOf = new DateTime(2024, 7, 1);
         private const string BullChartsKey = @"HKEY_CURRENT_USER\Software\CydeTo\BullCharts";
-        private readonly DynamicService.DynamicService quoteService = new DynamicService.DynamicService(FreePort());
+        private readonly DynamicService.DynamicService quoteService = new DynamicService.DynamicService(DownloadServer.Server.FreePort());
 
         public PortfolioTests()
         {
@@ -47,15 +47,6 @@ namespace PortfolioManager.Core.Tests
             }
             SQLiteConnection.ClearAllPools();
             Directory.Delete(dir, true);
-        }
-
-        static int FreePort()
-        {
-            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
 
         static void Run(string dsn, string sql)

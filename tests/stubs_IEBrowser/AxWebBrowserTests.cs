@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -19,10 +18,7 @@ namespace Tests.IEBrowser
         public void NavigatesAndTravelsThroughHistory()
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
+            string root = "http://127.0.0.1:" + DownloadServer.Server.FreePort() + "/";
             using (HttpListener server = new HttpListener())
             using (AxWebBrowser browser = new AxWebBrowser())
             {
