@@ -84,6 +84,23 @@ namespace BelbeNix.ChartsFramework.Tests
             typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
         }
 
+        /// <summary>
+        /// Clicks a main window item and closes the message box it shows; returns the box's text.
+        /// </summary>
+        string ClickForMessage(string item)
+        {
+            string said = null;
+            Click(_app.Window, item, form =>
+            {
+                if (form.GetType().Name != "MessageBoxForm")
+                    return false;
+                said = (string)Field(form, "msgbox_text");
+                form.Close();
+                return true;
+            });
+            return said;
+        }
+
         static object Field(object target, string name)
         {
             return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
@@ -133,15 +150,7 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal(Period.Minute5, chart.Chart.Period);
             Assert.Equal(2, chart.Chart.PrimaryDataSet.Count);
 
-            string said = null;
-            Click(_app.Window, "MdiGetLiveSnapshot", form =>
-            {
-                if (form.GetType().Name != "MessageBoxForm")
-                    return false;
-                said = (string)Field(form, "msgbox_text");
-                form.Close();
-                return true;
-            });
+            string said = ClickForMessage("MdiGetLiveSnapshot");
             Assert.StartsWith("Update complete!", said);
             using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullStore")))
             {
@@ -160,15 +169,7 @@ namespace BelbeNix.ChartsFramework.Tests
                 OnlineWindowFixture.Pump(100);
             Agent.Disconnect();
             _server.Start();
-            string said = null;
-            Click(_app.Window, "WebEmailManager", form =>
-            {
-                if (form.GetType().Name != "MessageBoxForm")
-                    return false;
-                said = (string)Field(form, "msgbox_text");
-                form.Close();
-                return true;
-            });
+            string said = ClickForMessage("WebEmailManager");
             Assert.Equal("Please log in to access Manage Data Emails.", said);
             Assert.Empty(Browsers());
 
