@@ -176,30 +176,17 @@ namespace BelbeNix.ChartsFramework.Tests
             // The service XML and the report pages on 127.0.0.1; each page's title counts the hits.
             string root = "http://127.0.0.1:" + DownloadServer.Server.FreePort() + "/";
             System.Collections.Generic.List<string> asked = new System.Collections.Generic.List<string>();
-            using (HttpListener server = new HttpListener())
+            using (HttpListener server = global::Tests.IEBrowser.AxWebBrowserTests.Serve(root, request =>
             {
-                server.Prefixes.Add(root);
-                server.Start();
-                new Thread(() =>
-                {
-                    while (server.IsListening)
-                    {
-                        HttpListenerContext c;
-                        try { c = server.GetContext(); } catch (Exception) { return; }
-                        string page = "<config><servers><server>" + root + "</server></servers>" +
-                            "<services><service id=\"Email\" url=\"email.asp?id=%USERID%&amp;pwx=%PASSWORD%\"/></services></config>";
-                        if (!c.Request.Url.AbsolutePath.EndsWith(".xml"))
-                        {
-                            lock (asked)
-                                asked.Add(c.Request.Url.PathAndQuery);
-                            Thread.Sleep(300);
-                            page = "<html><head><title>Report " + asked.Count + "</title></head><body>Emails</body></html>";
-                        }
-                        byte[] bytes = Encoding.UTF8.GetBytes(page);
-                        c.Response.ContentType = page.StartsWith("<html") ? "text/html" : "text/xml";
-                        try { c.Response.OutputStream.Write(bytes, 0, bytes.Length); c.Response.Close(); } catch (Exception) { }
-                    }
-                }) { IsBackground = true }.Start();
+                if (request.Url.AbsolutePath.EndsWith(".xml"))
+                    return "<config><servers><server>" + root + "</server></servers>" +
+                        "<services><service id=\"Email\" url=\"email.asp?id=%USERID%&amp;pwx=%PASSWORD%\"/></services></config>";
+                lock (asked)
+                    asked.Add(request.Url.PathAndQuery);
+                Thread.Sleep(300);
+                return "<html><head><title>Report " + asked.Count + "</title></head><body>Emails</body></html>";
+            }))
+            {
                 using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\CydeTo\BullCharts"))
                     key.SetValue("WebConfigPath", root + "service_info.xml");
                 try

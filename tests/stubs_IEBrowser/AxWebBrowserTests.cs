@@ -19,24 +19,10 @@ namespace Tests.IEBrowser
         {
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             string root = "http://127.0.0.1:" + DownloadServer.Server.FreePort() + "/";
-            using (HttpListener server = new HttpListener())
+            using (HttpListener server = Serve(root, request => "<html><head><title>Report " + request.QueryString["s"] +
+                "</title></head><body><p>Price of <symbol value=\"" + request.QueryString["s"] + "\">x</symbol></body></html>"))
             using (AxWebBrowser browser = new AxWebBrowser())
             {
-                server.Prefixes.Add(root);
-                server.Start();
-                new Thread(() =>
-                {
-                    while (server.IsListening)
-                    {
-                        HttpListenerContext c;
-                        try { c = server.GetContext(); } catch (Exception) { return; }
-                        byte[] page = Encoding.UTF8.GetBytes("<html><head><title>Report " + c.Request.QueryString["s"] +
-                            "</title></head><body><p>Price of <symbol value=\"" + c.Request.QueryString["s"] + "\">x</symbol></body></html>");
-                        c.Response.ContentType = "text/html";
-                        c.Response.OutputStream.Write(page, 0, page.Length);
-                        c.Response.Close();
-                    }
-                }) { IsBackground = true }.Start();
 
                 List<string> log = new List<string>();
                 browser.BeforeNavigate2 += (s, e) => log.Add("before " + e.uRL);
@@ -71,6 +57,30 @@ namespace Tests.IEBrowser
                     "before " + cba, "complete " + cba, "title Report CBA", "symbol CBA",
                     "before " + root + "r.asp?id=u&s=NAB" }, log);
             }
+        }
+
+        /// <summary>
+        /// Serves, on a background thread, the page made for each request (text/html where it
+        /// starts with &lt;html, else text/xml) until the listener stops.
+        /// </summary>
+        internal static HttpListener Serve(string root, Func<HttpListenerRequest, string> page)
+        {
+            HttpListener server = new HttpListener();
+            server.Prefixes.Add(root);
+            server.Start();
+            new Thread(() =>
+            {
+                while (server.IsListening)
+                {
+                    HttpListenerContext c;
+                    try { c = server.GetContext(); } catch (Exception) { return; }
+                    string text = page(c.Request);
+                    byte[] bytes = Encoding.UTF8.GetBytes(text);
+                    c.Response.ContentType = text.StartsWith("<html") ? "text/html" : "text/xml";
+                    try { c.Response.OutputStream.Write(bytes, 0, bytes.Length); c.Response.Close(); } catch (Exception) { }
+                }
+            }) { IsBackground = true }.Start();
+            return server;
         }
 
         private static void Pump(List<string> log, int count, int seconds = 10)
