@@ -176,7 +176,7 @@ namespace BelbeNix.ChartsFramework.Tests
             // The service XML and the report pages on 127.0.0.1; each page's title counts the hits.
             string root = "http://127.0.0.1:" + DownloadServer.Server.FreePort() + "/";
             System.Collections.Generic.List<string> asked = new System.Collections.Generic.List<string>();
-            using (HttpListener server = global::Tests.IEBrowser.AxWebBrowserTests.Serve(root, request =>
+            using (HttpListener server = Serve(root, request =>
             {
                 if (request.Url.AbsolutePath.EndsWith(".xml"))
                     return "<config><servers><server>" + root + "</server></servers>" +
@@ -218,6 +218,30 @@ namespace BelbeNix.ChartsFramework.Tests
                     server.Stop();
                 }
             }
+        }
+
+        /// <summary>
+        /// Serves, on a background thread, the page made for each request (text/html where it
+        /// starts with &lt;html, else text/xml) until the listener stops.
+        /// </summary>
+        static HttpListener Serve(string root, Func<HttpListenerRequest, string> page)
+        {
+            HttpListener server = new HttpListener();
+            server.Prefixes.Add(root);
+            server.Start();
+            new Thread(() =>
+            {
+                while (server.IsListening)
+                {
+                    HttpListenerContext c;
+                    try { c = server.GetContext(); } catch (Exception) { return; }
+                    string text = page(c.Request);
+                    byte[] bytes = Encoding.UTF8.GetBytes(text);
+                    c.Response.ContentType = text.StartsWith("<html") ? "text/html" : "text/xml";
+                    try { c.Response.OutputStream.Write(bytes, 0, bytes.Length); c.Response.Close(); } catch (Exception) { }
+                }
+            }) { IsBackground = true }.Start();
+            return server;
         }
 
         void Browse(string item)
