@@ -14,12 +14,12 @@ namespace BullChartsUpgrade
     public static class DBUtils
     {
         /// <summary>
-        /// The file name is appended directly to the charting program path, so that path must
+        /// The file name is appended directly to the database folder, so that path must
         /// already end with a separator.
         /// </summary>
         public static bool FileExists(String fileName)
         {
-            string fullPath = Utils.getBullChartsPath() + fileName;
+            string fullPath = Utils._bullUserPath + fileName;
             return File.Exists(fullPath);
         }
 
@@ -32,7 +32,7 @@ namespace BullChartsUpgrade
             String connStr;
             String destination;
 
-            destination = Utils._bullChartsPath + "BullUser.sqlite";
+            destination = Utils._bullUserPath + "BullUser.sqlite";
             connStr = "data source=\"" + destination + "\"";
             // Every populate method below writes through this shared connection, so it must be set
             // before any of them runs.

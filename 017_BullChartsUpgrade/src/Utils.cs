@@ -10,9 +10,10 @@ namespace BullChartsUpgrade
 {
     /// <summary>
     /// The work BullChartsUpgradeForm runs on its worker thread, and the helpers DBUtils builds its
-    /// scripts with. BullCharts is the program in the folder this upgrade runs from. An upgrade
-    /// backs up BullUser.sqlite into the next free C:\BullChartsBackup\N and then migrates the
-    /// BullUser data when asked; a rollback puts back what the last backup holds.
+    /// scripts with. BullCharts is the program in the folder this upgrade runs from; BullUser.sqlite
+    /// is the one it opens, in its database folder. An upgrade backs up BullUser.sqlite into the
+    /// next free C:\BullChartsBackup\N and then migrates the BullUser data when asked; a rollback
+    /// puts back what the last backup holds.
     /// </summary>
     public static class Utils
     {
@@ -22,6 +23,11 @@ namespace BullChartsUpgrade
         /// Ends with a separator, as DBUtils appends file names to it.
         /// </summary>
         public static String _bullChartsPath = Path.GetDirectoryName(typeof(Utils).Assembly.Location) + Path.DirectorySeparatorChar;
+
+        /// <summary>
+        /// The database folder of BullCharts (registry DbDirectory), ending with a separator.
+        /// </summary>
+        public static String _bullUserPath = BelbeNix.Common.DButils.DB_Directory;
 
         public static SQLiteConnection BullUserSqliteConn;
 
@@ -71,7 +77,7 @@ namespace BullChartsUpgrade
                     String backup = BackupFolder + NextBackupNumber();
                     Directory.CreateDirectory(backup);
                     if (DBUtils.FileExists(BullUserFile))
-                        File.Copy(_bullChartsPath + BullUserFile, Path.Combine(backup, BullUserFile));
+                        File.Copy(_bullUserPath + BullUserFile, Path.Combine(backup, BullUserFile));
                     log(BackupSuccessLogMessage + " (backup " + backup + ")");
                 }
                 upgradeForm.InvokeUpdateProcessBar(30);
@@ -79,7 +85,7 @@ namespace BullChartsUpgrade
                 {
                     upgradeForm.InvokeUpdateProcessLbl("Migrating BCUserData (Portfolio Database)...");
                     // The tables are made first where BullUser.sqlite is new; the schema ships beside this program.
-                    using (SQLiteConnection conn = new SQLiteConnection("data source=\"" + _bullChartsPath + BullUserFile + "\""))
+                    using (SQLiteConnection conn = new SQLiteConnection("data source=\"" + _bullUserPath + BullUserFile + "\""))
                     {
                         runQuery(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(Utils).Assembly.Location), "BullUser.sql")), conn);
                     }
@@ -113,8 +119,8 @@ namespace BullChartsUpgrade
                 String backup = BackupFolder + (NextBackupNumber() - 1);
                 upgradeForm.InvokeUpdateProcessLbl("Rolling back from " + backup + "...");
                 String saved = Path.Combine(backup, BullUserFile);
-                if (File.Exists(saved)) File.Copy(saved, _bullChartsPath + BullUserFile, true);
-                else if (DBUtils.FileExists(BullUserFile)) File.Delete(_bullChartsPath + BullUserFile);
+                if (File.Exists(saved)) File.Copy(saved, _bullUserPath + BullUserFile, true);
+                else if (DBUtils.FileExists(BullUserFile)) File.Delete(_bullUserPath + BullUserFile);
                 Directory.Delete(backup, true);
                 upgradeForm.InvokeUpdateProcessBar(100);
                 upgradeForm.InvokeUpdateProcessLbl("Rollback completed.");

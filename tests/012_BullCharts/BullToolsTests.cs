@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -14,14 +15,12 @@ namespace BullCharts.BullTools.Tests
 {
     /// <summary>
     /// The tools window's actions, its buttons pressed in code; message boxes it raises are closed
-    /// and their texts kept. The user folder and the stores are temporary folders.
+    /// and their texts kept. The stores are in a temporary folder.
     /// </summary>
     [Collection("BelbeNixCore")]
     public class BullToolsTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "bulltools-" + Guid.NewGuid().ToString("N"));
-        private readonly FieldInfo _userAppData = typeof(BelbeNix.Utils.Path).GetField("_userAppDataPath", BindingFlags.NonPublic | BindingFlags.Static);
-        private readonly object _oldUserAppData;
         private readonly List<string> _messages = new List<string>();
         // The registry values the tools change.
         private static readonly string[][] Settings =
@@ -36,15 +35,12 @@ namespace BullCharts.BullTools.Tests
         public BullToolsTests()
         {
             Directory.CreateDirectory(_folder);
-            _oldUserAppData = _userAppData.GetValue(null);
-            _userAppData.SetValue(null, _folder);
             DButils.DB_Directory = _folder;
             Keep(false);
         }
 
         public void Dispose()
         {
-            _userAppData.SetValue(null, _oldUserAppData);
             Keep(true);
             SQLiteConnection.ClearAllPools();
             try { Directory.Delete(_folder, true); } catch { }
@@ -91,34 +87,61 @@ namespace BullCharts.BullTools.Tests
                 yield return form;
         }
 
-        [Fact]
-        public void ResetDefaultTemplateKeepsACopyAndRemovesTheUsersTemplateWhenNoFactoryOneShips()
+        // BullTools.exe started as its users start it, beside BullCharts.exe, in an application domain
+        // of its own (so it is the entry assembly): the handlers are pressed once its window shows,
+        // each message box is read and closed, then the window; the recent symbol is read there.
+        static void PressInBullTools()
         {
-            string template = Path.Combine(_folder, "DefaultTemplate.bct");
-            File.WriteAllText(template, "user layout");
-            using (FormTools tools = new FormTools())
-                Press(tools, "btnResetDefaultTemplate_Click");
-
-            Assert.False(File.Exists(template));
-            Assert.Equal("user layout", File.ReadAllText(Path.Combine(_folder, "DefaultTemplate (2).bct")));
-            string shown = Assert.Single(_messages);
-            Assert.Contains("Factory default template can not be found", shown);
-            Assert.Contains("Delete default template " + template + " successfully.", shown);
+            List<string> shown = new List<string>();
+            AppDomain.CurrentDomain.SetData("shown", shown);
+            bool pressed = false;
+            Application.Idle += delegate
+            {
+                foreach (Form form in new List<Form>(FormsOpen()))
+                    if (form.Visible && form.GetType().Name == "MessageBoxForm")
+                    {
+                        shown.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+                        form.Close();
+                        return;
+                    }
+                foreach (Form tools in new List<Form>(FormsOpen()))
+                    if (tools.Visible && tools.GetType().Name == "FormTools" && !pressed)
+                    {
+                        pressed = true;
+                        foreach (string handler in (string[])AppDomain.CurrentDomain.GetData("handlers"))
+                            tools.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tools, new object[] { null, EventArgs.Empty });
+                        AppDomain.CurrentDomain.SetData("symbol", BelbeNix.ChartsFramework.Registry.GetSetting("Symbol000", "unset"));
+                        tools.Close();
+                    }
+            };
         }
 
         [Fact]
-        public void DeleteLastWorkspaceKeepsACopyAndClearsTheLatestRecentSymbol()
+        public void ResetTemplateAndDeleteLastWorkspaceKeepCopiesOfTheMainWindowsFiles()
         {
-            string workspace = Path.Combine(_folder, "Mine.bw");
-            File.WriteAllText(workspace, "workspace");
-            BelbeNix.ChartsFramework.Registry.SaveSetting("LastWorkspacePath", workspace);
+            // The main window keeps them in the user folder of its company and product.
+            string bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../019_BelbeNixChartsFramework/bin/Debug");
+            FileVersionInfo main = FileVersionInfo.GetVersionInfo(Path.Combine(bin, "BullCharts.exe"));
+            string user = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), main.CompanyName, main.ProductName);
+            Directory.CreateDirectory(user);
+            File.WriteAllText(Path.Combine(user, "DefaultTemplate.bct"), "user layout");
+            File.WriteAllText(Path.Combine(user, "LastWorkspace.bw"), "workspace");
             BelbeNix.ChartsFramework.Registry.SaveSetting("Symbol000", "BHP");
-            using (FormTools tools = new FormTools())
-                Press(tools, "btnCopyLastworkspace_Click");
 
-            Assert.False(File.Exists(workspace));
-            Assert.Equal("workspace", File.ReadAllText(Path.Combine(_folder, "Mine (2).bw")));
-            Assert.Equal("", BelbeNix.ChartsFramework.Registry.GetSetting("Symbol000", "unset"));
+            AppDomain domain = AppDomain.CreateDomain("BullTools", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.SetData("handlers", new[] { "btnResetDefaultTemplate_Click", "btnCopyLastworkspace_Click" });
+            domain.DoCallBack(PressInBullTools);
+            domain.ExecuteAssembly(Path.Combine(bin, "BullTools.exe"));
+            List<string> shown = (List<string>)domain.GetData("shown");
+            Assert.Equal("", domain.GetData("symbol"));
+            AppDomain.Unload(domain);
+
+            Assert.False(File.Exists(Path.Combine(user, "DefaultTemplate.bct")));
+            Assert.Equal("user layout", File.ReadAllText(Path.Combine(user, "DefaultTemplate (2).bct")));
+            Assert.Contains("Factory default template can not be found", shown[0]);
+            Assert.Contains("Delete default template " + Path.Combine(user, "DefaultTemplate.bct") + " successfully.", shown[0]);
+            Assert.False(File.Exists(Path.Combine(user, "LastWorkspace.bw")));
+            Assert.Equal("workspace", File.ReadAllText(Path.Combine(user, "LastWorkspace (2).bw")));
         }
 
         [Fact]

@@ -5,16 +5,17 @@ using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests.BullChartsUpgrade
 {
-    // The wizard runs from a copy of its folder beside a BullCharts.exe of version 4.1, in an
-    // application domain of its own; from Application.Idle the user clicks one button and, when
-    // the work is done, Finish.
+    // The wizard runs from a copy of the folder it is built in, beside a BullCharts.exe of version
+    // 4.1, in an application domain of its own; from Application.Idle the user clicks one button
+    // and, when the work is done, Finish. The database folder is the user's setting.
     public class UpgradeTests
     {
-        static readonly string Bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../017_BullChartsUpgrade/bin/Debug");
+        static readonly string Bin = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../019_BelbeNixChartsFramework/bin/Debug");
 
         static AppDomain Start(string install, string button)
         {
@@ -54,10 +55,11 @@ namespace Tests.BullChartsUpgrade
             };
         }
 
-        // SQLite is read in the program's domain (a second domain in the process must not load it again).
+        // SQLite is read in the program's domain (a second domain in the process must not load it
+        // again), as the main window's portfolio opens BullUser.
         static void ReadBullUser()
         {
-            using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BullUser.sqlite")))
+            using (SQLiteConnection conn = new SQLiteConnection(BelbeNix.Common.DButils.DataSource(false, "BullUser")))
             {
                 conn.Open();
                 AppDomain.CurrentDomain.SetData("bullUser", new SQLiteCommand("SELECT P_Activity_Type_Desc FROM P_Activity_Types WHERE P_Activity_Type_ID = 3", conn).ExecuteScalar()
@@ -96,7 +98,11 @@ namespace Tests.BullChartsUpgrade
             bullCharts.DefineVersionInfoResource();
             bullCharts.DefineDynamicModule("BullCharts.exe", "BullCharts.exe");
             bullCharts.Save("BullCharts.exe");
-            string bullUser = Path.Combine(install, "BullUser.sqlite");
+            string database = Path.Combine(Path.GetTempPath(), "bcdatabase-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(database);
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts"))
+                key.SetValue("DbDirectory", database);
+            string bullUser = Path.Combine(database, "BullUser.sqlite");
 
             AppDomain upgrade = Start(install, "UpgradeBtn");
             Assert.True((bool)upgrade.GetData("migrate"));

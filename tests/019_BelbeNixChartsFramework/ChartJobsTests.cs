@@ -118,11 +118,6 @@ namespace BelbeNix.ChartsFramework.Tests
         public void CustomFormulaWrittenInTheInsertIndicatorDialogIsApplied()
         {
             Chart chart = OpenBHP().Chart;
-            // The dialog saves a new formula in the custom indicator folder the settings name.
-            string folder = Path.Combine(_app.Folder, "CustomIndicators");
-            Directory.CreateDirectory(folder);
-            using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(BelbeNix.BullScript.Preferences.RegistryPath))
-                key.SetValue("CustomIndicatorPath", folder);
 
             FormInsertIndicator dialog = null;
             DateTime giveUp = DateTime.Now.AddSeconds(60);
@@ -149,7 +144,8 @@ namespace BelbeNix.ChartsFramework.Tests
                 Click("ChartInsertIndicator");
             }
 
-            Assert.True(File.Exists(Path.Combine(folder, "Daily Change.bss")));
+            // Saved in the custom indicator folder beside the program, which the parser loads at start.
+            Assert.True(File.Exists(Path.Combine(BelbeNix.BullScript.Parser.CustomIndicatorPath, "Daily Change.bss")));
             IndicatorPlot indicator = dialog.IndicatorPlot;
             Assert.Equal("Daily Change", indicator.FormulaDataSet.Formula.Name);
             Assert.Same(chart, indicator.Pane.Chart);

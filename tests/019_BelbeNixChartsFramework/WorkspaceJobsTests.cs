@@ -152,12 +152,13 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal(BelbeNix.Data.Period.Week1, opened.Chart.Period);
 
             opened.Chart.PrimaryPricePlot.PlotStyle = PlotStyle.Candle;
-            Answer(opened, "saveChartDialog", _app.Folder + "bars.bct");
+            // The template dialogs open on the templates folder beside the program.
+            Answer(opened, "saveChartDialog", "bars.bct");
             Click("ChartSaveAsTemplate");
-            Assert.True(File.Exists(_app.Folder + "bars.bct"));
+            Assert.True(File.Exists(Path.Combine(Preferences.DefaultTemplatesFolder, "bars.bct")));
             FormChart other = OpenBhp();
             Assert.NotEqual(PlotStyle.Candle, other.Chart.PrimaryPricePlot.PlotStyle);
-            Answer(other, "openFileDialog", _app.Folder + "bars.bct");
+            Answer(other, "openFileDialog", "bars.bct");
             Click("ChartApplyTemplate");
             WorkspaceJobsFixture.Pump(2000);
             Assert.Equal(PlotStyle.Candle, other.Chart.PrimaryPricePlot.PlotStyle);

@@ -3,25 +3,24 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using BelbeNix.BullScript.MSX;
 using Xunit;
 
 namespace Tests.FormOrg
 {
-    // FormOrg.exe runs from a copy of its install folder, in an application domain of its own (so it
-    // is the entry assembly), and each window it opens is read and answered from Application.Idle.
+    // FormOrg.exe runs from the folder of these tests, where it is built beside BullCharts.exe and
+    // the main window of the tests runs, in an application domain of its own (so it is the entry
+    // assembly), and each window it opens is read and answered from Application.Idle.
     public class FormOrgTests
     {
-        static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../022_FormOrg/bin/Debug/FormOrg.exe");
-
-        static List<string> Run(string installDir, bool acceptCopyright, params string[] args)
+        static List<string> Run(bool acceptCopyright, params string[] args)
         {
-            File.Copy(Exe, Path.Combine(installDir, "FormOrg.exe"), true);
             AppDomain domain = AppDomain.CreateDomain("FormOrg", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
                 domain.SetData("accept", acceptCopyright);
                 domain.DoCallBack(AnswerWindows);
-                domain.ExecuteAssembly(Path.Combine(installDir, "FormOrg.exe"), args);
+                domain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FormOrg.exe"), args);
                 return (List<string>)domain.GetData("shown");
             }
             finally
@@ -63,10 +62,8 @@ namespace Tests.FormOrg
         }
 
         [Fact]
-        public void ImportCopiesTheFunctionDllsOnceTheCopyrightIsAccepted()
+        public void ImportCopiesTheFunctionDllsWhereTheMainWindowLoadsThemOnceTheCopyrightIsAccepted()
         {
-            string install = NewFolder("BullCharts");
-            Directory.CreateDirectory(Path.Combine(install, "External Function DLLs"));
             string source = NewFolder("cd");
             string sourceDlls = Path.Combine(source, "External Function DLLs");
             Directory.CreateDirectory(sourceDlls);
@@ -74,28 +71,35 @@ namespace Tests.FormOrg
             File.WriteAllText(Path.Combine(sourceDlls, "b.dll"), "b");
             File.WriteAllText(Path.Combine(source, "~COPYRIGHT~.~~~"), "(c) the maker");
 
-            List<string> declined = Run(install, false, "/Import", source);
+            List<string> declined = Run(false, "/Import", source);
             Assert.Equal(new[] { "copyright: (c) the maker" }, declined);
-            Assert.Empty(Directory.GetFiles(Path.Combine(install, "External Function DLLs")));
+            Assert.False(File.Exists(Path.Combine(MsxDll.DllPath, "a.dll")));
 
-            List<string> shown = Run(install, true, "/import", source);
-            Assert.Equal(2, shown.Count);
-            Assert.Contains("imported:\r\n", shown[1]);
-            Assert.Contains("* a.dll\r\n", shown[1]);
-            Assert.Contains("* b.dll\r\n", shown[1]);
-            Assert.Equal("b", File.ReadAllText(Path.Combine(install, "External Function DLLs", "b.dll")));
+            List<string> shown = Run(true, "/import", source);
+            try
+            {
+                Assert.Equal(2, shown.Count);
+                Assert.Contains("imported:\r\n", shown[1]);
+                Assert.Contains("* a.dll\r\n", shown[1]);
+                Assert.Contains("* b.dll\r\n", shown[1]);
+                Assert.Equal("b", File.ReadAllText(Path.Combine(MsxDll.DllPath, "b.dll")));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(MsxDll.DllPath, "a.dll"));
+                File.Delete(Path.Combine(MsxDll.DllPath, "b.dll"));
+            }
         }
 
         [Fact]
         public void WithoutAPathItShowsItsUsage()
         {
-            string install = NewFolder("BullCharts");
-            List<string> shown = Run(install, true);
+            List<string> shown = Run(true);
             Assert.Single(shown);
             Assert.Contains("Usage:\r\nformorg /Import path", shown[0]);
             Assert.DoesNotContain("You ran", shown[0]);
 
-            shown = Run(install, true, "/Import");
+            shown = Run(true, "/Import");
             Assert.EndsWith("Usage:\r\nformorg /Import path\r\n\r\nYou ran:\r\nformorg /Import", shown[0]);
         }
     }
