@@ -75,10 +75,9 @@ namespace PortfolioManager.Core
                             DateTime delta_dt = r.GetDateTime(r.GetOrdinal("DELTA_DT"));
                             var name = r["name"].ToString();
                             decimal close = r.GetDecimal(r.GetOrdinal("Close"));
-                            // Names come from the SQL labels. The '1_m' row is not among
-                            // TimeRanges, so a caller reading TimeRanges keys will not look for
-                            // it.
-                            ret[name] = close;
+                            // Names come from the SQL labels; its 28-day row, labelled '1_m',
+                            // is the TimeRanges key "4_w" that callers look for.
+                            ret[name == "1_m" ? "4_w" : name] = close;
                         }
                     }
                 }

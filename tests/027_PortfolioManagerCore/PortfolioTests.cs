@@ -166,6 +166,22 @@ namespace PortfolioManager.Core.Tests
             Assert.Equal("2020.00", row[header.IndexOf("Total Cost")]);        // formatted as shown, thousands comma dropped
         }
 
+        [Fact]
+        public void MarketValuation_ShowsTheMovesSinceOneWeekFourWeeksAndThreeMonthsBack()
+        {
+            // The closes on or before a week (24 June), four weeks (3 June) and three months (1 April) back.
+            Run(Settings.BullStoreDSN, "INSERT INTO Hist_Daily(Symbol, Date, Close) VALUES('BHP', '2024-06-21 00:00:00', 3.00), " +
+                "('BHP', '2024-05-31 00:00:00', 2.80), ('BHP', '2024-03-28 00:00:00', 2.50);");
+            Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
+            Buy(portfolio.Id, 1000, 2.00m, 20m, new DateTime(2023, 1, 10));
+
+            GridControl valuation = Show(new MarketValuationView(portfolio.Id), AsOf, AsOf, AsOf);
+            Assert.Equal(3100m, Cell(valuation, 0, "Market Value"));
+            Assert.Equal(100m, Cell(valuation, 0, "MV +/- (1wk)"));
+            Assert.Equal(300m, Cell(valuation, 0, "MV +/- (4wks)"));
+            Assert.Equal(600m, Cell(valuation, 0, "MV +/- (3mths)"));
+        }
+
         /// <summary>
         /// Types the file name into the next Save As dialog and presses Save, as the user does.
         /// </summary>
