@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -180,6 +181,71 @@ namespace PortfolioManager.Core.Tests
             Assert.Equal(100m, Cell(valuation, 0, "MV +/- (1wk)"));
             Assert.Equal(300m, Cell(valuation, 0, "MV +/- (4wks)"));
             Assert.Equal(600m, Cell(valuation, 0, "MV +/- (3mths)"));
+        }
+
+        [Fact]
+        public void PositionDialog_EntersAndExitsWithItsButtons()
+        {
+            Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
+            Transaction holding = Buy(portfolio.Id, 1000, 2.00m, 20m, new DateTime(2023, 1, 10));
+            using (TransactionActivityDialog dialog = new TransactionActivityDialog(holding.Id, "BHP", TRANSACTION_TYPE.Shares,
+                TRANSACTION_POSITION.Long, AsOf, new global::Tests.BelbeNixBullAlert.StoreSource()))
+            {
+                dialog.Show();
+                Application.DoEvents();
+                // Enter: a second parcel of 500 at 2.50, dated the store's last day.
+                WhenShown<EnterTransactionDialog>(d => { Find(d, "quantityBox").Text = "500"; Find(d, "entryPriceBox").Text = "2.50"; });
+                ClickAt(dialog, "enterBt");
+                // Exit All: both parcels, 1500, at 3.00.
+                WhenShown<ExitTransactionDialog>(d => Find(d, "exitPriceBox").Text = "3.00");
+                ClickAt(dialog, "exitAllBt");
+            }
+            List<TransactionActivity> activities = TransactionActivity.RetriveAllTransacttionActivities(holding.Id).ToList();
+            Assert.Contains(activities, a => a.ActivityType == TRANSACTION_ACTIVITY.ENTER && a.Quantity == 500 && a.Price == 2.50m
+                && a.ActivityDate == new DateTime(2024, 6, 28));
+            Assert.Equal(1500, activities.Where(a => a.ActivityType == TRANSACTION_ACTIVITY.EXIT && a.Price == 3.00m).Sum(a => a.Quantity));
+            Assert.Equal(0, Transaction.RetriveTransaction(holding.Id).Quantity);
+        }
+
+        /// <summary>
+        /// Clicks the middle of a button as the mouse does: the control under that point of the
+        /// window must be the button, so one outside the window or hidden by another is missed.
+        /// </summary>
+        static void ClickAt(Form form, string name)
+        {
+            Button button = (Button)Find(form, name);
+            Point point = button.PointToScreen(new Point(button.Width / 2, button.Height / 2));
+            Control under = form;
+            for (Control child = form; child != null; child = under.GetChildAtPoint(under.PointToClient(point), GetChildAtPointSkip.Invisible))
+            {
+                under = child;
+            }
+            Assert.Same(button, under);
+            button.PerformClick();
+        }
+
+        /// <summary>
+        /// Fills the next dialog of the given kind once it shows and presses its OK.
+        /// </summary>
+        static void WhenShown<T>(Action<T> fill) where T : Form
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (dialog != null)
+                {
+                    timer.Stop();
+                    fill(dialog);
+                    ClickAt(dialog, "okBt");
+                }
+            };
+            timer.Start();
+        }
+
+        static Control Find(Control parent, string name)
+        {
+            return Controls(parent).First(c => c.Name == name);
         }
 
         /// <summary>

@@ -27,6 +27,14 @@ namespace PortfolioManager.Core.View
 
         private void TransactionView_Resize(object sender, EventArgs e)
         {
+            // Resize also fires while InitializeComponent scales the view to its font (Mono's
+            // differs), before BaseViewInitBlock records the starting size: the scaling itself
+            // places the controls then.
+            if (previousHeight == 0)
+            {
+                return;
+            }
+
             // Controls are only moved when the view grows beyond MaximumSize. Each move uses the
             // change since the last handled size, recorded in previousHeight and previousWidth.
             if (Height > MaximumSize.Height)
