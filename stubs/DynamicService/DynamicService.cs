@@ -53,14 +53,14 @@ namespace DynamicService
         }
 
         /// <summary>
-        /// Runs the stand-in on the port given (8733 when none) until Enter is pressed.
+        /// Runs the stand-in on the port given (8733 when none) until the process is stopped.
         /// </summary>
         public static void Main(string[] args)
         {
             using (DynamicService service = new DynamicService(args.Length > 0 ? int.Parse(args[0]) : 8733))
             {
                 Console.WriteLine("BullChartsDynamic stand-in at " + service.Url);
-                Console.ReadLine();
+                System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             }
         }
     }
