@@ -13,8 +13,8 @@ using Xunit;
 namespace BelbeNix.Core.Tests
 {
     /// <summary>
-    /// A fresh BullStore in a temporary DB folder: its tables made by the code from the shipped
-    /// schema, two securities with ten weekdays of bars each.
+    /// A fresh BullStore in a temporary DB folder, made from the shipped schema as the README sets
+    /// up the folder, two securities with ten weekdays of bars each.
     /// </summary>
     public class BullStoreFixture : IDisposable
     {
@@ -25,8 +25,7 @@ namespace BelbeNix.Core.Tests
         {
             Directory.CreateDirectory(Folder);
             DButils.DB_Directory = Folder;
-            foreach (string table in new[] { "Hist_Daily", "Data_Chains", "Securities", "Industry_Groups", "Holidays" })
-                DButils.CheckIfNewTableExists(table);
+            FromSchema(Folder, "BullStore");
             using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullStore")))
             {
                 conn.Open();
@@ -41,6 +40,19 @@ namespace BelbeNix.Core.Tests
                     Bar(conn, "BHP", d, 40m + n);
                     Bar(conn, "CBA", d, 100m + n);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The folder's database made from its schema shipped beside the programs, as the README's
+        /// set-up does (sqlite3 &lt;database&gt;.sqlite &lt; &lt;database&gt;.sql).
+        /// </summary>
+        public static void FromSchema(string folder, string database)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection("Data Source=\"" + Path.Combine(folder, database + ".sqlite") + "\""))
+            {
+                conn.Open();
+                Exec(conn, File.ReadAllText(Path.Combine(Path.GetDirectoryName(new Uri(typeof(BullStoreFixture).Assembly.CodeBase).LocalPath), database + ".sql")));
             }
         }
 

@@ -21,7 +21,7 @@ namespace BelbeNix.ChartsFramework.Tests
     /// </summary>
     public class ChartJobsFixture : MainWindowFixture
     {
-        public ChartJobsFixture() : base("Hist_Daily", "Securities")
+        public ChartJobsFixture()
         {
             Sql(Store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')");
             DateTime day = new DateTime(2024, 1, 1);

@@ -6,13 +6,14 @@ using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.ChartsFramework.Data;
 using BelbeNix.Common;
+using BelbeNix.Core.Tests;
 using Microsoft.Win32;
 
 namespace BelbeNix.ChartsFramework.Tests
 {
     /// <summary>
-    /// The main window started offline on a database folder of its own: BullUser.sqlite from the
-    /// shipped schema, the named BullStore tables, the last workspace and tool bar layout kept in
+    /// The main window started offline on a database folder of its own: BullUser.sqlite and
+    /// BullStore.sqlite from the shipped schemas as the README sets it up, the last workspace and tool bar layout kept in
     /// that folder and the agent not connecting at start. A fixture fills the store, then calls Start.
     /// </summary>
     public class MainWindowFixture : IDisposable
@@ -20,14 +21,12 @@ namespace BelbeNix.ChartsFramework.Tests
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "bc-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
         public FormMDI Window;
 
-        public MainWindowFixture(params string[] tables)
+        public MainWindowFixture()
         {
             Directory.CreateDirectory(Folder);
-            string schema = Path.Combine(Path.GetDirectoryName(new Uri(typeof(MainWindowFixture).Assembly.CodeBase).LocalPath), "BullUser.sql");
-            Sql("Data Source=\"" + Folder + "BullUser.sqlite\"", File.ReadAllText(schema));
+            BullStoreFixture.FromSchema(Folder, "BullUser");
+            BullStoreFixture.FromSchema(Folder, "BullStore");
             DButils.DB_Directory = Folder;
-            foreach (string table in tables)
-                DButils.CheckIfNewTableExists(table);
             using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts"))
             {
                 key.SetValue("DbDirectory", Folder);

@@ -20,13 +20,12 @@ namespace BelbeNix.ChartsFramework.Tests
         // The portfolio's quote web service stand-in (it refuses the sign-in, so prices come from the store).
         private readonly DynamicService.DynamicService _quotes = new DynamicService.DynamicService(DownloadServer.Server.FreePort());
 
-        public ManagerJobsFixture() : base("Securities", "Hist_Daily", "Live_Snapshot")
+        public ManagerJobsFixture()
         {
             // The dynamic watchlist's quote poll finds its Windows time zone in the folder beside the program.
             Environment.SetEnvironmentVariable("TZDIR", Path.Combine(Path.GetDirectoryName(typeof(ManagerJobsTests).Assembly.Location), "zoneinfo"));
             Sql(Store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510'), ('CBA', 'Commonwealth Bank', '4010')");
             // The table's version row, as in a store the program keeps: without it the start rebuilds the table empty.
-            DButils.CheckIfNewTableExists("Table_Versions");
             Sql(Store, "INSERT INTO Table_Versions (Table_Name, Schema_Version, Data_Version) VALUES ('Securities', 2, 1)");
             DateTime day = new DateTime(2024, 5, 1);
             for (int n = 0; n < 40; day = day.AddDays(1))

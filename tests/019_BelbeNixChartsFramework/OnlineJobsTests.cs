@@ -21,7 +21,7 @@ namespace BelbeNix.ChartsFramework.Tests
     /// </summary>
     public class OnlineWindowFixture : MainWindowFixture
     {
-        public OnlineWindowFixture() : base("Hist_Daily", "Securities", "Live_Snapshot")
+        public OnlineWindowFixture()
         {
             Sql(Store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510')");
             Sql(Store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +

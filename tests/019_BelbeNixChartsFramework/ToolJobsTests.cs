@@ -15,7 +15,7 @@ namespace BelbeNix.ChartsFramework.Tests
     /// </summary>
     public class ToolJobsFixture : MainWindowFixture
     {
-        public ToolJobsFixture() : base("Hist_Daily", "Securities")
+        public ToolJobsFixture()
         {
             Sql(Store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')");
             for (int n = 0; n < 60; n++)

@@ -20,7 +20,7 @@ namespace BelbeNix.ChartsFramework.Tests
     {
         public readonly List<DateTime> Days = new List<DateTime>();
 
-        public WorkspaceJobsFixture() : base("Securities", "Hist_Daily")
+        public WorkspaceJobsFixture()
         {
             Sql(Store, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510')");
             for (DateTime d = new DateTime(2024, 1, 1); Days.Count < 120; d = d.AddDays(1))

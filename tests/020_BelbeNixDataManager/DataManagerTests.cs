@@ -17,8 +17,8 @@ using Xunit;
 namespace BelbeNix.DataManager.Tests
 {
     /// <summary>
-    /// The data manager's jobs on a fresh BullStore in a temporary DB folder; table updates come
-    /// from the data server stand-in.
+    /// The data manager's jobs on a BullStore made from the shipped schema in a temporary DB folder,
+    /// as the README sets it up; table updates come from the data server stand-in.
     /// </summary>
     [Collection("BelbeNixCore")]
     public class DataManagerTests : IClassFixture<ServerFixture>, IDisposable
@@ -32,7 +32,7 @@ namespace BelbeNix.DataManager.Tests
             Directory.CreateDirectory(_db);
             DButils.DB_Directory = _db;
             DButils.DbPassword = "";
-            DButils.CheckIfNewTableExists("Hist_Daily");
+            BelbeNix.Core.Tests.BullStoreFixture.FromSchema(_db, "BullStore");
             // BullStore keeps the last store's existence answer until another store is asked for.
             BullStore.DatabaseAvailable("OTHER.X");
         }
@@ -284,7 +284,6 @@ namespace BelbeNix.DataManager.Tests
         [Fact]
         public void TheLiveSnapshotReplacesTheStoredOne()
         {
-            DButils.CheckIfNewTableExists("Live_Snapshot");
             using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullStore")))
             {
                 conn.Open();

@@ -30,8 +30,7 @@ namespace BellaTor.Tests
             Microsoft.Win32.Registry.SetValue(BullChartsKey, "DynamicServer", quoteService.Url);
             Directory.CreateDirectory(dir);
             DButils.DB_Directory = dir;
-            foreach (string table in new[] { "Hist_Daily", "Securities", "Industry_Groups", "Live_Snapshot" })
-                DButils.CheckIfNewTableExists(table);
+            BelbeNix.Core.Tests.BullStoreFixture.FromSchema(dir, "BullStore");
             using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullStore")))
             {
                 conn.Open();

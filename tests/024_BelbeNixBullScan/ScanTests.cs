@@ -61,8 +61,8 @@ namespace Tests.BelbeNixBullScan
     }
 
     /// <summary>
-    /// A BullStore made by the core from its schema, with 30 weekdays of bars: RISE climbs, FALL
-    /// drops, and NEW has only its last 5 days (too few for a 10-bar average).
+    /// A BullStore made from the shipped schema as the README sets it up, with 30 weekdays of bars:
+    /// RISE climbs, FALL drops, and NEW has only its last 5 days (too few for a 10-bar average).
     /// </summary>
     public class ScanStore : IDisposable
     {
@@ -74,8 +74,7 @@ namespace Tests.BelbeNixBullScan
         {
             Directory.CreateDirectory(Folder);
             Use();
-            foreach (string table in new[] { "Hist_Daily", "Data_Chains", "Securities", "Industry_Groups", "Holidays" })
-                DButils.CheckIfNewTableExists(table);
+            BelbeNix.Core.Tests.BullStoreFixture.FromSchema(Folder, "BullStore");
             using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullStore")))
             {
                 conn.Open();

@@ -33,8 +33,7 @@ namespace PortfolioManager.Core.Tests
             Directory.CreateDirectory(dir);
             DButils.DB_Directory = dir;
             Run(Settings.PortfolioDSN, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BullUser.sql")));
-            DButils.CheckIfNewTableExists("Hist_Daily");
-            DButils.CheckIfNewTableExists("Securities");
+            BelbeNix.Core.Tests.BullStoreFixture.FromSchema(dir, "BullStore");
             Run(Settings.BullStoreDSN, "INSERT INTO Securities(Symbol) VALUES('BHP'); INSERT INTO Hist_Daily(Symbol, Date, Close) VALUES('BHP', '2024-06-28 00:00:00', 3.10);");
         }
 
