@@ -1,5 +1,6 @@
 using System;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Windows.Forms;
@@ -45,6 +46,9 @@ namespace BelbeNix.Data.Downloader
             // The window works hidden in the tray until it is opened; without a login it opens at
             // once on its Login tab.
             downloader.Handle.ToString();
+            // Its Load (Downloader_Load) fills the boxes from the settings only once it is shown;
+            // hidden, they are filled here as that Load does, or an Apply would save them empty.
+            typeof(Downloader).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(downloader, null);
             if (Settings.Instance.UserID.Length == 0 || Settings.Instance.Password.Length == 0)
             {
                 downloader.Show();

@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using BelbeNix.Common;
@@ -161,13 +162,15 @@ namespace BelbeNix.Data.Downloader.Tests
 
 		/// <summary>
 		/// The program as the README starts it: at start it checks the store, collects the dates the
-		/// server has (and the reference tables) into BullStore, and a second start fetches no date again.
+		/// server has (and the reference tables) into BullStore; later starts keep the saved login and
+		/// server, check with them and fetch no date again.
 		/// </summary>
 		[Fact]
 		public void Start_collects_the_latest_end_of_day_once()
 		{
 			string db = f.Folder("startdb");
-			File.WriteAllBytes(Path.Combine(db, "BullStore.sqlite"), new byte[0]);
+			foreach (string store in new[] { "BullStore", "BC_intraday" })
+				File.WriteAllBytes(Path.Combine(db, store + ".sqlite"), new byte[0]);
 			string settingsFile = DownloaderFixture.Bin + "BCDataDowloader.exe.settings.xml";
 			RegistryKey bc = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\BullCharts");
 			RegistryKey agent = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\CydeTo\DataAgent.NET");
@@ -187,6 +190,10 @@ namespace BelbeNix.Data.Downloader.Tests
 				Assert.Equal(new[] { "1510,Materials" }, DownloaderFixture.Rows(db, "BullStore", "SELECT IndustryID,Name FROM Industry_Groups"));
 				Assert.Equal(before + 1, EodRequests("20240105"));
 
+				// The second start ends its check of every database, which applies the window's settings;
+				// the start after it still logs in to the saved server.
+				int finished = Finished();
+				RunProgram(() => Finished() > finished);
 				int checks = Checks();
 				RunProgram(() => Checks() >= checks + 2);
 				Thread.Sleep(5000);
@@ -205,6 +212,12 @@ namespace BelbeNix.Data.Downloader.Tests
 		{
 			lock (f.Server.Requests)
 				return f.Server.Requests.Count(r => r.StartsWith("LatestAvailableDate ASX"));
+		}
+
+		private static int Finished()
+		{
+			string log = DownloaderFixture.Bin + "BCDataDowloader.exe.log";
+			return File.Exists(log) ? Regex.Matches(File.ReadAllText(log), "All Dbs Check is finished").Count : 0;
 		}
 
 		private static string Rows(string db, string sql)
