@@ -157,6 +157,21 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal(new[] { "CBA" }, found.SymbolList.Cast<Security>().Select(s => s.Symbol).ToArray());
         }
 
+        // A right-click on the first node of the security manager's tree, then of the workspace manager's, opens its menu.
+        [Fact]
+        public void RightClickOnAManagersTreeOpensItsMenu()
+        {
+            _app.Click("MdiWorkspaceManager");
+            foreach (string[] manager in new[] { new[] { "SymbolManager", "PopupSymbolTree" }, new[] { "WorkspaceManager", "PopupWorkspaceList" } })
+            {
+                Control tree = _app.Window.Controls.Find(manager[0], true)[0].Controls.Find("treeView", true)[0];
+                Rectangle node = ((TreeView)tree).Nodes[0].Bounds;
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Right, 1, node.X + 5, node.Y + 5, 0) });
+                Assert.True(_app.Window.ContextMenuBar.Items[manager[1]].Expanded, manager[1]);
+            }
+        }
+
         [Fact]
         public void ScanAlertPortfolioTradePlannerAndDynamicWatchlistOpenFromTheMainWindow()
         {
