@@ -142,7 +142,7 @@ namespace BelbeNix.BullAlert
                 return null;
 
             AlertHistory alertHistory = new AlertHistory();
-            using (System.IO.Stream stream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+            using (System.IO.Stream stream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(filename)))
             {
 
                 XmlTextReader textReader = new XmlTextReader(stream);
@@ -168,8 +168,8 @@ namespace BelbeNix.BullAlert
                     if (reader.Name == "Transaction")
                     {
                         // Each loaded item is added through Add, which triggers Serialize, so the
-                        // file is rewritten once for every item while it is still open for
-                        // reading.
+                        // file is rewritten once for every item; it was read whole above, so
+                        // the rewrite does not cut the file being read.
                         alertHistory.Add(AlertHistoryItem.Deserialize(reader));
                     }
                 }

@@ -172,6 +172,21 @@ namespace BelbeNix.ChartsFramework.Tests
             }
         }
 
+        // A triggered alert in the history is still there after two more starts of the main window.
+        [Fact]
+        public void AlertHistoryOutlastsTheNextStarts()
+        {
+            _app.Window.AlController.TriggeredHistory.Add(new BelbeNix.BullAlert.AlertHistoryItem(new BelbeNix.BullAlert.Alert(1)));
+            for (int start = 1; start <= 2; start++)
+            {
+                _app.Window.Close();
+                ManagerJobsFixture.Pump(500);
+                _app.Window.Dispose();
+                _app.Start();
+                Assert.Equal(1, _app.Window.AlController.TriggeredHistory.Count);
+            }
+        }
+
         [Fact]
         public void ScanAlertPortfolioTradePlannerAndDynamicWatchlistOpenFromTheMainWindow()
         {
