@@ -92,7 +92,7 @@ namespace BelbeNix.BullAlert
             AutoGenerateColumns = false;
 
             RowHeadersVisible = false;
-            RowTemplate.Height = 17;
+            RowTemplate.Height = TextRenderer.MeasureText("Qy", Font).Height + 4;
             SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
 

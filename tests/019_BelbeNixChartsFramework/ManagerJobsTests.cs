@@ -187,6 +187,24 @@ namespace BelbeNix.ChartsFramework.Tests
             }
         }
 
+        // An alert set on BHP's chart shows in the Alert Manager's grid with its symbol drawn in the row.
+        [Fact]
+        public void AlertManagerDrawsTheAlertsText()
+        {
+            _app.Window.NewChartWindow(null, new BelbeNix.ChartsFramework.Data.GenericSecurity("BHP"));
+            ManagerJobsFixture.Pump(2000);
+            _app.ClickThrough<BelbeNix.BullAlert.FormAlertProps>("MdiAlertSetAlert", null, null, "OK");
+            _app.Click("MdiAlertCentre");
+            DataGridView grid = (DataGridView)_app.Window.MdiChildrenEx.Cast<Form>().OfType<FormAlertManager>().Last().Controls.Find("AlertGrid", true)[0];
+            grid.ClearSelection();
+            Rectangle cell = grid.GetCellDisplayRectangle(grid.Columns["Symbol"].Index, 0, true);
+            using (Bitmap shot = new Bitmap(grid.Width, grid.Height))
+            {
+                grid.DrawToBitmap(shot, new Rectangle(Point.Empty, grid.Size));
+                Assert.Contains(Enumerable.Range(cell.Left, cell.Width), x => Enumerable.Range(cell.Top, cell.Height).Any(y => shot.GetPixel(x, y).GetBrightness() < 0.4));
+            }
+        }
+
         [Fact]
         public void ScanAlertPortfolioTradePlannerAndDynamicWatchlistOpenFromTheMainWindow()
         {
