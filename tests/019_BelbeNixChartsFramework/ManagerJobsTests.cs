@@ -156,6 +156,54 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal(new[] { "CBA" }, found.SymbolList.Cast<Security>().Select(s => s.Symbol).ToArray());
         }
 
+        // A right-click on the first node of the security manager's tree, then of the workspace manager's, opens its menu.
+        [Fact]
+        public void RightClickOnAManagersTreeOpensItsMenu()
+        {
+            _app.Click("MdiWorkspaceManager");
+            foreach (string[] manager in new[] { new[] { "SymbolManager", "PopupSymbolTree" }, new[] { "WorkspaceManager", "PopupWorkspaceList" } })
+            {
+                Control tree = _app.Window.Controls.Find(manager[0], true)[0].Controls.Find("treeView", true)[0];
+                Rectangle node = ((TreeView)tree).Nodes[0].Bounds;
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Right, 1, node.X + 5, node.Y + 5, 0) });
+                Assert.True(_app.Window.ContextMenuBar.Items[manager[1]].Expanded, manager[1]);
+            }
+        }
+
+        // A triggered alert in the history is still there after two more starts of the main window.
+        [Fact]
+        public void AlertHistoryOutlastsTheNextStarts()
+        {
+            _app.Window.AlController.TriggeredHistory.Add(new BelbeNix.BullAlert.AlertHistoryItem(new BelbeNix.BullAlert.Alert(1)));
+            for (int start = 1; start <= 2; start++)
+            {
+                _app.Window.Close();
+                ManagerJobsFixture.Pump(500);
+                _app.Window.Dispose();
+                _app.Start();
+                Assert.Equal(1, _app.Window.AlController.TriggeredHistory.Count);
+            }
+        }
+
+        // An alert set on BHP's chart shows in the Alert Manager's grid with its symbol drawn in the row.
+        [Fact]
+        public void AlertManagerDrawsTheAlertsText()
+        {
+            _app.Window.NewChartWindow(null, new BelbeNix.ChartsFramework.Data.GenericSecurity("BHP"));
+            ManagerJobsFixture.Pump(2000);
+            _app.ClickThrough<BelbeNix.BullAlert.FormAlertProps>("MdiAlertSetAlert", null, null, "OK");
+            _app.Click("MdiAlertCentre");
+            DataGridView grid = (DataGridView)_app.Window.MdiChildrenEx.Cast<Form>().OfType<FormAlertManager>().Last().Controls.Find("AlertGrid", true)[0];
+            grid.ClearSelection();
+            Rectangle cell = grid.GetCellDisplayRectangle(grid.Columns["Symbol"].Index, 0, true);
+            using (Bitmap shot = new Bitmap(grid.Width, grid.Height))
+            {
+                grid.DrawToBitmap(shot, new Rectangle(Point.Empty, grid.Size));
+                Assert.Contains(Enumerable.Range(cell.Left, cell.Width), x => Enumerable.Range(cell.Top, cell.Height).Any(y => shot.GetPixel(x, y).GetBrightness() < 0.4));
+            }
+        }
+
         [Fact]
         public void ScanAlertPortfolioTradePlannerAndDynamicWatchlistOpenFromTheMainWindow()
         {
