@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
@@ -115,6 +116,32 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.DoesNotContain(line, Lines(chart));
             Click("FormUndo");
             Assert.Contains(line, Lines(chart));
+        }
+
+        // Insert > Text Tool: a click on the chart places a note, written in its properties dialog.
+        [Fact]
+        public void NoteFromTheTextToolIsPlacedWithItsText()
+        {
+            FormChart form = OpenBhp();
+            Timer answer = new Timer { Interval = 300 };
+            answer.Tick += delegate
+            {
+                WidgetProperties dialog = Application.OpenForms.OfType<WidgetProperties>().FirstOrDefault(f => f.Visible);
+                if (dialog == null)
+                    return;
+                answer.Stop();
+                dialog.Controls.Find("txtText", true)[0].Text = "Results day";
+                ((Button)dialog.Controls.Find("cmdOk", true)[0]).PerformClick();
+            };
+            answer.Start();
+            Click("WidgetText");
+            Point at = At(form.Chart, 60, 52);
+            Mouse(form.ChartControl, "OnMouseMove", MouseButtons.None, at);
+            Mouse(form.ChartControl, "OnMouseDown", MouseButtons.Left, at);
+            Mouse(form.ChartControl, "OnMouseUp", MouseButtons.Left, at);
+            answer.Dispose();
+            TextWidget note = Assert.Single(form.Chart.PricePane.Widgets.OfType<TextWidget>());
+            Assert.Equal("Results day", note.Text);
         }
 
         // Answers the file dialog with the path as soon as it shows (the user's typing and Save).

@@ -547,6 +547,8 @@ namespace BelbeNix.Charts.Widgets
 					return true;
 				case Setting.MultiPane:
 					return false;
+				case Setting.AnchorToDate:
+					return true;
 
 				default:
 					// Settings not listed here, such as Opacity, throw unless a subclass
