@@ -376,6 +376,7 @@ namespace DevComponents.DotNetBar
 					int w = bar.Stretch ? Math.Max(0, ClientSize.Width - x) : bar.PreferredWidth;
 					int h = bar.PreferredHeight;
 					bar.SetBounds(x, y, w, h);
+					if (bar.Strip != null) bar.Strip.PerformLayout();
 					x += w;
 					rowHeight = Math.Max(rowHeight, h);
 				}

@@ -114,6 +114,21 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal(PlotStyle.SolidLine, chart.PrimaryPricePlot.PlotStyle);
         }
 
+        // A code typed in the tool bar's symbol box and Return: a chart of it opens.
+        [Fact]
+        public void CodeTypedInTheSymbolBoxWithReturnOpensItsChart()
+        {
+            Assert.True(_app.Window.CloseAllWindows(false));
+            Control box = Box("MdiSymbol");
+            // The user clicks into the box on the bar, types and presses Return.
+            Assert.True(box.Focus());
+            box.Text = "BHP";
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+            ChartJobsFixture.Pump(2000);
+            FormChart chart = (FormChart)Assert.Single(_app.Window.MdiChildrenEx);
+            Assert.Equal("BHP", chart.Chart.Symbol);
+        }
+
         [Fact]
         public void CustomFormulaWrittenInTheInsertIndicatorDialogIsApplied()
         {
