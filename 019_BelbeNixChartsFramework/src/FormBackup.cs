@@ -1349,9 +1349,11 @@ namespace BelbeNix.ChartsFramework
 			{
 				AppRoot.Root.FormMDI.SaveGridInfo = false;
 			}
-			// DoEvents lets the final message and pending UI work finish before the exit begins.
+			// DoEvents lets the final message and pending UI work finish before the exit begins. The
+			// dialog ends with OK and its opener exits: under Mono an exit inside the dialog's loop
+			// leaves the main window's loop running.
 			Application.DoEvents(); 
-			Application.Exit();
+			DialogResult = DialogResult.OK;
 		}
 
 		#endregion

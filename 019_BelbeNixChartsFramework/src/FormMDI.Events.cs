@@ -496,7 +496,7 @@ namespace BelbeNix.ChartsFramework
 							break;
 						case "MdiRestore":
 							FormBackup restore = new FormBackup(BackupRestore.Restore);
-							restore.ShowDialog(this);
+							if (restore.ShowDialog(this) == DialogResult.OK) Close();
 							break;
 						case "MdiTradePlanner":
 							// If the trade calculator was disposed, showing it throws

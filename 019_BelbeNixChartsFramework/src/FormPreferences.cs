@@ -2316,7 +2316,7 @@ namespace BelbeNix.ChartsFramework
         private void btRestore_Click(object sender, EventArgs e)
         {
             FormBackup form = new FormBackup(DataManager.BackupRestore.Restore);
-            form.ShowDialog(this);        
+            if (form.ShowDialog(this) == DialogResult.OK) Application.Exit();
         }
 
         private void chkTimeAxisSettings_CheckedChanged(object sender, EventArgs e)

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BelbeNix.Common;
-using BelbeNix.DataManager;
 using Xunit;
 
 namespace BelbeNix.ChartsFramework.Tests
@@ -34,35 +33,38 @@ namespace BelbeNix.ChartsFramework.Tests
         }
 
         /// <summary>
-        /// Opens the dialog in the given mode, keeps the named rows checked, presses its OK button
-        /// and answers the message boxes it raises (Yes to the restore question, then OK).
+        /// Opens the dialog from the main window's menu item, keeps the named rows checked, presses
+        /// its OK button and answers the message boxes it raises (Yes to the restore question, then OK).
         /// </summary>
-        static void Run(BackupRestore mode, string folder, params string[] rows)
+        void Run(string item, string folder, params string[] rows)
         {
+            string[] checkedRows = null;
             Timer answer = new Timer { Interval = 300 };
             answer.Tick += delegate
             {
                 Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+                FormBackup form = Application.OpenForms.OfType<FormBackup>().FirstOrDefault(f => f.Visible);
                 if (box != null)
                     box.Controls.OfType<Button>().First(b => b.Text == "Yes" || b.Text == "OK").PerformClick();
+                else if (form != null && checkedRows == null)
+                {
+                    ListView list = (ListView)form.Controls.Find("lstFiles", true)[0];
+                    if (folder != null)
+                        form.Controls.Find("txtDirectory", true)[0].Text = folder;
+                    foreach (ListViewItem row in list.Items)
+                        row.Checked = rows.Contains(row.Text);
+                    checkedRows = list.CheckedItems.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    form.BeginInvoke((MethodInvoker)((Button)form.Controls.Find("cmdOk", true)[0]).PerformClick);
+                }
             };
             answer.Start();
             // Mono starts regedit.exe from the current folder: the program's, as when started from there.
             string cwd = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Path.GetDirectoryName(typeof(FormBackup).Assembly.Location);
-            FormBackup form = new FormBackup(mode);
-            form.Show();
-            ListView list = (ListView)form.Controls.Find("lstFiles", true)[0];
-            if (folder != null)
-                form.Controls.Find("txtDirectory", true)[0].Text = folder;
-            foreach (ListViewItem item in list.Items)
-                item.Checked = rows.Contains(item.Text);
-            Assert.Equal(rows, list.CheckedItems.Cast<ListViewItem>().Select(i => i.Text).ToArray());
-            ((Button)form.Controls.Find("cmdOk", true)[0]).PerformClick();
-            ManagerJobsFixture.Pump(1000);
+            _app.Click(item);
             Environment.CurrentDirectory = cwd;
             answer.Dispose();
-            form.Dispose();
+            Assert.Equal(rows, checkedRows);
         }
 
         static void WaitFor(Func<bool> done)
@@ -87,7 +89,7 @@ namespace BelbeNix.ChartsFramework.Tests
             string defaults = @"Software\CydeTo\BullCharts\IndDefaults\MA";
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(defaults))
                 key.SetValue("Periods", "21");
-            Run(BackupRestore.Backup, target, rows);
+            Run("MdiBackup", target, rows);
 
             string backup = Path.Combine(target, "BullCharts Backup");
             // regedit runs on its own: the restore lists the registry row once its file is there.
@@ -103,7 +105,9 @@ namespace BelbeNix.ChartsFramework.Tests
             Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(defaults);
             // A stock database is restored only with every chart closed.
             _app.Click("MdiCloseWorkspace");
-            Run(BackupRestore.Restore, null, rows);
+            Run("MdiRestore", null, rows);
+            // The restore ends the program: its main window closes as at an exit, keeping its tool bar layout.
+            Assert.True(File.Exists(_app.Folder + "ToolbarLayout.dnb"));
 
             WaitFor(() => System.Diagnostics.Process.GetProcessesByName("regedit").Length == 0);
             Assert.Equal("CBA", File.ReadAllText(watchlist));
