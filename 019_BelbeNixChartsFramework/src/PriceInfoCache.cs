@@ -160,6 +160,7 @@ namespace BelbeNix.ChartsFramework
                 case PriceField.Low:
                     return intervalObject.Low;
                 case PriceField.Close:
+                case PriceField.Last:
                     return intervalObject.Close;
                 case PriceField.Volume:
                     return intervalObject.Volume;

@@ -165,6 +165,7 @@ namespace BelbeNix.BullScan
 				switch ( _field )
 				{
 					case PriceField.Close:
+					case PriceField.Last:
 						return "Close";
 					case PriceField.Change:
 						return string.Format("C-hist(C,{0})", _ticks );

@@ -885,10 +885,11 @@ namespace BelbeNix.BullScan
 					cmbValue.Sorted = false;
 					cmbValue.Items.Clear();
 
-					// PercentGain is never offered as a price field.
+					// PercentGain is never offered as a price field; a field with two names is
+					// offered once.
 					foreach (PriceField field in Enum.GetValues(typeof(PriceField)))
 					{
-						if (field == PriceField.PercentGain)
+						if (field == PriceField.PercentGain || cmbValue.Items.Contains(PriceFieldUtils.ToString(field)))
 							continue;
 
 						cmbValue.Items.Add(PriceFieldUtils.ToString(field));

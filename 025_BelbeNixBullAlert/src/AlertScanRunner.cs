@@ -273,8 +273,8 @@ result;";
 
 			Scan scan = alert.TransferToScan();
 			scan.Period = scanP;
-			// A price alert loads the bars its script reads: a Close condition is read as of the
-			// bar before, so one bar alone leaves it undefined.
+			// A price alert loads the bars its script reads: a cross compares with the bar before
+			// (and a Close condition reads it), so one bar alone leaves it undefined.
 			if (alert.Period == -1)
 				barsToLoad = scan.EffectiveBarsToLoad(_parser);
 			

@@ -15,7 +15,7 @@ namespace BelbeNix.BullAlert
 	/// </summary>
 	public class FormAlertProps : Form
 	{
-		static readonly PriceField[] Fields = { PriceField.Close, PriceField.Open, PriceField.High, PriceField.Low, PriceField.Volume };
+		static readonly PriceField[] Fields = { PriceField.Last, PriceField.Close, PriceField.Open, PriceField.High, PriceField.Low, PriceField.Volume };
 		static readonly ConditionType[] Conditions = { ConditionType.GreaterThan, ConditionType.GreaterEqual, ConditionType.LessThan,
 			ConditionType.LessEqual, ConditionType.CrossesAbove, ConditionType.CrossesBelow };
 

@@ -53,11 +53,14 @@ namespace BelbeNix.BullCharts.Common
         PercentGain,
         [DefaultString("MACD")]
         MACD,
+        /// <summary>
+        /// The bar's own close; a scan's Close is read one bar back.
+        /// </summary>
+        [DefaultString("Last")]
+        Last,
         // The names the scans, alerts and trade planner use for the fields above.
         [DefaultString("Last")]
-        Last = Close,
-        [DefaultString("Last")]
-        LastPrice = Close,
+        LastPrice = Last,
         [DefaultString("Prev Close")]
         PreviousClose = PrevClose,
         [DefaultString("Price Change")]

@@ -41,6 +41,8 @@ namespace BelbeNix.BullCharts.Common {
                     return "Percent Gain";
                 case PriceField.MACD:
                     return "MACD";
+                case PriceField.Last:
+                    return "Last";
                 default:
                     throw new ApplicationException("Unknown price field.");
             }

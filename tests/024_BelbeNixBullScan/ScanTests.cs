@@ -176,7 +176,7 @@ namespace Tests.BelbeNixBullScan
             BasicScan scan = new BasicScan();
             scan.Name = "Close above average";
             BasicCriteria criteria = new BasicCriteria();
-            criteria.FirstValue = new PriceValue { Field = PriceField.Close };
+            criteria.FirstValue = new PriceValue { Field = PriceField.Last };
             criteria.Condition = ConditionType.Greater;
             criteria.SecondValue = new BullScriptValue { Name = "Average", UserBullScript = "ma(C,10)" };
             scan.Criteria.Add(criteria);

@@ -85,7 +85,7 @@ namespace Tests.BelbeNixBullAlert
         static Alert NewAlert(string symbol, double target)
         {
             Alert alert = Alert.BuildDefaultAlert(symbol, target);
-            alert.AttachBasicCriteria(PriceField.Close, ConditionType.GreaterThan, target);
+            alert.AttachBasicCriteria(PriceField.Last, ConditionType.GreaterThan, target);
             alert.CurrentAlertMethod = AlertMethod.Toolbar;
             alert.Serialize();
             return alert;
@@ -112,13 +112,13 @@ namespace Tests.BelbeNixBullAlert
             return history;
         }
 
-        // Over the three days since the last scan, RISE's close (as of the bar before, as a Close
-        // value reads) passes 37.5 on the second: the once-only alert triggers, leaves one history
-        // entry and is disabled; FALL never reaches 100 and only records its last value.
+        // Over the three days since the last scan, RISE's close (the bar's own, as Last reads it)
+        // passes 38.5 on the second: the once-only alert triggers, leaves one history entry and is
+        // disabled; FALL never reaches 100 and only records its last value.
         [Fact]
         public void AnAlertTriggersOnceOverTheDaysSinceTheLastScanAndPersists()
         {
-            Alert rise = NewAlert("RISE", 37.5);
+            Alert rise = NewAlert("RISE", 38.5);
             Alert fall = NewAlert("FALL", 100);
             AlertList alerts = new AlertList();
             alerts.Add(rise);
@@ -129,22 +129,22 @@ namespace Tests.BelbeNixBullAlert
             AlertHistoryItem item = Assert.Single(history);
             Assert.Equal("RISE", item.Symbol);
             Assert.Equal(_store.LastDay.AddDays(-1), item.TriggeredDataTime);
-            Assert.Equal(38, item.TriggeredValue);
+            Assert.Equal(39, item.TriggeredValue);
             Assert.True(rise.Triggered);
             Assert.False(rise.Enabled);
             Assert.False(fall.Triggered);
             Assert.Equal(_store.LastDay, fall.LastScannedDataTime);
-            Assert.Equal(21, fall.LastScanValue);
+            Assert.Equal(20, fall.LastScanValue);
 
             Alert riseBack = Alert.Deserialize(rise.FileName);
             Assert.True(riseBack.Triggered);
             Assert.False(riseBack.Enabled);
-            Assert.Equal(37.5, riseBack.AlertTargetValue);
+            Assert.Equal(38.5, riseBack.AlertTargetValue);
             Assert.Equal(rise.TriggeredValue, riseBack.TriggeredValue);
             Alert fallBack = Alert.Deserialize(fall.FileName);
             Assert.False(fallBack.Triggered);
             Assert.True(fallBack.Enabled);
-            Assert.Equal(21, fallBack.LastScanValue);
+            Assert.Equal(20, fallBack.LastScanValue);
             Assert.Equal(Path.Combine(Preferences.BullAlertPath, "FALL0.al"), fall.FileName);
             Assert.Single(AlertHistory.Deserialize());
         }

@@ -20,13 +20,12 @@ namespace Tests.BelbeNixBullChartsCommon
         }
 
         // Every price field has a display name that parses back to it, including the names
-        // the scans and trade planner use (Last reads the close).
+        // the scans and trade planner use (Last, the bar's own close, apart from Close).
         [Fact]
         public void EveryPriceFieldNameParsesBack()
         {
             foreach (PriceField field in Enum.GetValues(typeof(PriceField)))
                 Assert.Equal(field, PriceFieldUtils.Parse(PriceFieldUtils.ToString(field)));
-            Assert.Equal(PriceField.Close, PriceFieldUtils.Parse(PriceFieldUtils.ToString(PriceField.Last)));
         }
 
         [Fact]
