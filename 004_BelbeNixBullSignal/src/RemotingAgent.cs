@@ -138,7 +138,7 @@ namespace BelbeNix.BullSignal
 
         private static void writeToLogFile(string txt)
         {
-            string fileName = @"C:\temp\";
+            string fileName = @"C:\temp\".Replace('\\', Path.DirectorySeparatorChar);
 
             if (!Directory.Exists(fileName))
             {

@@ -458,7 +458,7 @@ namespace BelbeNix.Data.Downloader
         public void downloadMetastockData()
         {          
             //check both settings and actual folder
-            string Metastockdatafolder = @"C:\BelbeNixData\";
+            string Metastockdatafolder = @"C:\BelbeNixData\".Replace('\\', Path.DirectorySeparatorChar);
             bool CanCheckFolder = true;
             bool DoDownload = true;
             if (Config.settings.ContainsKey("MetaStockDataPath"))
@@ -2149,7 +2149,7 @@ namespace BelbeNix.Data.Downloader
                     downloadSnapshotBtn.Enabled = downloadBtn.Enabled = false;
                     downloadSnapshotBtn.Text = downloadBtn.Text = "Please wait...";
                     //check the paths..
-                    string Metastockdatafolder = @"C:\BelbeNixData\";
+                    string Metastockdatafolder = @"C:\BelbeNixData\".Replace('\\', Path.DirectorySeparatorChar);
                     if (Config.settings.ContainsKey("MetaStockDataPath"))
                     {
                         Metastockdatafolder = Config.getValueByKey("MetaStockDataPath");
@@ -2198,7 +2198,7 @@ namespace BelbeNix.Data.Downloader
             // Reached when the sender is not a Button, for example the call at the end of
             // firstLoading, or for any other caption. The populate step runs only after a newly
             // created folder is confirmed in the dialog.
-            string Metastockdatafolder2 = @"C:\BelbeNixData\";
+            string Metastockdatafolder2 = @"C:\BelbeNixData\".Replace('\\', Path.DirectorySeparatorChar);
             if (Config.settings.ContainsKey("MetaStockDataPath"))
 			{
 			    Metastockdatafolder2 = Config.getValueByKey("MetaStockDataPath");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 using BelbeNix.Agent;
 using BelbeNix.BullSignal;
 using BelbeNix.BullSignal.Interval;
@@ -12,13 +11,6 @@ namespace BelbeNix.Core.Tests
     [Collection("BelbeNixCore")]
     public class AgentTests : IClassFixture<BullStoreFixture>
     {
-        public AgentTests()
-        {
-            // The agent logs each request in C:\temp, which it makes itself; under MONO_IOMAP the log
-            // file's path reaches the disk as C:/temp, which the folder made with backslashes is not.
-            Directory.CreateDirectory(Path.Combine("C:", "temp"));
-        }
-
         [Fact]
         public void ARemoteRequestWithoutAConnectionFailsAsNotConnected()
         {

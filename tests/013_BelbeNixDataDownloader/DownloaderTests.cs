@@ -287,13 +287,14 @@ namespace BelbeNix.Data.Downloader.Tests
 		}
 
 		/// <summary>
-		/// The MetaStock folder comes from the server's archive; a later check adds the new day;
-		/// 029 reads the same bars back.
+		/// Collect Now with a MetaStock database ticked: the folder picked in the dialog is kept, the
+		/// folder is built from the server's archive and a later Collect Now adds the new day; 029
+		/// reads the same bars back.
 		/// </summary>
 		[Fact]
 		public void MetaStock_folder_is_built_and_gets_the_new_day()
 		{
-			string data = f.Folder("msdata"), ms = f.Folder("metastock") + "/";
+			string data = f.Folder("msdata"), ms = f.Folder("metastock");
 			DownloaderFixture.Write(data, "users.txt", "tester:secret");
 			DownloaderFixture.Write(data, "ASX/eod/20240104.csv", DownloaderFixture.Eod0104);
 			DownloaderFixture.Write(data, "ASX/eod/20240105.csv", DownloaderFixture.Eod0105);
@@ -302,22 +303,58 @@ namespace BelbeNix.Data.Downloader.Tests
 			{
 				DownloaderFixture.UseServer(server.Port, "secret");
 				MetastockDownloader.serverUrl = server.Url;
-				MetastockDownloader.parentForm = f.Form;
-				Config.updateSettings("MetaStockDataPath", ms);
-				Config.updateSettings("MetastockCheckedDbs", "ASX");
-
-				MetastockDownloader.DownloadMetastockDataFromServer();
-				Assert.True(File.Exists(ms + "ASX/B/MASTER"));
+				f.Form.Invoke(new MethodInvoker(() =>
+				{
+					typeof(Downloader).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f.Form, null);    // as the window opens
+					((CheckBox)((TabPage)Field(f.Form, "metaStockTab")).Controls["ASX"]).Checked = true;
+				}));
+				CollectMetaStock(ms);
+				Assert.StartsWith(ms, Config.getValueByKey("MetaStockDataPath"));
+				Assert.True(File.Exists(ms + "/ASX/B/MASTER"));
 				Assert.Equal(3, new MetaData_M("ASX").settings.Count);
 
 				DownloaderFixture.Write(data, "ASX/eod/20240108.csv", "BHP,41.80,43.00,41.50,42.90,900000,38610000,4000", "CBA,101.20,103.00,101.00,102.50,300000,30750000,2000");
-				MetastockDownloader.checkForUpdate("ASX");
+				CollectMetaStock(null);
 			}
 
-			MSSymbolRef bhp = MSSymbolRef.Deserialize("BHP|D|" + ms + "ASX/B");
+			MSSymbolRef bhp = MSSymbolRef.Deserialize("BHP|D|" + ms + "/ASX/B");
 			IntervalCollection bars = bhp.GetData(DateTime.MinValue, DateTime.MaxValue, 100, Period.Day);
 			Assert.Equal(new[] { "20240104 40.1 41 39.9 40.5 1000000", "20240105 40.5 42 40.2 41.8 1200000", "20240108 41.8 43 41.5 42.9 900000" },
 				bars.Cast<Interval>().Select(b => String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:yyyyMMdd} {1} {2} {3} {4} {5}", b.StartTime, (float)b.Open, (float)b.High, (float)b.Low, (float)b.Close, b.Volume)));
+		}
+
+		/// <summary>
+		/// Clicks the MetaStock Collect Now, picks the folder in the folder dialog when one is given,
+		/// and waits until the button is enabled again.
+		/// </summary>
+		private void CollectMetaStock(string folder)
+		{
+			Button collect = (Button)Field(f.Form, "populateMetastockBtn");
+			f.Form.BeginInvoke(new MethodInvoker(() => typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(collect, new object[] { EventArgs.Empty })));
+			Stopwatch watch = Stopwatch.StartNew();
+			while (folder != null && watch.Elapsed.TotalSeconds < 30)
+			{
+				Thread.Sleep(200);
+				folder = (string)f.Form.Invoke(new Func<string>(() =>
+				{
+					Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.GetType().Name == "DialogForm");
+					if (box == null)
+						return folder;
+					FolderBrowserDialog dialog = (FolderBrowserDialog)Field(box, "owner");
+					dialog.SelectedPath = folder;
+					((Button)Field(dialog, "okButton")).PerformClick();
+					return null;
+				}));
+			}
+			Thread.Sleep(500);
+			while (!(bool)f.Form.Invoke(new Func<bool>(() => collect.Enabled)) && watch.Elapsed.TotalSeconds < 60)
+				Thread.Sleep(200);
+			Assert.True(collect.Enabled, "the MetaStock collection did not finish");
+		}
+
+		private static object Field(object target, string name)
+		{
+			return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 		}
 
 		/// <summary>

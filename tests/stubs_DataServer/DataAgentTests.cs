@@ -29,7 +29,6 @@ namespace BelbeNix.Stubs.DataServer.Tests
         public ServerFixture()
         {
             Directory.CreateDirectory(Folder);
-            Directory.CreateDirectory(Path.Combine("C:", "temp"));    // the agent's request log, as in AgentTests
             File.WriteAllText(Path.Combine(Folder, "users.txt"), "ann,secret,Data.Live.MarketSnapshot=Y\n");
             File.WriteAllText(Path.Combine(Folder, "BHP.d.csv"),
                 "2024-03-11,40,42,39,41,1000\n2024-03-12,41,43,40,42,1100\n2024-03-13,42,44,41,43,1200\n");
