@@ -21,12 +21,11 @@ namespace BelbeNix.ChartsFramework.Tests
         public static readonly string[] Symbols = { "UPA", "FLT", "XOV", "DIP", "DNB" };
         public DateTime Day = new DateTime(2024, 1, 1);
 
-        public ScanAlertJobsFixture() : base("Securities", "Hist_Daily", "Live_Snapshot")
+        public ScanAlertJobsFixture()
         {
             foreach (string symbol in Symbols)
                 Sql(Store, "INSERT INTO Securities (Symbol, Description, IndustryID, Security_Type) VALUES (@s, @s, '1510', 1)", "@s", symbol);
             // The table's version row, as in a store the program keeps: without it the start rebuilds the table empty.
-            DButils.CheckIfNewTableExists("Table_Versions");
             Sql(Store, "INSERT INTO Table_Versions (Table_Name, Schema_Version, Data_Version) VALUES ('Securities', 2, 1)");
             for (int n = 1; n <= 80; n++)
                 AddDay(n == 79 ? new double[] { 12, 9, 8, 12, 100 - n } : n == 80 ? new double[] { 12, 12, 9.5, 9, 100 - n } : new double[] { 10, 10, 8, 10, 100 - n });
