@@ -1,6 +1,7 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
@@ -66,6 +67,20 @@ namespace BelbeNix.ChartsFramework.Tests
                     cmd.Parameters.AddWithValue((string)parameters[i], parameters[i + 1]);
                 cmd.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>
+        /// The value of a private field of owner, declared in its class or one below it.
+        /// </summary>
+        public static object Field(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (field != null)
+                    return field.GetValue(owner);
+            }
+            return null;
         }
 
         public static void Pump(int milliseconds)

@@ -94,16 +94,11 @@ namespace BelbeNix.ChartsFramework.Tests
             {
                 if (form.GetType().Name != "MessageBoxForm")
                     return false;
-                said = (string)Field(form, "msgbox_text");
+                said = (string)OnlineWindowFixture.Field(form, "msgbox_text");
                 form.Close();
                 return true;
             });
             return said;
-        }
-
-        static object Field(object target, string name)
-        {
-            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
 
         /// <summary>
@@ -118,14 +113,14 @@ namespace BelbeNix.ChartsFramework.Tests
                     return false;
                 if (!Agent.ConnectInvoked)
                 {
-                    ((TextBox)Field(form, "txtHost")).Text = "127.0.0.1";
-                    ((TextBox)Field(form, "txtPort")).Text = _server.Port.ToString();
-                    ((TextBox)Field(form, "txtUserID")).Text = "ann";
-                    ((TextBox)Field(form, "txtPassword")).Text = "secret";
-                    Press((Button)Field(form, "cmdConnect"));
+                    ((TextBox)OnlineWindowFixture.Field(form, "txtHost")).Text = "127.0.0.1";
+                    ((TextBox)OnlineWindowFixture.Field(form, "txtPort")).Text = _server.Port.ToString();
+                    ((TextBox)OnlineWindowFixture.Field(form, "txtUserID")).Text = "ann";
+                    ((TextBox)OnlineWindowFixture.Field(form, "txtPassword")).Text = "secret";
+                    Press((Button)OnlineWindowFixture.Field(form, "cmdConnect"));
                 }
                 else if (Agent.LoggedIn)
-                    Press((Button)Field(form, "cmdCancel"));
+                    Press((Button)OnlineWindowFixture.Field(form, "cmdCancel"));
                 return true;
             });
             Assert.True(Agent.LoggedIn);

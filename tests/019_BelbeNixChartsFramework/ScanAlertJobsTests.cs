@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using BelbeNix.BullAlert;
 using BelbeNix.BullCharts.Common;
@@ -65,11 +64,6 @@ namespace BelbeNix.ChartsFramework.Tests
             Pump(1000);
         }
 
-        public static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
         public static void Press(Control parent, string text)
         {
             foreach (Control c in parent.Controls)
@@ -97,15 +91,15 @@ namespace BelbeNix.ChartsFramework.Tests
             _app.Click("MdiMarketScan",
                 props =>
                 {
-                    ScanAlertJobsFixture.Field<TabControl>(props, "tabControl").SelectedIndex = 1;
+                    ((TabControl)ScanAlertJobsFixture.Field(props, "tabControl")).SelectedIndex = 1;
                     ScanAlertJobsFixture.Press(props, "&New...");
                 },
                 editor =>
                 {
-                    ValueEditor first = ScanAlertJobsFixture.Field<ValueEditor>(editor, "valFirst");
+                    ValueEditor first = (ValueEditor)ScanAlertJobsFixture.Field(editor, "valFirst");
                     first.ValueType = BelbeNix.BullScan.ValueType.Price;
                     ((ComboBox)first.Controls.Find("cmbValue", true)[0]).SelectedItem = "Last";
-                    ValueEditor second = ScanAlertJobsFixture.Field<ValueEditor>(editor, "valSecond");
+                    ValueEditor second = (ValueEditor)ScanAlertJobsFixture.Field(editor, "valSecond");
                     second.ValueType = BelbeNix.BullScan.ValueType.BullScript;
                     second.Controls.Find("txtBullScriptValue", true)[0].Text = "ma(C,10)";
                     ScanAlertJobsFixture.Press(editor, "OK");
@@ -114,7 +108,7 @@ namespace BelbeNix.ChartsFramework.Tests
             FormScanResults results = _app.Window.MdiChildrenEx.Cast<Form>().OfType<FormScanResults>().Single();
             for (DateTime until = DateTime.Now.AddSeconds(30); ScanExecuter.ScanRunning && DateTime.Now < until; )
                 MainWindowFixture.Pump(200);
-            string[] found = ScanAlertJobsFixture.Field<ScanResults>(results, "scanResults").GetSecurities(false).Cast<Security>().Select(s => s.Symbol).OrderBy(s => s).ToArray();
+            string[] found = ((ScanResults)ScanAlertJobsFixture.Field(results, "scanResults")).GetSecurities(false).Cast<Security>().Select(s => s.Symbol).OrderBy(s => s).ToArray();
             Assert.Equal(new[] { "FLT", "UPA", "XOV" }, found);
         }
     }
@@ -144,9 +138,9 @@ namespace BelbeNix.ChartsFramework.Tests
             MainWindowFixture.Pump(2000);
             _app.Click("MdiAlertSetAlert", props =>
             {
-                ScanAlertJobsFixture.Field<ComboBox>(props, "cmbField").SelectedItem = "Last";
-                ScanAlertJobsFixture.Field<ComboBox>(props, "cmbCondition").SelectedItem = EnumUtils.GetConditionSymbol(ConditionType.CrossesAbove);
-                ScanAlertJobsFixture.Field<TextBox>(props, "txtTarget").Text = "9";
+                ((ComboBox)ScanAlertJobsFixture.Field(props, "cmbField")).SelectedItem = "Last";
+                ((ComboBox)ScanAlertJobsFixture.Field(props, "cmbCondition")).SelectedItem = EnumUtils.GetConditionSymbol(ConditionType.CrossesAbove);
+                ((TextBox)ScanAlertJobsFixture.Field(props, "txtTarget")).Text = "9";
                 ScanAlertJobsFixture.Press(props, "OK");
             });
             _app.AddDay(new double[] { 10, 10, 8, 10, 10 });

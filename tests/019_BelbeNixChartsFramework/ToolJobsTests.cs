@@ -87,17 +87,6 @@ namespace BelbeNix.ChartsFramework.Tests
             return form;
         }
 
-        private static object Field(object owner, string name)
-        {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
-                if (field != null)
-                    return field.GetValue(owner);
-            }
-            return null;
-        }
-
         // Clicks a menu item; the step runs on the first shown form it accepts (a modal dialog).
         private void Click(string item, Func<Form, bool> step)
         {
@@ -123,9 +112,9 @@ namespace BelbeNix.ChartsFramework.Tests
         {
             return open =>
             {
-                if (Field(dialog, "form") != open)
+                if (ToolJobsFixture.Field(dialog, "form") != open)
                     return false;
-                ((ComboBox)Field(dialog, "fileNameComboBox")).Text = file;
+                ((ComboBox)ToolJobsFixture.Field(dialog, "fileNameComboBox")).Text = file;
                 typeof(FileDialog).GetMethod("OnClickOpenSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
                 return true;
             };
@@ -139,8 +128,8 @@ namespace BelbeNix.ChartsFramework.Tests
             {
                 if (!(open is FormPreferences))
                     return false;
-                ((NumericUpDown)Field(open, "numRecentFiles")).Value = recent;
-                ((Button)Field(open, "cmdOk")).PerformClick();
+                ((NumericUpDown)ToolJobsFixture.Field(open, "numRecentFiles")).Value = recent;
+                ((Button)ToolJobsFixture.Field(open, "cmdOk")).PerformClick();
                 return true;
             });
             Assert.Equal(recent, Preferences.RecentFiles);
@@ -169,9 +158,9 @@ namespace BelbeNix.ChartsFramework.Tests
         {
             FormChart chart = OpenBHP();
             string csv = _app.Folder + "bhp.csv", png = _app.Folder + "bhp.png";
-            Click("GlobalSaveAsCSV", SaveAs((FileDialog)Field(chart, "saveCsvDialog"), csv));
+            Click("GlobalSaveAsCSV", SaveAs((FileDialog)ToolJobsFixture.Field(chart, "saveCsvDialog"), csv));
             Assert.Equal(chart.Chart.PrimaryDataSet.Count + 1, File.ReadAllLines(csv).Length);
-            Click("ChartSaveAsImage", SaveAs((FileDialog)Field(chart, "saveImageDialog"), png));
+            Click("ChartSaveAsImage", SaveAs((FileDialog)ToolJobsFixture.Field(chart, "saveImageDialog"), png));
             using (System.Drawing.Image image = System.Drawing.Image.FromFile(png))
                 Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, image.RawFormat);
             chart.Close();
