@@ -1,6 +1,7 @@
 /* Stands in for the kernel32 entry points Mono lacks on Linux that the jobs call:
-   GetVersionEx (BelbeNix.Agent.OS.GetServicePack, run by every DataAgent), and the file-mapping
-   calls that pass the MetaStock library its key. */
+   GetVersionEx (BelbeNix.Agent.OS.GetServicePack, run by every DataAgent), the file-mapping
+   calls that pass the MetaStock library its key, and LoadLibrary/GetProcAddress, with which
+   BelbeNix.BullScript.MSX.MsxDll loads an external function DLL. */
 #include <string.h>
 
 typedef struct {
@@ -76,4 +77,18 @@ int SetProcessWorkingSetSize(void *process, int minimum, int maximum)
 {
     (void)process; (void)minimum; (void)maximum;
     return 1;
+}
+
+/* An external function DLL here is a shared library of this system (named .dll): LoadLibrary
+   opens the file MsxDll names with dlopen, GetProcAddress looks an entry up with dlsym. */
+#include <dlfcn.h>
+
+void *LoadLibrary(const char *file)
+{
+    return dlopen(file, RTLD_NOW);
+}
+
+void *GetProcAddress(void *module, const char *name)
+{
+    return dlsym(module, name);
 }

@@ -13,7 +13,7 @@ namespace Tests.FormOrg
     // assembly), and each window it opens is read and answered from Application.Idle.
     public class FormOrgTests
     {
-        static List<string> Run(bool acceptCopyright, params string[] args)
+        internal static List<string> Run(bool acceptCopyright, params string[] args)
         {
             AppDomain domain = AppDomain.CreateDomain("FormOrg", null, AppDomain.CurrentDomain.SetupInformation);
             try
@@ -54,7 +54,7 @@ namespace Tests.FormOrg
             };
         }
 
-        static string NewFolder(params string[] parts)
+        internal static string NewFolder(params string[] parts)
         {
             string dir = Path.Combine(Path.GetTempPath(), "formorg-" + Guid.NewGuid().ToString("N"), Path.Combine(parts));
             Directory.CreateDirectory(dir);

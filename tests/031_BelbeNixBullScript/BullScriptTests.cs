@@ -1,7 +1,11 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using BelbeNix.BullScript;
+using BelbeNix.BullScript.MSX;
 using BelbeNix.Data;
+using Tests.FormOrg;
 using Xunit;
 
 namespace Tests.BelbeNixBullScript
@@ -84,6 +88,28 @@ namespace Tests.BelbeNixBullScript
                 Enumerable.Range(i - 4, 5).Average(j => (H[j] + L[j] + C[j]) / 3) + Enumerable.Range(i - 4, 5).Average(j => H[j] - L[j]));
             AssertSeries(r, 1, 0, i => C[0]);
             AssertSeries(r, 2, 1, i => C[i] > O[i] || C[i - 1] > O[i - 1] ? 1 : 0);
+        }
+
+        // An external function DLL built for this system and imported with FormOrg, as a user
+        // installs one, works out ExtFml's values: each bar's close times 2.
+        [Fact]
+        public void ExtFmlCallsAnImportedFunctionDll()
+        {
+            string dlls = FormOrgTests.NewFolder("External Function DLLs");
+            Process gcc = Process.Start(new ProcessStartInfo("gcc", "-shared -fPIC -o \"" + Path.Combine(dlls, "Scale.dll") + "\" \"" +
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scale.c") + "\"") { UseShellExecute = false });
+            gcc.WaitForExit();
+            Assert.Equal(0, gcc.ExitCode);
+
+            FormOrgTests.Run(true, "/Import", Path.GetDirectoryName(dlls));
+            try
+            {
+                AssertSeries(Run("ExtFml(\"Scale.Times\", C, 2)"), 0, 0, i => (float)C[i] * 2.0);
+            }
+            finally
+            {
+                File.Delete(Path.Combine(MsxDll.DllPath, "Scale.dll"));
+            }
         }
 
         // A script with a mistake is refused with the parser's own error and where it is.
