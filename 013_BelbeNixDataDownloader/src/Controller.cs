@@ -1,6 +1,5 @@
 using System;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Windows.Forms;
@@ -48,7 +47,7 @@ namespace BelbeNix.Data.Downloader
             downloader.Handle.ToString();
             // Its Load (Downloader_Load) fills the boxes from the settings only once it is shown;
             // hidden, they are filled here as that Load does, or an Apply would save them empty.
-            typeof(Downloader).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(downloader, null);
+            downloader.LoadSettings();
             if (Settings.Instance.UserID.Length == 0 || Settings.Instance.Password.Length == 0)
             {
                 downloader.Show();

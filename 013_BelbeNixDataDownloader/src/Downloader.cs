@@ -1053,7 +1053,7 @@ namespace BelbeNix.Data.Downloader
                     + enableDailyRunScheduleCkb.Checked.ToString() + joiner + updateAdditionalTablesCkb.Checked.ToString();
             return _ttlAll;
         }
-		private void LoadSettings()
+		internal void LoadSettings()
 		{
 			try
 			{
