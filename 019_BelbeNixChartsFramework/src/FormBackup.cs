@@ -1350,8 +1350,8 @@ namespace BelbeNix.ChartsFramework
 				AppRoot.Root.FormMDI.SaveGridInfo = false;
 			}
 			// DoEvents lets the final message and pending UI work finish before the exit begins. The
-			// dialog ends with OK and its opener exits: under Mono an exit inside the dialog's loop
-			// leaves the main window's loop running.
+			// dialog ends with OK and the main window closes itself (after Preferences ends, when opened
+			// there): under Mono an exit inside a dialog's loop leaves the main window's loop running.
 			Application.DoEvents(); 
 			DialogResult = DialogResult.OK;
 		}

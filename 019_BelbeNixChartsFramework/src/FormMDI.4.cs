@@ -389,6 +389,9 @@ namespace BelbeNix.ChartsFramework
 				dialog.AppRoot = _appRoot;
 				if (dialog.ShowDialog(this) == DialogResult.OK && dialog.Changed)
 					DatabaseUpdated();
+				// Abort: a restore from the dialog, after which the program ends.
+				else if (dialog.DialogResult == DialogResult.Abort)
+					Close();
 			}
 		}
 

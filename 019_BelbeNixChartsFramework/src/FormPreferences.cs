@@ -2316,7 +2316,7 @@ namespace BelbeNix.ChartsFramework
         private void btRestore_Click(object sender, EventArgs e)
         {
             FormBackup form = new FormBackup(DataManager.BackupRestore.Restore);
-            if (form.ShowDialog(this) == DialogResult.OK) Application.Exit();
+            if (form.ShowDialog(this) == DialogResult.OK) DialogResult = DialogResult.Abort;
         }
 
         private void chkTimeAxisSettings_CheckedChanged(object sender, EventArgs e)
