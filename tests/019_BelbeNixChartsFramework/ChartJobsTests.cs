@@ -129,6 +129,35 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal("BHP", chart.Chart.Symbol);
         }
 
+        // File > New > Chart with a code not in the store: its message shows on the window's thread
+        // and the window goes on, a known code then opening its chart.
+        [Fact]
+        public void NewChartOfAnUnknownCodeShowsItsMessageAndTheWindowGoesOn()
+        {
+            System.Collections.Generic.List<string> said = new System.Collections.Generic.List<string>();
+            foreach (string code in new[] { "QQQ", "BHP" })
+                using (Timer timer = new Timer { Interval = 200 })
+                {
+                    timer.Tick += delegate
+                    {
+                        foreach (Form open in Application.OpenForms)
+                            if (open.Visible && open.GetType().Name == "MessageBoxForm")
+                            {
+                                said.Add(open.InvokeRequired ? "shown on another thread" : (string)ChartJobsFixture.Field(open, "msgbox_text"));
+                                open.BeginInvoke((MethodInvoker)open.Close);
+                            }
+                    };
+                    WhenShown<SymbolDialog>(timer, d => { ((TextBox)ChartJobsFixture.Field(d, "txtSymbol")).Text = code; ClickButton(d, "cmdOk"); });
+                    timer.Start();
+                    Click("MdiNewChartPrompt");
+                    ChartJobsFixture.Pump(3000);
+                }
+            Assert.All(said, text => Assert.EndsWith("No data could be found for the symbol 'QQQ'.", text));
+            Assert.NotEmpty(said);
+            Assert.Equal("BHP", AppRoot.Root.SelectedChart.Symbol);
+            Assert.Equal(250, AppRoot.Root.SelectedChart.PrimaryDataSet.Count);
+        }
+
         [Fact]
         public void CustomFormulaWrittenInTheInsertIndicatorDialogIsApplied()
         {

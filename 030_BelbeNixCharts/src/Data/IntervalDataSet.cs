@@ -478,6 +478,12 @@ namespace BelbeNix.Charts.Data
 			// Listeners waiting for the snapshot are released even on failure, including when the
 			// message is suppressed.
 			OnSnapshotComplete(EventArgs.Empty);
+			// A request started before the chart control took the data set has no InvokeFrom and
+			// fails on its own thread, where a box hangs the window under Mono. The control runs
+			// the request again when it takes the chart, and that failure comes on its thread.
+			Request request = (Request)sender;
+			if (request.InvokeFrom == null && request.RunAsync)
+				return;
 			if (Preferences.ErrorSuppresser != null
 				&& Preferences.ErrorSuppresser.ShouldSuppressDataError())
 				return;
