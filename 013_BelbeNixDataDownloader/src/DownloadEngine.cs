@@ -323,6 +323,7 @@ namespace BelbeNix.Data.Downloader
         public static void resetServerName()
         {
             _serverName = "";
+            SplitDownloader.resetServerName();
         }
 
         private static string _serverName = "";

@@ -187,6 +187,7 @@ namespace BelbeNix.Data.Downloader
 			UserID = userId;
 			Password = passwordd;
 			//Bug fix for 7852, get the snapthsot range set when login
+			DownloadEngine.resetServerName();
 			string err = "";
 			snapshotMode = (SnapshotMode)DownloadEngine.getSnapshotDetails(out err);
 		}

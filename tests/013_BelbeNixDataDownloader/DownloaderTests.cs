@@ -94,7 +94,6 @@ namespace BelbeNix.Data.Downloader.Tests
 			Settings.Instance.UserID = "tester";
 			Settings.Instance.Password = password;
 			DownloadEngine.resetServerName();
-			SplitDownloader.resetServerName();
 		}
 
 		/// <summary>
@@ -368,6 +367,39 @@ namespace BelbeNix.Data.Downloader.Tests
 		private static object Field(object target, string name)
 		{
 			return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+		}
+
+		/// <summary>
+		/// A port changed on the window and saved with Apply is the one that the user plan read by the
+		/// saving and the next collection (splits, end of day) ask.
+		/// </summary>
+		[Fact]
+		public void Apply_points_the_next_requests_at_the_new_server()
+		{
+			DownloaderFixture.Write(f.Folder("data"), "NZX/splits.csv", "FPH,20240105,0.5,2:1,20240105120000000");
+			DownloaderFixture.Write(f.Folder("data"), "NZX/tables/Securities.csv", "Symbol,Description,HistAction:int", "FPH,Fisher Paykel,0");
+			using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + Path.Combine(DButils.DB_Directory, "NZX.sqlite")))    // the market's store, from the shipped schema
+			{
+				conn.Open();
+				new SQLiteCommand(File.ReadAllText(DownloaderFixture.Bin + "BullStore.sql"), conn).ExecuteNonQuery();
+			}
+			DateTime day = new DateTime(2024, 1, 5);
+			Assert.StartsWith("SUCCESS", DownloaderFixture.Run(cb => DownloadEngine.Instance.Download("NZX", day, day, cb)));
+			using (DownloadServer.Server server = new DownloadServer.Server(DownloadServer.Server.FreePort(), f.Folder("data")))
+			{
+				int old;
+				lock (f.Server.Requests)
+					old = f.Server.Requests.Count;
+				f.Form.Invoke(new MethodInvoker(() =>
+				{
+					typeof(Downloader).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f.Form, null);    // as the window opens
+					((TextBox)Field(f.Form, "portTb")).Text = server.Port.ToString();
+					typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Field(f.Form, "applyBtn"), new object[] { EventArgs.Empty });
+				}));
+				Assert.StartsWith("SUCCESS", DownloaderFixture.Run(cb => DownloadEngine.Instance.Download("NZX", day, day, cb)));
+				Assert.Equal(old, f.Server.Requests.Count);
+				Assert.Subset(new HashSet<string>(server.Requests), new HashSet<string> { "UserPlan ASX ", "Splits NZX 20240105120000000", "AvailableDates NZX " });
+			}
 		}
 
 		/// <summary>
