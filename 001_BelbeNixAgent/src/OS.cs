@@ -12,7 +12,7 @@ namespace BelbeNix.Agent
 		/// Win32 GetVersionEx fills the struct passed by reference; the caller must set
 		/// dwOSVersionInfoSize first.
 		/// </summary>
-		[DllImport("kernel32.Dll")]
+		[DllImport("kernel32.Dll", CharSet=CharSet.Auto)]
 		public static extern short GetVersionEx(ref OSVERSIONINFO o); 
 		[StructLayout(LayoutKind.Sequential, CharSet=CharSet.Auto)]
 		public struct OSVERSIONINFO
