@@ -266,7 +266,7 @@ namespace TradePlanner.Core.Model
                     result.BreakEven =
                         (result.TotalEntryCost + Commission) / Quantity
                         + (result.DailyInterestPerShare * TimeInMarket);
-                    result.BreakEvenEntryCost = result.TotalEntryCost + Commission;
+                    result.BreakEvenEntryCost = result.TotalEntryCost - Commission;
                     result.RequiredIncreaseOnEntryDollar = result.BreakEven - Entry;
                     result.RequiredIncreaseOnEntryPercent = (result.RequiredIncreaseOnEntryDollar / Entry) * 100;
                     result.InitialPercentRisk = ((result.BreakEven - StopLossPrice) * 100) / result.BreakEven;
