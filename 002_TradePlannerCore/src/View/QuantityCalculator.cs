@@ -545,6 +545,8 @@ namespace TradePlanner.Core.View
                         tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_TD_CAPITAL_POS]);
                     d.PercentageToRisk = GdiHelper.GetDecimalObjFromTextBox(
                         tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_PT_2_RISK_POS]);
+                    d.StopLossPrice = GdiHelper.GetDecimalObjFromTextBox(
+                        tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_SL_PRICE_POS]);
                     break;
             }                    
         }
@@ -578,7 +580,7 @@ namespace TradePlanner.Core.View
                             tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_AVL_CAPITAL_POS],
                             d.AvailableCapital, 2);
 
-                        // The stop loss box is editable and not passed into the method; it only
+                        // The stop loss box is editable and passed into the method; it also
                         // decides whether the risk amount and quantity are shown.
                         if (GdiHelper.IsDecimalInputReady(
                             tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_SL_PRICE_POS]))
