@@ -5,6 +5,8 @@ using System.Text;
 using System.Collections;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.Serialization;
+using System.Reflection;
 
 using BelbeNix.Server.Base;
 using System.Runtime.Remoting.Channels;
@@ -247,6 +249,24 @@ namespace BelbeNix.Connections.New.TcpChannel
         private int _lastBodyLen;
         private DateTime _lastHeartbeat = DateTime.MinValue;
 
+        private sealed class HeadersBinder : SerializationBinder
+        {
+            private static readonly Type[] _allowed = new Type[] { typeof(TransportHeaders), typeof(ArrayList), typeof(DictionaryEntry), typeof(string), typeof(Guid),
+                typeof(Hashtable), typeof(CaseInsensitiveComparer), typeof(CaseInsensitiveHashCodeProvider), typeof(System.Globalization.CompareInfo) };
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                string asmName = new AssemblyName(assemblyName).Name;
+                foreach (Type t in _allowed)
+                {
+                    if (t.FullName == typeName && t.Assembly.GetName().Name == asmName)
+                    {
+                        return t;
+                    }
+                }
+                throw new SerializationException("Type not permitted in transport headers: " + typeName);
+            }
+        }
+
         public ProtocolParser(IPacketHandler packetHandler)
         {
             _packetHandler = packetHandler;
@@ -282,6 +302,7 @@ namespace BelbeNix.Connections.New.TcpChannel
                         break;
                     case STATE.READ_HEADERS:
                         BinaryFormatter binFormatter = new BinaryFormatter();
+                        binFormatter.Binder = new HeadersBinder();
                         _lastHeaders = (ITransportHeaders)binFormatter.Deserialize(source);
                         _buffer = new byte[_lastBodyLen];
                         _size = _lastBodyLen;
