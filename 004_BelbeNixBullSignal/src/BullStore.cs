@@ -107,26 +107,23 @@ namespace BelbeNix.BullSignal
         public static bool DatabaseAvailable(string symbol = "")
         {
             string dbName = DButils.getDbName(symbol);
-            // The name check and store run outside the lock, so concurrent calls with different
-            // symbols can overwrite each other's cached result.
-            if(dbName!=DbName)
-                dbTested = false;
-            DbName = dbName;
-
-            if (dbTested == false)
+            // The name check, store and file check run under one lock, so each caller gets the
+            // result for its own database.
+            lock (typeof(BullStore))
             {
-                lock (typeof(BullStore))
-                { 
-                    if (dbTested == false)
-                    {
-                        dbTested = true;
-                        // The result is fixed once tested: a file created or deleted later is not
-                        // seen until a different symbol is queried.
-                        dbAvailable = File.Exists(DButils.DB_Directory + dbName + ".sqlite");
-                    }
+                if(dbName!=DbName)
+                    dbTested = false;
+                DbName = dbName;
+
+                if (dbTested == false)
+                {
+                    dbTested = true;
+                    // The result is fixed once tested: a file created or deleted later is not
+                    // seen until a different symbol is queried.
+                    dbAvailable = File.Exists(DButils.DB_Directory + dbName + ".sqlite");
                 }
+                return dbAvailable;
             }
-            return dbAvailable;
         }
 
         /// <summary>
@@ -408,6 +405,8 @@ namespace BelbeNix.BullSignal
         {
             using (IDbConnection conn = CreateConnection(""))
             {
+                if (conn == null)
+                    return DateTime.MinValue;
                 using (IDbCommand cmd = conn.CreateCommand())
                 {
                     cmd.CommandText = "SELECT MAX([Date]) AS [Date] FROM Hist_Daily";
@@ -475,6 +474,11 @@ namespace BelbeNix.BullSignal
             DateTime rval = DateTime.MinValue;
             using (IDbConnection conn = CreateConnection(db))
             {
+                if (conn == null)
+                {
+                    DButils.updateReadProcessData(false);
+                    return rval;
+                }
                 using (IDbCommand cmd = conn.CreateCommand())
                 {
 					cmd.CommandText = "SELECT MAX([Date]) AS [Date] FROM Hist_Minute";
