@@ -84,7 +84,8 @@ namespace BelbeNix.BullSignal
                 ServiceController ctlr = new ServiceController("MSSQL$SQLEXPRESS");
                 try
                 {
-                    ctlr.Start();
+                    if (ctlr.Status != ServiceControllerStatus.Running)
+                        ctlr.Start();
                     System.Threading.Thread.Sleep(1000);
 
                     // wait until the service is running before continuing
