@@ -191,11 +191,14 @@ If not Exists (select * from INFORMATION_SCHEMA.columns where table_name = 'P_Po
 					if (!Tools.AttachDB(_dbserver, BullStore.DatabaseName, dbFile, logFile))
 					{
 						MessageBox.Show("Restore BullStore failed. The application is forced to exit.", Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-						// Thrown after the message box is shown, and then swallowed by the catch
-						// below, so execution continues.
+						// Thrown after the message box is shown, and passed on to the caller.
 						throw new ApplicationException();
 					}
 				}
+			}
+			catch (ApplicationException)
+			{
+				throw;
 			}
 			catch
 			{
@@ -220,7 +223,7 @@ If not Exists (select * from INFORMATION_SCHEMA.columns where table_name = 'P_Po
 			{
 				conn.Open();
 				IDbCommand cmd = conn.CreateCommand();
-                cmd.CommandText = "SELECT COUNT(*) FROM sysdatabases WHERE [name]='BullUserData'";
+                cmd.CommandText = "SELECT COUNT(*) FROM sysdatabases WHERE [name]='" + BelbeNix.BullSignal.BullUserDataDB.DatabaseName + "'";
 				IDataReader dr = cmd.ExecuteReader();
 				if (dr.Read() && dr.GetInt32(0) == 0)
 				{
