@@ -82,7 +82,6 @@ namespace BelbeNix.BullSignal.Interval
             if (Period < PeriodInfo.IntDaily)
             {
                 RunRemotingRequest();
-                OnSnapshotComplete(EventArgs.Empty);
             }
             else if (Period >= PeriodInfo.IntDaily)
             {
