@@ -40,8 +40,9 @@ namespace BelbeNix.BullSignal.Interval
         /// </summary>
         public IntervalCollection LoadData()
         {
-            StreamReader reader = File.OpenText(FileName);
             IntervalCollection ic = new IntervalCollection();
+            using (StreamReader reader = File.OpenText(FileName))
+            {
             if (_skipFirstRow)
             {
                 reader.ReadLine();
@@ -86,6 +87,7 @@ namespace BelbeNix.BullSignal.Interval
                     ic.Symbol = tokens[0];
                     ic.Add(i);
                 }
+            }
             }
             ic.Period = Period.Day;
             return ic;
