@@ -64,9 +64,8 @@ namespace BelbeNix.BullSignal.Interval
 				using (dataReader = BuildSqlCommand(Symbol).ExecuteReader())
 				{
 
-					// A cancelled request yields null, so data.Count in RunRequest would then
-					// throw.
-					if (Cancelled) return null;
+					// A cancelled request yields an empty collection.
+					if (Cancelled) return intervalCollection;
 
 					// Rows are read in column order: start date, end date, open, high, low, close,
 					// volume, value, trades. Open interest is read by the query but always set to
