@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -43,15 +44,15 @@ namespace BelbeNix.BullSignal.MarketInterval
 						// catch below.
 						barData = new SymbolInterval(
 							/*symbol*/parts[0], /*date*/DateTime.Parse(parts[1]), /*time*/DateTime.Parse(parts[1]),
-							/*open*/Decimal.Parse(parts[2]), /*high*/Decimal.Parse(parts[3]), /*low*/Decimal.Parse(parts[4]), /*close*/Decimal.Parse(parts[5]),
-							/*volume*/UInt64.Parse(parts[6]), /*spread*/Decimal.Parse(parts[7]), /*oi*/UInt32.Parse(parts[8]), /*mid*/0);
+							/*open*/Decimal.Parse(parts[2], CultureInfo.InvariantCulture), /*high*/Decimal.Parse(parts[3], CultureInfo.InvariantCulture), /*low*/Decimal.Parse(parts[4], CultureInfo.InvariantCulture), /*close*/Decimal.Parse(parts[5], CultureInfo.InvariantCulture),
+							/*volume*/UInt64.Parse(parts[6]), /*spread*/Decimal.Parse(parts[7], CultureInfo.InvariantCulture), /*oi*/UInt32.Parse(parts[8]), /*mid*/0);
 						list.Add(barData);
 						line = strm.ReadLine();
 					}
 					resp.Close();
 					// The last flag is true only for the MaxDate batch, which tells listeners the
 					// range is finished.
-					OnNewIntervalData(new NewMarketIntervalDataEventArgs(list, dt, dt == this.MaxDate));
+					OnNewIntervalData(new NewMarketIntervalDataEventArgs(list, dt, dt.AddDays(1) > this.MaxDate));
 				}
 			}
 			catch (Exception exception)
