@@ -198,11 +198,11 @@ namespace BelbeNix.BullSignal.MarketInterval
 		}
 		public void ProcessError(object data)
 		{
-			// Errors are shown in a message box and do not release the waiting thread, so the
-			// request waits until the timeout.
+			// Errors are shown in a message box and then release the waiting thread.
 			MessageBox.Show(data.ToString());
 			OnSnapshotComplete(EventArgs.Empty);
 			RemotingAgent.CancelRequest(this);
+			_ae.Set();
 		}
 		public Guid RequestID
 		{
