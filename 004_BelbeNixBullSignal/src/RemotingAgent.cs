@@ -89,10 +89,12 @@ namespace BelbeNix.BullSignal
             try {
 			((IRemotingRequest)_requests[e.RequestID]).ProcessResult(e.Data);
 			}catch{
-				// If the result is not a RemotingIntervalRequest, this cast throws out of the
-				// handler.
-				RemotingIntervalRequest req = (RemotingIntervalRequest)e.Data; 
-				writeToLogFile("Error on Agent_NewData:" + req.Symbol);
+				// Logs the symbol when the request is a RemotingIntervalRequest, else its ID.
+				RemotingIntervalRequest req = _requests[e.RequestID] as RemotingIntervalRequest; 
+				if (req != null)
+					writeToLogFile("Error on Agent_NewData:" + req.Symbol);
+				else
+					writeToLogFile("Error on Agent_NewData:" + e.RequestID);
 			}
 		}
 
