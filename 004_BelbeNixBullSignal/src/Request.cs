@@ -163,9 +163,9 @@ namespace BelbeNix.BullSignal {
         /// Fire an event based on the delegate, only if we haven't
         /// cancelled the subscription
         private void FireEvent(Delegate eventDelegate, object[] delegateArgs) {
-            // if we've been cancelled, don't fire the event,
+            // if we've been cancelled, don't fire the event (a failure is still reported),
             // just in case a user forgot to set Subscribe to false
-            if (!_cancelled) {
+            if (!_cancelled || delegateArgs[1] is FailEventArgs) {
                 // Only the marshalled paths pass through here, so the cancel check does not apply
                 // to inline DynamicInvoke calls.
                 eventDelegate.DynamicInvoke(delegateArgs);
