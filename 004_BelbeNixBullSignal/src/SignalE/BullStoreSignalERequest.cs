@@ -58,7 +58,7 @@ namespace BelbeNix.BullSignal.SignalE {
                             if (fi.IsPublic && dbcol.StartsWith("XX_")) {
                                 dbcol = dbcol.Substring(3);
                                 // GetOrdinal throws if the column is missing, which the outer
-                                // catch swallows, so no event is raised at all.
+                                // catch passes on, so it arrives as a Fail event.
                                 int o = idr.GetOrdinal(dbcol);
                                 if(!idr.IsDBNull(o)) {
                                     try {
@@ -109,6 +109,7 @@ namespace BelbeNix.BullSignal.SignalE {
                     this.OnNewSignalEData(new NewSignalEDataEventArgs(values));
                 }
             } catch {
+                throw;
             } finally {
                 if (cmd != null)
                     cmd.Dispose();
