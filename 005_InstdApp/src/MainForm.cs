@@ -67,7 +67,7 @@ namespace InstdApp
 			finally
 			{
 				// フォームを閉じる
-				this.Close();
+				this.BeginInvoke(new MethodInvoker(this.Close));
 			}
 		}
 
