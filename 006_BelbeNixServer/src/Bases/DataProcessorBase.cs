@@ -46,7 +46,16 @@ namespace BelbeNix.Server.Bases
 					// next wait returns straight away. The 5000 ms timeout rechecks the queue as a
 					// fallback.
 					if (_queue.Count > 0)
-						OnMessage((byte[])_queue.Dequeue());
+					{
+						try
+						{
+							OnMessage((byte[])_queue.Dequeue());
+						}
+						catch (Exception ex)
+						{
+							Console.WriteLine("DataProcessorBase : Failed Reason<{0}> + <{1}>",ex.Message, ex.StackTrace);
+						}
+					}
 					else 
 						_event.WaitOne(5000, false);
 				} 
