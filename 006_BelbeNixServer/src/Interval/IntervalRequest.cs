@@ -56,11 +56,12 @@ namespace BelbeNix.Server.Interval
 		}
 
 		/// <summary>
-		/// All-market request; it sets no request type, so REQUESTTYPE.NONE from the base is kept,
+		/// All-market request; it is an interval request like the per-symbol form,
 		/// and it never subscribes.
 		/// </summary>
 		public IntervalRequest(Guid sessionID, DateTime startDate, DateTime endDate):base()
 		{
+			_requestType = REQUESTTYPE.INTERVAL;
 			IntervalType = INTERVALTYPE.ALLMARKET;
 			SessionID = sessionID;
 			FromDate = startDate;
