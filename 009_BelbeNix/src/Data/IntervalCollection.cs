@@ -196,7 +196,7 @@ namespace BelbeNix.Data
             }
 
             // now, check for the second most common case, adding to the beginning of the collection
-            if (value.CompareTo(this[0]) <= 0)
+            if (value.CompareTo(this[0]) < 0)
             {
                 list.Insert(0, value);
                 return 0;
@@ -213,7 +213,7 @@ namespace BelbeNix.Data
             else
             {
                 // Equal StartTime replaces the old interval, so the list holds at most one bar per
-                // start time outside the front-insert case.
+                // start time.
                 list[index] = value;
             }
             return index;
