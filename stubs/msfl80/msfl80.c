@@ -383,12 +383,10 @@ int MSFL1_GetDirectoryStatus(int8_t dirno, const char *path, DirectoryStatus *st
     return 0;
 }
 
-char *MSFL1_GetErrorMessage(int err, char **message, int16_t max)
+char *MSFL1_GetErrorMessage(int err, char *message, int16_t max)
 {
-    char text[64];
-    snprintf(text, sizeof text, "MetaStock file library error %d", err);
-    *message = strdup(text);
-    return strdup(text);
+    if (max > 0) snprintf(message, max, "MetaStock file library error %d", err);
+    return message;
 }
 
 int MSFL1_GetLastFailedLockInfo(const char *app, const char *user, uint32_t *users, uint32_t *type) { *users = 0; *type = 0; return 0; }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace BelbeNix.MetaStock.MSFL
 {
@@ -37,7 +38,7 @@ namespace BelbeNix.MetaStock.MSFL
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetDataPath", CharSet = CharSet.Ansi)]
         public static extern int
-            GetDataPath(sbyte cDirNumber, string szPath, int bRemoveTrailingSlash);
+            GetDataPath(sbyte cDirNumber, StringBuilder szPath, int bRemoveTrailingSlash);
 
         /// <summary>
         /// The count comes back as a 16-bit value.
@@ -59,12 +60,12 @@ namespace BelbeNix.MetaStock.MSFL
             GetDirectoryStatus(sbyte cDirNumber, string szDirectory, ref MSFLDirectoryStatus psDirStatus);
 
         /// <summary>
-        /// The message text comes back through the out parameter, limited to wMaxMsgLength
+        /// The message text comes back in the supplied buffer, limited to wMaxMsgLength
         /// characters.
         /// </summary>
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetErrorMessage", CharSet = CharSet.Ansi)]
-        public static extern string
-            GetErrorMessage(int iErr, out string szErrorMessage, Int16 wMaxMsgLength);
+        public static extern IntPtr
+            GetErrorMessage(int iErr, StringBuilder szErrorMessage, Int16 wMaxMsgLength);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetFirstSecurityInfo")]
         public static extern int
@@ -72,11 +73,11 @@ namespace BelbeNix.MetaStock.MSFL
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetLastFailedLockInfo", CharSet = CharSet.Ansi)]
         public static extern int
-            GetLastFailedLockInfo(string szAppName, string szUserName, ref UInt32 puiUsersWithLock, ref UInt32 puiLockType);
+            GetLastFailedLockInfo(StringBuilder szAppName, StringBuilder szUserName, ref UInt32 puiUsersWithLock, ref UInt32 puiLockType);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetLastFailedOpenDirInfo", CharSet = CharSet.Ansi)]
         public static extern int
-            GetLastFailedOpenDirInfo(string szAppName, string szUserName);
+            GetLastFailedOpenDirInfo(StringBuilder szAppName, StringBuilder szUserName);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetLastSecurityInfo")]
         public static extern int
