@@ -594,12 +594,12 @@ int MSFL1_DeleteSecurity(void *h, int32_t deleteComposites)
 }
 
 /* ---- MSFL2 ---- */
-int MSFL2_GetSecurityHandles(int8_t dirno, uint32_t start, int32_t max, uint32_t **handles, int32_t *count)
+int MSFL2_GetSecurityHandles(int8_t dirno, uint32_t start, int32_t max, uint32_t *handles, int32_t *count)
 {
     if (dirno < 1 || dirno > MAX_DIRS || !dirs[dirno].uses) return ERR_DIR_NOT_OPEN;
     *count = 0;
-    for (int i = 0; i < dirs[dirno].count && *count < max && *handles; i++)
-        (*handles)[(*count)++] = (uint32_t)(intptr_t)make_handle(dirno, &dirs[dirno].secs[i]);
+    for (int i = 0; i < dirs[dirno].count && *count < max && handles; i++)
+        handles[(*count)++] = (uint32_t)(intptr_t)make_handle(dirno, &dirs[dirno].secs[i]);
     return 0;
 }
 

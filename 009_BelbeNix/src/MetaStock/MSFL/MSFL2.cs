@@ -9,12 +9,17 @@ namespace BelbeNix.MetaStock.MSFL
     public class MSFL2
     {
         /// <summary>
-        /// The handle array is passed by reference as a managed array, so the layout native code
-        /// sees follows the interop marshaller and not a plain buffer.
+        /// The handle array is handed to native code as a plain buffer, which it fills in place.
         /// </summary>
+        public static int
+            GetSecurityHandles(sbyte cDirNumber, uint hStartingSecurity, int dwMaxHandles, ref uint[] hSecurities, ref int pdwHandleCount)
+        {
+            return GetSecurityHandlesNative(cDirNumber, hStartingSecurity, dwMaxHandles, hSecurities, ref pdwHandleCount);
+        }
+
         [DllImport("msfl80.dll", EntryPoint = "MSFL2_GetSecurityHandles")]
-        public static extern int
-            GetSecurityHandles(sbyte cDirNumber, uint hStartingSecurity, int dwMaxHandles, ref uint[] hSecurities, ref int pdwHandleCount);
+        private static extern int
+            GetSecurityHandlesNative(sbyte cDirNumber, uint hStartingSecurity, int dwMaxHandles, [In, Out] uint[] hSecurities, ref int pdwHandleCount);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL2_ReadBackMultipleRecs")]
         public static extern int
