@@ -17,7 +17,8 @@ namespace BelbeNix.Controls
         /// </summary>
         public BelbeNixMessageBox(string title, string message, MessageBoxIcon icon, MessageBoxButtons buttonMode, string checkboxText)
         {
-            // ControlBox is off so the dialog can only be closed with its buttons.
+            // ControlBox is off so the dialog can only be closed with its buttons; renderButtons
+            // turns it back on for a mode that has no buttons.
             this.ControlBox = false;
             this.InitializeComponent();
             // Buttons are placed from the form size set in InitializeComponent, so this must run
@@ -65,7 +66,7 @@ namespace BelbeNix.Controls
             int buttonYPos = 0; // buttonYPos is the top bound of button
 
             // Only OK, OKCancel and YesNo produce buttons; any other mode shows a dialog with no
-            // button and no control box to close it.
+            // button, so the control box is turned back on to close it.
             switch (buttonMode)
             {
                 case MessageBoxButtons.OK:
@@ -140,6 +141,9 @@ namespace BelbeNix.Controls
                     okButton.Click += new System.EventHandler(this.okButton_Click);
                     this.Controls.Add(okButton);
 
+                    break;
+                default:
+                    this.ControlBox = true;
                     break;
             } // end of switch
         } // end of RenderButton
