@@ -145,7 +145,7 @@ namespace BelbeNix.Controls
             {
                 foreach (TBMenuItem mi in menu.MenuItems)
                 {
-                    int w = (int) g.MeasureString(mi.Text, this.Font).Width + ImageList.ImageSize.Width;
+                    int w = (int) g.MeasureString(mi.Text, this.Font).Width + (ImageList != null ? ImageList.ImageSize.Width : 0);
                     if (w > width) { width = w; }
 
                     int h = (int) g.MeasureString(mi.Text, this.Font).Height;
