@@ -86,8 +86,8 @@ namespace BelbeNix.Controls
 		public void SetPen(Pen pen) 
 		{
 			pen.DashStyle = DashStyle;
-			// A Custom dash without a pattern leaves the pen's existing pattern in place.
-			if (DashStyle == DashStyle.Custom && DashPattern != null) 
+			// A Custom dash without a pattern, or with an empty one, leaves the pen's existing pattern in place.
+			if (DashStyle == DashStyle.Custom && DashPattern != null && DashPattern.Length > 0) 
 			{
 				pen.DashPattern = DashPattern;
 			}
