@@ -16,8 +16,8 @@ namespace BelbeNix.Controls
 			{
 				// The colour column is expected to hold an ARGB integer as a string; any parse or
 				// cast failure falls back to the default brush.
-				if (rowNum < DataTable.Rows.Count)
-					foreBrush = new SolidBrush(Color.FromArgb(int.Parse((string)DataTable.Rows[rowNum][ColorCol])));
+				if (rowNum < source.Count)
+					foreBrush = new SolidBrush(Color.FromArgb(int.Parse((string)((DataRowView)source.List[rowNum]).Row[ColorCol])));
 			}
 			catch(Exception)
 			{}
