@@ -177,16 +177,17 @@ namespace BelbeNix.Controls
 						RectangleF rctColumn = new RectangleF(left, rect.Y, width, rect.Height);
 
 						DataGridTextBoxColumn c = _tableStyle.GridColumnStyles[inc] as DataGridTextBoxColumn;
+						object cell = row[_tableStyle.GridColumnStyles[inc].MappingName];
 
-						string strData = row[inc].ToString();
+						string strData = cell.ToString();
 
-						if (c != null && row[inc] is System.Double)
+						if (c != null && cell is System.Double)
 						{
-							strData = ((System.Double)row[inc]).ToString(c.Format, c.FormatInfo);
+							strData = ((System.Double)cell).ToString(c.Format, c.FormatInfo);
 						}
-						else if (c != null && row[inc] is System.Int32)
+						else if (c != null && cell is System.Int32)
 						{
-							strData = ((System.Int32)row[inc]).ToString(c.Format, c.FormatInfo);
+							strData = ((System.Int32)cell).ToString(c.Format, c.FormatInfo);
 						}
 
 						if (c != null)
