@@ -237,13 +237,14 @@ namespace BelbeNix.Controls
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
-            // State is reset first, so the !_dragArmed test below is always true and every left
-            // release in a selected row of a multi-selection collapses it to that row.
+            // Whether a drag was tried is read before the state is reset, so only a left release
+            // without a drag collapses a multi-selection to the clicked row.
+            bool dragTried = _dragArmed;
             _dragArmed = false;
             _dragStartRow = -1;
             _dragStart = Point.Empty;
             
-            if (e.Button == MouseButtons.Left && !_dragArmed)
+            if (e.Button == MouseButtons.Left && !dragTried)
             {
 
                 DataGridView.HitTestInfo hti = HitTest(e.X, e.Y);
