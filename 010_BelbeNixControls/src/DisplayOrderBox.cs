@@ -21,6 +21,7 @@ namespace BelbeNix.Controls
         public void Populate(ICollection collection, object selectedObject)
         {
             _hashTable.Clear();
+            this.Items.Clear();
 
             int index = 0;
             foreach (Object ob in collection)
