@@ -78,6 +78,8 @@ namespace BelbeNix.Controls
                 int i = 0;
                 foreach(var file in _srcFiles)
                 {
+                    if (_cancelled)
+                        break;
                     i++;
                     _statusText = "Copying " + Path.GetFileName(file) + " (" + i + " of " + totalfile + ")";
                     // The folder path is joined by plain concatenation, so it must already end
@@ -88,7 +90,8 @@ namespace BelbeNix.Controls
 
                 // Reached only when every file was copied or skipped without an exception; a
                 // failure raises ExceptionThrown instead and UpdateComplete is not raised.
-                OnUpdateComplete(null);
+                if (!_cancelled)
+                    OnUpdateComplete(null);
                 
             }
             catch (Exception ex)
@@ -180,9 +183,8 @@ namespace BelbeNix.Controls
                     double percentage = totalBytes * 100.0 / fileLength;
 
                     stream.Write(buffer, 0, currentBlockSize);
-                    // The flag is cleared before each report, so only a CancelUpdate made during
-                    // the SetPerc call stops this file.
-                    _cancelled = false;
+                    // A CancelUpdate made at any time during this file stops it after the
+                    // current block.
                     SetPerc((int)percentage);
 
                     if (_cancelled)
