@@ -89,6 +89,8 @@ namespace BelbeNix.Controls
                     copyFile(_srcFolder, _desFolder);
                     foreach (var subFolder in subFolders)
                     {
+                        if (_cancelled)
+                            break;
                         i++;
                         _statusText = "Copying " + Path.GetDirectoryName(subFolder) + " (" + i + " of " + totalfile + ")";
                         // As with the files, the destination path must end with a separator.
@@ -188,8 +190,11 @@ namespace BelbeNix.Controls
             // With two subfolders i reaches 2 and then 3, giving 100 and then 150, which is
             // clamped to 100.
             double perc = i * 100 / totalfiles;
+            copyFile(SourceFilePath, DestFilePath + "\\");
             foreach (var subSubFolder in subSubFolders)
             {
+                if (_cancelled)
+                    return;
                 i++;
                 perc = i * 100 / totalfiles;
                 if (perc > 100)
