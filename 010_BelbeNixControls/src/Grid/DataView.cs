@@ -353,6 +353,24 @@ namespace BelbeNix.Controls.Grid
 			{
 				_sortColumn = to;
 			}
+			else if (_sortColumn >= 0)
+			{
+				if (from < _sortColumn && to >= _sortColumn)
+				{
+					_sortColumn--;
+				}
+				else if (from > _sortColumn && to <= _sortColumn)
+				{
+					_sortColumn++;
+				}
+			}
+			// The grid's own setter would also reset the direction, so the sort is set again
+			// with the direction it has.
+			if (_grid.SortColumn != -1 && _grid.SortColumn != _sortColumn)
+			{
+				SetSortColumn(_sortColumn, _sortDir);
+			}
+			SetDirty();
 			OnDataChanged();
 		}
 
@@ -732,7 +750,7 @@ namespace BelbeNix.Controls.Grid
 			{
 				dataRow = this.DataRow(i);
 				if (dataRow < 0) break;
-				string s = _data.GetCell(dataRow, searchColumn).ToString();
+				string s = Convert.ToString(_data.GetCell(dataRow, searchColumn));
 				// Only an all-upper or all-lower form of the prefix matches; mixed-case text does
 				// not.
 				if(s.StartsWith(prex.ToUpper()) || s.StartsWith(prex.ToLower()))
@@ -745,7 +763,7 @@ namespace BelbeNix.Controls.Grid
 			{
 				dataRow = this.DataRow(j);
 				if (dataRow < 0) break;
-				string s = _data.GetCell(dataRow, searchColumn).ToString();
+				string s = Convert.ToString(_data.GetCell(dataRow, searchColumn));
 				if(s.StartsWith(prex.ToUpper())  || s.StartsWith(prex.ToLower()))
 				{
 					return j;
