@@ -31,6 +31,7 @@ namespace BelbeNix.Controls.Grid
         private                       Point             _selection          = NoSelection;
         private                       SelectionList     _selectionList      = new SelectionList();
         private                       SelectionList     _selectionListBeforeSort = new SelectionList();
+        private                       int               _selectionRowBeforeSort = -1;
         private                       SelectionMode     _selectionMode      = SelectionMode.SingleCell;
         private                       Rectangle         _drawArea;
         private                       SnapStyle         _snapGrid           = SnapStyle.Both;
@@ -211,7 +212,7 @@ namespace BelbeNix.Controls.Grid
         }
 
         [Category("Appearance")]
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         public          bool              RowHeadingsVisible
         {
             get                             { return _rowHeadingVisible; }
@@ -364,8 +365,8 @@ namespace BelbeNix.Controls.Grid
                      }
 
                     // After Ctrl toggles the row off, the current cell moves to the last row still
-                    // in the list. If the list is now empty, this indexing throws.
-                    if (_selectionList.Contains(value.Y))
+                    // in the list. If the list is now empty, the current cell is the clicked cell.
+                    if (_selectionList.Contains(value.Y) || _selectionList.Count == 0)
                         _selection = new Point(value.X, value.Y);
                      else
                         _selection = new Point(value.X, _selectionList[_selectionList.Count - 1]);
@@ -1056,6 +1057,8 @@ namespace BelbeNix.Controls.Grid
 
             for(int i=0; i < _selectionList.Count; i++)
                 _selectionListBeforeSort.Add(_view.ForceToGetDataRow(_selectionList[i]));
+
+            _selectionRowBeforeSort = _selection == NoSelection ? -1 : _view.ForceToGetDataRow(_selection.Y);
         }
 
         private void View_AfterSort(object sender, EventArgs e)
@@ -1069,6 +1072,13 @@ namespace BelbeNix.Controls.Grid
                     if (viewRow != -1)
                         _selectionList.Add(viewRow);
                 }
+
+            if (_selectionRowBeforeSort != -1)
+            {
+                int currentRow = _view.ViewRow(_selectionRowBeforeSort);
+                if (currentRow != -1)
+                    _selection = new Point(_selection.X, currentRow);
+            }
         }
         #endregion
         #region Input handling
@@ -1982,24 +1992,24 @@ namespace BelbeNix.Controls.Grid
 
         private void CalcPrintingGeometry(PrintPageEventArgs pe, Rectangle gridBounds)
         {
-            // _bounds is inset once by the heading sizes here. The offsets in PrintPage add the
-            // headings again, so page cells start two heading widths in from gridBounds.
-            _bounds = new Rectangle(gridBounds.Left + RowHeadingWidth,
-                                    gridBounds.Top + ColumnHeadingHeight,
+            // _bounds keeps the origin of gridBounds, and its size is what remains for cells
+            // beside the headings. The offsets in PrintPage add the headings to that origin.
+            _bounds = new Rectangle(gridBounds.Left,
+                                    gridBounds.Top,
                                     gridBounds.Width - RowHeadingWidth,
                                     gridBounds.Height - ColumnHeadingHeight);
 
             //Determine what rows and columns go on what pages
             _columns = new System.Collections.ArrayList();
             // Each page strip starts at the column found at (left of the current strip + printable
-            // width). A column wider than the page would map back to itself and loop forever.
+            // width). A column wider than the page still advances the strip by one column.
             for (int col = 0; col < ColumnCount; )
             {
                 _columns.Add(col);
 
                 int left = GetColumnLeft(col) + _bounds.Width;
 
-                col = VirtualToCol(left);
+                col = Math.Max(col + 1, VirtualToCol(left));
             }
             _horzPages = _columns.Count;
 
@@ -2137,7 +2147,7 @@ namespace BelbeNix.Controls.Grid
             string strValue = "";
             for (int col = 0; col < ColumnCount; col++)
             {
-                strValue = View.GetHeading(col, HeadingType.Column);
+                strValue = View.GetHeading(col, HeadingType.Column) ?? "";
 
                 // The rank column is considered only when some heading reads "comment", in any
                 // case.
@@ -2201,26 +2211,26 @@ namespace BelbeNix.Controls.Grid
                     // the list still holds the rows recorded by Selection.
                     if (!copySelectedOnly || _selectionList.Contains(row))
                     {
+                        StringBuilder rank = new StringBuilder();
                         for (int col = 0; col < ColumnCount; col++)
                         {
                             strValue = View.GetCell(row, col)?.ToString() ?? "";
                             result.Append(Common.StringUtils.CsvEncode(strValue));
 
-                            // The extracted rank is appended right after the cell that holds it,
-                            // not at the end of the row. Column alignment with the header
-                            // therefore holds only when that cell is the last column.
+                            // The extracted rank is collected and appended at the end of the
+                            // row, so it lines up with the Rank heading.
                             if (hasRankNoInComment && strValue.IndexOf("RANK:") > -1)
                             {
                                 if (useCSVFormat)
-                                    result.Append(",");
+                                    rank.Append(",");
                                 else
-                                    result.Append('\t');
+                                    rank.Append('\t');
 
 
                                 strValue = strValue.Replace("RANK:", "");
                                 // The "RANK:" prefix is removed and the rest is converted with
                                 // Common.Utils.getInt. "RANK:12" becomes 12.
-                                result.Append(Common.StringUtils.CsvEncode(Common.Utils.getInt(strValue).ToString()));
+                                rank.Append(Common.StringUtils.CsvEncode(Common.Utils.getInt(strValue).ToString()));
                             }
 
 
@@ -2233,6 +2243,7 @@ namespace BelbeNix.Controls.Grid
                             }
                         }
 
+                        result.Append(rank);
                         result.Append('\r').Append('\n');
                     }
                 }
