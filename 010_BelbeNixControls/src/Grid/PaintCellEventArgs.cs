@@ -337,6 +337,7 @@ namespace BelbeNix.Controls.Grid
                     nextX += drawString(subString, normalFont, foreColor, subRect, _format.StringFormat);
                 }
             } // foreach
+            boldFont.Dispose();
         } // DrawTextWithHighLight2
         
         /// <summary>
@@ -489,6 +490,7 @@ namespace BelbeNix.Controls.Grid
 
 
             } // while
+            fontBold.Dispose();
 		}
 	}
 }
