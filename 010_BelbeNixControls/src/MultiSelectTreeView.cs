@@ -137,14 +137,17 @@ namespace BelbeNix.Controls
         }
 
         /// <summary>
-        /// On losing focus the selection collapses to the native SelectedNode. Add ignores a null
-        /// node, so with no selection the set ends up empty.
+        /// On losing focus in single-select mode the selection collapses to the native SelectedNode.
+        /// Add ignores a null node, so with no selection the set ends up empty.
         /// </summary>
         protected override void OnLostFocus(System.EventArgs e)
         {
             base.OnLostFocus(e);
-            cSelectedNodes.Clear();
-            cSelectedNodes.Add(SelectedNode);
+            if (!cMultiSelect)
+            {
+                cSelectedNodes.Clear();
+                cSelectedNodes.Add(SelectedNode);
+            }
 
             //Changes to another window so change colors back to normal
             //but only if not in single select mode
@@ -206,7 +209,7 @@ namespace BelbeNix.Controls
                             // Because the key is consumed whenever ProcessSelection leaves the
                             // flag true, only that method's result decides whether the native
                             // control also moves the focus.
-                            if ((SelectedNode.NextVisibleNode != null))
+                            if (SelectedNode != null && (SelectedNode.NextVisibleNode != null))
                             {
                                 //This actual handles the Down arrow movement
                                 oNextNode = SelectedNode.NextVisibleNode;
@@ -222,7 +225,7 @@ namespace BelbeNix.Controls
                             if (Control.ModifierKeys == Keys.Control) //control key
                                 cSelectedNodes.Clear();
 
-                            if ((SelectedNode.PrevVisibleNode != null))
+                            if (SelectedNode != null && (SelectedNode.PrevVisibleNode != null))
                             {
                                 //This actual handles the UP arrow movement
                                 oNextNode = SelectedNode.PrevVisibleNode;
