@@ -146,9 +146,9 @@ namespace BelbeNix.Controls
                 for (int i = 0; i < selectionLength; i++)
                 {
                     rtf.Select(firstCharOfParagraph + i, 1);
-                    // The comparison is against the whole style, so a character that is bold and
-                    // italic with style Bold gets Bold added again rather than removed.
-                    if (rtf.SelectionFont.Style != style)
+                    // Only the requested style bit is compared, so other styles on the character
+                    // do not affect the toggle.
+                    if ((rtf.SelectionFont.Style & style) != style)
                     {
                         rtf.SelectionFont = new Font(rtf.SelectionFont, rtf.SelectionFont.Style | style);
                     }
@@ -194,12 +194,8 @@ namespace BelbeNix.Controls
 
         public void DeleteSelection()
         {
-            int start = this.SelectionStart;
-            int length = this.SelectionLength;
-
-            string str = this.Text;
-            // The text is rebuilt, so all formatting is lost and IsDirty is set.
-            this.Text = str.Substring(0, start) + str.Substring(start + length);
+            // Only the selected text is removed, so formatting is kept and IsDirty is set.
+            this.SelectedText = string.Empty;
 
         }
 
