@@ -382,7 +382,8 @@ namespace BelbeNix.Controls
 		public static TreeNode FindLastVisibleNode(TreeView tree)
 		{
 			TreeNode node = tree.TopNode;
-			// This throws when the tree is empty, because TopNode is then null.
+			// An empty tree has no TopNode, so there is no visible node to return.
+			if(node == null) {return null;}
 			while(node.NextVisibleNode!=null && node.NextVisibleNode.IsVisible) 
 			{
 				node = node.NextVisibleNode;
