@@ -161,6 +161,8 @@ namespace BelbeNix.Controls
 		public static extern int GetWindowText(IntPtr hWnd,StringBuilder text,int count);
 		[DllImport("user32.dll", ExactSpelling=true, CharSet=CharSet.Auto)]
 		public static extern bool GetIconInfo(HandleRef hIcon, [In, Out] ICONINFO info);
+		[DllImport("gdi32.dll")]
+		private static extern bool DeleteObject(IntPtr hObject);
 
 		public static Point GetHotSpot(Cursor cursor) 
 		{
@@ -171,6 +173,8 @@ namespace BelbeNix.Controls
 				ICONINFO info = new ICONINFO();
 				// The return value is ignored, so a failed call leaves both hotspot fields at 0.
 				GetIconInfo(new HandleRef(cursor,icon.Handle), info);
+				if (info.hbmMask != IntPtr.Zero) DeleteObject(info.hbmMask);
+				if (info.hbmColor != IntPtr.Zero) DeleteObject(info.hbmColor);
 				return new Point(info.xHotspot, info.yHotspot);
 			}
 		}
