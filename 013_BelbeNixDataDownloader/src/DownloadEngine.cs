@@ -358,7 +358,7 @@ namespace BelbeNix.Data.Downloader
         {
             Settings settings = BelbeNix.Data.Downloader.Settings.Instance;
             string postString = "authUid={0}&authPwd={1}";
-            postString = String.Format(postString, settings.UserID, settings.Password);
+            postString = String.Format(postString, Uri.EscapeDataString(settings.UserID), Uri.EscapeDataString(settings.Password));
 
             byte[] bytes = System.Text.Encoding.ASCII.GetBytes(postString);
             
@@ -934,10 +934,15 @@ namespace BelbeNix.Data.Downloader
                     webException.Data.Add("customMessage", errorMessage);
                     throw webException;
                 }
+                errorCount++;
+                throw;
             }
             catch (SqlException sqlException)
             {
                 string errorMessage = "Database Error[Snapshot]:" + sqlException.Message;
+                errorCount++;
+                sqlException.Data.Add("customMessage", errorMessage);
+                throw;
             }
 
             Logger.LogInfo("Intraday Snapshot - update ok.");
