@@ -628,6 +628,11 @@ namespace BelbeNix.Data.Downloader
                     else
                     {
                         isFinish = true;
+                        Cursor = Cursors.Arrow;
+                        tabControl.Enabled = true;
+                        dbDropBx.Enabled = dbDropBx.Items.Count > 1;
+                        enableDailyRunScheduleCkb.Enabled = true;
+                        dailyScheduledRunTimePk.Enabled = enableDailyRunScheduleCkb.Checked;
                     }
                     if (isFinish)
                     {
