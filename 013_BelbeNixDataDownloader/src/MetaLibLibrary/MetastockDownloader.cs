@@ -358,6 +358,12 @@ namespace BelbeNix.Data.Downloader.MetaLibLibrary
                                 // 0.2 becomes 1 / 0.2 = 5, which undoes a 10:2 dilution. A factor
                                 // of 0 gives infinity.
                                 sa.dilutionFactor = 1 / sa.dilutionFactor;
+                                if (getSecInfoBySymbol(dbFullPath, sa.symbol).lMostRecentAdjDate == Utils.getInt(sa.date.ToString("yyyyMMdd")))
+                                {
+                                    Dictionary<string, string> adjDict = new Dictionary<string, string>();
+                                    adjDict.Add("adjdate", sa.date.AddDays(-1).ToString("yyyyMMdd"));
+                                    UpdateSecurity(dbFullPath, sa.symbol, adjDict);
+                                }
                                 ApplyDilutionFactor(dbFullPath, sa);
                                 break;
                             case "Class Change":
@@ -1292,7 +1298,7 @@ Order by Change_date";
                 {
                     break;
                 }
-                result = MSFL.MSFL1.GetNextSecurityInfo(IntPtr.Zero, ref secInfo);
+                result = MSFL.MSFL1.GetNextSecurityInfo(secInfo.hSecurity, ref secInfo);
             }
             return secInfo;
         }
@@ -1511,9 +1517,8 @@ Order by Change_date";
                         }
                     }
 
-                    // Symbols not yet in the folder are created. No price is written for them on
-                    // this row, because addNewData stays false. Only rows of already-known
-                    // securities are written.
+                    // Symbols not yet in the folder are created, and this row's price is then
+                    // written to the new security when the add succeeds.
                     if (!metastockDbList.ContainsKey(symbol))
                     {
                         string name = Utils.getNameBySymbol(db, symbol);
@@ -1537,6 +1542,7 @@ Order by Change_date";
                         {
                             // Immediately save symol to the metastock dictionary
                             metastockDbList.Add(secInfo.szSymbol, secInfo);
+                            addNewData = true;
                         }
                     }
                     else
@@ -1604,8 +1610,7 @@ Order by Change_date";
             // Walking stops at the first negative result from the library, which ends the list.
             while (result >= 0)
             {
-                secInfo = new MSFLSecurityInfo();
-                result = MSFL.MSFL1.GetNextSecurityInfo(IntPtr.Zero, ref secInfo);
+                result = MSFL.MSFL1.GetNextSecurityInfo(secInfo.hSecurity, ref secInfo);
                 if (result >= 0)
                 {
                     data.Add(secInfo.szSymbol, secInfo);
@@ -2008,7 +2013,7 @@ Order by Change_date";
                     decimal progressPercentage;
                     // The archive always goes to one shared temp_M.zip under the data path, so two
                     // downloads at once would overwrite each other.
-                    FileStream localFileStream = System.IO.File.OpenWrite(MetastockPath + "temp_M.zip");
+                    FileStream localFileStream = System.IO.File.Create(MetastockPath + "temp_M.zip");
                     Stream stream = response.GetResponseStream();
                     try
                     {
