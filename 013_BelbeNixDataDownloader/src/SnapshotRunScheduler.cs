@@ -179,12 +179,14 @@ namespace BelbeNix.Data.Downloader
             {               
                 DateTime now = DateTime.Now;
                 DateTime expectedDT = getNextRunDateTime(snapshotMode, controller.isDialogVisible());
-                // Only times of day are compared. If the target is earlier than now, one day is
-                // added. For example, now 17:00 with a 10:10 target gives 17h10m.
+                // A target later than now is waited for in full, date included. Otherwise only
+                // times of day are compared, and one day is added if the target time is earlier.
                 TimeSpan tsAtExpected = expectedDT - expectedDT.Date;
                 TimeSpan tsAtNow = now - now.Date;
                 TimeSpan t = tsAtExpected.Subtract(tsAtNow);
-                if (tsAtNow > tsAtExpected)
+                if (expectedDT > now)
+                    t = expectedDT - now;
+                else if (tsAtNow > tsAtExpected)
                     t = t.Add(new TimeSpan(1, 0, 0, 0));
 
                 // Created once and kept running across reschedules. Only timeToRun changes.
@@ -252,6 +254,7 @@ namespace BelbeNix.Data.Downloader
             if (dateCounter.DayOfWeek == DayOfWeek.Saturday ||
                    dateCounter.DayOfWeek == DayOfWeek.Sunday)
             {
+                Schedule((Controller)state);
                 return;
             }
             ((Controller)state).Run(Controller.RunMode.SNAPSHOT_SCHEDULED, "");
