@@ -24,7 +24,7 @@ Description = '{5}'
         {
             get
             {
-                return string.Format(InserStmt, (Symbol ?? "").Replace("'", "''"), ChangeDate.ToString("yyyy-MM-dd HH:mm:ss"), Dilution, (Ratio ?? "").Replace("'", "''"), Timestamp, "Adjustment");
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, InserStmt, (Symbol ?? "").Replace("'", "''"), ChangeDate.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), Dilution, (Ratio ?? "").Replace("'", "''"), Timestamp, "Adjustment");
             }
         }
 
