@@ -40,11 +40,10 @@ namespace BelbeNix.Database
         private const string DETACH_COMMAND = @"EXEC sp_detach_db @dbname = @name";
 
         /// <summary>
-        /// Matches logical file names that start with the database name followed by at least one
-        /// more character. Underscore is a single-character wildcard in LIKE, so "LMS_%" also
-        /// matches names such as "LMSX...".
+        /// Matches logical file names that start with the database name followed by an
+        /// underscore. The underscore is bracketed so LIKE treats it as a literal character.
         /// </summary>
-        private const string FIND_DBPATH_COMMAND = @"select name, filename from sysaltfiles where name like @name + '_%'";
+        private const string FIND_DBPATH_COMMAND = @"select name, filename from sysaltfiles where name like @name + '[_]%'";
 
         #endregion
 
