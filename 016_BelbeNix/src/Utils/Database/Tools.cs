@@ -56,7 +56,7 @@ namespace BelbeNix.Utils.Database
 				System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand(str, conn);			
 				// Matches logical file names that start with dbname followed by an underscore, for
 				// example NAME_Data and NAME_Log.
-				cmd.Parameters.AddWithValue("@pattern", dbname + "_%");
+				cmd.Parameters.AddWithValue("@pattern", dbname + "[_]%");
 				conn.Open();
 
 				System.Data.SqlClient.SqlDataReader result = cmd.ExecuteReader();
