@@ -29,8 +29,13 @@ namespace BelbeNix.Utils.Database
 		public delegate uint CopyProgressDelegate (long fileSize, long bytesTsf, long streamSize, long streamBytesTsf, uint streamNumber, 
 										uint callReason, IntPtr sourceFile, IntPtr destFile, IntPtr data);
 
-		[DllImport("Kernel32.dll")]
-		public static extern bool CopyFileEx (string src, string des, CopyProgressDelegate callback, IntPtr param, bool cancel, uint copyFlags);
+		public static bool CopyFileEx (string src, string des, CopyProgressDelegate callback, IntPtr param, bool cancel, uint copyFlags)
+		{
+			return CopyFileExNative(src, des, callback, param, ref cancel, copyFlags);
+		}
+
+		[DllImport("Kernel32.dll", EntryPoint = "CopyFileEx")]
+		private static extern bool CopyFileExNative (string src, string des, CopyProgressDelegate callback, IntPtr param, ref bool cancel, uint copyFlags);
 
 		[DllImport("Kernel32.dll")]
 		public static extern uint GetLastError ();
