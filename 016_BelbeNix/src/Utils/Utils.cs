@@ -950,16 +950,16 @@ namespace BelbeNix.Utils
         /// <returns>The formatted string "1.23M"</returns>
         public static string FormatNumber(double val)
         {
-            // Zero or NaN makes Log10 return -Infinity or NaN, and the int cast of that gives an
-            // undefined exponent.
-            int exponent = (int) System.Math.Floor(Math.Log10(Math.Abs(val)));
+            // NaN makes Log10 return NaN, and the int cast of that gives an undefined exponent;
+            // zero is given exponent 0.
+            int exponent = val == 0 ? 0 : (int) System.Math.Floor(Math.Log10(Math.Abs(val)));
             // Rounds exponent/3 down even for negative values, e.g. exponent -1 gives
             // (2999/3)-1000 = -1. The offset only works for exponents above -3000.
             int order = (3000 + exponent)/3 - 1000; // divide 3, round to integer, taking care of negative exponents
-            // Values of 10^12 and above become order 9 and get no suffix. The switch below then
-            // has no matching case for the remainder, so the number text is empty.
+            // Values of 10^12 and above stay at order 3 and are shown in billions with no
+            // decimals.
             if (order > 3)
-                order = 9; // Else causes overfloat in Pow()
+                order = 3; // Else causes overfloat in Pow()
 
             double range = Math.Pow(10, 3 * order);
 
@@ -987,6 +987,7 @@ namespace BelbeNix.Utils
                     number = feasibleVal.ToString("N1");
                     break;
                 case 3:
+                default:
                     number = feasibleVal.ToString("N0");
                     break;
             }
@@ -1055,7 +1056,7 @@ namespace BelbeNix.Utils
             {
                 // Compares with the machine's standard zone name; on a machine set to that zone,
                 // local time is returned unchanged. Any failure also falls back to local time.
-                if (System.TimeZone.CurrentTimeZone.StandardName == "Pacific Standard Time")
+                if (System.TimeZone.CurrentTimeZone.StandardName == "AUS Eastern Standard Time")
                     return System.DateTime.Now;
                 else
                     return ConvertLocalToSydneyTime(System.DateTime.Now);
