@@ -121,6 +121,7 @@ namespace BullChartsUpgrade
             // If this check fails, both buttons stay disabled and no thread is started.
             if (Utils.BullChartsExists() && !Utils.IsBullChartsRunning()) 
             {
+                CancelBtn.Enabled = false;
                 t = new Thread(Utils.RunUpgradeProcess);
                 // The form is passed in so the worker thread can report back through the Invoke
                 // wrappers below.
@@ -204,7 +205,7 @@ namespace BullChartsUpgrade
         {
             RollbackBtn.Enabled = false;
             UpgradeBtn.Enabled = false;
-            // Cancel is disabled here as well, unlike Upgrade_Click, so a rollback cannot be
+            // Cancel is disabled here as well, so a rollback cannot be
             // interrupted from the form.
             CancelBtn.Enabled = false;
 
@@ -212,6 +213,12 @@ namespace BullChartsUpgrade
             {
                 t = new Thread(Utils.RunRollbackProcess);
                 t.Start(this);
+            }
+            else
+            {
+                RollbackBtn.Enabled = true;
+                UpgradeBtn.Enabled = true;
+                CancelBtn.Enabled = true;
             }
             
         }
