@@ -158,10 +158,9 @@ namespace BelbeNix.Data.ASX
 					// "++" is a temporary separator, replaced with commas once the trailing one is
 					// trimmed.
 					string format = (field.FieldType == typeof(string))	? "'{0}'++"	: "{0}++";
-					// A null field throws on ToString, so every XX_ field must be set before this
-					// is called.
+					// A null field is written as an empty value.
 					values += string.Format(format, 
-						field.GetValue(this).ToString().Replace("'","''"));
+						Convert.ToString(field.GetValue(this)).Replace("'","''"));
 				}
 			}
 			// Trim removes "+" characters from both ends, including any that belong to the last
@@ -215,10 +214,11 @@ namespace BelbeNix.Data.ASX
 		/// </remarks>
 		static private string GetFields() 
 		{
-			// Built only once; the check-then-set is not locked, so concurrent first calls can add
-			// the columns twice.
+			// Built on first use; concurrent first calls may each build the list, but only a
+			// complete list is stored.
 			if (Fields.Equals(string.Empty))
 			{
+				string fields = string.Empty;
 				foreach (FieldInfo field in typeof(IssuerDetails).GetFields()) 
 				{
 					string name = field.Name;
@@ -227,11 +227,11 @@ namespace BelbeNix.Data.ASX
 					{
 						name = name.Substring(3);
 						// Names are bracketed so that they are read as SQL Server identifiers.
-						Fields += string.Format("[{0}]++", name);
+						fields += string.Format("[{0}]++", name);
 					}
 				}
 
-				Fields = Fields.Trim("++".ToCharArray()).Replace("++", ",");
+				Fields = fields.Trim("++".ToCharArray()).Replace("++", ",");
 			}
 
 			return Fields;
