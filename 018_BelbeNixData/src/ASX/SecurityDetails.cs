@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Globalization;
 
 namespace BelbeNix.Data.ASX
 {
@@ -73,9 +74,10 @@ namespace BelbeNix.Data.ASX
 					// Each value is suffixed with "++" as a separator; strings are quoted and
 					// their single quotes doubled.
 					string format = (field.FieldType == typeof(string)) ? "'{0}'++" : "{0}++"; 
-					// A null field value throws here, so every XX_ field must be set before
-					// calling.
-					values += string.Format(format, field.GetValue(this).ToString().Replace("'", "''"));
+					// A null field is written as an empty value.
+					object value = field.GetValue(this);
+					string text = (value is IFormattable) ? ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture) : Convert.ToString(value);
+					values += string.Format(format, text.Replace("'", "''"));
 				}
 			}
 			// Trim with "++".ToCharArray() strips any leading or trailing '+' characters, which
@@ -116,6 +118,7 @@ namespace BelbeNix.Data.ASX
 		{	
 			if(Fields.Equals(string.Empty))
 			{
+				string list = string.Empty;
 				FieldInfo[] fields = typeof(SecurityDetails).GetFields();
 				foreach(FieldInfo field in fields)
 				{
@@ -123,10 +126,10 @@ namespace BelbeNix.Data.ASX
 					if(field.IsPublic && name.StartsWith("XX_"))
 					{
 						name = name.Substring(3);
-						Fields += string.Format("[{0}]++", name);
+						list += string.Format("[{0}]++", name);
 					}
 				}
-				Fields = Fields.Trim("++".ToCharArray()).Replace("++", ",");
+				Fields = list.Trim("++".ToCharArray()).Replace("++", ",");
 			}
 			return Fields;
 		}
