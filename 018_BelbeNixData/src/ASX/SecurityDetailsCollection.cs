@@ -54,12 +54,15 @@ namespace BelbeNix.Data.ASX
 		}
 
 		/// <summary>
-		/// SortedList.Remove takes a key, so passing a SecurityDetails removes nothing unless an
-		/// entry is keyed by that object.
+		/// Removes the entry holding this SecurityDetails; removes nothing when it is absent.
 		/// </summary>
 		public void Remove(SecurityDetails value)
 		{
-			_securities.Remove(value);
+			int index = IndexOf(value);
+			if (index >= 0)
+			{
+				_securities.RemoveAt(index);
+			}
 		}
 
 		public void RemoveAt(int index)
