@@ -80,14 +80,17 @@ namespace BelbeNix.Data
 						case DbType.Time:
 							// Fractional seconds are dropped, and a Time parameter must still hold
 							// a DateTime or the cast throws.
-							literal = @"'" + ((DateTime)p.Value).ToString("yyyy-MM-dd HH:mm:ss") + "'";	
+							literal = @"'" + ((DateTime)p.Value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";	
 							break;
 
 						case DbType.Object:
 							throw new ArgumentException("Can not process commands with object parameters.");	
 
 						default:
-							literal = ToStringLiteral(p.Value.ToString());
+							if (p.Value is byte[])
+								literal = "X'" + BitConverter.ToString((byte[])p.Value).Replace("-", "") + "'";
+							else
+								literal = ToStringLiteral(p.Value.ToString());
 							break;
 					}
 				}
@@ -161,6 +164,7 @@ namespace BelbeNix.Data
 		public void Clear()
 		{
 			queue.Length = 0;
+			tran = null;
 		}
 
 		private static string ToNumericLiteral(object value, NumberFormatInfo nfi)
