@@ -104,7 +104,7 @@ namespace BelbeNix.Data
 		/// <param name="value">Date and time to check.</param>
 		public override bool IsTradingDay(DateTime value)
 		{
-			// The holidays array is not checked here, so only weekends can make a day non-trading.
+			// Weekends (unless allowed) and listed holidays are non-trading days.
 			if (!allowWeekends)
 			{
 				DayOfWeek day = value.DayOfWeek;
@@ -112,6 +112,11 @@ namespace BelbeNix.Data
 				if (day == DayOfWeek.Saturday || day == DayOfWeek.Sunday)
 					return false;
 			}
+
+			if (holidays != null)
+				foreach (DateTime holiday in holidays)
+					if (holiday.Date == value.Date)
+						return false;
 
 			return true;
 		}
