@@ -193,11 +193,15 @@ namespace BelbeNix.ChartsFramework
                 == System.Windows.Forms.DialogResult.OK)
             {
                 // DeleteAlert removes the alert only after its file is deleted. If the file delete
-                // throws, the alert stays in the list, so this loop would call it again for the
-                // same alert.
-                while (_alertList.Count > 0)
+                // throws, the alert stays in the list, so this loop then moves on to the next
+                // alert.
+                int index = 0;
+                while (_alertList.Count > index)
                 {
-                    DeleteAlert(_alertList[0]);
+                    int countBefore = _alertList.Count;
+                    DeleteAlert(_alertList[index]);
+                    if (_alertList.Count == countBefore)
+                        index++;
                 }
             }
         }
