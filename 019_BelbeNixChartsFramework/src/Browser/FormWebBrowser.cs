@@ -507,42 +507,41 @@ namespace BelbeNix.ChartsFramework.Browser
 
 		public void ItemClick(string itemName, object item)
 		{
-			object nil=null;
 			Cursor.Current = Cursors.WaitCursor;
 			try
 			{
 				switch (itemName)
 				{
 					case "FormCut":
-						_axWebBrowser.ExecWB(OLECMDID.OLECMDID_CUT, OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref nil, ref nil);
+						webBrowser.Document.ExecCommand("Cut", false, null);
 						break;
 					case "GlobalCopy":
 					case "FormCopy":
-						_axWebBrowser.ExecWB(OLECMDID.OLECMDID_COPY, OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref nil, ref nil);
+						webBrowser.Document.ExecCommand("Copy", false, null);
 						break;
 					case "FormPaste":
-						_axWebBrowser.ExecWB(OLECMDID.OLECMDID_PASTE, OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref nil, ref nil);
+						webBrowser.Document.ExecCommand("Paste", false, null);
 						break;
 					case "Delete":
-						_axWebBrowser.ExecWB(OLECMDID.OLECMDID_DELETE, OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref nil, ref nil);
+						webBrowser.Document.ExecCommand("Delete", false, null);
 						break;
 					case "FormSelectAll":
-						_axWebBrowser.ExecWB(OLECMDID.OLECMDID_SELECTALL, OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref nil, ref nil);
+						webBrowser.Document.ExecCommand("SelectAll", false, null);
 						break;
 					case "FormPrint":
 						if(!IsPrinterEnabled())
 							break;
-						_axWebBrowser.ExecWB(SHDocVw.OLECMDID.OLECMDID_PRINT, OLECMDEXECOPT.OLECMDEXECOPT_PROMPTUSER, ref nil, ref nil);
+						webBrowser.ShowPrintDialog();
 						break;
 					case "FormPrintPreview":
 						if(!IsPrinterEnabled())
 							break;
-						_axWebBrowser.ExecWB(SHDocVw.OLECMDID.OLECMDID_PRINTPREVIEW, OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref nil, ref nil);
+						webBrowser.ShowPrintPreviewDialog();
 						break;
 					case "FormPageSetup":
 						if(!IsPrinterEnabled())
 							break;
-						_axWebBrowser.ExecWB(SHDocVw.OLECMDID.OLECMDID_PAGESETUP, OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, ref nil, ref nil);
+						webBrowser.ShowPageSetupDialog();
 						break;
 					case "FormChangeSymbol":
 						this.PromptChangeSymbol();
@@ -558,17 +557,16 @@ namespace BelbeNix.ChartsFramework.Browser
 						Misc.CopySecuritiesToClipboard(_securities);
 						break;
 					case "BrowserBack":
-						_axWebBrowser.GoBack();
+						webBrowser.GoBack();
 						break;
 					case "BrowserForward":
-						_axWebBrowser.GoForward();
+						webBrowser.GoForward();
 						break;
 					case "BrowserStop":
-						_axWebBrowser.Stop();
+						webBrowser.Stop();
 						break;
 					case "BrowserRefresh":
-						object Nil = (int)RefreshConstants.REFRESH_COMPLETELY;
-						_axWebBrowser.Refresh2(ref Nil);
+						webBrowser.Refresh(WebBrowserRefreshOption.Completely);
 						break;	
 				}
 			}
