@@ -172,9 +172,9 @@ namespace BelbeNix.ChartsFramework.Data
                 }
 
                 sbyte periodicity = BelbeNix.MetaStock.Helpers.PeriodToApi(Period.Daily);
-                // _allSymbols is assigned before it is filled, so another thread passing the
-                // unlocked check can see a partly built list.
-                _allSymbols = new SecurityList();
+                // The list is built locally and assigned to _allSymbols only once filled, so
+                // another thread passing the unlocked check never sees a partly built list.
+                SecurityList allSymbols = new SecurityList();
                 _securities = new Hashtable();
                 _names = new Hashtable();
 
@@ -241,7 +241,7 @@ namespace BelbeNix.ChartsFramework.Data
                             try
                             {
                                 Security sec = new MetaStockSecurity(O);
-                                _allSymbols.Add(sec);
+                                allSymbols.Add(sec);
                                 // Duplicate symbols keep the first security seen in lookups, but
                                 // every one is still added to _allSymbols.
                                 if (_securities.ContainsKey(sec.Symbol) == false)
@@ -257,11 +257,12 @@ namespace BelbeNix.ChartsFramework.Data
 
                     // Sorting happens only if the scan finished; after an exception the list stays
                     // in index order.
-                    _allSymbols.Sort(new SecurityComparer(SortRule.Symbol, null, SortDirection.Ascending));
+                    allSymbols.Sort(new SecurityComparer(SortRule.Symbol, null, SortDirection.Ascending));
                 }
                 catch
                 { ;}
 
+                _allSymbols = allSymbols;
 
             } // end lock
         }
