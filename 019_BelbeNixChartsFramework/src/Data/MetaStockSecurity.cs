@@ -133,8 +133,8 @@ namespace BelbeNix.ChartsFramework.Data
             {
                 base.DisplayColor = value;
                 // Keeps _colorIndex in step with the colour; a colour not in the list gives -1.
-                // ColorList must be non-null here.
-                _colorIndex = AppRoot.Root.ColorList.IndexOf(value.ToArgb());
+                // A null ColorList also gives -1.
+                _colorIndex = AppRoot.Root.ColorList == null ? -1 : AppRoot.Root.ColorList.IndexOf(value.ToArgb());
             }
         }
 
@@ -146,7 +146,7 @@ namespace BelbeNix.ChartsFramework.Data
             get { return _colorIndex; }
             set
             {
-                if (value < 0 || value >= AppRoot.Root.ColorList.Count)
+                if (value < 0 || AppRoot.Root.ColorList == null || value >= AppRoot.Root.ColorList.Count)
                 {
                     _colorIndex = -1;
                     // Setting DisplayColor recomputes _colorIndex from the colour, so the value
