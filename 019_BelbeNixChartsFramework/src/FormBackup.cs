@@ -1277,7 +1277,9 @@ namespace BelbeNix.ChartsFramework
 								}
 								File.Copy(directory + @"\config.dat", @Preferences.BullChartsExePath + "\\config.dat");
 							}
-							catch (Exception) {
+							catch (Exception ex) {
+								frmProgress.ClosingMessage = "Restore cancelled.";
+								MessageHelper.ShowWarningMessage("Can not replace " + Preferences.BullChartsExePath + "\\config.dat\n" + ex.Message, Preferences.AppName);
 								flag = false;
 							}
 						}
