@@ -270,7 +270,9 @@ namespace BelbeNix.ChartsFramework
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
 
-            if (this.TitleName != null && this.TitleName.IndexOf("Depth") > -1)
+            if (this.TitleName != null && this.TitleName.IndexOf("Depth") > -1
+                && this._security != null && this._security.Symbol != null
+                && this._url != null && this._url.IndexOf(this._security.Symbol) > -1)
             {
                 this._url = this._url.Substring(0, this._url.IndexOf(this._security.Symbol) + this._security.Symbol.Length);
                 this._url = this._url + "&" + getQueryString();
@@ -864,6 +866,18 @@ namespace BelbeNix.ChartsFramework
 			return UrlEncode(Activation.GetMd5Sum(password.ToUpper()).ToUpper());
 		}
 
+		// The hosts NavigateURL adds the login to; a PDF viewer link elsewhere gets no login.
+		private static bool IsVendorHost(string url)
+		{
+			Uri uri;
+			if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
+				return false;
+			foreach (string domain in new string[] { "station-vendor.example", "charts-vendor.example", "vendor.example" })
+				if (uri.Host == domain || uri.Host.EndsWith("." + domain))
+					return true;
+			return false;
+		}
+
 		#endregion
 
 		#region Commands
@@ -1342,13 +1356,13 @@ private uint GetBrowserEmulationMode()
         {
             Boolean retVal = false;
             Logger.Log("Processing PdfUrl: " + _url.Split('?')[0]);
-            if (_url.ToLower().IndexOf("popup_viewer.asp") > -1)
+            if (_url.ToLower().IndexOf("popup_viewer.asp") > -1 && IsVendorHost(_url))
             {               
                  Agent.DataAgent _connection = BelbeNix.BullSignal.RemotingAgent.DataAgent;
                 String s = "&id=" + _connection.UserID + "&pwx=" + PasswordEncode(_connection.PassWD);
                 _url = _url + s;
                 _url = getRedirect(_url);
-                _url = getRedirect(_url + s);
+                _url = getRedirect(_url);
                 
                 loadPdf(_url);
                 retVal = true;
@@ -1369,14 +1383,14 @@ private uint GetBrowserEmulationMode()
        
 
 
-            if (_url.ToLower().IndexOf("popup_viewer.asp") > -1)
+            if (_url.ToLower().IndexOf("popup_viewer.asp") > -1 && IsVendorHost(_url))
             {
                 e.cancel = false;
                   Agent.DataAgent _connection = BelbeNix.BullSignal.RemotingAgent.DataAgent;
                 String s = "&id=" + _connection.UserID + "&pwx=" + PasswordEncode(_connection.PassWD);
                 _url = _url + s;
                 _url = getRedirect(_url);
-                _url = getRedirect(_url + s);
+                _url = getRedirect(_url);
                 loadPdf(_url);
                 return;
             }
