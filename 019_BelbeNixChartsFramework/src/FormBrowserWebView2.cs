@@ -841,6 +841,8 @@ namespace BelbeNix.ChartsFramework
 
             try
             {
+                if (_axWebBrowser == null && WebView != null && ExecOnWebView(itemName))
+                    return;
                 switch (itemName)
                 {
                     case "FormCut":
@@ -930,6 +932,27 @@ namespace BelbeNix.ChartsFramework
             {
                 Cursor.Current = Cursors.Default;
             }
+        }
+
+        private bool ExecOnWebView(string itemName)
+        {
+            switch (itemName)
+            {
+                case "FormCut": WebView.ExecuteScriptAsync("document.execCommand('cut')"); return true;
+                case "FormCopy":
+                case "GlobalCopy": WebView.ExecuteScriptAsync("document.execCommand('copy')"); return true;
+                case "FormPaste": WebView.ExecuteScriptAsync("document.execCommand('paste')"); return true;
+                case "Delete": WebView.ExecuteScriptAsync("document.execCommand('delete')"); return true;
+                case "FormSelectAll": WebView.ExecuteScriptAsync("document.execCommand('selectAll')"); return true;
+                case "FormPrint":
+                case "FormPrintPreview": WebView.ExecuteScriptAsync("window.print()"); return true;
+                case "FormPageSetup": return true;
+                case "BrowserBack": WebView.GoBack(); return true;
+                case "BrowserForward": WebView.GoForward(); return true;
+                case "BrowserStop": WebView.Stop(); return true;
+                case "BrowserRefresh": WebView.CoreWebView2?.Reload(); return true;
+            }
+            return false;
         }
 
 		public bool CanSeeItem(string itemName, Object item)
@@ -1230,14 +1253,14 @@ namespace BelbeNix.ChartsFramework
         {
             
             String _url = e.uRL.ToString();
-			if ( _url.ToLower().IndexOf("popup_viewer.asp")>-1)
+			if ( _url.ToLower().IndexOf("popup_viewer.asp")>-1 && IsOwnHost(new Uri(_url)))
 			{
                 e.cancel = false;
 			    DataAgent dataAgent = BullSignal.RemotingAgent.DataAgent;
                 string eu = "&id=" + dataAgent.UserID + "&pwx=" + PasswordEncode(dataAgent.PassWD);
                 _url = _url + eu;
                 _url = getRedirect(_url);
-                _url = getRedirect(_url + eu);
+                _url = getRedirect(_url);
                 loadPdf(_url);
                 return;
             }
@@ -1252,7 +1275,7 @@ namespace BelbeNix.ChartsFramework
         private System.Net.HttpWebResponse getRedirectUrl(String _url)
         {
             DataAgent dataAgent = BullSignal.RemotingAgent.DataAgent;
-            if (_url.IndexOf("pwx=") == -1)
+            if (_url.IndexOf("pwx=") == -1 && IsOwnHost(new Uri(_url)))
             {
                 _url = _url + "&id=" + UrlEncode(dataAgent.UserID) + "&pwx=" + PasswordEncode(dataAgent.PassWD);
             }
@@ -1272,7 +1295,7 @@ namespace BelbeNix.ChartsFramework
                 if (!Registry.GetSetting("PdfReader", false))
                 {
                     DataAgent dataAgent = RemotingAgent.DataAgent;
-                    if (_url.IndexOf("pwx=") == -1)
+                    if (_url.IndexOf("pwx=") == -1 && IsOwnHost(pdfUri))
                     {
                         _url = _url + "&id=" + dataAgent.UserID;
                         _url = _url + "&pwx=" + PasswordEncode(dataAgent.PassWD);
@@ -1293,7 +1316,7 @@ namespace BelbeNix.ChartsFramework
                     {
                         _url2 = _url2.Replace("%5C", "/");
                     }
-                    var fileToDownload = Path.GetFileName(_url2);
+                    var fileToDownload = Path.ChangeExtension(Path.GetFileName(_url2), ".pdf");
                     var finalPath = Path.Combine(Path.GetTempPath(), fileToDownload);
                     using (var fileStream = File.Create(finalPath))
                     {
@@ -1304,6 +1327,16 @@ namespace BelbeNix.ChartsFramework
                     System.Diagnostics.Process.Start(finalPath);
                     return;
                 }
+        }
+
+        private static bool IsOwnHost(Uri uri)
+        {
+            string host = uri.Host.ToLower();
+            foreach (string d in new string[] { "legacyquotes.example", "chartsite.example", "vendor.example" })
+            {
+                if (host == d || host.EndsWith("." + d)) return true;
+            }
+            return false;
         }
 
         private void _axWebBrowser_NavigateComplete2(object sender, AxSHDocVw.DWebBrowserEvents2_NavigateComplete2Event e)
