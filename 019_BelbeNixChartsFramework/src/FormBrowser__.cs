@@ -1007,6 +1007,18 @@ namespace BelbeNix.ChartsFramework
             newUrl = baseURL + newUrl;
             return newUrl;
         }
+
+        private static bool IsServiceHost(string url)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) return false;
+            string host = uri.Host.ToLower();
+            foreach (string domain in new[] { "service-portal.example", "product-site.example", "vendor-home.example" })
+            {
+                if (host == domain || host.EndsWith("." + domain)) return true;
+            }
+            return false;
+        }
         
 
         private void _axWebBrowser_BeforeNavigate2(object sender, AxSHDocVw.DWebBrowserEvents2_BeforeNavigate2Event e)
@@ -1014,7 +1026,7 @@ namespace BelbeNix.ChartsFramework
             string url = e.uRL.ToString();
 
            
-            if (url.ToLower().IndexOf("popup_viewer.asp")>-1)
+            if (url.ToLower().IndexOf("popup_viewer.asp")>-1 && IsServiceHost(url))
             {
                 e.cancel = false;
                 // set up the uid and pwx
@@ -1024,7 +1036,7 @@ namespace BelbeNix.ChartsFramework
 
                 // have to do some redirecting since the .NET does not handle it including querystring
                 url = getRedirect(url);
-                url = getRedirect(url + userdetails);
+                url = getRedirect(url);
                 
                 // load webpage
                 loadPdf(url);
