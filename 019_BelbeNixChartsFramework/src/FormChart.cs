@@ -2332,7 +2332,7 @@ namespace BelbeNix.ChartsFramework
 
             SaveChart(FileName, SaveChartType.PromptSaveChartOption, true);
 
-            return DialogResult.OK;
+            return Chart.IsDirty ? DialogResult.Cancel : DialogResult.OK;
         }
 
         private DialogResult PromptSaveAs()
@@ -2372,7 +2372,7 @@ namespace BelbeNix.ChartsFramework
                 if (Path.GetExtension(sFullName.ToLower()) == ".bct") nType = SaveChartType.PromptSaveTemplateOption;
                 SaveChart(sFullName, nType, true);
 
-                return DialogResult.OK;
+                return Chart.IsDirty ? DialogResult.Cancel : DialogResult.OK;
         }
         public string PromptSaveAsTemplate()
         {
