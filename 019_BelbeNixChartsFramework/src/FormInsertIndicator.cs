@@ -1263,6 +1263,7 @@ namespace BelbeNix.ChartsFramework
 			_favorites[newName] = fav;
 			fav.Name = newName;
 			fav.MakeAbbrevLabel();
+			_favoritesChanged = true;
 			UpdateFavSettings();
 		}
 
@@ -1713,7 +1714,7 @@ namespace BelbeNix.ChartsFramework
 		
 		private void PopulateDataSets()
 		{
-			if (_mode != InsertIndicatorMode.BuilderMode || _appRoot.SelectedChart == null)
+			if (_mode == InsertIndicatorMode.BuilderMode || _appRoot.SelectedChart == null)
 				return;
 
 			DataSetCollection dataSets = _appRoot.SelectedChart.DisplayOrderDataSets;
