@@ -225,13 +225,9 @@ namespace BelbeNix.ChartsFramework
                 if (bgWorkerWatchListForSelectedSymbol.IsBusy)
                 {
                     // Tells a running search to stop; both recursive search loops check this flag
-                    // after each folder or file and unwind. The 500 ms sleep gives the worker time
-                    // to see it before the flag is cleared again.
+                    // after each folder or file and unwind. The completion handler then starts
+                    // the search for the new symbol.
                     KillSearchWatchlistForSelectedStock = true;
-                    System.Threading.Thread.Sleep(500);
-                    KillSearchWatchlistForSelectedStock = false;
-                    // If the old search has not finished within the wait, no new search is
-                    // started, so the report can stay on the previous symbol until the next call.
                     if (!bgWorkerWatchListForSelectedSymbol.IsBusy)
                     {
                         bgWorkerWatchListForSelectedSymbol.RunWorkerAsync();
@@ -377,6 +373,11 @@ namespace BelbeNix.ChartsFramework
 
         private void bgWorkerWatchListForSelectedSymbol_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (_showWatchListReportWindowBar && SymbolBarSecurity.Symbol != WatchlistReportScanSymbol)
+            {
+                KillSearchWatchlistForSelectedStock = false;
+                bgWorkerWatchListForSelectedSymbol.RunWorkerAsync();
+            }
         }
         #endregion
 
