@@ -889,6 +889,7 @@ namespace BelbeNix.ChartsFramework
 			this.ChartSendBackward.Name = "ChartSendBackward";
 			this.ChartSendBackward.Text = "Send backward";
 			this.ChartSendBackward.Tooltip = "Send backward";
+			this.ChartSendBackward.Click += new System.EventHandler(this.dotNetBarManager_ItemClick);
 			// 
 			// PopupChartWidgetProps
 			// 
