@@ -106,6 +106,7 @@ namespace BelbeNix.ChartsFramework
 			LayerChartSendBackward.Name = "LayerChartSendBackward";
 			LayerChartSendBackward.Text = "Send backward";
 			LayerChartSendBackward.Tooltip = "Send backward";
+			LayerChartSendBackward.Click += dotNetBarManager_ItemClick;
 			LayerPopupChartWidgetProps.BeginGroup = true;
 			LayerPopupChartWidgetProps.GlobalName = "LayerPopupChartWidgetProps";
 			LayerPopupChartWidgetProps.ImageIndex = 68;
