@@ -501,11 +501,11 @@ namespace BelbeNix.ChartsFramework
             try
             {
                 if (templateFile != null && templateFile.Length > 0
-                    && File.Exists(templateFile) && SymbolBarSecurity != null && SymbolBarSecurity.Symbol.Trim() != "")
+                    && File.Exists(templateFile))
                 {
                     Chart chart;
                     chart = (Chart)Misc.LoadSerialiseObject(templateFile);
-                    chart.SetChartSecurity(SymbolBarSecurity);
+                    chart.SetChartSecurity(symbolSource);
                     newForm = new FormChart(_appRoot, chart, true);
                     newForm.WindowState = chart.WindowState;
 
