@@ -536,7 +536,7 @@ namespace BelbeNix.ChartsFramework
 			if (symbols.Length > 0)
 				window.Symbols = symbols;
             // NewsPDF items are expected to carry their document name in Tag.
-            if (name.IndexOf("NewsPDF") > -1)
+            if (name.IndexOf("NewsPDF") > -1 && item.Tag != null)
             {
 				window.param1 = item.Tag.ToString();
 			}
@@ -660,6 +660,8 @@ namespace BelbeNix.ChartsFramework
 						lastClickedItem.containEvent = false;
 						return false;
 					}
+					if (e is DevComponents.DotNetBar.Events.EventSourceArgs)
+						lastClickedItem.dateTime = DateTime.Now;
 					lastClickedItem.containEvent = e is DevComponents.DotNetBar.Events.EventSourceArgs;
 				}
 
