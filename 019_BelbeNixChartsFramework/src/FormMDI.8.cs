@@ -595,7 +595,7 @@ namespace BelbeNix.ChartsFramework {
         int fragmentOfPlotStyleInPercStuFile = 3;
         string[] fragMessage = File.ReadAllText(statusFilePath).Split('|');
         if (fragMessage.Length > fragmentOfPlotStyleInPercStuFile) {
-          fragMessage[fragmentOfPlotStyleInPercStuFile] = _controlManager.PlotStyle.ToString();
+          fragMessage[fragmentOfPlotStyleInPercStuFile] = SelectedPlotStyle.ToString();
           attachingMessage = String.Join("|", fragMessage);
         }
       }
