@@ -1096,7 +1096,7 @@ namespace BelbeNix.ChartsFramework
 			ArrayList children = new ArrayList();
 
 			// Only these types are searched. Any other type returns null, not an empty list. The
-			// match is on the exact type, not subclasses.
+			// match is on the exact type, not subclasses; for the interface, any form implementing it matches.
 			if (type != typeof(FormChart) &&
 				type != typeof(FormScanResults) &&
 				type != typeof(IFormBrowser))
@@ -1106,7 +1106,8 @@ namespace BelbeNix.ChartsFramework
 
 			foreach (Form form in MdiChildrenEx)
 			{
-				if (form.GetType() == type)
+				if (form.GetType() == type ||
+					(type == typeof(IFormBrowser) && form is IFormBrowser))
 				{
 					children.Add(form);
 				}
