@@ -1361,13 +1361,8 @@ namespace BelbeNix.ChartsFramework
 
          _scan.LiveScan = radioLatestDate.Checked && chkLive.Checked;
 
-         if (isNewScan)
-         {
-            ScanCollection.Scans.SaveChanges(_scan);
-         }
-
-         // Set after SaveChanges, so the scan object ends up holding MaxValue for "latest"
-         // whatever date was saved from the picker.
+         // Set before SaveChanges, so the saved scan holds MaxValue for "latest" rather than
+         // the picker's date.
          if (radioLatestDate.Checked)
          {
             _scan.ScanDate = DateTime.MaxValue;
@@ -1375,6 +1370,11 @@ namespace BelbeNix.ChartsFramework
          else
          {
             _scan.ScanDate = scanDate.Value;
+         }
+
+         if (isNewScan)
+         {
+            ScanCollection.Scans.SaveChanges(_scan);
          }
 
          cmdApply.Enabled = false;
@@ -1390,7 +1390,7 @@ namespace BelbeNix.ChartsFramework
                structureChanged = true;
             }
 
-            if (structureChanged)
+            if (structureChanged && _appRoot.ScanManager != null)
             {
                _appRoot.ScanManager.TreeInfoChanged(_scan);
             }
