@@ -733,7 +733,6 @@ namespace BelbeNix.ChartsFramework
                     Printing.PromptPrintPreview(this);
                     break;
                 case "FormPageSetup":
-                    UpdatePageCount();
                     Printing.PromptPageSetup(this);
                     break;
                 case "GlobalSelectAll":
@@ -1116,6 +1115,10 @@ namespace BelbeNix.ChartsFramework
                                 if (latestDate < _mainScanDate)
                                 {
                                     scanDateVertLine.Time = latestDate;
+                                }
+                                else
+                                {
+                                    scanDateVertLine.Time = this._mainScanDate;
                                 }
                             }
                             else
