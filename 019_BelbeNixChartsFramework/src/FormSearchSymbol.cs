@@ -226,8 +226,8 @@ namespace BelbeNix.ChartsFramework
             {
                 // User possibly deleted active symbol, replace with current selection
                 Security selectedSecurity = GetSelectedSymbolName();
-                // This reads Count on the list, so it expects a search to have filled SymbolList.
-                if (selectedSecurity == null && _gridData.SymbolList.Count > 0)
+                // This reads Count on the list only once a search has filled SymbolList.
+                if (selectedSecurity == null && _gridData.SymbolList != null && _gridData.SymbolList.Count > 0)
                     selectedSecurity = _gridData.SymbolList[0];
 
                 if (selectedSecurity != null)
