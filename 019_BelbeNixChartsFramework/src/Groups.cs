@@ -45,11 +45,11 @@ namespace BelbeNix.ChartsFramework
 				Security tmp = new GenericSecurity(index);
 				string s = tmp.Name == "" ? index : tmp.Name;
 				// Index symbols ending in "J" are taken to be named "S&P/ASX 200 ...". That prefix
-				// is cut off and any trailing " (code)" is dropped for display. Substring throws
-				// if a "J" symbol's name is shorter than the prefix.
+				// is cut off and any trailing " (code)" is dropped for display. A name without
+				// that prefix is kept whole.
 				if (index.EndsWith("J"))
 				{
-					s = s.Substring("S&P/ASX 200 ".Length);
+					s = s.StartsWith("S&P/ASX 200 ", StringComparison.Ordinal) ? s.Substring("S&P/ASX 200 ".Length) : s;
 					// Check for charting code
 					int codeStartPos = s.IndexOf(" (");
 					if (codeStartPos != -1)
