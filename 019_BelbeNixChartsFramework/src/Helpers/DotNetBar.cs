@@ -376,6 +376,7 @@ namespace BelbeNix.ChartsFramework.Helpers
 				return;
 			}
 
+			parent.Enabled = true;
 			WatchListGroup[] sortedGroupNames = new WatchListGroup[watchLists.Count];
 			for(int i = 0; i < watchLists.Count; i++)
 			{
@@ -389,6 +390,7 @@ namespace BelbeNix.ChartsFramework.Helpers
 			foreach(WatchListGroup watchListGroup in sortedGroupNames)
 			{
 				ButtonItem menuItem = new ButtonItem("WatchList" + index.ToString(), watchListGroup.Name);
+				menuItem.Click += new EventHandler(formMdi.dotNetBarManager_ItemClick);
 				menuItem.Tag = watchListGroup;
 				parent.SubItems.Add(menuItem);
 				index++;
@@ -411,6 +413,7 @@ namespace BelbeNix.ChartsFramework.Helpers
 				return;
 			}
 			
+			parent.Enabled = true;
 			PopulateAddToWatchListMenu(parent, node, 0);
 		}
 
