@@ -764,6 +764,7 @@ namespace BelbeNix.ChartsFramework
 				sized = true;
 			}
 			
+			G.Dispose();
 			return sized;
 		}
 		
