@@ -590,10 +590,10 @@ namespace BelbeNix.ChartsFramework
                 case "PopupChartSavePlotAsCsv":
                 case "PopupChartCopyPlotData":
 					// Widget popup commands run only when the selected node's top widget is the
-					// chart's current selection. They are still sent with the selected node's own
-					// Tag.
+					// chart's current selection. They are sent with the selected node's own Tag
+					// when it is a widget, and with the top widget otherwise, as for a level node.
 					if (SameTopWidget(treeView.SelectedNode) && _currentFormChart.Chart.ChartControl != null)
-						_currentFormChart.Chart.ChartControl.ItemClick(s, (Widget)treeView.SelectedNode.Tag);
+						_currentFormChart.Chart.ChartControl.ItemClick(s, (Widget)(treeView.SelectedNode.Tag as Widget ?? GetTopWidgetNode(treeView.SelectedNode).Tag));
 					break;
 			}
 		}
