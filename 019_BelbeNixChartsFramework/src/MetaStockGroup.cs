@@ -402,9 +402,8 @@ namespace BelbeNix.ChartsFramework
                         {
                         }
 
-                        // Later records are fetched without the descriptor, so this relies on the
-                        // state left by GetFirstSecurityInfo.
-                        ret = MetaStock.MSFL.MSFL1.GetNextSecurityInfo(IntPtr.Zero, ref si);
+                        // Later records are fetched from the security the last record describes.
+                        ret = MetaStock.MSFL.MSFL1.GetNextSecurityInfo(si.hSecurity, ref si);
                     }
                 }
             }
