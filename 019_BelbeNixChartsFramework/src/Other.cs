@@ -80,7 +80,7 @@ namespace BelbeNix.ChartsFramework
         public new static System.Windows.Forms.TreeNode CreateRootNode()
         {
             var node = new System.Windows.Forms.TreeNode
-                           {Tag = new OtherGroup("Databases")};
+                           {Tag = new OtherGroup("Databases") {_root = true}};
             TreeHelper.AddDummyNode(node);
             return node;
         }
@@ -120,8 +120,8 @@ namespace BelbeNix.ChartsFramework
                 return false;
             }
 
-            // Identity is the type number plus the root flag; names are not compared.
-            return _secType == other._secType && _root == other._root;
+            // Identity is the type number plus the root flag; names are compared only for child groups.
+            return _secType == other._secType && _root == other._root && (_root || _name == other._name);
         }
 
         public override string Name => _name;
@@ -696,7 +696,7 @@ namespace BelbeNix.ChartsFramework
                     break;
 
                 case "Rename":
-                    // Only the store is updated; _name and the node text are not changed here.
+                    // The store and _name are updated; the node text is not changed here.
                     RenamePortfolio(node, (string)data);
                     break;
             }
@@ -756,6 +756,7 @@ namespace BelbeNix.ChartsFramework
         private void RenamePortfolio(System.Windows.Forms.TreeNode node, string newName)
         {
             Portfolio.UpdatePortfolio(new Portfolio(_id, newName));
+            _name = newName;
         }
 
         /// <summary>
