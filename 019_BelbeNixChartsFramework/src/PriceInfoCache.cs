@@ -12,7 +12,8 @@ namespace BelbeNix.ChartsFramework
 {
     /// <summary>
     /// Caches one IntervalCollection of daily intervals per symbol. A symbol is fetched only when
-    /// it is missing, and its entry stays until Clear or a by-date request replaces it.
+    /// it is missing, and its entry stays until Clear or a by-date request, which drops it
+    /// after use.
     /// </summary>
     public class PriceInfoCache : ISecurityInfoProvider
     {
@@ -104,9 +105,8 @@ namespace BelbeNix.ChartsFramework
 
             foreach (Security security in seclist)
             {
-                // Always refetch: a by-date request replaces any cached entry, so later
-                // GetInterval calls for this symbol return the by-date interval, not the latest
-                // one.
+                // Always refetch: a by-date request replaces any cached entry until
+                // GetPriceFieldInfoByDate has read it and drops it.
                 if (_securityInfo[security.Symbol] != null)
                 {
                     _securityInfo.Remove(security.Symbol);
@@ -193,6 +193,7 @@ namespace BelbeNix.ChartsFramework
             AddSecurityWithDate(security, date);
 
             Interval intervalObject = GetInterval(security.Symbol);
+            _securityInfo.Remove(security.Symbol);
 
             if (intervalObject == null)
             {
@@ -262,7 +263,7 @@ namespace BelbeNix.ChartsFramework
             // Only the whole-day part of the difference is kept (TimeSpan.Days truncates toward
             // zero). For a date three days ago at midnight, diff.Days is -3 and MaxDate is Today
             // minus three days.
-            TimeSpan diff = date - DateTime.Today;
+            TimeSpan diff = date.Date - DateTime.Today;
 
             MarketIntervalRequest request = SourceManager.DataSource.CreateMarketIntervalRequest();
 
