@@ -211,7 +211,7 @@ namespace BelbeNix.ChartsFramework
 
 		public static bool DotNet1Installed()
 		{
-			string keyName = @"HKLM\Software\Microsoft\NET Framework Setup\NDP\v4\Full\Install";
+			string keyName = @"Software\Microsoft\NET Framework Setup\NDP\v4\Full";
 			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyName);
 			return (key != null);
 		}
