@@ -50,6 +50,7 @@ namespace BelbeNix.ChartsFramework
 						// special handling for the moving average - volume
 						if (indicator == "Moving Average" 
 							&& resultIndex == 0 
+							&& args != null
 							&& args.Length > 0 
 							&& args[0] is BelbeNix.BullScript.ExpressionArgument
 							&& ((BelbeNix.BullScript.ExpressionArgument)args[0]).Formula == "Volume") 
@@ -85,7 +86,7 @@ namespace BelbeNix.ChartsFramework
 								}
 
 								if (arg is double) 
-									arg = ((double)arg).ToString("0.##################");
+									arg = ((double)arg).ToString("0.##################", System.Globalization.CultureInfo.InvariantCulture);
 
 								if (arg is DateTime) 
 									arg = string.Format("date({0:yyyy,M,d,H,m,s})", (DateTime)arg);
