@@ -996,7 +996,7 @@ namespace BelbeNix.ChartsFramework
             if (_appRoot.SelectedForm == null || !_appRoot.SelectedForm.HasSymbol)
             {
                 Security selected = GetSelectedSymbolName();
-                if (selected == null && _gridData.SymbolList.Count > 0)
+                if (selected == null && _gridData.SymbolList != null && _gridData.SymbolList.Count > 0)
                     selected = _gridData.SymbolList[0];
                 if (selected != null)
                 {
@@ -1529,9 +1529,10 @@ namespace BelbeNix.ChartsFramework
                             symbol = tmp.Substring(0, tmp.IndexOf("\""));
                             symbol = System.Web.HttpUtility.HtmlDecode(symbol);
                             // If the line has no comment attribute, IndexOf returns -1 and tmp
-                            // starts 8 characters into the remainder. The following quote check
+                            // starts 8 characters into the remainder, or is empty when the
+                            // remainder is shorter. The following quote check
                             // then decides whether anything is taken.
-                            tmp = tmp.Substring(tmp.IndexOf(commentNode) + commentNode.Length);
+                            tmp = tmp.Substring(Math.Min(tmp.IndexOf(commentNode) + commentNode.Length, tmp.Length));
 
                             // The check is > 0 rather than >= 0, so an empty comment (a quote at
                             // position 0) is never accepted.
