@@ -505,14 +505,14 @@ namespace BelbeNix.ChartsFramework
         {
             base.OnMouseMove(e);
 
-            if (!_dragArmed && Security != null)
+            if (!_dragArmed)
             {
                 // A drag only starts once the pointer has left the control's bounds and moved far
                 // enough from where the button went down. _dragArmed stops more than one drag per
                 // press.
                 if (e.X < 0 || e.Y < 0 || e.X > Width || e.Y > Height)
                 {
-                    if (BelbeNix.Controls.Helpers.CanStartDrag(_dragStart, e.X, e.Y))
+                    if (BelbeNix.Controls.Helpers.CanStartDrag(_dragStart, e.X, e.Y) && Security != null)
                     {
                         _dragArmed = true;
 
