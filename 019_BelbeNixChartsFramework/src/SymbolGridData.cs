@@ -472,9 +472,11 @@ namespace BelbeNix.ChartsFramework
             }
             else if (_editColumn == 2 && _editRow > -1)
             {
-                // The comment is stored as typed, so any "|wl|" suffix in the old comment is
-                // replaced as well.
-                this.SymbolList[_editRow].Comment = _editor.Text;  //Comment
+                // The comment is stored as typed, and any "|wl|" suffix in the old comment is
+                // kept after it.
+                string oldComment = this.SymbolList[_editRow].Comment;
+                string wlSuffix = (oldComment != null && oldComment.Contains("|wl|")) ? oldComment.Substring(oldComment.IndexOf("|wl|")) : "";
+                this.SymbolList[_editRow].Comment = _editor.Text + wlSuffix;  //Comment
             }
 
             OnDataChanged();
