@@ -853,7 +853,7 @@ namespace BelbeNix.ChartsFramework
             {
                 // "Move Here" is enabled only if Move is both the current effect and an allowed
                 // effect.
-                SetItemEnabled("MdiSymManMoveHere", ((e.Effect & e.AllowedEffect & DragDropEffects.Move) == DragDropEffects.Move));
+                SetItemEnabled("MdiPopupMoveHere", ((e.Effect & e.AllowedEffect & DragDropEffects.Move) == DragDropEffects.Move));
                 _appRoot.FormMDI.ShowContextMenu("PopupDragDropOption", Control.MousePosition);
             }
         }
@@ -1552,6 +1552,8 @@ namespace BelbeNix.ChartsFramework
             {
                 int row = int.Parse(strRow);
                 Security sec = GetRowSecurity(row);
+                if (sec == null)
+                    continue;
                 symbols = symbols + separator + sec.Symbol;
                 if (separator.Length == 0)
                     separator = ",";
@@ -2097,7 +2099,7 @@ namespace BelbeNix.ChartsFramework
                         Security sec = GetRowSecurity(secs[i]);
                         if (sec != null)
                         {
-                            tGroup.DoAction(sourceNode, "DropSymbols", sec);
+                            tGroup.DoAction(newParent, "DropSymbols", sec);
                             if (firstTime)
                                 firstTime = false;
                             else
@@ -2108,7 +2110,7 @@ namespace BelbeNix.ChartsFramework
                     }
 
                     //handle watchlist-for-symbol after drag-n-drop symbols, from symbolgrid to another watchlist folder
-                    _appRoot.FormMDI.refreshDynamicWatchlist("add", symbol, TreeHelper.GetGroup(sourceNode));
+                    _appRoot.FormMDI.refreshDynamicWatchlist("add", symbol, TreeHelper.GetGroup(newParent));
 
                     // Row deletion is deferred until after all copies and the scroll restore,
                     // because rows are looked up by index from the same grid.
@@ -3436,6 +3438,8 @@ namespace BelbeNix.ChartsFramework
                             break;
                         }
                         security = GetRowSecurity(curRow);
+                        if (security == null)
+                            continue;
                         if (SourceManager.DataSource is BelbeNix.ChartsFramework.Data.CydeToDataSource
                             && !DButils.isValidStock(security.Symbol))
                         {
