@@ -377,6 +377,7 @@ namespace BelbeNix.ChartsFramework
 				case "Paste":
 				case "Copy":
 				case "Add":
+				case "AddWithFile":
 					return true;
 
 				case "Delete":
