@@ -41,6 +41,11 @@ namespace BelbeNix.ChartsFramework
         /// Display name
         /// </summary>
         [NonSerialized()] private string _name;
+
+        /// <summary>
+        /// Set when the last GetSecurities call could not read the whole file
+        /// </summary>
+        [NonSerialized()] private bool _loadFailed;
         #endregion
 
         #region Properties
@@ -56,7 +61,11 @@ namespace BelbeNix.ChartsFramework
                 _securitySortRule = value;
                 // Reads the list back from disk before rewriting, so unsaved in-memory edits
                 // elsewhere are not merged in.
-                WriteWatchListFile(_path, GetSecurities(), value);
+                SecurityList current = GetSecurities();
+                if (!_loadFailed)
+                {
+                    WriteWatchListFile(_path, current, value);
+                }
             }
         }
         /// <summary>
@@ -105,7 +114,7 @@ namespace BelbeNix.ChartsFramework
         public WatchListGroup(XmlReader reader)
         {
             // Only the path is stored in the XML element; name and sort rule are not, and the sort
-            // rule keeps its default value on this path.
+            // rule is read from the watch list file.
             if (reader.MoveToAttribute("path"))
             {
                 _path = reader.Value;
@@ -116,6 +125,7 @@ namespace BelbeNix.ChartsFramework
             }
             
             _name = Utils.Path.FileNameToText(System.IO.Path.GetFileNameWithoutExtension(_path));
+            _securitySortRule = GetSortRule();
         }
 
         public override void Serialize(System.Xml.XmlWriter writer)
@@ -246,6 +256,7 @@ namespace BelbeNix.ChartsFramework
             // appears once even if the file repeats it.
             SecurityList securities = new SecurityList();
             Hashtable added = new Hashtable();
+            _loadFailed = false;
 
             XmlTextReader reader = null;
 
@@ -312,6 +323,7 @@ namespace BelbeNix.ChartsFramework
             {
                 // On a read or open failure the user is warned and whatever was read so far is
                 // still sorted and returned, which may be an empty list.
+                _loadFailed = true;
                 MessageBox.Show("This WatchList could not be loaded:\r\n" + ex.Message, Preferences.AppName,
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
@@ -469,6 +481,10 @@ namespace BelbeNix.ChartsFramework
             // The current file contents form the base of the merge, and the result is written back
             // through UpdateSymbolList.
             SecurityList list = GetSecurities();
+            if (_loadFailed)
+            {
+                return;
+            }
 
             // See if we added a duplicate
             if (data is Security && list.SecExists((Security)data))
