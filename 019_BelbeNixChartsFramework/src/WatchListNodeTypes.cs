@@ -883,12 +883,13 @@ namespace BelbeNix.ChartsFramework
 				// The copy is found again by name, so the name passed to CreateNewFolder must
 				// already be unique; otherwise CreateNewFolder would pick a different one and
 				// FindNode would miss it.
-				CreateNewFolder(newParent, name);
+				parentGroup.CreateNewFolder(newParent, name);
 				TreeNode newNode = TreeUtils.FindNode(newParent, name);
 				if (newNode == null)
 					return;	// should never happen..
 
 				// recurse on descendants
+				((WatchListFolder) sourceNode.Tag).OnExpandNode(sourceNode);
 				foreach (TreeNode node in sourceNode.Nodes)
 					CopyNode(node, newNode);
 			}
@@ -897,7 +898,7 @@ namespace BelbeNix.ChartsFramework
 				// create new WatchList, copy symbols
 				WatchListGroup group = (WatchListGroup) sourceNode.Tag;
 				string name = Path.MakeName(group.Name, Directory.GetDirectories(parentGroup.FolderPath));
-				CreateNewWatchList(newParent, name, group.GetSecurities());
+				parentGroup.CreateNewWatchList(newParent, name, group.GetSecurities());
 			}
 		}
 
