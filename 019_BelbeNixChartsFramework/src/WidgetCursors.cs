@@ -65,9 +65,9 @@ namespace BelbeNix.ChartsFramework
         {
             if (this.Cursors != null)
             {
-                // Disposes every entry, including the shared default cursors placed when a slot
+                // Disposes every entry except the shared default cursors placed when a slot
                 // was not replaced.
-                foreach (System.Windows.Forms.Cursor cursor in Cursors) cursor.Dispose();
+                foreach (System.Windows.Forms.Cursor cursor in Cursors) if (!object.ReferenceEquals(cursor, System.Windows.Forms.Cursors.Default)) cursor.Dispose();
                 this.Cursors = null;
             }
         }
