@@ -252,7 +252,7 @@ namespace BelbeNix.ChartsFramework
             {
                 // Move Here is enabled only when Move is both the effect DragOver chose and an
                 // effect the source allowed.
-                SetItemEnabled("MdiSymManMoveHere", ((e.Effect & e.AllowedEffect & DragDropEffects.Move) == DragDropEffects.Move));
+                SetItemEnabled("MdiPopupMoveHere", ((e.Effect & e.AllowedEffect & DragDropEffects.Move) == DragDropEffects.Move));
             }
             _appRoot.FormMDI.ShowContextMenu("PopupWorkspaceList", Control.MousePosition);
 		}
@@ -471,6 +471,8 @@ namespace BelbeNix.ChartsFramework
                         if(fileCount==1)
                         {
                             this.Populate();
+                            rootNode = treeView.Nodes[0];
+                            _rootTag = TreeHelper.GetTag(rootNode);
                             if(isFirstChkCount)
                             {
                                 isFirstChkCount = false;
