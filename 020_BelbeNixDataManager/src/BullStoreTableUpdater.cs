@@ -393,7 +393,9 @@ namespace BelbeNix.DataManager
 				string[] keyFields = _table.PrimaryKey;
 
 				//see what fields we have to work with
-				string[] fields = new string[updates.Columns.Count-1];
+				string[] fields = new string[updates.Columns.Count
+					- (updates.Columns.Contains("HistVer") ? 1 : 0)
+					- (updates.Columns.Contains("HistAction") ? 1 : 0)];
 				int j = 0;
 				foreach(DataColumn col in updates.Columns)
 				{
