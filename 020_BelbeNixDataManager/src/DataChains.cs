@@ -76,7 +76,7 @@ CREATE TABLE `Data_Chains` (
     `Symbol` Varchar(20) NOT NULL,
     `Change_Date` DATETIME NOT NULL,
     `Data_Symbol` Varchar(20),  
-    `Dilution_Factor` Decimal(9,18),
+    `Dilution_Factor` Decimal(18,9),
     `Description` Varchar(30),
     PRIMARY KEY (`Symbol`, `Change_Date`)
 );";
