@@ -88,6 +88,12 @@ namespace BelbeNix.DataManager
 		private IList _nonoptionalDataFields = new ArrayList();
 		private IList _detectableSeparators = new ArrayList();
 		private IDictionary _indexToPanel = new Hashtable();
+		private string _importFilePath = string.Empty;
+		private bool _importSkipHeader = false;
+		private string _importSeparator = string.Empty;
+		private string _importDateFormat = string.Empty;
+		private IList _importFields = new ArrayList();
+		private int _importLineCount = 0;
 		#endregion
 
 		#region Initializations
@@ -830,12 +836,17 @@ namespace BelbeNix.DataManager
 			importerThread.IsBackground = true;
 			_startImportButton.Enabled = false;
 			_dataImporterDateFormatComboBox.Enabled = false;
+			_importFilePath = _dataImporterFilePathTextBox.Text.Trim();
+			_importSkipHeader = _dataImporterSkip1stLineSelect.Checked;
+			_importSeparator = _separator;
+			_importDateFormat = _dataImporterDateFormatComboBox.Text.Trim();
+			_importFields = new ArrayList(_dataImporterSelectedList.Items);
 			importerThread.Start();
 		}
 
 		/// <summary>
-		/// Runs on a worker thread but reads the file path, checkbox, date format combo and
-		/// selected-field list, and sets progress bar and button properties directly. Each line is
+		/// Runs on a worker thread using the file path, checkbox, date format and selected-field
+		/// list captured on Start Import, and updates progress bar and buttons on the UI thread. Each line is
 		/// split with the separator, and fields are looked up by their position in the selected
 		/// list. A line that fails to parse rolls back the whole transaction, so either every line
 		/// is imported or none is.
@@ -844,10 +855,10 @@ namespace BelbeNix.DataManager
 		{
 			bool completed = false;
 			
-			string importDataFilePath = _dataImporterFilePathTextBox.Text.Trim();
-			bool skipfirstHeader = _dataImporterSkip1stLineSelect.Checked;
-			string separator = _separator;
-			string dateFormatString = _dataImporterDateFormatComboBox.Text.Trim();
+			string importDataFilePath = _importFilePath;
+			bool skipfirstHeader = _importSkipHeader;
+			string separator = _importSeparator;
+			string dateFormatString = _importDateFormat;
 			StreamReader sr = null;
 			try
 			{
@@ -872,9 +883,8 @@ namespace BelbeNix.DataManager
 				}
 				// Maximum equals the number of data lines after any skipped header, so one
 				// PerformStep per line fills the bar exactly.
-				_dataImporterProgressBar.Maximum = preparedImportDataLines.Count;
-				_dataImporterProgressBar.Minimum = 0;
-				_dataImporterProgressBar.Step = 1;
+				_importLineCount = preparedImportDataLines.Count;
+				_RunOnUiThread(new MethodInvoker(_PrepareProgressBar));
 
 				IDbTransaction transaction = null;
 				Data.SqlCommandBuffer cmds = null;
@@ -908,44 +918,45 @@ namespace BelbeNix.DataManager
 						string[] splitedDataLine = importDataLine.Trim().Split(separator.ToCharArray());
 						try
 						{
-							((IDataParameter)cmd.Parameters["@symbol"]).Value = splitedDataLine[_dataImporterSelectedList.Items.IndexOf("Symbol")];
+							((IDataParameter)cmd.Parameters["@symbol"]).Value = splitedDataLine[_importFields.IndexOf("Symbol")];
 						}
 						catch {throw new Exception("Invalid Symbol!");}
 						try
 						{
-							((IDataParameter)cmd.Parameters["@date"]).Value = DateTime.ParseExact(splitedDataLine[_dataImporterSelectedList.Items.IndexOf("Date")],
-								_dataImporterDateFormatComboBox.Text.Trim(), null);
+							((IDataParameter)cmd.Parameters["@date"]).Value = DateTime.ParseExact(splitedDataLine[_importFields.IndexOf("Date")],
+								dateFormatString, null);
 						}
 						catch {throw new Exception("Invalid Date!");}
 						try
 						{
-							((IDataParameter)cmd.Parameters["@open"]).Value = decimal.Parse(splitedDataLine[_dataImporterSelectedList.Items.IndexOf("Open")]);
+							((IDataParameter)cmd.Parameters["@open"]).Value = decimal.Parse(splitedDataLine[_importFields.IndexOf("Open")]);
 						}
 						catch {throw new Exception("Invalid Open Price!");}
 						try
 						{
-							((IDataParameter)cmd.Parameters["@high"]).Value = decimal.Parse(splitedDataLine[_dataImporterSelectedList.Items.IndexOf("High")]);
+							((IDataParameter)cmd.Parameters["@high"]).Value = decimal.Parse(splitedDataLine[_importFields.IndexOf("High")]);
 						}
 						catch {throw new Exception("Invalid High Price!");}
 						try
 						{
-							((IDataParameter)cmd.Parameters["@low"]).Value = decimal.Parse(splitedDataLine[_dataImporterSelectedList.Items.IndexOf("Low")]);
+							((IDataParameter)cmd.Parameters["@low"]).Value = decimal.Parse(splitedDataLine[_importFields.IndexOf("Low")]);
 						}
 						catch {throw new Exception("Invalid Low Price!");}
 						try
 						{
-							((IDataParameter)cmd.Parameters["@close"]).Value = decimal.Parse(splitedDataLine[_dataImporterSelectedList.Items.IndexOf("Close")]);
+							((IDataParameter)cmd.Parameters["@close"]).Value = decimal.Parse(splitedDataLine[_importFields.IndexOf("Close")]);
 						}
 						catch {throw new Exception("Invalid Close Price!");}
 						try
 						{
-							((IDataParameter)cmd.Parameters["@volume"]).Value = decimal.Parse(splitedDataLine[_dataImporterSelectedList.Items.IndexOf("Volume")]);
+							int volumeIndex = _importFields.IndexOf("Volume");
+							((IDataParameter)cmd.Parameters["@volume"]).Value = (volumeIndex < 0) ? 0m : decimal.Parse(splitedDataLine[volumeIndex]);
 						}
 						catch {throw new Exception("Invalid Volume!");}
 						((IDataParameter)cmd.Parameters["@value"]).Value = 0;
 						((IDataParameter)cmd.Parameters["@trades"]).Value = 0;
 						cmds.Execute(cmd);
-						_dataImporterProgressBar.PerformStep();
+						_RunOnUiThread(new MethodInvoker(_dataImporterProgressBar.PerformStep));
 					}
 					cmds.Flush();
 					transaction.Commit();
@@ -955,8 +966,8 @@ namespace BelbeNix.DataManager
 				{
 					// cmds and transaction are assigned only after conn.Open and BeginTransaction
 					// succeed, so they are still null here if either of those calls throws.
-					cmds.Clear();
-					transaction.Rollback();
+					if (cmds != null) cmds.Clear();
+					if (transaction != null) transaction.Rollback();
 					MessageBox.Show("A problem occured while importing data:\r\n" + exc.Message, Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				}
 				finally
@@ -970,13 +981,31 @@ namespace BelbeNix.DataManager
 			finally
 			{
 				if (sr != null) sr.Close();
-				_startImportButton.Enabled = true;
-				_dataImporterDateFormatComboBox.Enabled = true;
+				_RunOnUiThread(new MethodInvoker(_EnableImportControls));
 			}
 			// The form closes only after a committed import. On failure it stays open with Start
 			// Import enabled again so the user can retry.
 			if (completed)
-				this.Close();
+				_RunOnUiThread(new MethodInvoker(this.Close));
+		}
+
+		private void _RunOnUiThread(MethodInvoker method)
+		{
+			if (!this.IsDisposed)
+				this.Invoke(method);
+		}
+
+		private void _PrepareProgressBar()
+		{
+			_dataImporterProgressBar.Maximum = _importLineCount;
+			_dataImporterProgressBar.Minimum = 0;
+			_dataImporterProgressBar.Step = 1;
+		}
+
+		private void _EnableImportControls()
+		{
+			_startImportButton.Enabled = true;
+			_dataImporterDateFormatComboBox.Enabled = true;
 		}
 
 		private void AddParam(IDbCommand cmd, string paramName, DbType type)
