@@ -1134,14 +1134,16 @@ namespace BelbeNix.DataManager
 					SaveSettings();
 					
 					//show all tabs after first restoration
-					if (tabControl.TabPages.Count <= 1)
+					if (!_singleMode && tabControl.TabPages.Count <= 1)
 					{
 						this.tabControl.TabPages.Add(this.BackupPage);
 						this.tabControl.TabPages.Remove(this.RestorePage);
                         this.tabControl.TabPages.Add(this.RestorePage);
-                        this.tabControl.TabPages.Add(this.DownloadPage);
+                        if (!_nodownload)
+                            this.tabControl.TabPages.Add(this.DownloadPage);
 						this.tabControl.TabPages.Add(this.CachePage);
 						this.tabControl.TabPages.Add(this.AgentPage);
+						this.tabControl.TabPages.Add(this.FillDataGapPage);
 						this.tabControl.SelectedIndex = 1;
 					}
 				
