@@ -75,9 +75,13 @@ namespace BelbeNix.DataManager
 				// single argument each.
 				ProcessStartInfo psi = new ProcessStartInfo("regedit.exe", "/e \"" + destFilePath + "\" \"" + location + registrySubKey + "\"");
 				psi.WindowStyle = ProcessWindowStyle.Hidden;
-				// The process is not awaited, so progress reaches 100 and completion is raised
-				// before the export file may exist.
-				Process.Start(psi);
+				// The process is awaited, so progress reaches 100 and completion is raised
+				// only after regedit has exited.
+				using(Process p = Process.Start(psi))
+				{
+					if(p != null)
+						p.WaitForExit();
+				}
 				_percent = 100;
 				OnStatusChanged();
 			}
