@@ -98,15 +98,27 @@ namespace BelbeNix.DataManager
 			catch(System.Exception e)
 			{
 				// After a failed delete this waits 30 seconds and then tries the delete up to ten
-				// more times, but the original exception is rethrown even if a retry succeeds.
+				// more times, and reports the original exception only if every retry fails.
 				System.Threading.Thread.Sleep(30000);
-				while(i < 10)
+				bool deleted = false;
+				while(i < 10 && !deleted)
 				{
 					i++;
-					if (System.IO.File.Exists(_filename))
-						System.IO.File.Delete(_filename);
+					try
+					{
+						if (System.IO.File.Exists(_filename))
+							System.IO.File.Delete(_filename);
+						deleted = true;
+					}
+					catch(System.Exception)
+					{
+					}
 				}
-				throw e;
+				if (!deleted)
+				{
+					OnExceptionThrown(e);
+					return;
+				}
 			}
 
 			try
@@ -152,9 +164,8 @@ namespace BelbeNix.DataManager
 				_percent = ((totalPages - remainingPages) * 100)/ totalPages;
 				OnStatusChanged();
 			}
-			// Returning true on every step means the cancel flag never stops a copy that is
-			// already running.
-			return true; // allow the backup to continue...
+			// Returning false once the cancel flag is set stops a copy that is already running.
+			return !_cancelled; // allow the backup to continue unless cancelled...
 		}
 
 		/// <summary>
@@ -261,11 +272,13 @@ namespace BelbeNix.DataManager
         /// </summary>
         public void OnUpdateComplete()
         {
-            // When cancelled, completion only sets a flag: no report text is set and
-            // UpdateComplete is not raised.
+            // When cancelled, completion sets a flag and raises UpdateComplete: no report
+            // text is set.
             if (_cancelled)
             {
                 updateFinished = true;
+                if (UpdateComplete != null)
+                    UpdateComplete(this, System.EventArgs.Empty);
                 return;
             }
 
