@@ -190,8 +190,10 @@ namespace BullCharts.BullTools.Tests
                 Press(tools, "btnUpdateTableStructure_Click");
 
             // Only the cache's Symbol column differs. SQLite has no ALTER COLUMN, so altering it ends
-            // in the updater's own error box (the time the attempt took).
-            Assert.StartsWith("MessageBoxForm: 00:00:", Assert.Single(_messages));
+            // in the updater's own error box (the time the attempt took), then the error is reported.
+            Assert.Equal(2, _messages.Count);
+            Assert.StartsWith("MessageBoxForm: 00:00:", _messages[0]);
+            Assert.StartsWith("MessageBoxForm: SQL logic error", _messages[1]);
         }
     }
 }

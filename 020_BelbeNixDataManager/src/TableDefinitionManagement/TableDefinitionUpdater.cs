@@ -97,12 +97,14 @@ namespace BelbeNix.DataManager.TableDefinitionManagement
                     conn.Close();
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // A failed alter only shows the elapsed time in a message box; the task still
-                // reports 100 percent and completion below.
+                // A failed alter shows the elapsed time in a message box and raises the error
+                // instead of reporting completion.
                 EndTime = System.DateTime.Now;
                 MessageBox.Show(EndTime.Subtract(StartTime).ToString());
+                OnExceptionThrown(ex);
+                return;
             }
             _percentComplete = 100;
             OnStatusChanged();
@@ -123,8 +125,8 @@ namespace BelbeNix.DataManager.TableDefinitionManagement
             foreach (ColumnDefinition cd in _diff)
             {
                 string columnSql = string.Empty;
-                // Only varchar and decimal get a type clause; any other type leaves columnSql
-                // empty.
+                // varchar and decimal get a sized type clause; any other type uses its type name
+                // alone.
                 switch (cd.TYPE_NAME)
                 {
                     case "varchar":
@@ -135,6 +137,10 @@ namespace BelbeNix.DataManager.TableDefinitionManagement
 
                     case "decimal":
                         columnSql = string.Format("decimal({0},{1}) {2} NULL", cd.PRECISION, cd.SCALE, (cd.IS_NULLABLE == false) ? "NOT" : string.Empty);
+                        break;
+
+                    default:
+                        columnSql = string.Format("{0} {1} NULL", cd.TYPE_NAME, (cd.IS_NULLABLE == false) ? "NOT" : string.Empty);
                         break;
                 }
 
