@@ -202,16 +202,13 @@ namespace BellaTor.Objects
             }
         }
 
-        /// <summary>
-        /// Raises "HeadlineID" rather than "News", so bindings on News itself are not notified.
-        /// </summary>
         public Int64 News
         {
             get { return headlineID; }
             set
             {
                 this.headlineID = value;
-                this.OnPropertyChanged("HeadlineID");
+                this.OnPropertyChanged("News");
             }
         }
 
