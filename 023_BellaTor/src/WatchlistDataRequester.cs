@@ -113,16 +113,12 @@ namespace BellaTor
             if (gridDetailsDict.ContainsKey(gridID))
             {
                 string codes = gridDetailsDict[gridID];
-                // Removes the code with one of its neighbouring commas, and every copy of it:
-                // first ",code", otherwise "code,". A code that is the grid's only entry stays in
-                // the string.
-                if (codes.IndexOf("," + codeStr) > -1)
+                // Removes every entry that equals the code exactly. A code that is the grid's only
+                // entry stays in the string.
+                List<string> remaining = codes.Split(',').Where(c => c != codeStr).ToList();
+                if (remaining.Count > 0)
                 {
-                    gridDetailsDict[gridID] = codes.Replace("," + codeStr, "");
-                }
-                else if (codes.IndexOf(codeStr + ",") > -1)
-                {
-                    gridDetailsDict[gridID] = codes.Replace(codeStr + ",", "");
+                    gridDetailsDict[gridID] = String.Join(",", remaining.ToArray());
                 }
                 // Only the removed code is released, and only if no other grid still lists it.
                 removeUnusedCode(codeStr);
@@ -339,7 +335,13 @@ namespace BellaTor
                 // incremental updates.
                 if (previousSleepTime > sleepTime)
                 {
-                    RefreshGrid();
+                    try
+                    {
+                        RefreshGrid();
+                    }
+                    catch (Exception)
+                    {
+                    }
                     onRaiseUpdateCompletedEvent(new UpdateCompletedEventArgs(null, null));
                 }
                 previousSleepTime = sleepTime;
@@ -351,7 +353,7 @@ namespace BellaTor
             latestSumId = 0;
             bool isFirst = true;
             string codes = "";
-            foreach (Stock stock in Stocks)
+            foreach (Stock stock in Stocks.ToArray())
             {
                 if (isFirst)
                 {
@@ -674,9 +676,9 @@ namespace BellaTor
             SQLiteDataReader reader = command.ExecuteReader();
             while (reader.Read())
             {
-                // The lookup compares the bare symbol, while stored codes carry the prefix, so
-                // prefixed stocks are never matched and each load adds a new entry.
-                Stock existing = Stocks.FirstOrDefault(x => x.Code == reader["Symbol"].ToString());
+                // The lookup compares the stored code, prefix included, so an existing stock is
+                // updated in place.
+                Stock existing = Stocks.FirstOrDefault(x => x.Code == prefix + fullStop + reader["Symbol"].ToString());
                 Stock stock;
                 if (existing == null)
                 {
@@ -744,7 +746,15 @@ namespace BellaTor
                 stock = GetMSStockData(code);
                 if (stock != null)
                 {
-                    Stocks.Add(stock);
+                    int index = Stocks.FindIndex(x => x.Code == stock.Code);
+                    if (index > -1)
+                    {
+                        Stocks[index] = stock;
+                    }
+                    else
+                    {
+                        Stocks.Add(stock);
+                    }
                 }
             }
         }
