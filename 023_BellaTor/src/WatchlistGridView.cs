@@ -830,10 +830,11 @@ namespace BellaTor
                                 cell.Style.BackColor = scheme.getValueChangedBackColor();
                             }
                             // Each flash gets its own System.Timers.Timer. After 3000 ms it fires
-                            // on a pool thread and restores the colour, and changeCellBackCol
+                            // on the grid's thread and restores the colour, and changeCellBackCol
                             // closes the timer so it fires only once.
                             System.Timers.Timer timer = new System.Timers.Timer();
                             timer.Interval = 3000;
+                            timer.SynchronizingObject = this;
                             timer.Elapsed += delegate(object sd, System.Timers.ElapsedEventArgs event_) { changeCellBackCol(timer, cell); };
                             timer.Enabled = true;
                             timer.Start();
@@ -1593,12 +1594,12 @@ namespace BellaTor
             {
                 if (e.KeyCode == Keys.Add)
                 {
-                    ChangeFontSize(true);
+                    e.Handled = true;
                     return;
                 }
                 else if (e.KeyCode == Keys.Subtract)
                 {
-                    ChangeFontSize(false);
+                    e.Handled = true;
                     return;
                 }
             }
@@ -1874,7 +1875,7 @@ namespace BellaTor
                             }
                             else
                             {
-                                strValue = row.Cells[j].Value.ToString();
+                                strValue = Convert.ToString(row.Cells[j].Value, System.Globalization.CultureInfo.InvariantCulture);
                             }
                             decimal d;
                             // The decimal columns are matched by substring without bars, and each
@@ -1883,9 +1884,9 @@ namespace BellaTor
                             // fields line up with the CSV columns.
                             if (decimalFormatColumns.IndexOf(colname) > -1)
                             {
-                                if (decimal.TryParse(strValue, out d))
+                                if (decimal.TryParse(strValue, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out d))
                                 {
-                                    strValue = d.ToString("N3");
+                                    strValue = d.ToString("N3", System.Globalization.CultureInfo.InvariantCulture);
                                 }
                             }
                             strValue = strValue.Replace(",", "");
@@ -2184,6 +2185,7 @@ namespace BellaTor
             watchlistGrid.CurrentCell = null;
             // The first column that is not a sort column supplies the normal header colour, used
             // to clear the highlight on the old sort headers.
+            sortingColIndexList.RemoveAll(x => x >= watchlistGrid.Columns.Count);
             DataGridViewColumn col = watchlistGrid.Columns[getFirstColIndexNotInSortingColIndexList()];
             foreach (int index in sortingColIndexList)
             {
@@ -2331,9 +2333,9 @@ namespace BellaTor
             validated = false;
 
             string code = watchlistGrid.Rows[e.RowIndex].Cells["Code"].EditedFormattedValue.ToString();
-            // A Stock with Last equal to 0 is the placeholder from an abandoned new row. It is
+            // A Stock with no code is the placeholder from an abandoned new row. It is
             // dropped when the Code cell was left blank.
-            Stock firstStock = stocksList.FirstOrDefault(x => x.Last == 0);
+            Stock firstStock = stocksList.FirstOrDefault(x => string.IsNullOrEmpty(x.Code));
             if (firstStock != null && code.Length == 0)
             {
                 stocksList.Remove(firstStock);
