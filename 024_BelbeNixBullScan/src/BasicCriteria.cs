@@ -497,10 +497,10 @@ namespace BelbeNix.BullScan
 					condition = "{0} < hist(lowest({0}," + (_multiTickDays - 1) + "),1)";
 					break;
 				case ConditionType.Different:
-					condition = "abs(({0})-({1}))>=" + _param;
+					condition = "abs(({0})-({1}))>=" + _param.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				case ConditionType.Within:
-					condition = "abs(({0})-({1}))<=" + _param;
+					condition = "abs(({0})-({1}))<=" + _param.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					break;
 
 				case ConditionType.Between:
