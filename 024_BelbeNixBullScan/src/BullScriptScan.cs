@@ -31,7 +31,17 @@ namespace BelbeNix.BullScan
 		/// <summary>Returns a copy of the BullScriptScan.</summary>
 		public override Scan Clone()
 		{
-			return (BullScriptScan)this.MemberwiseClone();
+			BullScriptScan copy = (BullScriptScan)this.MemberwiseClone();
+			copy._columns = new ArrayList();
+			foreach (Column column in _columns)
+			{
+				Column columnCopy = new Column();
+				columnCopy.Name = column.Name;
+				columnCopy.BullScript = column.BullScript;
+				columnCopy.Decimals = column.Decimals;
+				copy._columns.Add(columnCopy);
+			}
+			return copy;
 		}
 
 		/// <summary>Reads a BullScriptScan from an XML stream.</summary>
