@@ -23,9 +23,9 @@ namespace BelbeNix.BullScan
 		[NonSerialized] private bool _isRibbon;
 		[NonSerialized] private string _outputName;
 		/// <summary>
-		/// Stored 1-based; BuildFormula adds a "[n]" suffix only when the index is above 0.
+		/// Stored 0-based; BuildFormula adds a "[n]" suffix only when the index is above 0.
 		/// </summary>
-		private int _resultIndex = 1;	// Note: This is 1-based.
+		private int _resultIndex = 0;	// Note: This is 0-based.
 		/// <summary>
 		/// Template with {0} for the argument list; it stays "{0}" unless PopulateBullScriptInfo
 		/// builds a ribbon chain.
@@ -128,7 +128,7 @@ namespace BelbeNix.BullScan
 				{
 					case "name":	iv._indicatorName = reader.Value; break;
 					// Unknown attributes are ignored, and a missing "result" keeps the default of
-					// 1.
+					// 0.
 					case "result":	iv._resultIndex = XmlConvert.ToInt32(reader.Value); break;
 					case "alias":	iv._name = reader.Value; break;
 				}
@@ -331,7 +331,7 @@ namespace BelbeNix.BullScan
 		//----------------------------------------------------------------------
 		private string GetArgString(object arg)
 		{
-			string res = arg.ToString();
+			string res = arg != null ? arg.ToString() : "";
 
 			if (arg is BelbeNix.BullScript.ExpressionArgument)
 				res = ((ExpressionArgument)arg).Formula;
@@ -346,7 +346,7 @@ namespace BelbeNix.BullScan
 			if (arg is string)
 				res = "\"" + res + "\"";
 			if (arg is double)
-				res = ((double)arg).ToString("0.##################");
+				res = ((double)arg).ToString("0.##################", System.Globalization.CultureInfo.InvariantCulture);
 			return res;
 		}
 		//----------------------------------------------------------------------
