@@ -235,7 +235,7 @@ using BelbeNix.BullCharts.Common;
 			{
 				if ( !Percent )
 				{
-					bullScript = "((" + bullScript + ")" + OpScript + _changeAmount + ")";
+					bullScript = "((" + bullScript + ")" + OpScript + _changeAmount.ToString( System.Globalization.CultureInfo.InvariantCulture ) + ")";
 				}
 				else
 				{
@@ -255,7 +255,7 @@ using BelbeNix.BullCharts.Common;
 							break;
 					}
 
-					bullScript = "((" + bullScript + ")*" + amount + ")";
+					bullScript = "((" + bullScript + ")*" + amount.ToString( System.Globalization.CultureInfo.InvariantCulture ) + ")";
 				}
 			}
 			return bullScript;
