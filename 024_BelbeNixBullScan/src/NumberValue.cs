@@ -89,7 +89,7 @@ namespace BelbeNix.BullScan
 			{
 				// Up to 18 decimals with no grouping, so the script gets a plain number such as
 				// 1234.5.
-				return _number.ToString( "0.##################" );
+				return _number.ToString( "0.##################", System.Globalization.CultureInfo.InvariantCulture );
 			}
 		}
 
