@@ -85,7 +85,7 @@ namespace BelbeNix.BullScan
 			string defaultPath = Path.Combine(Application.StartupPath, defPath);
 			Microsoft.Win32.RegistryKey key = Registry.GetRegKey(false, true);
 
-			if(key.GetValue(regkey)==null)
+			if(key==null || key.GetValue(regkey)==null)
 				return defaultPath;
 			else
 				return (string) key.GetValue(regkey);

@@ -118,7 +118,18 @@ namespace BelbeNix.BullScan
 
 			if(prefs==null)
 			{
-				prefs = user.CreateSubKey(Preferences.RegistryPath);
+				try
+				{
+					prefs = user.CreateSubKey(Preferences.RegistryPath);
+				}
+				catch(System.UnauthorizedAccessException)
+				{
+					return null;
+				}
+				catch(System.Security.SecurityException)
+				{
+					return null;
+				}
 				
 				if(writable)
 					prefs = user.OpenSubKey(Preferences.RegistryPath, writable);
