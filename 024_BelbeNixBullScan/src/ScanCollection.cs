@@ -55,10 +55,11 @@ namespace BelbeNix.BullScan
 					{
 						if (_scans == null)
 						{
-							_scans = new ScanCollection();
+							ScanCollection scans = new ScanCollection();
 							// Loading runs inside the lock, so the first caller blocks until every
 							// scan file is read and any error dialog is closed.
-							_scans.LoadAllScans();
+							scans.LoadAllScans();
+							_scans = scans;
 						}
 					}
 				}
@@ -392,9 +393,14 @@ namespace BelbeNix.BullScan
 					_ignore = true;
 					value.Name = newName;
 					// The new file is written before the old one is deleted so a failed write does
-					// not lose the scan; the name is put back if anything throws.
+					// not lose the scan; the name is put back if anything throws. A name that differs
+					// only in letter case may be the same file, so that file is moved to the new name
+					// first and not deleted.
+					if (string.Compare(currentName, pathForNewName, true) == 0 && File.Exists(currentName))
+						File.Move(currentName, pathForNewName);
 					SaveItem(pathForNewName, value);
-					File.Delete(currentName);
+					if (string.Compare(currentName, pathForNewName, true) != 0)
+						File.Delete(currentName);
 				}
 				catch (Exception e)
 				{
@@ -479,7 +485,10 @@ namespace BelbeNix.BullScan
 					w.WriteEndDocument();
 				}
 			}
-			catch {}
+			catch
+			{
+				throw;
+			}
 		}
 		private ICollection GetHiddenScans()
 		{
