@@ -494,14 +494,15 @@ namespace BelbeNix.BullScan
 			list.ResetSecurityDisplayColor();
 
 			int totalSymbols = 0;
-			// The flag is recomputed only for GenericSecurity entries. Any other security reuses
-			// the value left by the previous GenericSecurity in the list.
+			// The flag is recomputed for every entry; only a GenericSecurity with a dotted symbol
+			// sets it.
 			bool first = false;
 			string tmpSym = "";
 
 			foreach(Security sec in list)
 			{
 				Type mytype = sec.GetType();
+				first = false;
 
 				if(mytype.FullName.IndexOf("GenericSecurity") > -1)
 				{
@@ -863,7 +864,7 @@ namespace BelbeNix.BullScan
 					{
 						++_itemsMatched;
 						if(!_cancelled)
-							OnRowFound(new RowFoundEventArgs(security, GenerateResultData(data.Security.Symbol, data.Description, results)));
+							OnRowFound(new RowFoundEventArgs(security, GenerateResultData(security.Symbol, data.Description, results)));
 					}
 					else if(resultFilter == null)
 					{
@@ -874,7 +875,7 @@ namespace BelbeNix.BullScan
 					{
 						if(!_cancelled)
 							OnRejectFound(new RejectFoundEventArgs(security, RejectFailedFilter, null, 
-																   GenerateResultData(data.Security.Symbol, data.Description, results)));
+																   GenerateResultData(security.Symbol, data.Description, results)));
 					}
 				}
 
@@ -896,9 +897,9 @@ namespace BelbeNix.BullScan
 			}
 			catch(Exception err)
 			{
-                Log(data.Security.Symbol + "\r\n" + err.Message + "\r\n" + err.StackTrace);
-                System.Windows.Forms.MessageBox.Show("Executing " + data.Security.Symbol + "\r\n" + err.Message + "\r\n" + err.StackTrace);
-                System.Windows.Forms.Application.Exit();
+                Log(data.Symbol + "\r\n" + err.Message + "\r\n" + err.StackTrace);
+                if(!_cancelled)
+                    OnRejectFound(new RejectFoundEventArgs(security, "Error: " + err.Message, err));
             }
 		}
 
