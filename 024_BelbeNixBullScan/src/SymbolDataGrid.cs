@@ -151,9 +151,9 @@ namespace BelbeNix.BullScan
 
 			// Get all symbols.
 			DataTable dt = ((DataView)DataSource).Table;
-			// Row count comes from the table but values are read through its DefaultView, so the
-			// two counts differ if the view is filtered.
-			int rows = dt.Rows.Count;
+			// Row count comes from the bound view, which matches the grid rows even when the view
+			// is filtered; values are read through the table's DefaultView.
+			int rows = ((DataView)DataSource).Count;
 
 			StringBuilder sb = new StringBuilder();
 			for (int i=0; i<rows; i++)
