@@ -215,13 +215,13 @@ namespace BelbeNix.BullScan.TradeSim
             get { return _defaultScript; }
             set
             {
-                _defaultScript = value;
-                // At runtime only the stored default changes. The textbox keeps whatever the
-                // constructor or the user put there.
-                if (DesignMode)
+                // At runtime the textbox follows the new default only while it still holds the
+                // previous default, so text the user entered is kept.
+                if (DesignMode || txtBullScript.Text == _defaultScript)
                 {
                     txtBullScript.Text = value;
                 }
+                _defaultScript = value;
             }
         }
 
