@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
@@ -930,9 +931,9 @@ namespace BelbeNix.BullAlert
 							catch {}
 							break;
 						case "LastScanValue":
-							// Commas are turned into dots before parsing, but Double.Parse still
-							// uses the current culture.
-							try { alert._lastScanValue = Double.Parse( reader.ReadElementString().Replace( ",", "." ) ); }
+							// Commas are turned into dots before parsing, and Double.Parse uses
+							// the invariant culture.
+							try { alert._lastScanValue = Double.Parse( reader.ReadElementString().Replace( ",", "." ), CultureInfo.InvariantCulture ); }
 							catch {}
 							break;
 						case "TimeWhenRunTriggeredScan":
@@ -948,7 +949,7 @@ namespace BelbeNix.BullAlert
 							{
 								temp = reader.ReadElementString();
 								temp = temp.Replace( ",", "." );
-								alert._triggeredValue = Double.Parse( temp );
+								alert._triggeredValue = Double.Parse( temp, CultureInfo.InvariantCulture );
 							}
 							catch {}
 							break;
