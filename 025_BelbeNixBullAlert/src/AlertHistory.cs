@@ -179,11 +179,12 @@ namespace BelbeNix.BullAlert
 
         /// <summary>
         /// Returns a new history holding the entries whose alert id and symbol both match the
-        /// alert's. Building it also rewrites the shared history file.
+        /// alert's.
         /// </summary>
         public AlertHistory GetAlertHistory(Alert alert)
         {
             AlertHistory newHistory = new AlertHistory();
+            newHistory.RaiseListChangedEvents = false;
 
             foreach (AlertHistoryItem item in this.Items)
             {
@@ -193,6 +194,7 @@ namespace BelbeNix.BullAlert
                 }
             }
 
+            newHistory.RaiseListChangedEvents = true;
             return newHistory;
         }
 
