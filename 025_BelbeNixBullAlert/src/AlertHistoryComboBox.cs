@@ -13,6 +13,8 @@ namespace BelbeNix.BullAlert
     {
         private int _maxItem = 20;
         private bool _suppressEvent = false;
+
+        private const int CB_GETTOPINDEX = 0x015B;
         
         public event AlertHistoryItemDeletedEventHandler AlertHistoryItemDeleted;
 
@@ -125,7 +127,9 @@ namespace BelbeNix.BullAlert
                     {
                         return;
                     }
-                    int index = (location.Y - this.Height) / ItemHeight;
+                    int index = (location.Y - this.Height) / ItemHeight +
+                        BelbeNix.Controls.User32.SendMessage(this.Handle, CB_GETTOPINDEX, System.IntPtr.Zero,
+                        System.IntPtr.Zero).ToInt32();
                     if (index > -1 && index < Items.Count &&
                         Items[index] is AlertHistoryItem)
                     {
@@ -225,6 +229,7 @@ namespace BelbeNix.BullAlert
             stopFading = false;
 
             timer = new System.Timers.Timer();
+            timer.SynchronizingObject = this;
             // Steps the color every 60 ms, each step raising R, G and B by one; going from pure
             // red to white takes 255 steps, about 15 seconds.
             timer.Interval = 60;
@@ -241,7 +246,7 @@ namespace BelbeNix.BullAlert
         }
 
         /// <summary>
-        /// Runs on a timer thread rather than the UI thread.
+        /// Runs on the UI thread through the timer's synchronizing object.
         /// </summary>
         private void timer_Elapsed(object sender, ElapsedEventArgs e)
         {
