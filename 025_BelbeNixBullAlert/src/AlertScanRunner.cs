@@ -125,7 +125,12 @@ namespace BelbeNix.BullAlert
 								// no live pass follows it.
 								_scanningLastAlert = lastOne && (ScanType == AlertScanType.Historical || (ScanType == AlertScanType.Both && rtList.Count==0));
 								_statusText = "Alert:" + _currentAlert.Symbol + " on " + scanDateTime.ToString("dd MMM yyyy");
-								RunScan(_currentAlert, scanDateTime);
+								if (!RunScan(_currentAlert, scanDateTime)) {
+									if (_scanningLastAlert) {
+										SetRunnerFinish(false);
+									}
+									_scanEnable.Set();
+								}
 
 								scanedAlertNumber ++;
 								SetPerc((int)(scanedAlertNumber * 100 *histPercentage / totalAlert));
@@ -137,6 +142,13 @@ namespace BelbeNix.BullAlert
 						scanedAlertNumber = (i+1) * _alertList.Count;
 						SetPerc((int)(scanedAlertNumber * 100 *histPercentage / totalAlert));
 					}
+				}
+				// When the last scanned alert was not flagged as last, its completion is awaited
+				// here before the run is finished.
+				if (anyScans && !_scanningLastAlert && (ScanType == AlertScanType.Historical || rtList.Count==0)) {
+					_scanEnable.WaitOne();
+					SetRunnerFinish(_scanCancelled);
+					return;
 				}
 			}
 
@@ -165,6 +177,10 @@ namespace BelbeNix.BullAlert
 					// Disabled alerts are skipped after the gate has been taken; the next enabled
 					// alert then runs without waiting.
 					if (!_currentAlert.Enabled) {
+						dataAvailableFlag = false;
+						if (i==rtList.Count-1) {
+							SetRunnerFinish(_scanCancelled);
+						}
 						continue;
 					}
 					
@@ -175,6 +191,9 @@ namespace BelbeNix.BullAlert
 
 					_scanningLastAlert = (i==rtList.Count-1);
 					dataAvailableFlag = RunScan(_currentAlert, lastDbUpdate);
+					if (!dataAvailableFlag && _scanningLastAlert) {
+						SetRunnerFinish(false);
+					}
 					SetPerc((int)(histPercentage*100) + (int)(i * 100 * rtPercentage / rtList.Count));
 				}
 
