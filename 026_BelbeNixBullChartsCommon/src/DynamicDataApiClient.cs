@@ -54,6 +54,7 @@ namespace BelbeNix.BullCharts.Common
                 if (RequestReConnect)
                 {
                     RequestReConnect = false;
+                    sessionID_ = "";
                     DataAgent dA = RemotingAgent.DataAgent;
                     AccessWebServices(dA.UserID, dA.PassWD);
                     return true;
@@ -86,7 +87,7 @@ namespace BelbeNix.BullCharts.Common
 
             ASCIIEncoding encoding = new ASCIIEncoding();
             string postData = "session=" + sessionID_;
-            if (param.IndexOf("&") > 0) param = "&" + param;
+            if (param.Length > 0 && !param.StartsWith("&")) param = "&" + param;
             postData += param;
             Logger.Log("Api Url: " + url);
             Logger.Log("Api Params: " + param);
