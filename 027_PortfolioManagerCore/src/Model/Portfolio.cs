@@ -63,9 +63,9 @@ namespace PortfolioManager.Core.Model
                     {
                         cmd.ExecuteNonQuery();
                     }
-                    catch (SqlException sx)
+                    catch (SQLiteException sx)
                     {
-                        if (sx.Number == 2601)
+                        if (sx.ResultCode == SQLiteErrorCode.Constraint)
                         {
                             throw new UniqueKeyViolation();
                         }
@@ -183,9 +183,9 @@ UPDATE P_Portfolios
                     {
                         cmd.ExecuteNonQuery();
                     }
-                    catch (SqlException sx)
+                    catch (SQLiteException sx)
                     {
-                        if (sx.Number == 2601)
+                        if (sx.ResultCode == SQLiteErrorCode.Constraint)
                         {
                             throw new UniqueKeyViolation();
                         }
