@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Data.SQLite;
 
 namespace PortfolioManager.Core.Model
@@ -67,11 +68,11 @@ namespace PortfolioManager.Core.Model
 
 				// A holding entered on or before 30 Sep 1999 and exited after it gets half the
 				// profit, e.g. profit 1000 over 14 months gives 500.
-				if ((entryDate.Date <= DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", null)) && (exitDate.Date > DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", null)))
+				if ((entryDate.Date <= DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", CultureInfo.InvariantCulture)) && (exitDate.Date > DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", CultureInfo.InvariantCulture)))
 				{
 					return 0.5m * profit;
 				}
-				else if (entryDate.Date > DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", null))
+				else if (entryDate.Date > DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", CultureInfo.InvariantCulture))
 				{
 					// Any entry after 30 Sep 1999 held over 12 months also gets half, so only
 					// positions both entered and exited on or before the cutoff fall through to
@@ -97,11 +98,11 @@ namespace PortfolioManager.Core.Model
 					return "Made a Loss";
 				else if (monthsHeld <= 12)
 					return "12 Month Rule";
-				else if ((entryDate.Date <= DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", null)) && (exitDate.Date > DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", null)))
+				else if ((entryDate.Date <= DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", CultureInfo.InvariantCulture)) && (exitDate.Date > DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", CultureInfo.InvariantCulture)))
 				{
 					return "50% Rule";
 				}
-				else if (entryDate.Date > DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", null))
+				else if (entryDate.Date > DateTime.ParseExact("1999/09/30", "yyyy/MM/dd", CultureInfo.InvariantCulture))
 				{
 					return "50% Rule";
 				}
