@@ -243,13 +243,20 @@ COMMIT TRANSACTION;
                         cmd.Parameters.Add(param);
 
                     }
+                    // Every nullable cost input is unwrapped with .Value here, so a null quantity,
+                    // price, multiplier, fee, GST or other expense throws
+                    // InvalidOperationException. This happens before the rows are written.
+                    totalCost = BullStoreHelper.getTotalCost((int)activityType, (int)position, quantity.Value, price.Value, sharesMultiplier.Value, fees.Value, gst.Value, otherExpenses.Value);
+                    // This null check comes after quantity.Value has already been used on the line
+                    // above, so a null quantity never reaches it.
+                    quantityRecord = quantity == null ? 0 : quantity.Value;
                     try
                     {
                         cmd.ExecuteNonQuery();
                     }
-                    catch (System.Data.SqlClient.SqlException sqleex)
+                    catch (SQLiteException sqleex)
                     {
-                        if (sqleex.Number == 2601)
+                        if (sqleex.ResultCode == SQLiteErrorCode.Constraint)
                         {
                             throw new UniqueKeyViolation();
                         }
@@ -263,14 +270,6 @@ COMMIT TRANSACTION;
                     // the batch itself, so it comes from whatever that helper sees as the latest
                     // row in P_Transactions.
                     transactionId = BullStoreHelper.getLatestID("P_Transactions", "transaction_id");
-                    // Every nullable cost input is unwrapped with .Value here, so a null quantity,
-                    // price, multiplier, fee, GST or other expense throws
-                    // InvalidOperationException. This happens after the rows have already been
-                    // committed.
-                    totalCost = BullStoreHelper.getTotalCost((int)activityType, (int)position, quantity.Value, price.Value, sharesMultiplier.Value, fees.Value, gst.Value, otherExpenses.Value);
-                    // This null check comes after quantity.Value has already been used on the line
-                    // above, so a null quantity never reaches it.
-                    quantityRecord = quantity == null ? 0 : quantity.Value;
 
                 }//end of using commandstartatt
 
@@ -573,7 +572,7 @@ UPDATE P_Transactions
         /// </summary>
         public static DateTime GetTransactionActivityDate(int transactionId)
         {
-            // DateTime.MinValue is returned only when the query yields no row at all.
+            // DateTime.MinValue is returned when no qualifying activity date is found.
             DateTime dt = DateTime.MinValue;
 
             using (SQLiteConnection conn = new SQLiteConnection(Settings.PortfolioDSN))
@@ -586,11 +585,10 @@ UPDATE P_Transactions
 
                     using (SQLiteDataReader reader = cmd.ExecuteReader())
                     {
-                        if (reader.Read())
+                        if (reader.Read() && !reader.IsDBNull(reader.GetOrdinal("ActivityDate")))
                         {
-                            // MAX over no matching rows still returns one row holding NULL, so a
-                            // trade with no qualifying activity makes GetDateTime throw here
-                            // rather than returning the default.
+                            // MAX over no matching rows still returns one row holding NULL, so
+                            // that row is skipped and the default is kept.
                             dt = reader.GetDateTime(reader.GetOrdinal("ActivityDate"));
                         }
                     }
