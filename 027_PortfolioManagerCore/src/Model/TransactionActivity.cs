@@ -302,20 +302,20 @@ VALUES
                         new SQLiteParameter("@note", tradeNote)
                     }) { cmd.Parameters.Add(param); }
 
+                    // The position is looked up so the total cost can be computed for the
+                    // returned object. The nullable amounts are cast to plain types here, so a
+                    // null quantity, price, multiplier, fees, GST or other expenses throws
+                    // InvalidOperationException before the row is written.
+                    int positionId = BullStoreHelper.getPositionId(transactionId);
+                    totalCost = BullStoreHelper.getTotalCost((int)activityType, positionId, (int)quantity, (decimal)price, (int)sharesMultiplier, (decimal)fees, (decimal)gst, (decimal)otherExpenses);
+
                     cmd.ExecuteNonQuery();
 
-                    // The new record id is read back through a helper after the insert, and the
-                    // position is looked up so the total cost can be computed for the returned
-                    // object.
+                    // The new record id is read back through a helper after the insert.
                     Id = BullStoreHelper.getLatestID("P_Transaction_Activities", "record_id");
-                    int positionId = BullStoreHelper.getPositionId(transactionId);
                     // Reads back the parcel number that was bound to the insert, which is either
                     // the number passed in or the one just allocated.
                     createdParcelNumber = (int)cmd.Parameters["@parcel_number"].Value;
-                    // The nullable amounts are cast to plain types here, so a null quantity,
-                    // price, multiplier, fees, GST or other expenses throws
-                    // InvalidOperationException after the row has already been written.
-                    totalCost = BullStoreHelper.getTotalCost((int)activityType, positionId, (int)quantity, (decimal)price, (int)sharesMultiplier, (decimal)fees, (decimal)gst, (decimal)otherExpenses);
                 }
             }
 
@@ -526,7 +526,7 @@ COMMIT TRANSACTION;
                         new SQLiteParameter("@hin", transactionActivity.Hin),
                         new SQLiteParameter("@shares_multiplier", transactionActivity.SharesMultiplier),
                         new SQLiteParameter("@parent_record_id", transactionActivity.ParentRecordId),
-                        new SQLiteParameter("@parent_exit_record_id", null),
+                        new SQLiteParameter("@parent_exit_record_id", transactionActivity.ParentExitRecordId),
                         new SQLiteParameter("@last_modified_date", modifiedDate),
                         new SQLiteParameter("@note", transactionActivity.tradeNote)
                     })
@@ -770,11 +770,11 @@ Order by Activity_Date DESC
                             ordinal = reader.GetOrdinal("Profit");
                             transactionActivity.Profit = reader.IsDBNull(ordinal) ? null : (Nullable<decimal>)reader.GetDecimal(ordinal);
 
-                            // Unlike the other readers, GetString is used here, which throws on a
-                            // NULL statement number, SRN or HIN instead of giving an empty string.
-                            transactionActivity.StatementNumber = (string)reader.GetString(reader.GetOrdinal("Statement_Number"));
-                            transactionActivity.Srn = (string)reader.GetString(reader.GetOrdinal("Srn"));
-                            transactionActivity.Hin = (string)reader.GetString(reader.GetOrdinal("Hin"));
+                            // As in the other readers, a NULL statement number, SRN or HIN gives
+                            // an empty string.
+                            transactionActivity.StatementNumber = (string)reader["Statement_Number"].ToString();
+                            transactionActivity.Srn = (string)reader["Srn"].ToString();
+                            transactionActivity.Hin = (string)reader["Hin"].ToString();
                             transactionActivity.SharesMultiplier = (int)reader.GetInt32(reader.GetOrdinal("Shares_Multiplier"));
 
                             ordinal = reader.GetOrdinal("Parent_Record_ID");
