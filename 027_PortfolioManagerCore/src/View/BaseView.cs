@@ -13,6 +13,7 @@ namespace PortfolioManager.Core.View
     using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
     using System.Reflection;
+    using System.Globalization;
 
     public class BaseView : UserControl
     {
@@ -335,7 +336,7 @@ namespace PortfolioManager.Core.View
                                             // Commas are stripped from non-string values, e.g.
                                             // "1,234.50" becomes "1234.50", so thousands
                                             // separators don't split the field.
-                                            cellValueList.Add((value.ToString()).Replace(",", ""));
+                                            cellValueList.Add(Convert.ToString(value, ExportCulture()).Replace(",", ""));
                                         }
                                         else
                                         {
@@ -343,7 +344,7 @@ namespace PortfolioManager.Core.View
                                             // Applies the cell's own format specifier so the file
                                             // matches what the grid shows, then strips commas as
                                             // above.
-                                            cellValueList.Add(string.Format("{0:" + cell.FormatSpecifier + "}", value).Replace(",", ""));
+                                            cellValueList.Add(string.Format(ExportCulture(), "{0:" + cell.FormatSpecifier + "}", value).Replace(",", ""));
                                         }
                                     }
                                     else
@@ -360,6 +361,19 @@ namespace PortfolioManager.Core.View
                     }
                 }
             }
+        }
+
+        private static CultureInfo ExportCulture()
+        {
+            CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
+            NumberFormatInfo nfi = culture.NumberFormat;
+            nfi.NumberDecimalSeparator = ".";
+            nfi.NumberGroupSeparator = ",";
+            nfi.CurrencyDecimalSeparator = ".";
+            nfi.CurrencyGroupSeparator = ",";
+            nfi.PercentDecimalSeparator = ".";
+            nfi.PercentGroupSeparator = ",";
+            return culture;
         }
 
         public virtual void Print(string title, bool doesPrintPreview)
