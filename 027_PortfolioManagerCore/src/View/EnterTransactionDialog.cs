@@ -118,7 +118,7 @@ namespace PortfolioManager.Core.View
             // MaxDate is set before Value. A Value later than MaxDate throws
             // ArgumentOutOfRangeException, so the as-of date must not be after today.
             entryDateBox.MaxDate = System.DateTime.Today;
-            expiryDateBox.MaxDate = System.DateTime.Today;
+            expiryDateBox.MaxDate = DateTimePicker.MaximumDateTime;
 
             DateTime asAt = BullStoreHelper.GetAsOfDate(_dataSource);
             entryDateBox.Value = asAt.Date;
@@ -155,7 +155,7 @@ namespace PortfolioManager.Core.View
             quantityBox.Select();
 
             entryDateBox.MaxDate = System.DateTime.Today;
-            expiryDateBox.MaxDate = System.DateTime.Today;
+            expiryDateBox.MaxDate = DateTimePicker.MaximumDateTime;
 
             entryDateBox.Value =BullStoreHelper.GetAsOfDate(_dataSource);
             expiryDateBox.Value = BullStoreHelper.GetAsOfDate(_dataSource);
@@ -238,8 +238,11 @@ namespace PortfolioManager.Core.View
             // Set last, so the save path knows to update the record rather than create one.
             editMode = true;
             entryDateBox.MaxDate = System.DateTime.Today;
-            expiryDateBox.MaxDate = System.DateTime.Today;
-            expiryDateBox.Value = BullStoreHelper.GetAsOfDate(_dataSource);
+            expiryDateBox.MaxDate = DateTimePicker.MaximumDateTime;
+            if (transactionActivity.ExpiryDate == null)
+            {
+                expiryDateBox.Value = BullStoreHelper.GetAsOfDate(_dataSource);
+            }
         }
 
         public string PrvSysmbol
