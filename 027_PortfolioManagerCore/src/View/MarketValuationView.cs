@@ -145,7 +145,9 @@ namespace PortfolioManager.Core.View
 				string symbol = (string)dataRow.Cells["Symbol"].Value;
 				// Type and Position are read back from the cell text, so this parse only works on
 				// rows whose else-branch in RefreshView filled them with the enum's ToString(). A
-				// greyed row leaves these cells null, and Enum.Parse throws on null.
+				// greyed row leaves these cells null, so it is skipped here.
+				if (dataRow.Cells["Type"].Value == null || dataRow.Cells["Position"].Value == null)
+					return;
 				TRANSACTION_TYPE type = (TRANSACTION_TYPE)Enum.Parse(typeof(TRANSACTION_TYPE), (string)dataRow.Cells["Type"].Value);
 				TRANSACTION_POSITION position = (TRANSACTION_POSITION)Enum.Parse(typeof(TRANSACTION_POSITION), (string)dataRow.Cells["Position"].Value);
 				int transactionId = Transaction.GetTransactionId(portfolioId, symbol, type, position);
