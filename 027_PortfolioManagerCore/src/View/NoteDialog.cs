@@ -19,6 +19,7 @@ namespace PortfolioManager.Core.View
 		{
 			InitializeComponent();
 			_notesText = notesText;
+			notesEditor.NotesText = notesText;
 		}
 
 		private void oikBt_Click(object sender, EventArgs e)
