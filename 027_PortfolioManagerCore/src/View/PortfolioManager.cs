@@ -134,6 +134,8 @@ namespace PortfolioManager.Core.View
 			// Separator rows start with dashes; picking one keeps the current view.
 			if (viewListBox.Text.IndexOf("----") == 0)
 				return;
+			if (_currentPortfolio == null)
+				return;
 			Cursor cursor = this.Cursor;
 			this.Cursor = Cursors.WaitCursor;
 			try
