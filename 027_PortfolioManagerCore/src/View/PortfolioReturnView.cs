@@ -147,7 +147,11 @@ namespace PortfolioManager.Core.View
                     string symbol = (string)dataRow.Cells["Symbol"].Value;
                     // Type and Position were written with ToString() in RefreshView, so Enum.Parse
                     // here reads back the enum names. On a greyed delisted row these cells are
-                    // null and the parse throws.
+                    // null and there is nothing to open.
+                    if (dataRow.Cells["Type"].Value == null || dataRow.Cells["Position"].Value == null)
+                    {
+                        return;
+                    }
                     TRANSACTION_TYPE type = (TRANSACTION_TYPE)Enum.Parse(typeof(TRANSACTION_TYPE), (string)dataRow.Cells["Type"].Value);
                     TRANSACTION_POSITION position = (TRANSACTION_POSITION)Enum.Parse(typeof(TRANSACTION_POSITION), (string)dataRow.Cells["Position"].Value);
 
