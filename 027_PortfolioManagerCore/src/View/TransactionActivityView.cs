@@ -148,10 +148,12 @@ namespace PortfolioManager.Core.View
             }
 
 
-            // This runs after any resize handling and always resets the notes editor to 100 by
-            // 100, overriding the size changes made above.
-            notesEditor.Height = 100;
-            notesEditor.Width = 100;
+            // This runs after any resize handling and keeps the notes editor at least 100 by
+            // 100, without overriding the size changes made above.
+            if (notesEditor.Height < 100)
+                notesEditor.Height = 100;
+            if (notesEditor.Width < 100)
+                notesEditor.Width = 100;
         }
 
 
