@@ -131,6 +131,7 @@ namespace PortfolioManager.Core.View
                     row.Cells["Transaction Date"].Value = transactionActivity.ActivityDate.Value;
                     row.Cells["Activity"].Value = Helper.TransactionActivity(transactionActivity.ActivityType);
                     row.Cells["Entry Price"].Value = transactionActivity.Price.Value;
+                    row.Cells["Quantity"].Value = transactionActivity.Quantity;
                     row.Cells["Symbol"].Value = transactionActivity.Symbol;
                     // The template row is hidden, so each new row is shown here or it would copy
                     // that hidden state.
