@@ -18,7 +18,7 @@ namespace BelbeNix.Utils
 
 		public int Compare(object a, object b)
 		{
-			if (a.Equals(_lastItem)) return 1;
+			if (a.Equals(_lastItem)) return b.Equals(_lastItem) ? 0 : 1;
 			if (b.Equals(_lastItem)) return -1;
 			return Comparer.Default.Compare(a, b);
 		}
