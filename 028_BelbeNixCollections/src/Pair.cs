@@ -32,7 +32,7 @@ namespace BelbeNix.Collections
 			if (obj == null || this.GetType() != obj.GetType())
 				return false;
 			Pair pObj = (Pair)obj;
-			return (First == pObj.First) && (Second == pObj.Second);
+			return Object.Equals(First, pObj.First) && Object.Equals(Second, pObj.Second);
 		}
 
 		public override int GetHashCode()
