@@ -208,6 +208,11 @@ namespace BelbeNix.MetaStock
 				if (nRead == -1)
 				{
 					int days = (lastD.DateTime - firstD.DateTime).Days;
+					if (days < 0)
+					{
+						data = new ArrayList();
+						return;
+					}
 					if (days > 10000)
 					{
 						short nRecords = 0;
@@ -220,7 +225,7 @@ namespace BelbeNix.MetaStock
 					}
 					else
 					{
-						nRead = (short)days;
+						nRead = (short)(days + 1);
 					}
 				}
 
