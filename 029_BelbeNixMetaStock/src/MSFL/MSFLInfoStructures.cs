@@ -61,7 +61,7 @@ namespace BelbeNix.MetaStock.MSFL
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MSFL_MAX_SYMBOL_LENGTH_VB)]
         public string szSymbol;
         public sbyte cPeriodicity;
-        public int wInterval;
+        public short wInterval;
         public int bComposite;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = Constants.MSFL_MAX_SYMBOL_LENGTH_VB)]
         public string szCompSymbol;
