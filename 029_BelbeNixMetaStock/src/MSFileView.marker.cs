@@ -223,7 +223,7 @@ namespace BelbeNix.MetaStock {
 					catch {
 					}
 					try {
-						r = MSFL1.GetNextSecurityInfo(IntPtr.Zero, ref secInfo);
+						r = MSFL1.GetNextSecurityInfo(secInfo.hSecurity, ref secInfo);
 					}
 					catch {
 					}
