@@ -144,7 +144,7 @@ namespace BelbeNix.MetaStock {
 						ProcessSecurity(new SymbolSecurity(secInfo.szSymbol),
 							path, ref secInfo);
 						if (r == EndOfList) break;
-						r = MSFL1.GetNextSecurityInfo(IntPtr.Zero, ref secInfo);
+						r = MSFL1.GetNextSecurityInfo(secInfo.hSecurity, ref secInfo);
 						if (Cancelled) break;
 					}
 				}
