@@ -102,6 +102,7 @@ namespace BelbeNix.MetaStock
 
         private int _dx;
         private int _dy;
+        private bool _accepted;
         private string _path = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
         // Pinvoke to open dialog
@@ -158,6 +159,10 @@ namespace BelbeNix.MetaStock
                 }
 
                 openFileInfo.ShowDialog(dialogOwner, out OPENFILENAME ofn);
+                if (!openFileInfo._accepted)
+                {
+                    return null;
+                }
                 // Only the last path segment is passed on, since the control selects items by
                 // symbol name.
                 string[] components = ofn.file.Trim().Split('\\');
@@ -225,7 +230,10 @@ namespace BelbeNix.MetaStock
             // call.
             ofn.hook = new MessageProc(OFNCallbackProc);
 
-            GetOpenFileName(ofn);
+            _accepted = false;
+            // A double-clicked daily file closes the dialog with WM_CLOSE, which also counts as
+            // accepted.
+            _accepted = GetOpenFileName(ofn) || _accepted;
         }
 
         /// <summary>
@@ -463,6 +471,7 @@ namespace BelbeNix.MetaStock
                         {
                             // Closes the dialog for a daily file. The data itself is read
                             // afterwards through GetData.
+                            _accepted = true;
                             User32.SendMessage(Handle, WM_CLOSE, 0u, IntPtr.Zero);
                         }
                     }
