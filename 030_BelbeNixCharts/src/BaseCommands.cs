@@ -287,6 +287,8 @@ namespace BelbeNix.Charts
             ValueAxisPainter = painter;
             ShowGridLines = painter.ShowGridLines;
             ShowTags = painter.ShowTags;
+            ShowPriceTags = painter.ShowPriceTags;
+            ShowOtherTags = painter.ShowOtherTags;
             GridPen = painter.GridPen;
         }
 
