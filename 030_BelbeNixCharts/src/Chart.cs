@@ -1212,9 +1212,9 @@ namespace BelbeNix.Charts
 			{
 			if (_tabPane == null)
 				{
-				// With no tab pane, StackInfo becomes null. The LastStackedPane getter allows for
-				// that; its setter and StackedPaneHeight do not.
-				_stackInfo = null;
+				// With no tab pane, there is no last stacked pane; the saved height and the
+				// maximised state are kept.
+				_stackInfo.LastStackedPane = null;
 				return;
 				}
 
