@@ -155,6 +155,7 @@ namespace BelbeNix.Charts
             
             components = new System.ComponentModel.Container();
             timerNewDataRefresh = new System.Windows.Forms.Timer(components);
+            timerNewDataRefresh.Tick += new EventHandler(timerNewDataRefresh_Tick);
             toolTipTimer = new System.Windows.Forms.Timer(components);
             timerAutoScroll = new System.Windows.Forms.Timer(components);
             timerFade = new System.Windows.Forms.Timer(components);
@@ -329,11 +330,11 @@ namespace BelbeNix.Charts
             // Data sets whose formulas fail to load are collected first and removed after the
             // loop, because _chart.DataSets cannot be changed while it is being enumerated.
             IList brokenDataSets = new ArrayList();
-            // Strings are immutable and SetDataSetStatus receives this by value. Additions made
-            // there never reach this local, so the warning box below stays empty.
+            // Strings are immutable, so SetDataSetStatus receives this by reference. Additions
+            // made there reach this local and are shown in the warning box below.
             string warnings = "";
             foreach (DataSet dataSet in _chart.DataSets) {
-                SetDataSetStatus(dataSet, brokenDataSets, warnings);
+                SetDataSetStatus(dataSet, brokenDataSets, ref warnings);
             }
 
             foreach (DataSet broken in brokenDataSets) {
@@ -396,6 +397,11 @@ namespace BelbeNix.Charts
         /// data set whose formula fails is added to brokenDataSets, and the caller removes it.
         /// </summary>
         public void SetDataSetStatus(DataSet dataSet, IList brokenDataSets, string warnings)
+        {
+            SetDataSetStatus(dataSet, brokenDataSets, ref warnings);
+        }
+
+        private void SetDataSetStatus(DataSet dataSet, IList brokenDataSets, ref string warnings)
         {
             var deserializeInfo = new DeserializeInfo();
             deserializeInfo.Parser = Parser;
@@ -4799,12 +4805,15 @@ namespace BelbeNix.Charts
                     case "properties":
                         try
                         {
-                            foreach (Widget w in currentUndoList.widgets)
+                            if (currentUndoList.widget != null)
                             {
-                                w.Pane.Widgets.Remove(w);
+                                foreach (Widget w in currentUndoList.widgets)
+                                {
+                                    w.Pane.Widgets.Remove(w);
+                                }
+                                SelectedWidgets.Clear();
+                                currentUndoList.widget.Pane.Widgets.Add(currentUndoList.widget);
                             }
-                            SelectedWidgets.Clear();
-                            currentUndoList.widget.Pane.Widgets.Add(currentUndoList.widget);
                         }
                         catch (Exception e)
                         {
