@@ -378,10 +378,10 @@ namespace BelbeNix.Charts
                 if (cmdChartSync.Location != loc)
                     cmdChartSync.Location = loc;
 
-                if (Maximised != 
-				    (cmdChartSync.Image == bmpRestore))
+                if (this.Chart.ChartSync != 
+				    (cmdChartSync.Image == bmpLink))
 				{
-					cmdChartSync.Image = Maximised ? bmpLink : bmpUnlink;
+					cmdChartSync.Image = this.Chart.ChartSync ? bmpLink : bmpUnlink;
                 }
 
                 if (newShownState && !cmdChartSync.Visible) 
@@ -630,7 +630,7 @@ namespace BelbeNix.Charts
                 if (widget is IndicatorPlot)
                 {
                     IndicatorPlot ip = (IndicatorPlot)widget;
-                    if (ip.FormulaDataSet.Formula.Attributes.ContainsKey("report"))
+                    if (ip.FormulaDataSet.Formula != null && ip.FormulaDataSet.Formula.Attributes.ContainsKey("report"))
                     {
                         processIndicatorReportWidget(ip);
                     }
@@ -1143,10 +1143,9 @@ namespace BelbeNix.Charts
                             return retValue;
                         case "sectorindex":
                             fieldName = "IndustryID";
-                            // Only the first two characters of the industry ID are passed.
-                            // getSectorIndex therefore cannot see a longer six-digit prefix from
-                            // here.
-                            string indexName = getSectorIndex(((string)list.SecurityData["IndustryID"]).Substring(0,2));
+                            // The whole industry ID is passed, so getSectorIndex can also see a
+                            // longer six-digit prefix from here.
+                            string indexName = getSectorIndex((string)list.SecurityData["IndustryID"]);
                             return indexName;
                         case "symbol":
                             string symbol = list.Security.Symbol;
