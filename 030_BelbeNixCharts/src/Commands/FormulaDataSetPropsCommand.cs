@@ -35,6 +35,11 @@ namespace BelbeNix.Charts.Commands
 		/// </summary>
 		public ScriptAdjuster ScriptAdjuster;
 
+		/// <summary>
+		/// Whether the data set had no script adjuster before the last Apply set one.
+		/// </summary>
+		private bool scriptAdjusterWasNull;
+
 		/// <inheritdoc/>
 		public override void Apply()
 		{
@@ -63,6 +68,13 @@ namespace BelbeNix.Charts.Commands
 				ScriptAdjuster swap = dataSet.ScriptAdjuster;
 				dataSet.ScriptAdjuster = ScriptAdjuster;
 				ScriptAdjuster = swap;
+				scriptAdjusterWasNull = swap == null;
+			}
+			else if (ScriptAdjuster == null && scriptAdjusterWasNull)
+			{
+				ScriptAdjuster = dataSet.ScriptAdjuster;
+				dataSet.ScriptAdjuster = null;
+				scriptAdjusterWasNull = false;
 			}
 
 			// invalidate the pane...
