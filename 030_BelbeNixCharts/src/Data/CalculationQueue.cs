@@ -80,9 +80,10 @@ namespace BelbeNix.Charts.Data
 		/*----------------------------------------------------------------------------*/
 		public bool ChartHasTasksInQueue(ChartControl chartControl)
 		{
-			// Checked both before and inside the lock because the worker thread sets and clears
-			// _currentTask without taking the lock.
-			if (_currentTask != null && _currentTask.ChartControl == chartControl)
+			// Checked both before and inside the lock because the worker thread moves a task from
+			// the queue to _currentTask, and clears _currentTask without taking the lock.
+			Task currentTask = _currentTask;
+			if (currentTask != null && currentTask.ChartControl == chartControl)
 				return true;
 
 			lock (_taskQueue.SyncRoot)
@@ -93,7 +94,8 @@ namespace BelbeNix.Charts.Data
 						return true;
 				}
 
-				if (_currentTask != null && _currentTask.ChartControl == chartControl)
+				currentTask = _currentTask;
+				if (currentTask != null && currentTask.ChartControl == chartControl)
 					return true;
 			}
 
@@ -121,7 +123,8 @@ namespace BelbeNix.Charts.Data
 						return true;
 				}
 
-				if (_currentTask != null && _currentTask.FormulaDataSet == formulaDataSet)
+				Task currentTask = _currentTask;
+				if (currentTask != null && currentTask.FormulaDataSet == formulaDataSet)
 					return true;
 			}
 
@@ -211,8 +214,16 @@ namespace BelbeNix.Charts.Data
 				while (_running && _taskQueue.Count > 0)
 				{
 					// Taken from the head, which after Sort is the fastest pending task.
-					_currentTask = (Task) _taskQueue[0];
-					_taskQueue.RemoveAt(0);
+					lock (_taskQueue.SyncRoot)
+					{
+						if (_taskQueue.Count > 0)
+						{
+							_currentTask = (Task) _taskQueue[0];
+							_taskQueue.RemoveAt(0);
+						}
+					}
+					if (_currentTask == null)
+						break;
 					try
 					{
 						DateTime _start = DateTime.Now;
