@@ -931,6 +931,7 @@ namespace BelbeNix.Charts.Data
 			// from the plot attributes on the first calculation.
 			if (hozShifts.Count == 0)
 			{
+				spaceToRights.Clear();
 				for (i = 0; i < _formula.Outputs; i++)
 				{
 					string plotName = _formula.GetPlotAttributes(i)["name"];
