@@ -150,14 +150,14 @@ namespace BelbeNix.Charts
 		/// </summary>
 		public static bool PointNearLine(int x1, int y1, int x2, int y2, int xp, int yp, int threshold, bool extendStart, bool extendEnd)
 		{
-			// For a line close to 45 degrees, this checks only the down-right diagonal through the
-			// first point, using vertical distance.
+			// For a line close to 45 degrees, this checks only the diagonal through the first
+			// point that runs the same way as the line, using vertical distance.
 			if (Math.Abs(Math.Abs(x1 - x2) - Math.Abs(y1 - y2)) <= 1)
 			{
 				// Line is more or less 45 [degrees]
 				if (xp <= Math.Max(x1, x2) && 
 					xp >= Math.Min(x1, x2) && 
-					Math.Abs(y1 + (x1 - xp) - yp) < threshold)
+					Math.Abs(y1 + ((x2 - x1) * (y2 - y1) > 0 ? xp - x1 : x1 - xp) - yp) < threshold)
 					return true;
 			}
 
@@ -182,14 +182,14 @@ namespace BelbeNix.Charts
 				return false;
 
 
-			// The sign flip keeps the end tests pointing the same way for steep and shallow lines.
-			int isSteep = B == 0 || Math.Abs(A / B) > 1 ? -1 : 1;
+			// The sign makes each end test reject points that lie beyond that end.
+			int isSteep = -1;
 			if (!extendStart)
 			{
 				// (a, b) is the line's direction, so a·x + b·y + c is zero on the line through the
 				// endpoint that is perpendicular to the segment; the sign shows which side of that
 				// endpoint the point is on.
-				double a = B;
+				double a = -B;
 				double b = A;
 
 				double c = -a * x1 - b * y1;
@@ -198,7 +198,7 @@ namespace BelbeNix.Charts
 			}
 			if (!extendEnd)
 			{
-				double a = B;
+				double a = -B;
 				double b = A;
 
 				double c = -a * x2 - b * y2;
@@ -552,7 +552,7 @@ namespace BelbeNix.Charts
                 // Line is more or less 45 [degrees]
                 if (xp <= Math.Max(x1, x2) &&
                     xp >= Math.Min(x1, x2) &&
-                    Math.Abs(y1 + (x1 - xp) - yp) < threshold)
+                    Math.Abs(y1 + ((x2 - x1) * (y2 - y1) > 0 ? xp - x1 : x1 - xp) - yp) < threshold)
                     return true;
             }
 
@@ -576,10 +576,10 @@ namespace BelbeNix.Charts
                 return false;
 
 
-            int isSteep = B == 0 || Math.Abs(A / B) > 1 ? -1 : 1;
+            int isSteep = -1;
             if (!extendStart)
             {
-                float a = B;
+                float a = -B;
                 float b = A;
 
                 float c = -a * x1 - b * y1;
@@ -588,7 +588,7 @@ namespace BelbeNix.Charts
             }
             if (!extendEnd)
             {
-                float a = B;
+                float a = -B;
                 float b = A;
 
                 float c = -a * x2 - b * y2;
