@@ -80,7 +80,7 @@ namespace BelbeNix.Charts
 			if (this.notesEditor != null && this.Chart != null && this.Chart.Security != null)
 			{
 				// The flag is set before the file is read, so a failed read is not retried on each
-				// call. Only ReLoadNotes clears it.
+				// call. Only ReLoadNotes and RemoveFormControls clear it.
 				if (!_hasLoadedForSerialization)
 				{
 					try
@@ -298,6 +298,8 @@ namespace BelbeNix.Charts
 		{          
 
 			notesEditor.DoubleClick -= new System.EventHandler(this.notesEditor_DoubleClick);
+            SaveNotes();
+            _hasLoadedForSerialization = false;
             // The public members check notesEditor for null because it is null after this method
             // runs.
             this.Chart.ChartControl.Controls.Remove(notesEditor);
@@ -428,12 +430,12 @@ namespace BelbeNix.Charts
         }
         private void FontStyleButton_Click(FontStyle style)
         {
-            // A Font built this way replaces the whole style with the given one. SelectionFont is
+            // The given style is toggled and the other styles are kept. SelectionFont is
             // null when the selection mixes fonts, and those selections are toggled per character
             // instead.
             if (notesEditor.SelectionFont != null)
             {
-                notesEditor.SelectionFont = new Font(notesEditor.SelectionFont, style);
+                notesEditor.SelectionFont = new Font(notesEditor.SelectionFont, notesEditor.SelectionFont.Style ^ style);
             }
             else
             {
