@@ -1537,6 +1537,8 @@ namespace BelbeNix.Charts
 			int paneOrder = pane.TileInfo.Order;
 			int maxNegOrder = -1;
 			int minPosOrder = Int32.MaxValue;
+			int maxNegIndex = -1;
+			int minPosIndex = -1;
 
 			for (int i = 0; i < Count; i++)
 			{
@@ -1546,9 +1548,15 @@ namespace BelbeNix.Charts
 					this[i] != this.Chart.TimePane) 
 				{
 					if (this[i].TileInfo.Order < paneOrder && this[i].TileInfo.Order > maxNegOrder)
-						maxNegOrder = i;
+					{
+						maxNegOrder = this[i].TileInfo.Order;
+						maxNegIndex = i;
+					}
 					if (this[i].TileInfo.Order > paneOrder && this[i].TileInfo.Order < minPosOrder)
-						minPosOrder = i;
+					{
+						minPosOrder = this[i].TileInfo.Order;
+						minPosIndex = i;
+					}
 				}
 			}
 
@@ -1559,10 +1567,10 @@ namespace BelbeNix.Charts
 			}
 
 			int target;
-			if (maxNegOrder == -1) 
-				target = minPosOrder - 1;
+			if (maxNegIndex == -1) 
+				target = minPosIndex;
 			else
-				target = maxNegOrder + 1;
+				target = maxNegIndex + 1;
 
 			int paneIndex = IndexOf(pane);
 			if (paneIndex != target)
