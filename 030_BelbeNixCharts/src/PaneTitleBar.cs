@@ -428,7 +428,7 @@ namespace BelbeNix.Charts {
             Graphics g = di.Graphics;
             Color c = Color.Green;
 
-            Font font = new Font(_font.FontFamily, 17);
+            using (Font font = new Font(_font.FontFamily, 17))
             using (Brush brush = di.CreateBrush(c))
             {
                 SizeF sz = g.MeasureString("+", font);
@@ -453,6 +453,7 @@ namespace BelbeNix.Charts {
 				Font f = _winFont;
 				if (fontNormal) f = new Font(_font.FontFamily, _font.Size);
 				g.DrawString(s, f, brush, x, y) ;
+				if (fontNormal) f.Dispose();
 				// The advance is measured with the bar font even when a normal-weight font was
 				// drawn, so spacing stays tied to the bold width.
 				SizeF sz = g.MeasureString(s, _winFont);
