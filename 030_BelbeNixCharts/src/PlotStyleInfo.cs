@@ -108,13 +108,16 @@ namespace BelbeNix.Charts
 				case "candlestick":
 					return PlotStyle.Candle;
 				case "ohlc":
+				case "ohlcbar":
 					return PlotStyle.OHLC;
 				case "hlc":
+				case "hlcbar":
 					return PlotStyle.HLC;
 				case "marker":
 				case "signal":
 					return PlotStyle.Marker;
 				case "verticalmarker":
+				case "vertmarker":
 					return PlotStyle.VertMarker;
 				case "fill":
 				case "fillline":
@@ -131,6 +134,7 @@ namespace BelbeNix.Charts
 				case "equivolume":
 					return PlotStyle.EquiVolume;
 				case "pointandfigure":
+				case "point&figure":
 					return PlotStyle.PointAndFigure;
 				case "threelinebreak":
 					return PlotStyle.ThreeLineBreak;
