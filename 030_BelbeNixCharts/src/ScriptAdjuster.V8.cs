@@ -390,7 +390,7 @@ namespace BelbeNix.Charts
                     }
                 }                
             }           
-            else if (hozShifts.Count>0)
+            if (hozShifts.Count>0)
             {
                 results = processHozShifts(results, rawData, adjustedData);
             }
@@ -481,9 +481,9 @@ namespace BelbeNix.Charts
                     if (filled < item.hozShiftValue )
                     {
                         int sr1I1 = resultsf.Count - 1;
-                        // The last timed row is read from the original results array, because the
-                        // appended rows have no time yet.
-                        DateTime tr1 = ((DataRow)results[sr1I1++]).Time;                    
+                        // The time of the last row, original or appended earlier, is the starting
+                        // point for the new bars.
+                        DateTime tr1 = ((DataRow)resultsf[sr1I1++]).Time;                    
                         tr1 = PeriodInfo.RoundDown(tr1, adjustPeriod);
                         int times = item.hozShiftValue - filled;
                         for (int j = 0; j < times; j++)
@@ -522,7 +522,7 @@ namespace BelbeNix.Charts
                 {
                     // For a negative shift each row takes the value from -hozShiftValue rows
                     // later. Walking upward reads each source before it is overwritten.
-                    for (int i = 0; i < resultsf.Count - 1; i++)
+                    for (int i = 0; i < resultsf.Count; i++)
                     {
                         DataRow currentbar = (DataRow)resultsf[i];
                         if (i - item.hozShiftValue < resultsf.Count)
