@@ -89,7 +89,8 @@ namespace BelbeNix.Charts
 				return 0;
 			}
 
-			int findIndex = FindNear( value );
+			int findIndex = BinarySearch( 0, base.Count, value, null );
+			findIndex = findIndex >= 0 ? findIndex : ~findIndex;
 			Insert( findIndex, value );
 			return findIndex;
 		}
