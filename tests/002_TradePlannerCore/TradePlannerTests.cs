@@ -88,6 +88,17 @@ namespace TradePlanner.Core.Tests
         }
 
         [Fact]
+        public void CfdShort_ProfitTargetGivesThePriceThatEarnsIt()
+        {
+            TradeCalculator form = Plan(3, "entryBox", "10", "targetBox", "1980", "stopLossPriceBox", "11", "quantityBox", "1000",
+                "commissionBox", "10", "marginPercentBox", "10", "interestRateBox", "0", "timeInMarketBox", "30");
+            Field<RadioButton>(form, "profitRadioBt").Checked = true;
+
+            Assert.Equal(8m, Num(form, "targetPriceBox"));          // the price mode's 1980 profit comes at 8
+            form.Dispose();
+        }
+
+        [Fact]
         public void FixedPercentStop_ThenTwoPercentRuleQuantity()
         {
             StopLossCalculator stop = new StopLossCalculator(10m, 1000m, STOP_LOSS_TYPE.LONG);
