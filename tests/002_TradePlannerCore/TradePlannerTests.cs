@@ -125,6 +125,18 @@ namespace TradePlanner.Core.Tests
         }
 
         [Fact]
+        public void TwoPercentRule_UsesTheEditedStopLoss()
+        {
+            QuantityCalculator quantity = new QuantityCalculator(10m, 9.5m);
+            quantity.Show();                                           // opens on the 2% risk rule
+            Field<TextBox>(quantity, "param1Box").Text = "50000";
+            Field<TextBox>(quantity, "param2Box").Text = "2";
+            Field<TextBox>(quantity, "param4Box").Text = "9";          // the user moves the stop loss down
+            Assert.Equal(1000m, quantity.QuantityToTrade.Value);      // 1000 at risk / 1.00 a share
+            quantity.Dispose();
+        }
+
+        [Fact]
         public void EmptyOrZeroEntry_ShowsNotAvailable_AndBlocksApply()
         {
             TradeCalculator form = Plan(0, "entryBox", "", "targetBox", "12", "commissionBox", "10");
