@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Diagnostics.CodeAnalysis;
 
 namespace BelbeNix.MetaStock.MSFL
@@ -29,7 +30,7 @@ namespace BelbeNix.MetaStock.MSFL
         public static extern int GetCurrentDataPos(IntPtr hSecurity, ref int pwRecordNum, ref MSFLDateTime psRecordDate);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetDataPath", CharSet = CharSet.Ansi)]
-        public static extern int GetDataPath(sbyte cDirNumber, string szPath, int bRemoveTrailingSlash);
+        public static extern int GetDataPath(sbyte cDirNumber, StringBuilder szPath, int bRemoveTrailingSlash);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetDataRecordCount")]
         public static extern int GetDataRecordCount(IntPtr hSecurity, ref short pwNumOfDataRecs);
@@ -44,7 +45,7 @@ namespace BelbeNix.MetaStock.MSFL
         public static extern int GetDirectoryStatus(sbyte cDirNumber, string szDirectory, ref MSFLDirectoryStatus psDirStatus);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetErrorMessage", CharSet = CharSet.Ansi)]
-        public static extern string GetErrorMessage(int iErr, out string szErrorMessage, short wMaxMsgLength);
+        public static extern IntPtr GetErrorMessage(int iErr, StringBuilder szErrorMessage, short wMaxMsgLength);
 
         /// <summary>
         /// Starts a walk through a directory that continues with GetNextSecurityInfo on the
@@ -54,11 +55,11 @@ namespace BelbeNix.MetaStock.MSFL
         public static extern int GetFirstSecurityInfo(sbyte cDirNumber, ref MSFLSecurityInfo psSecurityInfo);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetLastFailedLockInfo", CharSet = CharSet.Ansi)]
-        public static extern int GetLastFailedLockInfo(string szAppName, string szUserName, ref uint puiUsersWithLock,
+        public static extern int GetLastFailedLockInfo(StringBuilder szAppName, StringBuilder szUserName, ref uint puiUsersWithLock,
                                                     ref uint puiLockType);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetLastFailedOpenDirInfo", CharSet = CharSet.Ansi)]
-        public static extern int GetLastFailedOpenDirInfo(string szAppName, string szUserName);
+        public static extern int GetLastFailedOpenDirInfo(StringBuilder szAppName, StringBuilder szUserName);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL1_GetLastSecurityInfo")]
         public static extern int GetLastSecurityInfo(sbyte cDirNumber, ref MSFLSecurityInfo psSecurityInfo);
@@ -146,7 +147,7 @@ namespace BelbeNix.MetaStock.MSFL
     {
         [DllImport("msfl80.dll", EntryPoint = "MSFL2_GetSecurityHandles")]
         public static extern int GetSecurityHandles(sbyte cDirNumber, UInt32 hStartingSecurity, int dwMaxHandles,
-                                                    ref UInt32[] hSecurities, ref int pdwHandleCount);
+                                                    [In, Out] UInt32[] hSecurities, ref int pdwHandleCount);
 
         [DllImport("msfl80.dll", EntryPoint = "MSFL2_ReadBackMultipleRecs")]
         public static extern int ReadBackMultipleRecs(IntPtr hSecurity, ref MSFLPriceRecord psPriceRec,
