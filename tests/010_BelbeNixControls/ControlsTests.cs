@@ -10,6 +10,7 @@ using BelbeNix.Controls;
 using BelbeNix.Controls.Grid;
 using BelbeNix.Utils;
 using Xunit;
+using Path = System.IO.Path;
 
 namespace Tests.BelbeNixControls
 {
@@ -124,6 +125,31 @@ namespace Tests.BelbeNixControls
                 Assert.Equal("2,1", grid.CellText(2, 1));
                 string[] lines = grid.ExportToString(false, true).Replace("\r", "").Trim().Split('\n');
                 Assert.Equal(new[] { "AAAAAA,BBBBBB", "\"0,0\",\"0,1\"", "\"1,0\",\"1,1\"", "\"2,0\",\"2,1\"" }, lines);
+            }
+        }
+
+        // Dragging a column header past the sorted column keeps the rows sorted by the same
+        // column, in the same direction, with the grid's sort mark on it at its new place.
+        [Fact]
+        public void MovingAColumnPastTheSortedColumnKeepsTheSort()
+        {
+            using (Form form = new Form())
+            {
+                Grid grid = new Grid();
+                grid.Size = new Size(300, 200);
+                form.Controls.Add(grid);
+                grid.GridData = new ArrayGridData(3, 3);
+                form.Show();
+                grid.SortColumn = 2;
+                grid.SortDirection = SortDirection.Descending;
+
+                grid.View.MoveColumn(0, 2);
+                Application.DoEvents();
+
+                Assert.Equal(2, grid.View.RealSortColumn);
+                Assert.Equal(1, grid.SortColumn);
+                Assert.Equal(SortDirection.Descending, grid.SortDirection);
+                Assert.Equal("2,2", grid.CellText(0, 1));
             }
         }
 
