@@ -153,6 +153,37 @@ namespace Tests.BelbeNixControls
             }
         }
 
+        // Moving a data folder copies the files that sit directly in a subfolder, not only those
+        // deeper down.
+        [Fact]
+        public void FolderCopyCopiesTheFilesOfEachSubfolder()
+        {
+            string src = Path.Combine(Path.GetTempPath(), "src-" + Guid.NewGuid().ToString("N"));
+            string des = Path.Combine(Path.GetTempPath(), "des-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(src, "ASX", "Daily"));
+            Directory.CreateDirectory(des);
+            File.WriteAllText(Path.Combine(src, "ASX", "MASTER"), "m");
+            File.WriteAllText(Path.Combine(src, "ASX", "Daily", "F1.DAT"), "d");
+            try
+            {
+                using (Form form = new Form())
+                {
+                    FolderCopyUpdateTask task = new FolderCopyUpdateTask(src, des + "\\", form);
+                    bool complete = false;
+                    task.UpdateComplete += delegate { complete = true; };
+                    task.StartUpdate();
+                    Assert.True(complete);
+                }
+                Assert.True(File.Exists(Path.Combine(des, "ASX", "MASTER")));
+                Assert.True(File.Exists(Path.Combine(des, "ASX", "Daily", "F1.DAT")));
+            }
+            finally
+            {
+                Directory.Delete(src, true);
+                Directory.Delete(des, true);
+            }
+        }
+
         [Fact]
         public void ThicknessBoxAddsUnlistedThicknessAndZeroClears()
         {
