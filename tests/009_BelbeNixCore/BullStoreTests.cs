@@ -126,6 +126,23 @@ namespace BelbeNix.Core.Tests
             Assert.Equal(51m, last.High);
         }
 
+        // A corrected bar for the first day takes the place of the stored one.
+        [Fact]
+        public void ACorrectedBarForTheFirstDayReplacesIt()
+        {
+            ArrayList bars = new ArrayList(), fails = new ArrayList();
+            Daily("BHP", Period.Day1, bars, fails).Start();
+            IntervalCollection ic = new IntervalCollection("BHP", Period.Day1);
+            ic.AddRange(bars);
+
+            DateTime day = BullStoreFixture.FirstDay;
+            ic.Add(new Interval(day, day.AddDays(1), 40m, 43m, 39m, 42m, 1200, 50400m, 12, 0));
+
+            Assert.Equal(10, ic.Count);
+            Assert.Equal(42m, ic[0].Close);
+            Assert.Equal(day.AddDays(1), ic[1].StartTime);
+        }
+
         [Fact]
         public void WeeklyBarsAreTheDailyBarsConverted()
         {
