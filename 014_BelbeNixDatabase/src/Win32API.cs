@@ -50,16 +50,20 @@ namespace BelbeNix.Database
 
 
         /// <summary>
-        /// The native cancel argument points to a BOOL, but this declaration passes a bool by
-        /// value.
+        /// The native cancel argument points to a BOOL, so the value is passed by reference.
         /// </summary>
+        public static bool CopyFileEx(string src, string des, CopyProgressDelegate callback, IntPtr param, bool cancel, uint copyFlags)
+        {
+            return CopyFileExNative(src, des, callback, param, ref cancel, copyFlags);
+        }
+
         [DllImport("Kernel32.dll", EntryPoint = "CopyFileEx")]
-        public static extern bool CopyFileEx(
+        private static extern bool CopyFileExNative(
             string src, 
             string des, 
             CopyProgressDelegate callback, 
             IntPtr param,
-            bool cancel,
+            ref bool cancel,
             uint copyFlags);                                  
 
         /// <summary>
