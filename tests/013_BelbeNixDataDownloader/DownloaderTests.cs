@@ -336,6 +336,64 @@ namespace BelbeNix.Data.Downloader.Tests
 		}
 
 		/// <summary>
+		/// A later Collect Now writes the new day to each security of a letter folder, and a symbol
+		/// first seen that day gets that day's bar.
+		/// </summary>
+		[Fact]
+		public void MetaStock_new_day_reaches_every_security_of_a_folder()
+		{
+			string data = f.Folder("msdata2"), ms = f.Folder("metastock2");
+			DownloaderFixture.Write(data, "users.txt", "tester:secret");
+			DownloaderFixture.Write(data, "ASX/eod/20240104.csv", "BHP,40.10,41.00,39.90,40.50,1000000,40500000,5000", "BOQ,6.00,6.10,5.90,6.05,200000,1210000,900");
+			DownloaderFixture.Write(data, "ASX/tables/Securities.csv", "Symbol,Description,HistAction:int", "BHP,BHP Group,0", "BOQ,Bank of Queensland,0");
+			using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + Path.Combine(DButils.DB_Directory, "BullStore.sqlite")))    // the store from the shipped schema
+			{
+				conn.Open();
+				if (Convert.ToInt64(new SQLiteCommand("SELECT COUNT(*) FROM sqlite_master WHERE name='Securities'", conn).ExecuteScalar()) == 0)
+					new SQLiteCommand(File.ReadAllText(DownloaderFixture.Bin + "BullStore.sql"), conn).ExecuteNonQuery();
+			}
+			// The downloader's config (folder and ticked databases) and its tick are put back afterwards.
+			Dictionary<string, string> oldConfig = new Dictionary<string, string>(Config.settings);
+			string configFile = DownloaderFixture.Bin + "config.dat";
+			byte[] oldFile = File.Exists(configFile) ? File.ReadAllBytes(configFile) : null;
+			try
+			{
+				using (DownloadServer.Server server = new DownloadServer.Server(DownloadServer.Server.FreePort(), data))
+				{
+					DownloaderFixture.UseServer(server.Port, "secret");
+					MetastockDownloader.serverUrl = server.Url;
+					Config.updateSettings("MetaStockDataPath", ms + @"\");    // the folder picked in the dialog
+					f.Form.Invoke(new MethodInvoker(() =>
+					{
+						typeof(Downloader).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f.Form, null);
+						((CheckBox)((TabPage)Field(f.Form, "metaStockTab")).Controls["ASX"]).Checked = true;
+					}));
+					CollectMetaStock(null);
+					DownloaderFixture.Write(data, "ASX/eod/20240105.csv", "BHP,40.50,42.00,40.20,41.80,1200000,50160000,6000", "BOQ,6.05,6.20,6.00,6.15,250000,1537500,1000", "BEN,11.00,11.20,10.90,11.10,80000,888000,400");
+					CollectMetaStock(null);
+				}
+			}
+			finally
+			{
+				f.Form.Invoke(new MethodInvoker(() => ((CheckBox)((TabPage)Field(f.Form, "metaStockTab")).Controls["ASX"]).Checked = false));
+				Config.settings.Clear();
+				foreach (KeyValuePair<string, string> setting in oldConfig)
+					Config.settings.Add(setting.Key, setting.Value);
+				if (oldFile == null)
+					File.Delete(configFile);
+				else
+					File.WriteAllBytes(configFile, oldFile);
+			}
+
+			foreach (string bar in new[] { "BHP 20240105 41.8", "BOQ 20240105 6.15", "BEN 20240105 11.1" })
+			{
+				string[] part = bar.Split(' ');
+				IntervalCollection bars = MSSymbolRef.Deserialize(part[0] + "|D|" + ms + "/ASX/B").GetData(DateTime.MinValue, DateTime.MaxValue, 100, Period.Day);
+				Assert.Contains(bar, bars.Cast<Interval>().Select(b => String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:yyyyMMdd} {2}", part[0], b.StartTime, (float)b.Close)));
+			}
+		}
+
+		/// <summary>
 		/// Clicks the MetaStock Collect Now, picks the folder in the folder dialog when one is given,
 		/// and waits until the button is enabled again.
 		/// </summary>
