@@ -245,5 +245,35 @@ namespace BelbeNix.ChartsFramework.Tests
             _app.Click("MdiSymManViewWatchlistNode");
             Assert.Equal(group.Text, mdi.MdiChildrenEx.Cast<Form>().OfType<BellaTor.WatchlistGridView>().Single().watchlistName);
         }
+
+        // A watchlist's grid with all its rows selected, the blank last line too, goes onto the open chart.
+        [Fact]
+        public void AllRowsOfAWatchlistSelectedGoOntoTheChart()
+        {
+            FormMDI mdi = _app.Window;
+            TreeNode node = WatchList("Pair", new[] { "BHP", "CBA" });
+            mdi.NewChartWindow(null, new BelbeNix.ChartsFramework.Data.GenericSecurity("BHP"));
+            ManagerJobsFixture.Pump(2000);
+            mdi.SymbolManager.SymTreeView.SelectedNode = node;
+            ManagerJobsFixture.Pump(1000);
+            Grid grid = (Grid)typeof(SymbolManager).GetField("symbolGrid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mdi.SymbolManager);
+            grid.SelectAll();
+            _app.Click("MdiSymManAddSymbolsToChartViaGrid");
+            FormChart chart = (FormChart)AppRoot.Root.SelectedChartForm;
+            Assert.True(chart.symbolExists(chart.Chart.PricePane, "CBA"));
+        }
+
+        // A watchlist file of these symbols saved into the watchlists folder, then its node once the folder is refreshed.
+        TreeNode WatchList(string name, string[] symbols)
+        {
+            SecurityList list = new SecurityList();
+            foreach (string symbol in symbols)
+                list.Add(new BelbeNix.ChartsFramework.Data.GenericSecurity(symbol));
+            WatchListGroup.WriteWatchListFile(Path.Combine(_app.Folder + "WatchLists", name + ".wl"), list, SortRule.BySymbol);
+            SymbolManager manager = _app.Window.SymbolManager;
+            manager.SymTreeView.SelectedNode = manager.WatchListNode;
+            _app.Click("MdiSymManRefresh");
+            return manager.WatchListNode.Nodes.Cast<TreeNode>().Single(n => n.Text == name);
+        }
     }
 }
