@@ -263,6 +263,27 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.True(chart.symbolExists(chart.Chart.PricePane, "CBA"));
         }
 
+        // A watchlist file damaged between its entries: a symbol dropped on it leaves the file as it was.
+        [Fact]
+        public void SymbolDroppedOnADamagedWatchlistKeepsItsFile()
+        {
+            TreeNode node = WatchList("Damaged", new[] { "BHP", "CBA" });
+            string file = ((WatchListGroup)node.Tag).PhysicalPath;
+            string text = File.ReadAllText(file);
+            File.WriteAllText(file, text.Insert(text.IndexOf("CBA"), "NAB\" <Security symbol=\""));
+            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 300 };
+            answer.Tick += delegate
+            {
+                Form open = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                if (open != null && open.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm")
+                    open.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            };
+            answer.Start();
+            ((WatchListGroup)node.Tag).DoAction(node, "DropSymbols", new BelbeNix.ChartsFramework.Data.GenericSecurity("ANZ"));
+            answer.Dispose();
+            Assert.Contains("CBA", File.ReadAllText(file));
+        }
+
         // A watchlist file of these symbols saved into the watchlists folder, then its node once the folder is refreshed.
         TreeNode WatchList(string name, string[] symbols)
         {
