@@ -228,6 +228,32 @@ namespace Tests.BelbeNixBullScan
             Assert.StartsWith("RISE,BullScript: ", rejects[2]);
         }
 
+        // Under a culture with a decimal comma (German) a criteria scan still writes its numbers
+        // into the script with a decimal point: the target, the change of a value and the
+        // Within distance.
+        [Fact]
+        public void ACriteriaScriptKeepsItsDecimalPointsUnderACommaCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                BasicCriteria criteria = new BasicCriteria();
+                criteria.FirstValue = new PriceValue { Field = PriceField.Last, ChangeType = ChangeType.Plus, ChangeAmount = 0.5 };
+                criteria.Condition = ConditionType.Within;
+                criteria.Parameter = 0.25;
+                criteria.SecondValue = new NumberValue { Number = 38.5 };
+
+                Assert.Equal("38.5", criteria.SecondValue.BullScript);
+                Assert.EndsWith("+0.5)", criteria.FirstValue.BullScript);
+                Assert.EndsWith("<=0.25", criteria.MakeBoolBullScript());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         // Without the TradeSim plug-in in the external function folder a TradeSim scan is refused.
         [Fact]
         public void ATradeSimScanIsRefusedWithoutThePlugIn()
