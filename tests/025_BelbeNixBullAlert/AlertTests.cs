@@ -148,5 +148,22 @@ namespace Tests.BelbeNixBullAlert
             Assert.Equal(Path.Combine(Preferences.BullAlertPath, "FALL0.al"), fall.FileName);
             Assert.Single(AlertHistory.Deserialize());
         }
+
+        // The alert's properties list only its own triggers; the history file keeps those of
+        // every alert.
+        [Fact]
+        public void AnAlertsOwnHistoryLeavesTheOtherAlertsInTheHistoryFile()
+        {
+            Alert rise = NewAlert("RISE", 38.5);
+            Alert fall = NewAlert("FALL", 100);
+            AlertHistory history = Preferences.Instance.TriggeredHistory;
+            history.Add(new AlertHistoryItem(rise));
+            history.Add(new AlertHistoryItem(fall));
+
+            AlertHistory own = history.GetAlertHistory(rise);
+
+            Assert.Equal("RISE", Assert.Single(own).Symbol);
+            Assert.Equal(2, AlertHistory.Deserialize().Count);
+        }
     }
 }
