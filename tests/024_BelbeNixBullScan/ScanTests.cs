@@ -254,6 +254,26 @@ namespace Tests.BelbeNixBullScan
             }
         }
 
+        // A copy of a BullScript scan, as the scan library's Copy makes it, is edited on its own:
+        // changing the copy's column leaves the original's column as it was.
+        [Fact]
+        public void EditingTheColumnsOfACopiedBullScriptScanLeavesTheOriginal()
+        {
+            BullScriptScan scan = new BullScriptScan();
+            scan.Mode = BullScriptMode.Columns;
+            BullScriptScan.Column column = new BullScriptScan.Column();
+            column.Name = "Last";
+            column.BullScript = "C";
+            scan.Columns.Add(column);
+
+            BullScriptScan copy = (BullScriptScan)scan.Clone();
+            ((BullScriptScan.Column)copy.Columns[0]).BullScript = "O";
+            copy.Columns.Add(new BullScriptScan.Column());
+
+            Assert.Single(scan.Columns);
+            Assert.Equal("C", ((BullScriptScan.Column)scan.Columns[0]).BullScript);
+        }
+
         // Without the TradeSim plug-in in the external function folder a TradeSim scan is refused.
         [Fact]
         public void ATradeSimScanIsRefusedWithoutThePlugIn()
