@@ -165,5 +165,28 @@ namespace Tests.BelbeNixBullAlert
             Assert.Equal("RISE", Assert.Single(own).Symbol);
             Assert.Equal(2, AlertHistory.Deserialize().Count);
         }
+
+        // An alert saved and loaded under a culture with a decimal comma (German) keeps its
+        // triggered value.
+        [Fact]
+        public void AnAlertKeepsItsTriggeredValueUnderACommaCulture()
+        {
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Alert rise = NewAlert("RISE", 38.5);
+                rise.Trigger(DateTime.Now, 39.25);
+                rise.Serialize();
+
+                Alert back = Alert.Deserialize(rise.FileName);
+                Assert.Equal(39.25, back.TriggeredValue);
+                Assert.Equal(39.25, back.LastScanValue);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
