@@ -206,6 +206,17 @@ namespace PortfolioManager.Core.Tests
             Assert.Equal(0, Transaction.RetriveTransaction(holding.Id).Quantity);
         }
 
+        [Fact]
+        public void TransactionHistory_ShowsTheQuantityOfEachActivity()
+        {
+            Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
+            Buy(portfolio.Id, 1000, 2.00m, 20m, new DateTime(2024, 1, 10));
+
+            GridControl history = Show(new TransactionHistoryView(portfolio.Id), new DateTime(2024, 1, 10), AsOf, AsOf);
+            Assert.Equal(1000, Cell(history, 0, "Quantity"));
+            Assert.Equal(1000m, history.FixedFooterRows[0].Cells["Quantity"].Value);
+        }
+
         /// <summary>
         /// Clicks the middle of a button as the mouse does: the control under that point of the
         /// window must be the button, so one outside the window or hidden by another is missed.
