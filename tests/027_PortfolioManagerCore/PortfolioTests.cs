@@ -217,6 +217,35 @@ namespace PortfolioManager.Core.Tests
             Assert.Equal(1000m, history.FixedFooterRows[0].Cells["Quantity"].Value);
         }
 
+        [Fact]
+        public void EnterDialog_TakesAndKeepsAFutureExpiry()
+        {
+            DateTime expiry = DateTime.Today.AddMonths(6);
+            Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
+            Transaction holding = Transaction.CreateTransaction(portfolio.Id, "BHP", TRANSACTION_TYPE.Options, TRANSACTION_POSITION.Long, EXCHANGE_TYPE.ASX, "",
+                TRANSACTION_ACTIVITY.ENTER, new DateTime(2024, 1, 2), expiry, 0.05m, null, 2, 10m, 1m, 0m, "", "", "", 1000, "");
+            IDataSource store = new global::Tests.BelbeNixBullAlert.StoreSource();
+            // A second parcel of the same options, its expiry picked in the dialog.
+            using (EnterTransactionDialog dialog = new EnterTransactionDialog(portfolio.Id, holding.Id, "BHP", TRANSACTION_TYPE.Options, TRANSACTION_POSITION.Long, store))
+            {
+                dialog.Show();
+                Find(dialog, "quantityBox").Text = "3";
+                Find(dialog, "entryPriceBox").Text = "0.06";
+                ((DateTimePicker)Find(dialog, "expiryDateBox")).Value = expiry;
+                ClickAt(dialog, "okBt");
+            }
+            TransactionActivity parcel = TransactionActivity.RetriveAllTransacttionActivities(holding.Id).Single(a => a.Quantity == 3);
+            Assert.Equal(expiry, parcel.ExpiryDate);
+
+            // Edited and saved with OK, the parcel keeps its expiry.
+            using (EnterTransactionDialog dialog = new EnterTransactionDialog(portfolio.Id, parcel.Id.Value, store))
+            {
+                dialog.Show();
+                ClickAt(dialog, "okBt");
+            }
+            Assert.Equal(expiry, TransactionActivity.RetriveTransacttionActivity(parcel.Id.Value).ExpiryDate);
+        }
+
         /// <summary>
         /// Clicks the middle of a button as the mouse does: the control under that point of the
         /// window must be the button, so one outside the window or hidden by another is missed.
