@@ -246,6 +246,31 @@ namespace PortfolioManager.Core.Tests
             Assert.Equal(expiry, TransactionActivity.RetriveTransacttionActivity(parcel.Id.Value).ExpiryDate);
         }
 
+        [Fact]
+        public void ExportCsv_UnderGermanRegionalSettings_KeepsTheDecimalPoint()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
+                Buy(portfolio.Id, 1000, 2.00m, 20.50m, new DateTime(2023, 1, 10));
+                TransactioinView view = new TransactioinView(portfolio.Id, true);
+                Show(view, AsOf, AsOf, AsOf);
+
+                string file = dir + "holdings.csv";
+                AnswerSaveDialog(file);
+                view.ExportCSV("Portfolio - Growth - Holdings View");
+
+                string[] lines = File.ReadAllLines(file);
+                Assert.Equal("2020.50", lines[1].Split(',')[lines[0].Split(',').ToList().IndexOf("Total Cost")]);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         /// <summary>
         /// Clicks the middle of a button as the mouse does: the control under that point of the
         /// window must be the button, so one outside the window or hidden by another is missed.
