@@ -522,7 +522,7 @@ namespace BelbeNix.Charts
 					else
 						vp = pane.LeftAxisPainter;
 
-					ValueAxisPainterPropCommand cmd2 = new ValueAxisPainterPropCommand();
+					ValueAxisPainterPropCommand cmd2 = new ValueAxisPainterPropCommand(vp);
 
 					cmd2.ValueAxisPainter = vp;
 					// Tag settings apply only to this pane, even when grid settings go to all.
