@@ -338,6 +338,17 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // A line at 45 degrees that falls on the chart (x and y growing together) is hit at its
+        // middle, and not at a point far above it.
+        [Fact]
+        public void FallingDiagonalLineIsHitOnlyNearIt()
+        {
+            Assert.True(Geometry.PointNearLine(new Point(100, 100), new Point(200, 200), new Point(150, 150), 4, false, false));
+            Assert.False(Geometry.PointNearLine(new Point(100, 100), new Point(200, 200), new Point(150, 50), 4, false, false));
+            Assert.True(Geometry.PointNearLine(new PointF(100, 100), new PointF(200, 200), new Point(150, 150), 4, false, false));
+            Assert.False(Geometry.PointNearLine(new PointF(100, 100), new PointF(200, 200), new Point(150, 50), 4, false, false));
+        }
+
         // The price plot's data saves as CSV (the chart menu's "save as CSV"), one row a bar.
         [Fact]
         public void ExportsPlotDataAsCsv()
