@@ -349,6 +349,14 @@ namespace Tests.BelbeNixCharts
             Assert.False(Geometry.PointNearLine(new PointF(100, 100), new PointF(200, 200), new Point(150, 50), 4, false, false));
         }
 
+        // A style named as the style box shows it parses back to that style.
+        [Fact]
+        public void PlotStyleNamesParseBack()
+        {
+            foreach (PlotStyle style in new[] { PlotStyle.OHLC, PlotStyle.HLC, PlotStyle.VertMarker, PlotStyle.PointAndFigure })
+                Assert.Equal(style, PlotStyleInfo.Parse(PlotStyleInfo.ToString(style)));
+        }
+
         // The price plot's data saves as CSV (the chart menu's "save as CSV"), one row a bar.
         [Fact]
         public void ExportsPlotDataAsCsv()
