@@ -333,6 +333,9 @@ namespace BelbeNix.Data.Downloader.Tests
 			IntervalCollection bars = bhp.GetData(DateTime.MinValue, DateTime.MaxValue, 100, Period.Day);
 			Assert.Equal(new[] { "20240104 40.1 41 39.9 40.5 1000000", "20240105 40.5 42 40.2 41.8 1200000", "20240108 41.8 43 41.5 42.9 900000" },
 				bars.Cast<Interval>().Select(b => String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:yyyyMMdd} {1} {2} {3} {4} {5}", b.StartTime, (float)b.Open, (float)b.High, (float)b.Low, (float)b.Close, b.Volume)));
+			// A date range without a record limit keeps both its ends; one after the last bar reads none.
+			Assert.Equal(new[] { "20240104", "20240105" }, bhp.GetData(new DateTime(2024, 1, 4), new DateTime(2024, 1, 5), int.MaxValue, Period.Day).Cast<Interval>().Select(b => b.StartTime.ToString("yyyyMMdd")));
+			Assert.Empty(bhp.GetData(new DateTime(2024, 1, 9), DateTime.MaxValue, int.MaxValue, Period.Day));
 		}
 
 		/// <summary>
