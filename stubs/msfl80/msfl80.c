@@ -383,12 +383,10 @@ int MSFL1_GetDirectoryStatus(int8_t dirno, const char *path, DirectoryStatus *st
     return 0;
 }
 
-char *MSFL1_GetErrorMessage(int err, char **message, int16_t max)
+char *MSFL1_GetErrorMessage(int err, char *message, int16_t max)
 {
-    char text[64];
-    snprintf(text, sizeof text, "MetaStock file library error %d", err);
-    *message = strdup(text);
-    return strdup(text);
+    if (max > 0) snprintf(message, max, "MetaStock file library error %d", err);
+    return message;
 }
 
 int MSFL1_GetLastFailedLockInfo(const char *app, const char *user, uint32_t *users, uint32_t *type) { *users = 0; *type = 0; return 0; }
@@ -596,12 +594,12 @@ int MSFL1_DeleteSecurity(void *h, int32_t deleteComposites)
 }
 
 /* ---- MSFL2 ---- */
-int MSFL2_GetSecurityHandles(int8_t dirno, uint32_t start, int32_t max, uint32_t **handles, int32_t *count)
+int MSFL2_GetSecurityHandles(int8_t dirno, uint32_t start, int32_t max, uint32_t *handles, int32_t *count)
 {
     if (dirno < 1 || dirno > MAX_DIRS || !dirs[dirno].uses) return ERR_DIR_NOT_OPEN;
     *count = 0;
-    for (int i = 0; i < dirs[dirno].count && *count < max && *handles; i++)
-        (*handles)[(*count)++] = (uint32_t)(intptr_t)make_handle(dirno, &dirs[dirno].secs[i]);
+    for (int i = 0; i < dirs[dirno].count && *count < max && handles; i++)
+        handles[(*count)++] = (uint32_t)(intptr_t)make_handle(dirno, &dirs[dirno].secs[i]);
     return 0;
 }
 

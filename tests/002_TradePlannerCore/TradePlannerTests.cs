@@ -88,6 +88,17 @@ namespace TradePlanner.Core.Tests
         }
 
         [Fact]
+        public void CfdShort_ProfitTargetGivesThePriceThatEarnsIt()
+        {
+            TradeCalculator form = Plan(3, "entryBox", "10", "targetBox", "1980", "stopLossPriceBox", "11", "quantityBox", "1000",
+                "commissionBox", "10", "marginPercentBox", "10", "interestRateBox", "0", "timeInMarketBox", "30");
+            Field<RadioButton>(form, "profitRadioBt").Checked = true;
+
+            Assert.Equal(8m, Num(form, "targetPriceBox"));          // the price mode's 1980 profit comes at 8
+            form.Dispose();
+        }
+
+        [Fact]
         public void FixedPercentStop_ThenTwoPercentRuleQuantity()
         {
             StopLossCalculator stop = new StopLossCalculator(10m, 1000m, STOP_LOSS_TYPE.LONG);
@@ -110,6 +121,18 @@ namespace TradePlanner.Core.Tests
             Assert.Equal(2000m, quantity.QuantityToTrade.Value);      // 1000 at risk / 0.50 a share
             stop.Dispose();
             shortStop.Dispose();
+            quantity.Dispose();
+        }
+
+        [Fact]
+        public void TwoPercentRule_UsesTheEditedStopLoss()
+        {
+            QuantityCalculator quantity = new QuantityCalculator(10m, 9.5m);
+            quantity.Show();                                           // opens on the 2% risk rule
+            Field<TextBox>(quantity, "param1Box").Text = "50000";
+            Field<TextBox>(quantity, "param2Box").Text = "2";
+            Field<TextBox>(quantity, "param4Box").Text = "9";          // the user moves the stop loss down
+            Assert.Equal(1000m, quantity.QuantityToTrade.Value);      // 1000 at risk / 1.00 a share
             quantity.Dispose();
         }
 

@@ -10,6 +10,7 @@ using BelbeNix.Controls;
 using BelbeNix.Controls.Grid;
 using BelbeNix.Utils;
 using Xunit;
+using Path = System.IO.Path;
 
 namespace Tests.BelbeNixControls
 {
@@ -124,6 +125,62 @@ namespace Tests.BelbeNixControls
                 Assert.Equal("2,1", grid.CellText(2, 1));
                 string[] lines = grid.ExportToString(false, true).Replace("\r", "").Trim().Split('\n');
                 Assert.Equal(new[] { "AAAAAA,BBBBBB", "\"0,0\",\"0,1\"", "\"1,0\",\"1,1\"", "\"2,0\",\"2,1\"" }, lines);
+            }
+        }
+
+        // Dragging a column header past the sorted column keeps the rows sorted by the same
+        // column, in the same direction, with the grid's sort mark on it at its new place.
+        [Fact]
+        public void MovingAColumnPastTheSortedColumnKeepsTheSort()
+        {
+            using (Form form = new Form())
+            {
+                Grid grid = new Grid();
+                grid.Size = new Size(300, 200);
+                form.Controls.Add(grid);
+                grid.GridData = new ArrayGridData(3, 3);
+                form.Show();
+                grid.SortColumn = 2;
+                grid.SortDirection = SortDirection.Descending;
+
+                grid.View.MoveColumn(0, 2);
+                Application.DoEvents();
+
+                Assert.Equal(2, grid.View.RealSortColumn);
+                Assert.Equal(1, grid.SortColumn);
+                Assert.Equal(SortDirection.Descending, grid.SortDirection);
+                Assert.Equal("2,2", grid.CellText(0, 1));
+            }
+        }
+
+        // Moving a data folder copies the files that sit directly in a subfolder, not only those
+        // deeper down.
+        [Fact]
+        public void FolderCopyCopiesTheFilesOfEachSubfolder()
+        {
+            string src = Path.Combine(Path.GetTempPath(), "src-" + Guid.NewGuid().ToString("N"));
+            string des = Path.Combine(Path.GetTempPath(), "des-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(src, "ASX", "Daily"));
+            Directory.CreateDirectory(des);
+            File.WriteAllText(Path.Combine(src, "ASX", "MASTER"), "m");
+            File.WriteAllText(Path.Combine(src, "ASX", "Daily", "F1.DAT"), "d");
+            try
+            {
+                using (Form form = new Form())
+                {
+                    FolderCopyUpdateTask task = new FolderCopyUpdateTask(src, des + "\\", form);
+                    bool complete = false;
+                    task.UpdateComplete += delegate { complete = true; };
+                    task.StartUpdate();
+                    Assert.True(complete);
+                }
+                Assert.True(File.Exists(Path.Combine(des, "ASX", "MASTER")));
+                Assert.True(File.Exists(Path.Combine(des, "ASX", "Daily", "F1.DAT")));
+            }
+            finally
+            {
+                Directory.Delete(src, true);
+                Directory.Delete(des, true);
             }
         }
 

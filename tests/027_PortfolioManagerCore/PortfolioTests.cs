@@ -206,6 +206,71 @@ namespace PortfolioManager.Core.Tests
             Assert.Equal(0, Transaction.RetriveTransaction(holding.Id).Quantity);
         }
 
+        [Fact]
+        public void TransactionHistory_ShowsTheQuantityOfEachActivity()
+        {
+            Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
+            Buy(portfolio.Id, 1000, 2.00m, 20m, new DateTime(2024, 1, 10));
+
+            GridControl history = Show(new TransactionHistoryView(portfolio.Id), new DateTime(2024, 1, 10), AsOf, AsOf);
+            Assert.Equal(1000, Cell(history, 0, "Quantity"));
+            Assert.Equal(1000m, history.FixedFooterRows[0].Cells["Quantity"].Value);
+        }
+
+        [Fact]
+        public void EnterDialog_TakesAndKeepsAFutureExpiry()
+        {
+            DateTime expiry = DateTime.Today.AddMonths(6);
+            Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
+            Transaction holding = Transaction.CreateTransaction(portfolio.Id, "BHP", TRANSACTION_TYPE.Options, TRANSACTION_POSITION.Long, EXCHANGE_TYPE.ASX, "",
+                TRANSACTION_ACTIVITY.ENTER, new DateTime(2024, 1, 2), expiry, 0.05m, null, 2, 10m, 1m, 0m, "", "", "", 1000, "");
+            IDataSource store = new global::Tests.BelbeNixBullAlert.StoreSource();
+            // A second parcel of the same options, its expiry picked in the dialog.
+            using (EnterTransactionDialog dialog = new EnterTransactionDialog(portfolio.Id, holding.Id, "BHP", TRANSACTION_TYPE.Options, TRANSACTION_POSITION.Long, store))
+            {
+                dialog.Show();
+                Find(dialog, "quantityBox").Text = "3";
+                Find(dialog, "entryPriceBox").Text = "0.06";
+                ((DateTimePicker)Find(dialog, "expiryDateBox")).Value = expiry;
+                ClickAt(dialog, "okBt");
+            }
+            TransactionActivity parcel = TransactionActivity.RetriveAllTransacttionActivities(holding.Id).Single(a => a.Quantity == 3);
+            Assert.Equal(expiry, parcel.ExpiryDate);
+
+            // Edited and saved with OK, the parcel keeps its expiry.
+            using (EnterTransactionDialog dialog = new EnterTransactionDialog(portfolio.Id, parcel.Id.Value, store))
+            {
+                dialog.Show();
+                ClickAt(dialog, "okBt");
+            }
+            Assert.Equal(expiry, TransactionActivity.RetriveTransacttionActivity(parcel.Id.Value).ExpiryDate);
+        }
+
+        [Fact]
+        public void ExportCsv_UnderGermanRegionalSettings_KeepsTheDecimalPoint()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
+                Buy(portfolio.Id, 1000, 2.00m, 20.50m, new DateTime(2023, 1, 10));
+                TransactioinView view = new TransactioinView(portfolio.Id, true);
+                Show(view, AsOf, AsOf, AsOf);
+
+                string file = dir + "holdings.csv";
+                AnswerSaveDialog(file);
+                view.ExportCSV("Portfolio - Growth - Holdings View");
+
+                string[] lines = File.ReadAllLines(file);
+                Assert.Equal("2020.50", lines[1].Split(',')[lines[0].Split(',').ToList().IndexOf("Total Cost")]);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         /// <summary>
         /// Clicks the middle of a button as the mouse does: the control under that point of the
         /// window must be the button, so one outside the window or hidden by another is missed.
