@@ -869,13 +869,7 @@ namespace BelbeNix.ChartsFramework
 		// The hosts NavigateURL adds the login to; a PDF viewer link elsewhere gets no login.
 		private static bool IsVendorHost(string url)
 		{
-			Uri uri;
-			if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
-				return false;
-			foreach (string domain in new string[] { "station-vendor.example", "charts-vendor.example", "vendor.example" })
-				if (uri.Host == domain || uri.Host.EndsWith("." + domain))
-					return true;
-			return false;
+			return Misc.IsHostIn(url, "station-vendor.example", "charts-vendor.example", "vendor.example");
 		}
 
 		#endregion

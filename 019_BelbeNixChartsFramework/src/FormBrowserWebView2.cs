@@ -1253,7 +1253,7 @@ namespace BelbeNix.ChartsFramework
         {
             
             String _url = e.uRL.ToString();
-			if ( _url.ToLower().IndexOf("popup_viewer.asp")>-1 && IsOwnHost(new Uri(_url)))
+			if ( _url.ToLower().IndexOf("popup_viewer.asp")>-1 && IsOwnHost(_url))
 			{
                 e.cancel = false;
 			    DataAgent dataAgent = BullSignal.RemotingAgent.DataAgent;
@@ -1275,7 +1275,7 @@ namespace BelbeNix.ChartsFramework
         private System.Net.HttpWebResponse getRedirectUrl(String _url)
         {
             DataAgent dataAgent = BullSignal.RemotingAgent.DataAgent;
-            if (_url.IndexOf("pwx=") == -1 && IsOwnHost(new Uri(_url)))
+            if (_url.IndexOf("pwx=") == -1 && IsOwnHost(_url))
             {
                 _url = _url + "&id=" + UrlEncode(dataAgent.UserID) + "&pwx=" + PasswordEncode(dataAgent.PassWD);
             }
@@ -1295,7 +1295,7 @@ namespace BelbeNix.ChartsFramework
                 if (!Registry.GetSetting("PdfReader", false))
                 {
                     DataAgent dataAgent = RemotingAgent.DataAgent;
-                    if (_url.IndexOf("pwx=") == -1 && IsOwnHost(pdfUri))
+                    if (_url.IndexOf("pwx=") == -1 && IsOwnHost(_url))
                     {
                         _url = _url + "&id=" + dataAgent.UserID;
                         _url = _url + "&pwx=" + PasswordEncode(dataAgent.PassWD);
@@ -1329,14 +1329,9 @@ namespace BelbeNix.ChartsFramework
                 }
         }
 
-        private static bool IsOwnHost(Uri uri)
+        private static bool IsOwnHost(string url)
         {
-            string host = uri.Host.ToLower();
-            foreach (string d in new string[] { "legacyquotes.example", "chartsite.example", "vendor.example" })
-            {
-                if (host == d || host.EndsWith("." + d)) return true;
-            }
-            return false;
+            return Misc.IsHostIn(url, "legacyquotes.example", "chartsite.example", "vendor.example");
         }
 
         private void _axWebBrowser_NavigateComplete2(object sender, AxSHDocVw.DWebBrowserEvents2_NavigateComplete2Event e)

@@ -1010,14 +1010,7 @@ namespace BelbeNix.ChartsFramework
 
         private static bool IsServiceHost(string url)
         {
-            Uri uri;
-            if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) return false;
-            string host = uri.Host.ToLower();
-            foreach (string domain in new[] { "service-portal.example", "product-site.example", "vendor-home.example" })
-            {
-                if (host == domain || host.EndsWith("." + domain)) return true;
-            }
-            return false;
+            return Misc.IsHostIn(url, "service-portal.example", "product-site.example", "vendor-home.example");
         }
         
 

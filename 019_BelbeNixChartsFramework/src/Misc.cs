@@ -17,6 +17,17 @@ namespace BelbeNix.ChartsFramework
     private Misc()
     {}
 
+    /// <summary>True when the address is absolute and its host is one of the domains or lies below one.</summary>
+    public static bool IsHostIn(string url, params string[] domains)
+    {
+      Uri uri;
+      if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) return false;
+      string host = uri.Host.ToLower();
+      foreach (string domain in domains)
+        if (host == domain || host.EndsWith("." + domain)) return true;
+      return false;
+    }
+
     // Clipboardable
     public static void CopySecuritiesToClipboard(SecurityList securities)
     {

@@ -182,8 +182,6 @@ namespace BelbeNix.Charts
 				return false;
 
 
-			// The sign makes each end test reject points that lie beyond that end.
-			int isSteep = -1;
 			if (!extendStart)
 			{
 				// (a, b) is the line's direction, so a·x + b·y + c is zero on the line through the
@@ -193,7 +191,7 @@ namespace BelbeNix.Charts
 				double b = A;
 
 				double c = -a * x1 - b * y1;
-				if (isSteep * (a * xp + b * yp + c) >= 0)
+				if (a * xp + b * yp + c <= 0)
 					return false;
 			}
 			if (!extendEnd)
@@ -202,7 +200,7 @@ namespace BelbeNix.Charts
 				double b = A;
 
 				double c = -a * x2 - b * y2;
-				if (isSteep * (a * xp + b * yp + c) <= 0)
+				if (a * xp + b * yp + c >= 0)
 					return false;
 			}			
 
@@ -576,14 +574,13 @@ namespace BelbeNix.Charts
                 return false;
 
 
-            int isSteep = -1;
             if (!extendStart)
             {
                 float a = -B;
                 float b = A;
 
                 float c = -a * x1 - b * y1;
-                if (isSteep * (a * xp + b * yp + c) >= 0)
+                if (a * xp + b * yp + c <= 0)
                     return false;
             }
             if (!extendEnd)
@@ -592,7 +589,7 @@ namespace BelbeNix.Charts
                 float b = A;
 
                 float c = -a * x2 - b * y2;
-                if (isSteep * (a * xp + b * yp + c) <= 0)
+                if (a * xp + b * yp + c >= 0)
                     return false;
             }
 

@@ -57,8 +57,8 @@ namespace BelbeNix.BullSignal.SignalE {
                             string dbcol = fi.Name;
                             if (fi.IsPublic && dbcol.StartsWith("XX_")) {
                                 dbcol = dbcol.Substring(3);
-                                // GetOrdinal throws if the column is missing, which the outer
-                                // catch passes on, so it arrives as a Fail event.
+                                // GetOrdinal throws if the column is missing; the error leaves
+                                // this method, so it arrives as a Fail event.
                                 int o = idr.GetOrdinal(dbcol);
                                 if(!idr.IsDBNull(o)) {
                                     try {
@@ -108,8 +108,6 @@ namespace BelbeNix.BullSignal.SignalE {
                     }
                     this.OnNewSignalEData(new NewSignalEDataEventArgs(values));
                 }
-            } catch {
-                throw;
             } finally {
                 if (cmd != null)
                     cmd.Dispose();

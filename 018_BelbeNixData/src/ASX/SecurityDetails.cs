@@ -75,9 +75,7 @@ namespace BelbeNix.Data.ASX
 					// their single quotes doubled.
 					string format = (field.FieldType == typeof(string)) ? "'{0}'++" : "{0}++"; 
 					// A null field is written as an empty value.
-					object value = field.GetValue(this);
-					string text = (value is IFormattable) ? ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture) : Convert.ToString(value);
-					values += string.Format(format, text.Replace("'", "''"));
+					values += string.Format(format, Convert.ToString(field.GetValue(this), CultureInfo.InvariantCulture).Replace("'", "''"));
 				}
 			}
 			// Trim with "++".ToCharArray() strips any leading or trailing '+' characters, which

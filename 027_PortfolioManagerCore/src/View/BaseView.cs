@@ -311,6 +311,7 @@ namespace PortfolioManager.Core.View
                         writer.WriteLine(String.Join(",", cellValueList.ToArray()));
 
                         int rowNum = gc.DataRows.Count;
+                        CultureInfo exportCulture = ExportCulture();
                         for (int index = 0; index < rowNum; index++)
                         {
                             cellValueList.Clear();
@@ -336,7 +337,7 @@ namespace PortfolioManager.Core.View
                                             // Commas are stripped from non-string values, e.g.
                                             // "1,234.50" becomes "1234.50", so thousands
                                             // separators don't split the field.
-                                            cellValueList.Add(Convert.ToString(value, ExportCulture()).Replace(",", ""));
+                                            cellValueList.Add(Convert.ToString(value, exportCulture).Replace(",", ""));
                                         }
                                         else
                                         {
@@ -344,7 +345,7 @@ namespace PortfolioManager.Core.View
                                             // Applies the cell's own format specifier so the file
                                             // matches what the grid shows, then strips commas as
                                             // above.
-                                            cellValueList.Add(string.Format(ExportCulture(), "{0:" + cell.FormatSpecifier + "}", value).Replace(",", ""));
+                                            cellValueList.Add(string.Format(exportCulture, "{0:" + cell.FormatSpecifier + "}", value).Replace(",", ""));
                                         }
                                     }
                                     else
