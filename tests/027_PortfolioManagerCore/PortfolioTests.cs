@@ -148,16 +148,7 @@ namespace PortfolioManager.Core.Tests
         [Fact]
         public void ExportCsv_WritesTheVisibleColumnsOfEachRow()
         {
-            Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
-            Buy(portfolio.Id, 1000, 2.00m, 20m, new DateTime(2023, 1, 10));
-            TransactioinView view = new TransactioinView(portfolio.Id, true);
-            Show(view, AsOf, AsOf, AsOf);
-
-            string file = dir + "holdings.csv";
-            AnswerSaveDialog(file);
-            view.ExportCSV("Portfolio - Growth - Holdings View");
-
-            string[] lines = File.ReadAllLines(file);
+            string[] lines = ExportHoldings(20m);
             List<string> header = lines[0].Split(',').ToList();
             string[] row = lines[1].Split(',');
             Assert.Equal(2, lines.Length);
@@ -253,16 +244,7 @@ namespace PortfolioManager.Core.Tests
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             try
             {
-                Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
-                Buy(portfolio.Id, 1000, 2.00m, 20.50m, new DateTime(2023, 1, 10));
-                TransactioinView view = new TransactioinView(portfolio.Id, true);
-                Show(view, AsOf, AsOf, AsOf);
-
-                string file = dir + "holdings.csv";
-                AnswerSaveDialog(file);
-                view.ExportCSV("Portfolio - Growth - Holdings View");
-
-                string[] lines = File.ReadAllLines(file);
+                string[] lines = ExportHoldings(20.50m);
                 Assert.Equal("2020.50", lines[1].Split(',')[lines[0].Split(',').ToList().IndexOf("Total Cost")]);
             }
             finally
@@ -315,6 +297,20 @@ namespace PortfolioManager.Core.Tests
         /// <summary>
         /// Types the file name into the next Save As dialog and presses Save, as the user does.
         /// </summary>
+        /// <summary>Buys 1000 BHP at 2.00 with the given fees, then exports the holdings view as CSV.</summary>
+        string[] ExportHoldings(decimal fees)
+        {
+            Portfolio portfolio = Portfolio.CreatePortfolio("Growth", "B");
+            Buy(portfolio.Id, 1000, 2.00m, fees, new DateTime(2023, 1, 10));
+            TransactioinView view = new TransactioinView(portfolio.Id, true);
+            Show(view, AsOf, AsOf, AsOf);
+
+            string file = dir + "holdings.csv";
+            AnswerSaveDialog(file);
+            view.ExportCSV("Portfolio - Growth - Holdings View");
+            return File.ReadAllLines(file);
+        }
+
         static void AnswerSaveDialog(string file)
         {
             Timer timer = new Timer { Interval = 100 };
