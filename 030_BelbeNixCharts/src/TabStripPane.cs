@@ -151,11 +151,14 @@ namespace BelbeNix.Charts
 			if (tabControl == null)
 				return;
 			tabControl.Refresh();
+			if (tabControl.TabCount == 0)
+				return;
 			Pen pen2 = new Pen(Color.Black);
 			// The line runs from the right edge of the last tab to the right edge of the draw
 			// area.
 			Rectangle rectangle2 = tabControl.GetTabRect(tabControl.TabCount - 1);
-			Rectangle rectangle1 = tabControl.RectangleToScreen(rectangle2);
+			Rectangle rectangle1 = rectangle2;
+			rectangle1.Offset(tabControl.Location);
 			di.Graphics.DrawLine(pen2, rectangle1.Right, rectangle1.Top + x, DrawArea.Right, rectangle1.Top + x);
 			pen2.Dispose();
 		}
@@ -196,6 +199,7 @@ namespace BelbeNix.Charts
 		private void RefreshPages()
 		{
 			tabControl.TabPages.Clear();
+			indexTable.Clear();
 			foreach (Pane pane in Chart.Panes) {
 				if (pane.Stackable)
                     AddTab(pane);
@@ -543,6 +547,8 @@ namespace BelbeNix.Charts
 		public void SelectNextTabPage()
 		{
 			// Wraps around. With 3 tabs, index 2 moves to 0.
+			if (tabControl.TabCount == 0)
+				return;
 			tabControl.SelectedIndex = (tabControl.SelectedIndex + 1) % tabControl.TabCount;
 		}
 	}
