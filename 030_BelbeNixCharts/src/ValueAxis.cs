@@ -207,7 +207,7 @@ namespace BelbeNix.Charts
 		/// </summary>
 		public double MinValue
 		{
-			get { return (_minSetting != Auto) ? _minSetting : _minValue; }
+			get { return _minValue; }
 		}
 	
 		/// <summary>
