@@ -59,7 +59,7 @@ namespace BelbeNix.Charts.Widgets
 			{
 				if (ValueAxis.Invert)
 				{
-					zeroY = 0;
+					zeroY = Pane.Top;
 				}
 				else
 				{
@@ -101,14 +101,15 @@ namespace BelbeNix.Charts.Widgets
 				pen.StartCap = LineCap.Flat;
 				pen.EndCap = LineCap.Flat;
 
-				// An out-of-range window draws nothing, but the pen is still disposed by the
-				// finally block.
-				if (_start < 0 || _end > _dataSet.Data.Count)
+				// A negative window start draws nothing, but the pen is still disposed by the
+				// finally block. The window end is clamped to the data rows.
+				if (_start < 0)
 				{
 					return;
 				}
 
-				for (int i = _start; i < _end; i++)
+				int end = Math.Min (_end, _dataSet.Data.Count);
+				for (int i = _start; i < end; i++)
 				{
 					row = (DataRow)_dataSet.Data[i];
 					time = row.Time;
@@ -159,7 +160,7 @@ namespace BelbeNix.Charts.Widgets
 			{
 				if (ValueAxis.Invert)
 				{
-					zeroY = 0;
+					zeroY = Pane.Top;
 				}
 				else
 				{
