@@ -141,6 +141,7 @@ namespace BelbeNix.Charts.Widgets
                             {
                                 case 0:
                                     penColour = yClose < yOpen ? Pane.BackColor : Pen.Color;
+                                    pen.Dispose();
                                     pen = di.CreatePen(Pen);
                                     break;
                                 case 1:
@@ -181,6 +182,8 @@ namespace BelbeNix.Charts.Widgets
                             lastClose = yClose;
                             lastLow = yp3;
                             lastBarsYHigh = yp2;
+                            if (fillBrush2 != fillBrush) fillBrush2.Dispose();
+                            fillBrush.Dispose();
                             fillBrush = di.CreateBrush(penColour);
                             // Rising candles (close above open on screen) are filled with the
                             // background colour, which leaves the body hollow.
@@ -189,16 +192,21 @@ namespace BelbeNix.Charts.Widgets
                             // Mode 4 flips hollow and filled for bars coloured color2.
                             if (Mode == 4 && penColour == color2)
                             {
+                                Brush oldBrush = fillBrush2;
                                 if (yClose < yOpen && ((SolidBrush)fillBrush2).Color == Pane.BackColor)
                                     fillBrush2 = fillBrush;
                                 else
                                     fillBrush2 = di.CreateBrush(Pane.BackColor);
+                                if (oldBrush != fillBrush) oldBrush.Dispose();
                             }
 
                             // Mode 0 keeps the plot pen and only changes the fill colour; the
                             // other modes draw the outline in the chosen colour.
                             if (Mode > 0)
+                            {
+                                pen.Dispose();
                                 pen = di.CreatePen(penColour);
+                            }
                             g.DrawLine(pen, xp, yp3, xp, yp2);
                             g.FillRectangle(fillBrush2, xp1, yp1, xp2 - xp1, yp4 - yp1);
                             // When open equals close the body has zero height, so a horizontal
@@ -210,6 +218,7 @@ namespace BelbeNix.Charts.Widgets
                         }
                     }
                 }
+                if (fillBrush2 != fillBrush) fillBrush2.Dispose();
                 fillBrush.Dispose();
                 pen.Dispose();
             }
