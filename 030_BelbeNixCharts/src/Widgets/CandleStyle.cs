@@ -404,9 +404,10 @@ namespace BelbeNix.Charts.Widgets
 			int maxHalfCandleWidth = (int)(0.35f * TimeAxis.GetMinIntervalWidth ());
 			
 			// Clamps the window to the data so ldata indexing stays in range.
-			if (_end > ldata.Count)
+			int end = _end;
+			if (end > ldata.Count)
 			{
-				_end = ldata.Count - 1;
+				end = ldata.Count;
 			}
 			
 			if (_start > ldata.Count)
@@ -414,7 +415,7 @@ namespace BelbeNix.Charts.Widgets
 				l = ldata.Count - 1;
 			}
 			
-			for (int i = l; i < _end; i++)
+			for (int i = l; i < end; i++)
 			{
 				if (volume)
 				{
