@@ -97,7 +97,7 @@ namespace BelbeNix.Charts.Widgets
                 return Pen.Color;
             }
 
-            if (_colorInfo.Method == IntervalColorMethod.CustomColoring)
+            if (_colorInfo.Method == IntervalColorMethod.CustomColoring && _colorInfo.CustomColoring != null)
             {
                 return _colorInfo.CustomColoring.GetColor(index);
             }
@@ -105,10 +105,12 @@ namespace BelbeNix.Charts.Widgets
             // For the trend rule, inside and outside bars keep the colour of the previous bar, so
             // the trend colour carries on until a clear up or down bar. This relies on rows being
             // coloured in order.
+            Color inside = _colorInfo.Inside;
+            Color outside = _colorInfo.Outside;
             if (_colorInfo.Method == IntervalColorMethod.HighLowTrend)
             {
-                _colorInfo.Inside = _prevColor;
-                _colorInfo.Outside = _prevColor;
+                inside = _prevColor;
+                outside = _prevColor;
             }
 
             IntervalDataRow cur = curRow as IntervalDataRow;
@@ -191,11 +193,11 @@ namespace BelbeNix.Charts.Widgets
                     // that reaches past both ends is outside, and anything else is inside.
                     if (cur.High > prev.High)
                     {
-                        color = cur.Low > prev.Low ? _colorInfo.Up : _colorInfo.Outside;
+                        color = cur.Low > prev.Low ? _colorInfo.Up : outside;
                     }
                     else if (cur.High == prev.High)
                     {
-                        color = cur.Low < prev.Low ? _colorInfo.Outside : _colorInfo.Inside;
+                        color = cur.Low < prev.Low ? outside : inside;
                     }
                     else if (cur.Low < prev.Low)
                     {
@@ -203,7 +205,7 @@ namespace BelbeNix.Charts.Widgets
                     }
                     else
                     {
-                        color = _colorInfo.Inside;
+                        color = inside;
                     }
                     break;
 
