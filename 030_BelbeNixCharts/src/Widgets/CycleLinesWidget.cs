@@ -249,7 +249,7 @@ namespace BelbeNix.Charts.Widgets
             // beyond the axis.
             while (date < TimeAxis.EndTime)
             {
-                index += _cycle;
+                index += Math.Abs(_cycle);
                 date = TimeAxis.AddTicks(date, Math.Abs(_cycle), TickType);
                 baseX = TimeAxis.TransformTime(date);
                 if (Math.Abs(testPoint.X - baseX) <= hitRadius) return index;
@@ -258,7 +258,7 @@ namespace BelbeNix.Charts.Widgets
             index = 0;
             while (date > TimeAxis.StartTime)
             {
-                index -= _cycle;
+                index -= Math.Abs(_cycle);
                 date = TimeAxis.AddTicks(date, -Math.Abs(_cycle), TickType);
                 baseX = TimeAxis.TransformTime(date);
                 if (Math.Abs(testPoint.X - baseX) <= hitRadius) return index;
