@@ -110,8 +110,9 @@ namespace BelbeNix.Charts.Widgets
 		{
 			get
 			{
-				if (this.ScaleParent != null)
-					return ((Plot)this.ScaleParent).DataColumn;
+				Plot p = this.ScaleParent as Plot;
+				if (p != null)
+					return p.DataColumn;
 				
 				return -1;
 			}
@@ -129,8 +130,8 @@ namespace BelbeNix.Charts.Widgets
 		public Boolean Dirty
 		{
 			get { return _dirty; }
-			// Any assignment marks the widget dirty; assigning false leaves it dirty.
-			set { _dirty = true; }
+			// Assigning false marks the widget clean after recalculation.
+			set { _dirty = value; }
 		}
 		// ensure the widget is recalculated
 		// the next time it is drawn

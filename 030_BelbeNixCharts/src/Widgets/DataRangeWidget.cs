@@ -256,8 +256,6 @@ namespace BelbeNix.Charts.Widgets
 			{
 				this.CheckIndices();
 				OnUpdateHandlePositions();
-				// Dirty's setter always sets true, so this leaves the flag set and every call
-				// recalculates.
 				this.Dirty = false;
 			}
 		}
