@@ -226,7 +226,7 @@ namespace BelbeNix.Charts.Widgets
 			}
 
 			// The ray is clipped to the plot area when extended forward.
-			Rectangle bounds = new Rectangle(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop,
+			Rectangle bounds = Rectangle.FromLTRB(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop,
 				TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom);
 
 			// Level colours follow the widget pen before each paint.
