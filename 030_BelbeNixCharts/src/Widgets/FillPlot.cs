@@ -314,9 +314,9 @@ namespace BelbeNix.Charts.Widgets
 			if (_dataSet.Count < 2)
 				return -1;
 
-			// Hit testing also refuses any range that reaches the last row, so the final segment
-			// is never hit.
-			if (start < 0 || start >= _dataSet.Count || end >= _dataSet.Count)
+			// Hit testing also refuses any range that runs past the data, so no row outside it
+			// is read.
+			if (start < 0 || start >= _dataSet.Count || end > _dataSet.Count)
 				return -1;
 
 			Point[] points = new Point[5];
