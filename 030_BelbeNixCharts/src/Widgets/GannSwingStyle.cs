@@ -523,7 +523,7 @@ namespace BelbeNix.Charts.Widgets
                 i++;
             }
 
-            return prev.Price;
+            return item.Time <= time ? item.Price : prev.Price;
         }
     }
 }
