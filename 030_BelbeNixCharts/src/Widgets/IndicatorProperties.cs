@@ -791,7 +791,7 @@ namespace BelbeNix.Charts.Widgets
             // cmdOk
             // 
             this.cmdOk.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.cmdOk.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.cmdOk.DialogResult = System.Windows.Forms.DialogResult.None;
             this.cmdOk.Location = new System.Drawing.Point(200, 296);
             this.cmdOk.Name = "cmdOk";
             this.cmdOk.Size = new System.Drawing.Size(72, 24);
@@ -1904,6 +1904,8 @@ namespace BelbeNix.Charts.Widgets
 
 		private void chkApplyToAll_CheckedChanged(object sender, EventArgs e)
 		{
+			if (plotProps == null)
+				return;
 			plotProps.ApplyToAll = chkApplyToAll.Checked;
 			lstPlots.Invalidate();
 			// Earlier edits are not pushed to other plots; the balloon warns that only later edits
