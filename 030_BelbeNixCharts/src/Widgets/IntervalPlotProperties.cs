@@ -1271,7 +1271,7 @@ namespace BelbeNix.Charts.Widgets
                 checkBoxPercent.Checked = false;
             }
                        
-            checkBoxShowSector.Visible = checkBoxPercent.Visible = chbxStartDate.Visible = dtPickerStartDate.Visible = PercentModeCapable;
+            checkBoxShowSector.Visible = checkBoxPercent.Visible = chbxStartDate.Visible = dtPickerStartDate.Visible = PercentModeCapable && _plot.Pane == _plot.Pane.Chart.PricePane;
             
 
             if (isMetastock())
