@@ -128,7 +128,7 @@ namespace BelbeNix.Charts.Widgets {
 		/// Standard fixed levels for squares retracements.
 		/// </summary>
 		public static readonly double[] AbsSquaresLevels = new double[] {
-			0, 1, 4, 9, 25, 36, 49, 64, 81, 100, 121, 144, 169, 196, 225, 256, 289, 324, 361, 400};
+			0, 1, 4, 9, 16, 25, 36, 49, 64, 81, 100, 121, 144, 169, 196, 225, 256, 289, 324, 361, 400};
 
 		/// <summary>
 		/// Standard ratio levels for Gann.
@@ -534,7 +534,11 @@ namespace BelbeNix.Charts.Widgets {
 			} else if (parts.Length == 2) {
 				int x = int.Parse(parts[0].Trim());
 				int y = int.Parse(parts[1].Trim());
-				return (double)x / (double)y;
+				double ratio = (double)x / (double)y;
+				if (!BelbeNix.Controls.MathUtils.IsNormalDouble(ratio)) {
+					throw new Exception();
+				}
+				return ratio;
 			} else {
 				throw new FormatException("Too many x's");
 			}
