@@ -250,10 +250,26 @@ namespace BelbeNix.Charts.Widgets {
 				dlg.TemplateName = oldName;
 				if (dlg.ShowDialog(this) == DialogResult.OK && oldName != dlg.TemplateName) {
 					LevelCollection template = SelectedTemplate();
+					string newName = dlg.TemplateName;
+					foreach (string key in _templates.Keys) {
+						if (key != oldName && string.Compare(key, newName, true) == 0) {
+							MessageBox.Show("A template named \"" + key + "\" already exists.",
+								Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+							return;
+						}
+					}
+					bool sameFile = string.Compare(oldName, newName, true) == 0;
+					if (!sameFile) {
+						LevelTemplates.SaveTemplate(newName, _category, template);
+						if (!LevelTemplates.LoadTemplates(_category).Contains(newName)) {
+							return;
+						}
+					}
 					_templates.Remove(oldName);
 					LevelTemplates.DeleteTemplate(oldName, _category);
-					string newName = dlg.TemplateName;
-					LevelTemplates.SaveTemplate(newName, _category, template);
+					if (sameFile) {
+						LevelTemplates.SaveTemplate(newName, _category, template);
+					}
 					_templates[newName] = template;
 					lstTemplates.Items[index] = newName;
 				}
