@@ -132,7 +132,7 @@ namespace BelbeNix.Charts.Widgets
 					val = prev[_dataCol];
 
 					// Percent calculation
-					if (Plot.isPercentMode && val != null && Plot.percentBaseLineValue > 0)
+					if (Plot.isPercentMode && val is double && Plot.percentBaseLineValue > 0)
 						val =100 * ((double)val - Plot.percentBaseLineValue) / Plot.percentBaseLineValue;
 
 					// Skip ahead if we hit a null data
@@ -230,7 +230,7 @@ namespace BelbeNix.Charts.Widgets
 				val = _dataSet[i, _dataCol];
 
 				// Percent calculation
-				if (Plot.isPercentMode && val != null && Plot.percentBaseLineValue > 0)
+				if (Plot.isPercentMode && val is double && Plot.percentBaseLineValue > 0)
 					val =100 * ((double)val - Plot.percentBaseLineValue) / Plot.percentBaseLineValue;
 
 				// Skip ahead if we hit a null data
