@@ -249,11 +249,11 @@ namespace BelbeNix.Charts.Widgets
     {
       if (!_alreadyInitExtendProp)
       {
-        ExtendForward = (bool)Defaults.GetDefault(DefaultsRegKey, DefaultsRegKey, Setting.ExtendLineRayForward, typeof(bool), GetFactoryDefaultSetting(Setting.ExtendLineRayForward));
-        ExtendBackward = (bool)Defaults.GetDefault(DefaultsRegKey, DefaultsRegKey, Setting.ExtendLineRayBackward, typeof(bool), GetFactoryDefaultSetting(Setting.ExtendLineRayBackward));
-        BeginArrow = (bool)Defaults.GetDefault(DefaultsRegKey, DefaultsRegKey, Setting.LineShowBeginArrow, typeof(bool), GetFactoryDefaultSetting(Setting.LineShowBeginArrow));
-        EndArrow = (bool)Defaults.GetDefault(DefaultsRegKey, DefaultsRegKey, Setting.LineShowEndArrow, typeof(bool), GetFactoryDefaultSetting(Setting.LineShowEndArrow));
-        _iconSize = (IconSize)Defaults.GetDefault(DefaultsRegKey, DefaultsRegKey, Setting.LineHandlesShape, typeof(IconSize), GetFactoryDefaultSetting(Setting.LineHandlesShape));
+        ExtendForward = (bool)Defaults.GetDefault(WidgetRegistryPath, DefaultsRegKey, Setting.ExtendLineRayForward, typeof(bool), GetFactoryDefaultSetting(Setting.ExtendLineRayForward));
+        ExtendBackward = (bool)Defaults.GetDefault(WidgetRegistryPath, DefaultsRegKey, Setting.ExtendLineRayBackward, typeof(bool), GetFactoryDefaultSetting(Setting.ExtendLineRayBackward));
+        BeginArrow = (bool)Defaults.GetDefault(WidgetRegistryPath, DefaultsRegKey, Setting.LineShowBeginArrow, typeof(bool), GetFactoryDefaultSetting(Setting.LineShowBeginArrow));
+        EndArrow = (bool)Defaults.GetDefault(WidgetRegistryPath, DefaultsRegKey, Setting.LineShowEndArrow, typeof(bool), GetFactoryDefaultSetting(Setting.LineShowEndArrow));
+        _iconSize = (IconSize)Defaults.GetDefault(WidgetRegistryPath, DefaultsRegKey, Setting.LineHandlesShape, typeof(IconSize), GetFactoryDefaultSetting(Setting.LineHandlesShape));
         _alreadyInitExtendProp = true;
       }
     }
