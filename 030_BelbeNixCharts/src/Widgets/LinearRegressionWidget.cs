@@ -76,8 +76,8 @@ namespace BelbeNix.Charts.Widgets
       }
       set
       {
-        // The check reads the current value, not the incoming one.
-        if (_factor<=0.0)
+        // The check reads the incoming value.
+        if (value<=0.0)
           throw new ArgumentOutOfRangeException("Factor must be a positive number.");
         _factor = value;
       }
@@ -190,10 +190,6 @@ namespace BelbeNix.Charts.Widgets
         _offs = 
           (_sumY-_grad*_sumX)/num;
       }
-      // The intercept is clamped to zero, so a line that would cross below zero at index 0 is
-      // shifted up and no longer a least-squares fit.
-      if (_offs < 0)
-        _offs = 0;
       _num = num;
     }
 
