@@ -820,7 +820,7 @@ namespace BelbeNix.Charts.Widgets
 		{
 			switch (name)
 			{
-			case "transparency":
+			case "color":
 				Pen = new PenInfo(Color.FromArgb(XmlConvert.ToInt32(value)));
 				break;
 			case "icon":
@@ -853,7 +853,7 @@ namespace BelbeNix.Charts.Widgets
 					font = FontInfo.Deserialize(reader);
 					break;
 				case "Label":
-					label = reader.Value;
+					label = reader.ReadString();
 					break;
 				}
 			}
