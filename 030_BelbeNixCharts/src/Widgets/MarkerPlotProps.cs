@@ -311,8 +311,11 @@ namespace BelbeNix.Charts.Widgets
 
 		private void cmbIcon_SelectedIndexChanged(object sender, EventArgs e)
 		{
-            foreach (MarkerPlotInfo info in CurrentApplyList)
-                info.Icon = (string)cmbIcon.Items[cmbIcon.SelectedIndex];
+			if (cmbIcon.SelectedIndex != -1)
+			{
+				foreach (MarkerPlotInfo info in CurrentApplyList)
+					info.Icon = (string)cmbIcon.Items[cmbIcon.SelectedIndex];
+			}
 			OnPlotChanged(new EventArgs());
 		}
 
