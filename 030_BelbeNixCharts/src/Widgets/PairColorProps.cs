@@ -164,8 +164,12 @@ namespace BelbeNix.Charts.Widgets
 			{
 				// value must not be null; it is dereferenced at once.
 				_style = value;
+				colorBox1.ColorChanged -= new System.EventHandler(this.PropertyChanged);
+				colorBox2.ColorChanged -= new System.EventHandler(this.PropertyChanged);
 				colorBox1.Color = _style.FirstColor;
 				colorBox2.Color = _style.SecondColor;
+				colorBox1.ColorChanged += new System.EventHandler(this.PropertyChanged);
+				colorBox2.ColorChanged += new System.EventHandler(this.PropertyChanged);
 			}
 		}
 
