@@ -674,8 +674,9 @@ namespace BelbeNix.Charts.Widgets
                     startPercentIndex = DataSet.Data.FindTimeNear(percentStartDate, FindMode.AtOrAfter);
                 }
 
-                // When the percent start date lies past the data the previous baseline is kept.
-                if (startPercentIndex < DataSet.Count)
+                // When the percent start date lies past the data, or the baseline row holds no
+                // value, the previous baseline is kept.
+                if (startPercentIndex < DataSet.Count && DataSet[startPercentIndex, _dataCol] != null)
                 {
                     _percentBaseLineValue = (double)DataSet[startPercentIndex, _dataCol];
                 }
@@ -706,10 +707,14 @@ namespace BelbeNix.Charts.Widgets
         public int HitTestIndexPrecise(Point testPoint)
         {
             int hit = -1;
-            // The radius shrinks down to zero and the last result wins, so the hit is the one
-            // found at radius zero, even -1.
+            // The radius shrinks down to zero and the hit found at the smallest radius that
+            // still finds one wins.
             for (int i = DefaultHitRadius; i >= 0; i--)
-                hit = HitTestIndex(testPoint, i);
+            {
+                int found = HitTestIndex(testPoint, i);
+                if (found != -1)
+                    hit = found;
+            }
 
             return hit;
         }
