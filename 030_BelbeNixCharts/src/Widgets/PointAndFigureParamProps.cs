@@ -218,9 +218,9 @@ namespace BelbeNix.Charts.Widgets
 			try
 			{
 				double boxSize = double.Parse(txtBoxSize.Text);
-				// A parsed value that is not a normal double is treated as a parse failure, so the
-				// style keeps its previous settings.
-				if	(!MathUtils.IsNormalDouble(boxSize))
+				// A parsed value that is not a normal positive double is treated as a parse failure,
+				// so the style keeps its previous settings.
+				if	(!MathUtils.IsNormalDouble(boxSize) || boxSize <= 0)
 				{
 					throw new FormatException();
 				}
@@ -244,8 +244,8 @@ namespace BelbeNix.Charts.Widgets
 			try
 			{
 				double d = double.Parse(txtBoxSize.Text);
-				// This is stricter than PropertyChanged, which accepts any normal positive or
-				// negative value; the 0.001 minimum is only enforced here.
+				// This is stricter than PropertyChanged, which accepts any normal positive
+				// value; the 0.001 minimum is only enforced here.
 				if	(d >= 0.001 && MathUtils.IsNormalDouble(d))
 				{
 					return true;
