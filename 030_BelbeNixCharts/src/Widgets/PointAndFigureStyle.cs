@@ -146,7 +146,7 @@ namespace BelbeNix.Charts.Widgets
 		/// </summary>
 		public override void AdjustRange(ref int startIndex, ref int endIndex)
 		{
-			int i = (int) _lookup[startIndex];
+			int i = Math.Max(0, (int) _lookup[startIndex]);
 			int col = ((PF) _data[i]).Column;
 			
 			while (i >= 0 && ((PF) _data[i]).Column == col)
