@@ -116,14 +116,15 @@ namespace BelbeNix.Charts.Widgets
         }
 
         /// <summary>
-        /// Setting Style fills the controls before _style is stored, so the change events raised by
-        /// those assignments find _style still null (or the old style) and do not write back.
+        /// Setting Style clears _style and fills the controls before the new style is stored, so the
+        /// change events raised by those assignments find _style null and do not write back.
         /// </summary>
         public RenkoStyle Style
         {
             get { return _style; }
             set 
             { 
+                _style = null;
                 txtBoxSize.Text = value.BoxSize.ToString();
                 chkAlignBoxes.Checked = value.AlignBoxes;
                 _style = value;
