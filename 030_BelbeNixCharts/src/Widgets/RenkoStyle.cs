@@ -392,14 +392,18 @@ namespace BelbeNix.Charts.Widgets
         public override bool CustomHandlePositions { get { return true; } }
 
         /// <summary>
-        /// Maps the bar's time to its linear slot and returns that box's price; it relies on _data
-        /// having been built.
+        /// Maps the bar's time to its linear slot and returns that box's price. The trailing slot
+        /// past the last box gives the last box, and with no boxes built there is no position.
         /// </summary>
         public override double HandleYPos(DataSet dataSet, int index)
         {
+            if (_data == null || _data.Count == 0)
+                return double.NaN;
             TimeAxis timeAxis = (TimeAxis) TimeAxis;
             int loc = (int) timeAxis.TransformTime2Lin(
                 ((DataRow) dataSet.Data[index]).Time);
+            if (loc >= _data.Count)
+                loc = _data.Count - 1;
             Renko r = (Renko) _data[loc];
             return r.Price;
         }
