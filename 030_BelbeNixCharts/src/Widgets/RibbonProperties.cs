@@ -568,7 +568,7 @@ namespace BelbeNix.Charts.Widgets
 			// cmdOk
 			// 
 			this.cmdOk.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-			this.cmdOk.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.cmdOk.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.cmdOk.Location = new System.Drawing.Point(200, 296);
 			this.cmdOk.Name = "cmdOk";
 			this.cmdOk.Size = new System.Drawing.Size(72, 24);
