@@ -142,10 +142,10 @@ namespace BelbeNix.Charts.Widgets
             int startIndex = _start == 0 ? _start : _start - 1,
                 endIndex = _end == _dataSet.Count ? _end : _end + 1;
 
-            // Returns -1 when the widened end index reaches the last row, so hits are not tested
-            // when the view runs to the end of the data.
+            // Returns -1 when the widened range runs past the end of the data, so no row outside
+            // the data set is read.
             if (_dataSet.Count < 2 || 
-                _dataSet.Count - 1 < endIndex ||
+                _dataSet.Count < endIndex ||
                 _dataSet.Count - 1 < startIndex)
                 return -1;
 
