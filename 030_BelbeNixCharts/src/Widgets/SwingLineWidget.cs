@@ -547,6 +547,8 @@ namespace BelbeNix.Charts.Widgets
 
 					// Start Line Draw
 					g.DrawLine(p, previousPoint, point);
+					f.Dispose();
+					b.Dispose();
 				}
 			}
 			g.SmoothingMode = SmoothingMode.None;
