@@ -470,12 +470,12 @@ namespace BelbeNix.Charts.Widgets
 		}
 
 		/// <summary>
-		/// In pixel-anchored mode the pixel location rules, and the date and price are rederived
-		/// from it on every position read.
+		/// In pixel-anchored mode the pixel location rules, and once it is set the date and price
+		/// are rederived from it on every position read.
 		/// </summary>
 		private void Synchronize()
 		{
-			if(!_anchorToDate)
+			if(!_anchorToDate && _location != Point.Empty)
 			{
 				_pos.X = TimeAxis.TransformPosition(_location.X);
 				_pos.Y = ValueAxis.TransformPosition(_location.Y);
