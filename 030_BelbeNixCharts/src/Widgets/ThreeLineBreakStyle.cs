@@ -246,7 +246,7 @@ namespace BelbeNix.Charts.Widgets
                         maxTLB = t.Price;
                     if (t.PrevPrice > minTLB)
                         minTLB = t.PrevPrice;
-                    if (t.PrevPrice < maxTLB)
+                    if (t.PrevPrice < maxTLB && t.PrevPrice != double.MinValue)
                         maxTLB = t.PrevPrice;
                 }
                 double close = idr.Close;
@@ -262,7 +262,7 @@ namespace BelbeNix.Charts.Widgets
                     tlb.Price = close;
                     // A continuation starts at the last close; a reversal starts from the previous
                     // line's start, so the box covers the whole prior line.
-                    tlb.PrevPrice = up == wasUp ? p : pp;
+                    tlb.PrevPrice = up == wasUp || pp == double.MinValue ? p : pp;
                     tlb.Time = idr.Time;
                     tlb.Filled = !up;
                     _data.Add(tlb);
