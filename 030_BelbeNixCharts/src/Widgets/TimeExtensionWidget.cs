@@ -391,9 +391,9 @@ namespace BelbeNix.Charts.Widgets
             if (_levelStyle == LevelStyle.FloatingExtension && HitTestVLine(x, y1t, y2t, testPoint, hitRadius))
                 return -1;
 
-            // Unlike the paint paths, this count keeps its sign, so levels are offset in the
-            // direction of the start-to-end order.
-            int numTicks = TimeAxis.TicksBetween(_start.X, _end.X, TimeDelta.Bars);
+            // As in the paint paths, this count is taken as an absolute value, so levels are
+            // offset forward from the base date whatever the start-to-end order.
+            int numTicks = Math.Abs(TimeAxis.TicksBetween(_start.X, _end.X, TimeDelta.Bars));
 
             int index = 0;
             foreach (LevelItem item in _levels)
