@@ -452,7 +452,7 @@ namespace BelbeNix.Charts.Widgets
 					double endy = _end.Y;
 					if (_extendStart)
 					{
-						startx = TimeAxis.PhysicalLeft;
+						startx = (st < et) ? TimeAxis.PhysicalLeft : TimeAxis.PhysicalRight;
 						if (ValueAxis.Log)
 						{
 							starty = Math.Exp(Math.Log(_start.Y) - gradient * (st - startx));
@@ -464,7 +464,7 @@ namespace BelbeNix.Charts.Widgets
 					}
 					if (_extendEnd)
 					{
-						endx = TimeAxis.PhysicalRight;
+						endx = (st < et) ? TimeAxis.PhysicalRight : TimeAxis.PhysicalLeft;
 						if (ValueAxis.Log)
 						{
 							endy = Math.Exp(Math.Log(_end.Y) - gradient * (et - endx));
@@ -562,7 +562,7 @@ namespace BelbeNix.Charts.Widgets
 						double endy = _end.Y;
 						if (_extendStart)
 						{
-							startx = TimeAxis.PhysicalLeft;
+							startx = (st < et) ? TimeAxis.PhysicalLeft : TimeAxis.PhysicalRight;
 							if (ValueAxis.Log)
 							{
 								starty = Math.Exp(Math.Log(_start.Y) - gradient * (st - startx));
@@ -574,7 +574,7 @@ namespace BelbeNix.Charts.Widgets
 						}
 						if (_extendEnd)
 						{
-							endx = TimeAxis.PhysicalRight;
+							endx = (st < et) ? TimeAxis.PhysicalRight : TimeAxis.PhysicalLeft;
 							if (ValueAxis.Log)
 							{
 								endy = Math.Exp(Math.Log(_end.Y) - gradient * (et - endx));
