@@ -239,6 +239,7 @@ namespace BelbeNix.Charts.Widgets
 								sfLeft.Alignment = StringAlignment.Near;
 								g.DrawString( displayString, fontDate, di.CreateBrush(pen.Color), (float) linePos + 2, clientBottom - (sizeDateText.Height + 2), sfLeft);
 							}
+							fontDate.Dispose();
 						}
 					}
 				}
@@ -360,6 +361,7 @@ namespace BelbeNix.Charts.Widgets
 								sfLeft.Alignment = StringAlignment.Near;
 								g.DrawString( displayString, fontDate, di.CreateBrush(pen.Color), (float) linePos + 2, clientBottom - (sizeDateText.Height + 2), sfLeft);
 							}
+							fontDate.Dispose();
 						}
 					}
 				}
