@@ -322,7 +322,7 @@ namespace BelbeNix.Charts.Widgets
             this.tabControl.SelectedIndex = 0;
             this.tabControl.Size = new System.Drawing.Size(621, 378);
             this.tabControl.TabIndex = 0;
-            this.tabControl.TabIndexChanged += new System.EventHandler(this.tabControl_TabIndexChanged);
+            this.tabControl.SelectedIndexChanged += new System.EventHandler(this.tabControl_TabIndexChanged);
             // 
             // tabText
             // 
@@ -2760,7 +2760,7 @@ namespace BelbeNix.Charts.Widgets
 					widget.AdjustToNewScale(oldScale, newPlot.ValueAxis);
 					// After the points are rescaled, the value boxes are rewritten so they match
 					// the new scale. The index steps the same way as in ValidateForm.
-					int idx = widget.VirtualPoints[0] is VertVirtualPoint ? 0 : FirstDateTimePicker;
+					int idx = widget.VirtualPoints.Length == 0 ? 0 : (widget.VirtualPoints[0] is VertVirtualPoint ? 0 : FirstDateTimePicker);
 					foreach (VirtualPoint vtp in widget.VirtualPoints)
 					{
 						if (!(vtp is VertVirtualPoint))
@@ -4140,6 +4140,16 @@ namespace BelbeNix.Charts.Widgets
 								FindMatchingTemplate();
 							}
 						}
+						break;
+
+					case Setting.AnchorToDate:
+						AnchorToDate = (bool)item.CurrentValue;
+						break;
+					case Setting.SwingTrendLabelSetType:
+						SwingTrendLabelSetType = (int)item.CurrentValue;
+						break;
+					case Setting.RetracementLabelAlignment:
+						LabelAlignmentComboBox.SelectedIndex = (string)item.CurrentValue == "right" ? 1 : 0;
 						break;
 
 					default:
