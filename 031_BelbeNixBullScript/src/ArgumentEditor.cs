@@ -327,9 +327,9 @@ namespace BelbeNix.BullScript {
 
 			// Old controls are disposed before the list is cleared; clearing alone would leave
 			// their handles alive.
-			foreach (Control c in this.Controls)
-				if (c != null)
-					c.Dispose();
+			for (int i = this.Controls.Count - 1; i >= 0; i--)
+				if (this.Controls[i] != null)
+					this.Controls[i].Dispose();
 			this.Controls.Clear();
 			int controlWidth = 124;
 			// Under DPI scaling the field width follows the measured width of a long sample label
