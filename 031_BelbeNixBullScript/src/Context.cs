@@ -135,8 +135,8 @@ namespace BelbeNix.BullScript {
 					if (ii < 0) ii = 0;
 				}
 
-				// Stops when the other series runs out, so primary bars after its last bar get no
-				// entry.
+				// Stops when the other series runs out; primary bars after its last bar are filled
+				// below.
 				while (rci < primaryRange.Count  &&  ii < intervals.Count) {
 					DateTime time = intervals[ii].StartTime;
 					DateTime rTime = primaryRange[rci].StartTime;
@@ -154,6 +154,14 @@ namespace BelbeNix.BullScript {
 						ric.Add(xval);
 						++rci;
 					}
+				}
+
+				// Primary bars after the other series' last bar get a flat bar at its last close.
+				while (rci < primaryRange.Count) {
+					if (intervals.Count > 0) close = intervals[intervals.Count - 1].Close;
+					Interval xval = new Interval(primaryRange[rci].StartTime, primaryRange[rci].EndTime, close);
+					ric.Add(xval);
+					++rci;
 				}
 
 				SymbolData sd = new SymbolData(ric);
