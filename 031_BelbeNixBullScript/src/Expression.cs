@@ -1281,6 +1281,13 @@ namespace BelbeNix.BullScript
             {
                 return Compare((double)a, (double)b);
             }
+            else if (a is string || b is string)
+            {
+                string sa = a.ToString();
+                string sb = b.ToString();
+
+                return sa != sb ? 1 : 0;
+            }
             else if (a is MovingAveEnumExpression.Type && b is MovingAveEnumExpression.Type)
             {
                 if (((MovingAveEnumExpression.Type)a) == ((MovingAveEnumExpression.Type)b))
