@@ -1,6 +1,7 @@
 using System;
 using System.Security.Permissions;
 using System.Runtime.Serialization;
+using System.Globalization;
 
 namespace BelbeNix.BullScript
 {
@@ -96,7 +97,7 @@ namespace BelbeNix.BullScript
 			else if (arg is double)
 			{
 				type = "double";
-				value = ((double) arg).ToString("R");
+				value = ((double) arg).ToString("R", CultureInfo.InvariantCulture);
 			}
 			else if (arg is string)
 			{
@@ -121,11 +122,16 @@ namespace BelbeNix.BullScript
 				case "int":
 					return int.Parse(value);
 				case "double":
+					// Written with the invariant culture; text saved before that in a culture with
+					// another decimal separator still reads with the current culture.
+					double d;
+					if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+						return d;
 					return double.Parse(value);
 				case "string":
 					return value;
 				case "date":
-					return DateTime.Parse(value);
+					return DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
 				case "expression":
 					ExpressionArgument expArg = new ExpressionArgument();
 					expArg.Formula = value;
