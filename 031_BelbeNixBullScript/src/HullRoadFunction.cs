@@ -98,7 +98,7 @@ namespace BelbeNix.BullScript
 					SXY5 += X*Y5;
 					if (period <= 13)
 					{
-						volume = volume + (range[iIndex - period + 1].Volume*(range[iIndex - period + 1].High + range[iIndex - period + 1].Low))/2;
+						volume = volume + (decimal)(range[iIndex - period + 1].Volume*(range[iIndex - period + 1].High + range[iIndex - period + 1].Low))/2;
 						if (period == 13) 
 							SX13Y5W = SX5/13;
 					}
@@ -184,7 +184,7 @@ namespace BelbeNix.BullScript
 					slp56 = 0; // Effect of AC just before ignition
 				else if (prevRoad == 0 && amount < mind2) // Effect of volume only before initial ignition
 					slp56 = 0;
-				else if (prevRoad > 0 && amount < mind3) // Effect of volume on ongoing ignition
+				else if (prevRoad < 0 && amount < mind3) // Effect of volume on ongoing ignition
 					slp56 = 0;
 				else if (road == UD)  // Effect of ATR
 					slp56 = 0;
