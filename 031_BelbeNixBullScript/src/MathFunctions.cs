@@ -639,9 +639,9 @@ namespace BelbeNix.BullScript {
             {
                 double d = (double)args[0];
                 if( d>=0.0 )
-                    return (double)(int)((double)args[0]+0.5);
+                    return Math.Floor((double)args[0]+0.5);
                 else
-                    return (double)(int)((double)args[0]-0.5);
+                    return Math.Ceiling((double)args[0]-0.5);
             }
 
             // round to a fraction
@@ -655,7 +655,7 @@ namespace BelbeNix.BullScript {
                 val += 0.5;
             else
                 val -= 0.5;
-            val = Math.Floor(val);
+            val = val>=0.0 ? Math.Floor(val) : Math.Ceiling(val);
             for( int n=0; n<places; n++ )
                 val /= 10.0;
             return val;
