@@ -442,6 +442,9 @@ namespace BelbeNix.BullScript
 			// of 9.
 			object[] cmoArgs = new object[]{ expr, 9 };
 
+			if (cache.Count > index)
+				return cache[index];
+
 			double CMO = (double) cache[cache.Count - 1];
 
 			for (int i = cache.Count; i <= index; ++i)
