@@ -118,9 +118,9 @@ namespace BelbeNix.BullScript
 	internal class MacdFunction : NoArgFunction
 	{
 		/// <summary>
-		/// The constants are 2/(n+1): 2/27 = 0.076923 and 2/13 = 0.153846.
+		/// The constants are 2/(n+1): 2/27 = 0.074074 and 2/13 = 0.153846.
 		/// </summary>
-		private MovingAverageFunction _f26 = new MovingAverageFunction(0.076923);
+		private MovingAverageFunction _f26 = new MovingAverageFunction(0.074074);
 		private Expression[] _args26 = new Expression[3];
 		private MovingAverageFunction _f12 = new MovingAverageFunction(0.153846);
 		private Expression[] _args12 = new Expression[3];
