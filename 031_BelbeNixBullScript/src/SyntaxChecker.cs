@@ -51,7 +51,11 @@ namespace BelbeNix.BullScript
 					{
 						string errorMessage = ScriptBuilder.CheckUserScript( parser, script, true, false );
 						if ( errorMessage != null )
+						{
+							if ( f != null && f.Aliases.Count > 0 )
+								parser.RemoveFormula( f.Aliases[0] );
 							throw new ApplicationException(errorMessage);
+						}
 					}
 				} catch (ParseException pe) {
 					// A formula already registered under the same name still counts as valid. f
@@ -89,12 +93,17 @@ namespace BelbeNix.BullScript
 			try {
 				script = validationPrefix + scriptEditor.Text;
 				script = script.Replace("\r\n", "\r");
-				parser.ParseFormula( script );
-				if ( !wholeFormula )
-				{
-					string errorMessage = ScriptBuilder.CheckUserScript( parser, script, true, false );
-					if ( errorMessage != null )
-						throw new ApplicationException(errorMessage);
+				Formula converted = parser.ParseFormula( script );
+				try {
+					if ( !wholeFormula )
+					{
+						string errorMessage = ScriptBuilder.CheckUserScript( parser, script, true, false );
+						if ( errorMessage != null )
+							throw new ApplicationException(errorMessage);
+					}
+				} finally {
+					if ( converted != null && converted.Aliases.Count > 0 )
+						parser.RemoveFormula( converted.Aliases[0] );
 				}
                 MessageBox.Show("The formula has been modified and\r\nis now a valid BullScript formula.", Preferences.AppName + " - Syntax Checker Results", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 			} catch (ApplicationException exc) {
