@@ -232,13 +232,14 @@ namespace BelbeNix.BullScript
                 if (temp == 0) temp = 1;
 
                 // Backspace at the start of the text removes nothing, so nothing is recorded.
-                if (this.SelectionStart - 1 >= 0)
+                int start = this.SelectionLength > 0 ? this.SelectionStart : this.SelectionStart - 1;
+                if (start >= 0)
                 {
-                    string altList = oldText.Substring(this.SelectionStart - 1, temp);
+                    string altList = oldText.Substring(start, temp);
                     textInBox altLine;
                     altLine.op = "back";
                     altLine.text = altList;
-                    altLine.index = this.SelectionStart - 1;
+                    altLine.index = start;
                     textList.Push(altLine); 
                 }
                 
@@ -526,18 +527,18 @@ namespace BelbeNix.BullScript
             if (editText)
             {
                 // Only growth is recorded as "add"; deletions were already recorded on KeyDown.
-                if (Text.Length > prevText.Length)
+                if (Text.Replace("\r\n", "\n").Length > prevText.Replace("\r\n", "\n").Length)
                 {
                     string parsingText = Text.Replace("\r\n", "\n");
 
-                    // Growth is measured in "\r\n" text, so Enter adds two. The entry is forced to
+                    // Growth is measured in "\n"-only text, so Enter adds one. The entry is forced to
                     // "\n" below because the box holds a single character for it.
-                    int chLength = Text.Length - prevText.Length;
+                    int chLength = parsingText.Length - prevText.Replace("\r\n", "\n").Length;
                     if (chLength == 0) chLength = 1;
 
                     string textList = "";
-                    if( (this.SelectionStart + chLength) < parsingText.Length)
-                    textList = parsingText.Substring(this.SelectionStart, chLength);
+                    if( (this.SelectionStart - chLength) >= 0)
+                    textList = parsingText.Substring(this.SelectionStart - chLength, chLength);
 
                     if (enterKeyPressed)
                         textList = "\n";
@@ -695,6 +696,7 @@ namespace BelbeNix.BullScript
             }
 
             textInBox last = (textInBox)textList.Pop();
+            editText = false;
             switch (last.op)
             {
                 // Puts text removed by Backspace or Delete back at its recorded offset.
@@ -710,7 +712,7 @@ namespace BelbeNix.BullScript
                     break;
                 case "add":
                     // A recorded Enter is undone as a one-character removal.
-                    if(last.text.IndexOf("\n") == 0)
+                    if(last.text == "\n")
                         last.text = " ";
 
                     // An entry that would reach before the start of the text is popped and
