@@ -154,12 +154,14 @@ namespace BelbeNix.BullScript {
           }
         }
         // add on the last one
-        if( (int)peaksAndTroughs[peaksAndTroughs.Count-1] != valSource.Count -1 && valSource.Count != 0 ) {
+        if( peaksAndTroughs.Count != 0 && (int)peaksAndTroughs[peaksAndTroughs.Count-1] != valSource.Count -1 && valSource.Count != 0 ) {
           peaksAndTroughs.Add(valSource.Count -1);
           peaksAndTroughsLevels.Add(cur);
         }
 
         int at = 0;
+        // A single pivot gives a one-point line at its own level.
+        if( peaksAndTroughs.Count == 1 ) vals.Add(peaksAndTroughsLevels[0]);
         // Starts at vals.Count, which after Clear is 0; a point indexes segment at..at+1.
         for(int i = vals.Count; i != valSource.Count; ++i) {
           double yLow = (double)peaksAndTroughsLevels[at];
