@@ -205,6 +205,24 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // Cycle lines placed right to left (the second point five bars before the first) still
+        // count forward: the line five bars after the start shows that bar's date and offset 5.
+        [Fact]
+        public void BackwardCycleLinesShowForwardOffset()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                Paint(ctl);
+                CycleLinesWidget cycle = new CycleLinesWidget();
+                Drag(ctl, cycle, At(chart, 30, 25), At(chart, 25, 25));
+                string tip = cycle.ToolTip(At(chart, 35, 25));
+                Assert.Contains("Date: " + ((Interval)Bars("TST")[35]).StartTime.ToString(chart.TimeAxis.FormatString), tip);
+                Assert.EndsWith("Offset: 5", tip);
+            }
+        }
+
         private static void Drag(ChartControl ctl, Widget widget, Point from, Point to)
         {
             ctl.DropNewWidget(widget);
