@@ -289,10 +289,10 @@ namespace BelbeNix.Charts.Widgets
 
 				// extend
 				if( (_start.X < _end.X ) ? _extendStart : _extendEnd)
-					a = Geometry.ExtendRayToBoundary( pb, pa, new Rectangle(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom) );
+					a = Geometry.ExtendRayToBoundary( pb, pa, Rectangle.FromLTRB(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom) );
 
 				if( (_start.X < _end.X ) ? _extendEnd : _extendStart)
-					b = Geometry.ExtendRayToBoundary( pa, pb, new Rectangle(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom) );
+					b = Geometry.ExtendRayToBoundary( pa, pb, Rectangle.FromLTRB(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom) );
 
 				g.DrawLine( p, a, b );
 
