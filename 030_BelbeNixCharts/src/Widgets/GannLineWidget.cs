@@ -298,7 +298,7 @@ namespace BelbeNix.Charts.Widgets
                 int yDiff = end.Y - start.Y;
 
                 extended = Geometry.ExtendRayToBoundary(start, end,
-                    new Rectangle(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom));
+                    Rectangle.FromLTRB(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom));
                 g.DrawLine(pen, origin, extended);
             }
             g.SmoothingMode = SmoothingMode.None;
