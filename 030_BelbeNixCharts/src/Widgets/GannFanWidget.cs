@@ -148,7 +148,7 @@ namespace BelbeNix.Charts.Widgets
             double dist = Geometry.Distance(start, end);
             int riseI = end.X - start.X;
             int runI = end.Y - start.Y;
-            Rectangle chartRect = new Rectangle(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom);
+            Rectangle chartRect = Rectangle.FromLTRB(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom);
             foreach (LevelItem item in _levels)
             {
                 double d = (double)item.Level;
@@ -199,7 +199,7 @@ namespace BelbeNix.Charts.Widgets
             double dist = Geometry.Distance(start, end);
             int riseI = end.X - start.X;
             int runI = end.Y - start.Y;
-            Rectangle chartRect = new Rectangle(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom);
+            Rectangle chartRect = Rectangle.FromLTRB(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom);
 
             // Level colours follow the widget pen colour before any pens are made from them.
             _levels.UpdateColor(Pen.Color);
