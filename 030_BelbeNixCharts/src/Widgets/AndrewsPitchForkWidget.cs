@@ -146,9 +146,8 @@ namespace BelbeNix.Charts.Widgets
 				Point p1 = GetPosition(_anchor[i1]);
 				Point p2 = GetPosition(_anchor[i2]);
 				Point pMid = Geometry.MidPoint(p1, p2);
-				// The rectangle takes the right and bottom coordinates as width and height. Every
-				// ray is extended to this rectangle.
-				Rectangle clip = new Rectangle(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom);
+				// Every ray is extended to the plot area.
+				Rectangle clip = Rectangle.FromLTRB(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom);
 				Point tip = Geometry.ExtendRayToBoundary(pLeft, pMid, clip);
 				Point p11 = Geometry.AddOffsetToPoint(p1, pMid, pLeft);
 				Point p12 = Geometry.ExtendRayToBoundary(p1, p11, clip);
