@@ -482,11 +482,11 @@ namespace BelbeNix.Charts.Widgets
                     Point start = p1;
                     Point end = p2;
                     if (_extendStart)
-                        start = Geometry.ExtendRayToBoundary(p2, p1, new Rectangle(
+                        start = Geometry.ExtendRayToBoundary(p2, p1, Rectangle.FromLTRB(
                             TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, 
                             TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom));
                      if (_extendEnd)
-                        end = Geometry.ExtendRayToBoundary(p1, p2, new Rectangle(
+                        end = Geometry.ExtendRayToBoundary(p1, p2, Rectangle.FromLTRB(
                             TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop,
                             TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom));
 
