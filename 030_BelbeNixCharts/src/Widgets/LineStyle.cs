@@ -87,13 +87,10 @@ namespace BelbeNix.Charts.Widgets
 			Point segStart = Point.Empty, segEnd = Point.Empty;
 			bool segDrawn = false;
 
-			if (_end > _dataSet.Count)
-				return;
-
 			// Widen by one row on each side so segments crossing the visible edges are still
-			// drawn.
+			// drawn; the end is clamped to the data rows, as in hit testing.
 			int start = (_start == 0 ? _start : _start - 1);
-			int end = (_end == _dataSet.Count ? _end : _end + 1);
+			int end = (_end >= _dataSet.Count ? _dataSet.Count : _end + 1);
 
 			if (_dataSet.Count < 2)
 				return;
