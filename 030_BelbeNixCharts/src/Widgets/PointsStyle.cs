@@ -39,7 +39,7 @@ namespace BelbeNix.Charts.Widgets
 			DataRow		row = null;
 			DataRow		prevRow = null;
 		
-			if (_dataSet.Count == 0 || _start == _end || _end > _dataSet.Count)
+			if (_dataSet.Count == 0 || _start == _end)
 			{
 				return;
 			}
@@ -54,7 +54,8 @@ namespace BelbeNix.Charts.Widgets
 				penDraw.StartCap = LineCap.Round;
 				penDraw.EndCap = LineCap.Round;
 
-				for (int i = _start; i < _end; i++)
+				int end = Math.Min(_end, _dataSet.Count);
+				for (int i = _start; i < end; i++)
 				{
 					row = (DataRow) _dataSet.Data[i];
 					time = row.Time;
