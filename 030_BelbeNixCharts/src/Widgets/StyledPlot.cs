@@ -267,9 +267,9 @@ namespace BelbeNix.Charts.Widgets
 			double best = Int32.MaxValue;
 			_dataSet.PrepareData();
 			// Clamps the drawn range to the data before scanning.
-			if(_end>=_dataSet.Count) _end = _dataSet.Count-1;
+			int end = _end>_dataSet.Count ? _dataSet.Count : _end;
 			if(_start<0) _start = 0;
-			for(int i=_start; i<_end; i++)
+			for(int i=_start; i<end; i++)
 			{
 				DateTime t = (DateTime)_dataSet[i, _timeCol];
 				object y = _dataSet[i, _dataCol];
