@@ -356,6 +356,30 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // Candles coloured by the high/low trend rule keep the inside and outside colours the user
+        // set (they are saved with the chart); custom colouring chosen with no indicator picked
+        // paints the candles in the pen colour.
+        [Fact]
+        public void CandleColouringKeepsUserColoursAndPaints()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = CandleChart(form);
+                StyledPlot plot = ctl.Chart.PrimaryPricePlot;
+                IntervalColorInfo colors = ((ColoredStyle)plot.Style).ColorInfo;
+                colors.Inside = Color.Orange;
+                colors.Outside = Color.Purple;
+                colors.Method = IntervalColorMethod.HighLowTrend;
+                Paint(ctl);
+                Assert.Equal(Color.Orange, colors.Inside);
+                Assert.Equal(Color.Purple, colors.Outside);
+
+                colors.Method = IntervalColorMethod.CustomColoring;
+                Point down = At(ctl.Chart, 13, 22.6);
+                Assert.Equal(plot.Pen.Color.ToArgb(), Paint(ctl).GetPixel(down.X, down.Y).ToArgb());
+            }
+        }
+
         // A line at 45 degrees that falls on the chart (x and y growing together) is hit at its
         // middle, and not at a point far above it.
         [Fact]
