@@ -380,6 +380,34 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // With the view running to the newest bar, as a chart opens, a stepped price plot and a
+        // filled indicator are hit where they are drawn, so a click selects them.
+        [Fact]
+        public void SteppedAndFilledPlotsAreHitUpToLastBar()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                chart.PrimaryPricePlot.PlotStyle = PlotStyle.SolidStep;
+                ctl.Parser = BelbeNix.BullScript.Parser.Instance;
+                IndicatorPlot band = IndicatorBuilder.BuildIndicator(
+                    ctl.Parser.ParseFormula("Average Band", "[linestyle=fill]\nma(C,3);\nma(C,8);"), ctl.Parser, chart);
+                chart.AddIndicator(band);
+                Paint(ctl);
+
+                int x = (At(chart, 30, 0).X + At(chart, 31, 0).X) / 2;
+                Point step = new Point(x, chart.PrimaryPricePlot.ValueAxis.TransformValue((double)Bars("TST")[30].Close));
+                Assert.True(chart.PricePane.ClosestWidgets(step, new BelbeNix.Collections.Set()).Contains(chart.PrimaryPricePlot));
+
+                BelbeNix.Charts.Data.DataSet values = band.FormulaDataSet;
+                double mid = (Convert.ToDouble(values[30, 1]) + Convert.ToDouble(values[30, 2])
+                    + Convert.ToDouble(values[31, 1]) + Convert.ToDouble(values[31, 2])) / 4;
+                Point fill = new Point(x, ((Plot)band.Plots[0]).ValueAxis.TransformValue(mid));
+                Assert.True(((ChartPane)band.Pane).ClosestWidgets(fill, new BelbeNix.Collections.Set()).Contains(band));
+            }
+        }
+
         // A line at 45 degrees that falls on the chart (x and y growing together) is hit at its
         // middle, and not at a point far above it.
         [Fact]
