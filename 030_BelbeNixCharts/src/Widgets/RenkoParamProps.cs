@@ -133,8 +133,8 @@ namespace BelbeNix.Charts.Widgets
 
         /// <summary>
         /// Shared handler for both controls. A box size that does not parse or is not a normal
-        /// double leaves the style untouched, including AlignBoxes, yet ValueChanged is still
-        /// raised.
+        /// positive double leaves the style untouched, including AlignBoxes, yet ValueChanged is
+        /// still raised.
         /// </summary>
         private void PropertyChanged(object sender, EventArgs e)
         {
@@ -146,7 +146,7 @@ namespace BelbeNix.Charts.Widgets
                 // Parses with the current culture, so "1,5" and "1.5" are read differently
                 // depending on regional settings.
                 double boxSize = double.Parse(txtBoxSize.Text);
-                if (!MathUtils.IsNormalDouble(boxSize))
+                if (!MathUtils.IsNormalDouble(boxSize) || boxSize <= 0)
                     throw new FormatException();
 
                 _style.BoxSize = boxSize;
