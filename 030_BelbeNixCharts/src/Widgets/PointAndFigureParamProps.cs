@@ -193,8 +193,9 @@ namespace BelbeNix.Charts.Widgets
 			}
 			set
 			{
-				// The controls are filled before _style is assigned, so the change events they
+				// _style is cleared before the controls are filled, so the change events they
 				// raise here find _style null and do not write back into the previous style.
+				_style = null;
 				txtBoxSize.Text = value.BoxSize.ToString();
 				numReversal.Value = value.Reversal;
 				// The combo items are listed in the same order as the PFMethod values, so the
