@@ -146,8 +146,9 @@ namespace BelbeNix.Charts.Widgets
 			}
 			set
 			{
-				// _style is assigned last: on the first assignment, the change events raised while
+				// _style is cleared first and assigned last, so the change events raised while
 				// filling these controls find _style null and write nothing back.
+				_style = null;
 				txtReversal.Text = value.Reversal.ToString();
 				radioPercent.Checked = (value.Method == KagiMethod.Percent);
 				radioPoints.Checked = (value.Method == KagiMethod.Points);
