@@ -270,6 +270,7 @@ namespace BelbeNix.Charts.Widgets
             // value must not be null.
             set
             {
+                this._style = null;
                 // Bars must lie between 1 and 10000, the control's range, or setting Value throws.
                 this.numBars.Value = value.Bars;
                 this.chkDateRange.Checked = value.ShowDateRange;
