@@ -119,14 +119,15 @@ namespace BelbeNix.Charts.Widgets
         }
 
         /// <summary>
-        /// Setting the control first raises change events while _style is still the old value or
-        /// null.
+        /// _style is cleared before the control is set, so the change events raised meanwhile find
+        /// it null and do not write into the old style.
         /// </summary>
         public ThreeLineBreakStyle Style
         {
             get { return _style; }
             set 
             { 
+                _style = null;
                 numLines.Value = value.Lines;
                 _style = value;
             }
