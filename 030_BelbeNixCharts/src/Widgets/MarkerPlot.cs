@@ -433,6 +433,7 @@ namespace BelbeNix.Charts.Widgets
 
 			Font iconFont = new Font(IconFontName, IconFontSize);
 			_iconDrawSize = di.Graphics.MeasureString(_char, iconFont);
+			iconFont.Dispose();
 			// The handle sits half an icon height away from the bar, on the same side as the
 			// marker. Stacking offsets are not applied here.
 			int yOff = ((_drawAbove)? -1: 1)*(int)(_iconDrawSize.Height/2.0);
