@@ -516,5 +516,32 @@ namespace Tests.BelbeNixCharts
                 Assert.InRange(widest, 8, 40);
             }
         }
+
+        // A three-line-break chart of closes that fall from the first bar on draws a line for
+        // each new low, filled in the down colour.
+        [Fact]
+        public void ThreeLineBreakDrawsFallingCloses()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                IntervalCollection rising = Bars("TST"), falling = new IntervalCollection("TST", Period.Day1);
+                for (int i = 0; i < N; i++)
+                {
+                    decimal close = 40 - i * 0.2m;
+                    falling.Add(new Interval(rising[i].StartTime, rising[i].EndTime, close + 0.1m, close + 0.5m, close - 0.5m, close, 1000, 0, 0, 0));
+                }
+                FauxIntervalRequest request = new FauxIntervalRequest();
+                request.RunAsync = false;
+                request.Result = falling;
+                ((BelbeNix.Charts.Data.IntervalDataSet)ctl.Chart.PrimaryDataSet).RunRequestExplicit(request);
+                ctl.Chart.PrimaryPricePlot.PlotStyle = PlotStyle.ThreeLineBreak;
+                Bitmap bmp = Paint(ctl);
+                // Bar 30 closes at 34 after 34.2, so its line spans 34 to 34.2.
+                Point line = At(ctl.Chart, 30, 34.1);
+                Assert.Equal(Color.Black.ToArgb(), bmp.GetPixel(line.X, line.Y).ToArgb());
+            }
+        }
+
     }
 }
