@@ -543,5 +543,25 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // A box size of zero or below typed in the Point & Figure or Renko panel is not taken by
+        // the style as it is typed (its boxes could then never be built); a positive one is.
+        [Fact]
+        public void BoxPanelsTakeOnlyPositiveBoxSizes()
+        {
+            PointAndFigureStyle pf = new PointAndFigureStyle();
+            RenkoStyle renko = new RenkoStyle();
+            TextBox pfBox = Field<TextBox>(pf.CreateParamPropertyEditor(), "txtBoxSize");
+            TextBox renkoBox = Field<TextBox>(renko.CreateParamPropertyEditor(), "txtBoxSize");
+            double pfBefore = pf.BoxSize, renkoBefore = renko.BoxSize;
+            foreach (string typed in new[] { "-1", "0" })
+            {
+                pfBox.Text = renkoBox.Text = typed;
+                Assert.Equal(pfBefore, pf.BoxSize);
+                Assert.Equal(renkoBefore, renko.BoxSize);
+            }
+            pfBox.Text = renkoBox.Text = "2";
+            Assert.Equal(2, pf.BoxSize);
+            Assert.Equal(2, renko.BoxSize);
+        }
     }
 }
