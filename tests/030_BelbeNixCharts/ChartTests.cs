@@ -563,5 +563,20 @@ namespace Tests.BelbeNixCharts
             Assert.Equal(2, pf.BoxSize);
             Assert.Equal(2, renko.BoxSize);
         }
+
+        // A two-colour style (Renko: up and down boxes) keeps both its colours when the plot
+        // properties open its colour page.
+        [Fact]
+        public void PairColourPageKeepsStyleColours()
+        {
+            RenkoStyle style = new RenkoStyle();
+            style.FirstColor = Color.Green;
+            style.SecondColor = Color.Red;
+            using (BaseProps page = style.CreateColorPropertyEditor())
+            {
+                Assert.Equal(Color.Green, style.FirstColor);
+                Assert.Equal(Color.Red, style.SecondColor);
+            }
+        }
     }
 }
