@@ -578,5 +578,64 @@ namespace Tests.BelbeNixCharts
                 Assert.Equal(Color.Red, style.SecondColor);
             }
         }
+
+        // Presses OK on the message box that opens next, as the user would.
+        private static void WhenMessageShown()
+        {
+            EventHandler handler = null;
+            handler = delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f.GetType().Name == "MessageBoxForm" && f.Visible)
+                    {
+                        Application.Idle -= handler;
+                        f.Close();
+                        return;
+                    }
+            };
+            Application.Idle += handler;
+        }
+
+        // Renaming a level template in the template manager to a name that cannot be saved (the
+        // slash names a missing folder), or to the name of another template, loses no template:
+        // both stay on disk with their own levels.
+        [Fact]
+        public void LevelTemplateRenameLosesNoTemplate()
+        {
+            string levelPath = Preferences.LevelPath;
+            Preferences.LevelPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+            try
+            {
+                LevelTemplates.SaveTemplate("Fibonacci", LevelCategory.Percent, new LevelCollection(LevelCollection.FibLevels, true));
+                LevelTemplates.SaveTemplate("Thirds", LevelCategory.Percent, new LevelCollection(LevelCollection.SRLevels, false));
+                using (LevelTemplateManager manager = new LevelTemplateManager(LevelCategory.Percent))
+                {
+                    WhenOpen<LevelTemplateManager>(dlg =>
+                    {
+                        foreach (string name in new[] { "1/2 Fibonacci", "Thirds" })
+                        {
+                            Field<ListBox>(dlg, "lstTemplates").SelectedItem = "Fibonacci";
+                            WhenOpen<FormLevelTemplateName>(d =>
+                            {
+                                d.TemplateName = name;
+                                Field<Button>(d, "cmdOk").PerformClick();
+                            });
+                            WhenMessageShown();
+                            Field<Button>(dlg, "cmdRename").PerformClick();
+                        }
+                        dlg.Close();
+                    });
+                    manager.ShowDialog();
+                }
+                LevelTemplates templates = LevelTemplates.LoadTemplates(LevelCategory.Percent);
+                Assert.Equal(2, templates.Count);
+                Assert.Equal(LevelCollection.FibLevels.Length, templates["Fibonacci"].Count);
+                Assert.Equal(LevelCollection.SRLevels.Length, templates["Thirds"].Count);
+            }
+            finally
+            {
+                Preferences.LevelPath = levelPath;
+            }
+        }
     }
 }
