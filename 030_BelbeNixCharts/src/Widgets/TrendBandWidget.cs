@@ -291,8 +291,8 @@ namespace BelbeNix.Charts.Widgets
 			// they must run after placing, which is why OnPaint calls this.
 			if (!_alreadyInitExtendProp)
 			{
-				ExtendForward = (bool)Defaults.GetDefault(DefaultsRegKey, DefaultsRegKey, Setting.ExtendForward, typeof(bool), GetFactoryDefaultSetting(Setting.ExtendForward));
-				ExtendBackward = (bool)Defaults.GetDefault(DefaultsRegKey, DefaultsRegKey, Setting.ExtendBackward, typeof(bool), GetFactoryDefaultSetting(Setting.ExtendBackward));
+				ExtendForward = (bool)Defaults.GetDefault(WidgetRegistryPath, DefaultsRegKey, Setting.ExtendForward, typeof(bool), GetFactoryDefaultSetting(Setting.ExtendForward));
+				ExtendBackward = (bool)Defaults.GetDefault(WidgetRegistryPath, DefaultsRegKey, Setting.ExtendBackward, typeof(bool), GetFactoryDefaultSetting(Setting.ExtendBackward));
 
 				_alreadyInitExtendProp = true;
 			}
