@@ -223,6 +223,28 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // A linear regression drawn over bars 44 to 46 (closes 27.8, 30.0, 30.2) fits
+        // y = 1.2 * bar - 24.67, whose intercept at bar 0 is negative: the line runs from 28.13 to
+        // 30.53 and is drawn through 29.33 at bar 45.
+        [Fact]
+        public void LinearRegressionFitsRangeWithNegativeIntercept()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                Paint(ctl);
+                LinearRegressionWidget fit = new LinearRegressionWidget(LinearRegressionWidget.ChannelType.Linear);
+                Drag(ctl, fit, At(chart, 44, 28), At(chart, 46, 30));
+                Bitmap bmp = Paint(ctl);
+
+                Assert.Equal(28.1333, fit.HandleVirtualPos(0).Y, 3);
+                Assert.Equal(30.5333, fit.HandleVirtualPos(1).Y, 3);
+                Point mid = At(chart, 45, 29.3333);
+                Assert.True(Blue(bmp, new Rectangle(mid.X - 1, mid.Y - 2, 3, 5)));
+            }
+        }
+
         private static void Drag(ChartControl ctl, Widget widget, Point from, Point to)
         {
             ctl.DropNewWidget(widget);
