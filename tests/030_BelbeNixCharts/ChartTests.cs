@@ -245,6 +245,30 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // A time retracement dragged from right to left (its End before its Start) is hit on the
+        // 50 % level it draws halfway between the two dates.
+        [Fact]
+        public void TimeRetracementDrawnLeftwardsIsHitOnItsLevels()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                Paint(ctl);
+                TimeExtensionWidget tool = new TimeExtensionWidget(LevelStyle.Time, "Quadrants",
+                    new LevelCollection(LevelCollection.QuadLevels, true));
+                Drag(ctl, tool, At(chart, 40, 30), At(chart, 20, 25));
+                Bitmap bmp = Paint(ctl);
+
+                DateTime start = tool.HandleVirtualPos(0).X, end = tool.HandleVirtualPos(1).X;
+                Assert.True(end < start);
+                Point half = new Point((chart.TimeAxis.TransformTime(start) + chart.TimeAxis.TransformTime(end)) / 2,
+                    chart.PrimaryPricePlot.ValueAxis.TransformValue(27.5));
+                Assert.True(Blue(bmp, new Rectangle(half.X - 1, half.Y - 10, 3, 21)));
+                Assert.Equal(2, tool.HitTestIndex(half, Widget.DefaultHitRadius, false));
+            }
+        }
+
         private static void Drag(ChartControl ctl, Widget widget, Point from, Point to)
         {
             ctl.DropNewWidget(widget);
