@@ -112,6 +112,15 @@ namespace Tests.BelbeNixBullScript
             }
         }
 
+        // Text compared with <> gives 1 or 0 as with =, so if() takes the right branch.
+        [Fact]
+        public void NotEqualComparesText()
+        {
+            object[,] r = Run("if(\"ASX\" <> \"NYSE\", C, O); \"ASX\" <> \"ASX\"");
+            AssertSeries(r, 0, 0, i => C[i]);
+            Assert.Equal(0, r[1, 0]);
+        }
+
         // A script with a mistake is refused with the parser's own error and where it is.
         [Fact]
         public void ErrorsReportTheirPosition()
