@@ -121,6 +121,27 @@ namespace Tests.BelbeNixBullScript
             Assert.Equal(0, r[1, 0]);
         }
 
+        // The test bars without their last 10, as another symbol whose data ends first.
+        private class ShortSymbol : ISymbolProvider
+        {
+            public IntervalCollection LoadSymbol(string symbol)
+            {
+                IntervalCollection bars = Bars();
+                while (bars.Count > 20) bars.RemoveAt(20);
+                return bars;
+            }
+        }
+
+        // loadsymbol lines another symbol's bars up with the chart's: after its last bar, the
+        // chart's bars carry its last close.
+        [Fact]
+        public void LoadSymbolCarriesLastCloseAfterItsDataEnds()
+        {
+            IntervalCollection bars = Bars();
+            object[,] r = Parser.Instance.ParseFormula("loadsymbol(\"SHORT\", C)").Evaluate(null, null, bars, new ShortSymbol(), 0, bars.Count, null);
+            AssertSeries(r, 0, 0, i => C[Math.Min(i, 19)]);
+        }
+
         // A script with a mistake is refused with the parser's own error and where it is.
         [Fact]
         public void ErrorsReportTheirPosition()
