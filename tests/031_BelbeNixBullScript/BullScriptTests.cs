@@ -142,6 +142,25 @@ namespace Tests.BelbeNixBullScript
             AssertSeries(r, 0, 0, i => C[Math.Min(i, 19)]);
         }
 
+        // hullroad(AC before ignition, AC after, traded value before, traded value during): in a
+        // steady fall where every bar trades less than the ongoing minimum, a bar after a signal
+        // loses its own.
+        [Fact]
+        public void HullRoadDropsLowValueSignalsDuringIgnition()
+        {
+            IntervalCollection bars = new IntervalCollection("FALL");
+            for (int i = 0; i < 70; i++)
+            {
+                decimal c = 100 - i * 0.7m - (decimal)Math.Pow(i / 10.0, 2);
+                DateTime day = new DateTime(2020, 1, 1).AddDays(i);
+                bars.Add(new Interval(day, day.AddDays(1), c + 0.3m, c + 0.5m, c - 0.5m, c, 1000, 0, 0, 0));
+            }
+            object[,] r = Parser.Instance.ParseFormula("hullroad(-10, -10, 0, 1000000000)").Evaluate(null, null, bars, null, 0, bars.Count, null);
+            double[] road = Enumerable.Range(52, 18).Select(i => Convert.ToDouble(r[0, i])).ToArray();
+            Assert.Contains(road, v => v < 0);
+            Assert.DoesNotContain(Enumerable.Range(1, road.Length - 1), i => road[i] < 0 && road[i - 1] < 0);
+        }
+
         // A script with a mistake is refused with the parser's own error and where it is.
         [Fact]
         public void ErrorsReportTheirPosition()
