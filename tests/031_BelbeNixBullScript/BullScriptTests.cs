@@ -77,6 +77,17 @@ namespace Tests.BelbeNixBullScript
             Assert.Contains(Enumerable.Range(3, N - 3), i => Convert.ToInt32(r[6, i]) == 1);
         }
 
+        // Zigzag of a source that has no value on any bar, or only on the last one, as a long
+        // average gives on a short chart: no line, or the one value, instead of an exception.
+        [Fact]
+        public void ZigzagOfShortSourceGivesItsValues()
+        {
+            object[,] r = Run("zigzag(ma(C,40),5,%); zigzag(ma(C,30),5,%)");
+
+            AssertSeries(r, 0, N, i => 0);
+            AssertSeries(r, 1, N - 1, i => Avg(C, i, N));
+        }
+
         // Built-in formulas called by name: arguments bind to the called formula's inputs, and
         // previous() fills in the earlier bars of its statement.
         [Fact]
