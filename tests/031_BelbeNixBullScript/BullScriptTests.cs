@@ -77,6 +77,19 @@ namespace Tests.BelbeNixBullScript
             Assert.Contains(Enumerable.Range(3, N - 3), i => Convert.ToInt32(r[6, i]) == 1);
         }
 
+        // round() is half away from zero, also past the 32-bit range and for negatives to places;
+        // macd() is the 12-bar less the 26-bar exponential average of the close.
+        [Fact]
+        public void RoundAndMacdGiveTheirValues()
+        {
+            object[,] r = Run("round(C*1000000000); round(-C/3,2); macd(); ma(C,12,E) - ma(C,26,E)");
+
+            AssertSeries(r, 0, 0, i => Math.Round(C[i] * 1000000000, MidpointRounding.AwayFromZero));
+            AssertSeries(r, 1, 0, i => Math.Round(-C[i] / 3, 2, MidpointRounding.AwayFromZero));
+            for (int i = 0; i < N; i++)
+                Assert.Equal(Convert.ToDouble(r[3, i]), Convert.ToDouble(r[2, i]), 1e-4);
+        }
+
         // Zigzag of a source that has no value on any bar, or only on the last one, as a long
         // average gives on a short chart: no line, or the one value, instead of an exception.
         [Fact]
