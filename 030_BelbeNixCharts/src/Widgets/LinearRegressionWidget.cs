@@ -335,10 +335,10 @@ namespace BelbeNix.Charts.Widgets
             Point xEndPt = endPt;
             // if this is an extension, calc new end point based on gradient between original 2 points
             if (ExtendBackward)
-              xStartPt = Geometry.ExtendRayToBoundary(endPt, startPt, new Rectangle(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom));
+              xStartPt = Geometry.ExtendRayToBoundary(endPt, startPt, Rectangle.FromLTRB(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom));
 
             if (ExtendForward)
-              xEndPt = Geometry.ExtendRayToBoundary(startPt, endPt, new Rectangle(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom));
+              xEndPt = Geometry.ExtendRayToBoundary(startPt, endPt, Rectangle.FromLTRB(TimeAxis.PhysicalLeft, ValueAxis.PhysicalTop, TimeAxis.PhysicalRight, ValueAxis.PhysicalBottom));
 
             // draw the line
             g.DrawLine(pen, xStartPt, xEndPt);
