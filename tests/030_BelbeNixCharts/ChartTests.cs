@@ -205,6 +205,70 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // Cycle lines placed right to left (the second point five bars before the first) still
+        // count forward: the line five bars after the start shows that bar's date and offset 5.
+        [Fact]
+        public void BackwardCycleLinesShowForwardOffset()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                Paint(ctl);
+                CycleLinesWidget cycle = new CycleLinesWidget();
+                Drag(ctl, cycle, At(chart, 30, 25), At(chart, 25, 25));
+                string tip = cycle.ToolTip(At(chart, 35, 25));
+                Assert.Contains("Date: " + ((Interval)Bars("TST")[35]).StartTime.ToString(chart.TimeAxis.FormatString), tip);
+                Assert.EndsWith("Offset: 5", tip);
+            }
+        }
+
+        // A linear regression drawn over bars 44 to 46 (closes 27.8, 30.0, 30.2) fits
+        // y = 1.2 * bar - 24.67, whose intercept at bar 0 is negative: the line runs from 28.13 to
+        // 30.53 and is drawn through 29.33 at bar 45.
+        [Fact]
+        public void LinearRegressionFitsRangeWithNegativeIntercept()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                Paint(ctl);
+                LinearRegressionWidget fit = new LinearRegressionWidget(LinearRegressionWidget.ChannelType.Linear);
+                Drag(ctl, fit, At(chart, 44, 28), At(chart, 46, 30));
+                Bitmap bmp = Paint(ctl);
+
+                Assert.Equal(28.1333, fit.HandleVirtualPos(0).Y, 3);
+                Assert.Equal(30.5333, fit.HandleVirtualPos(1).Y, 3);
+                Point mid = At(chart, 45, 29.3333);
+                Assert.True(Blue(bmp, new Rectangle(mid.X - 1, mid.Y - 2, 3, 5)));
+            }
+        }
+
+        // A time retracement dragged from right to left (its End before its Start) is hit on the
+        // 50 % level it draws halfway between the two dates.
+        [Fact]
+        public void TimeRetracementDrawnLeftwardsIsHitOnItsLevels()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                Paint(ctl);
+                TimeExtensionWidget tool = new TimeExtensionWidget(LevelStyle.Time, "Quadrants",
+                    new LevelCollection(LevelCollection.QuadLevels, true));
+                Drag(ctl, tool, At(chart, 40, 30), At(chart, 20, 25));
+                Bitmap bmp = Paint(ctl);
+
+                DateTime start = tool.HandleVirtualPos(0).X, end = tool.HandleVirtualPos(1).X;
+                Assert.True(end < start);
+                Point half = new Point((chart.TimeAxis.TransformTime(start) + chart.TimeAxis.TransformTime(end)) / 2,
+                    chart.PrimaryPricePlot.ValueAxis.TransformValue(27.5));
+                Assert.True(Blue(bmp, new Rectangle(half.X - 1, half.Y - 10, 3, 21)));
+                Assert.Equal(2, tool.HitTestIndex(half, Widget.DefaultHitRadius, false));
+            }
+        }
+
         private static void Drag(ChartControl ctl, Widget widget, Point from, Point to)
         {
             ctl.DropNewWidget(widget);
@@ -338,6 +402,58 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // Candles coloured by the high/low trend rule keep the inside and outside colours the user
+        // set (they are saved with the chart); custom colouring chosen with no indicator picked
+        // paints the candles in the pen colour.
+        [Fact]
+        public void CandleColouringKeepsUserColoursAndPaints()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = CandleChart(form);
+                StyledPlot plot = ctl.Chart.PrimaryPricePlot;
+                IntervalColorInfo colors = ((ColoredStyle)plot.Style).ColorInfo;
+                colors.Inside = Color.Orange;
+                colors.Outside = Color.Purple;
+                colors.Method = IntervalColorMethod.HighLowTrend;
+                Paint(ctl);
+                Assert.Equal(Color.Orange, colors.Inside);
+                Assert.Equal(Color.Purple, colors.Outside);
+
+                colors.Method = IntervalColorMethod.CustomColoring;
+                Point down = At(ctl.Chart, 13, 22.6);
+                Assert.Equal(plot.Pen.Color.ToArgb(), Paint(ctl).GetPixel(down.X, down.Y).ToArgb());
+            }
+        }
+
+        // With the view running to the newest bar, as a chart opens, a stepped price plot and a
+        // filled indicator are hit where they are drawn, so a click selects them.
+        [Fact]
+        public void SteppedAndFilledPlotsAreHitUpToLastBar()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                Chart chart = ctl.Chart;
+                chart.PrimaryPricePlot.PlotStyle = PlotStyle.SolidStep;
+                ctl.Parser = BelbeNix.BullScript.Parser.Instance;
+                IndicatorPlot band = IndicatorBuilder.BuildIndicator(
+                    ctl.Parser.ParseFormula("Average Band", "[linestyle=fill]\nma(C,3);\nma(C,8);"), ctl.Parser, chart);
+                chart.AddIndicator(band);
+                Paint(ctl);
+
+                int x = (At(chart, 30, 0).X + At(chart, 31, 0).X) / 2;
+                Point step = new Point(x, chart.PrimaryPricePlot.ValueAxis.TransformValue((double)Bars("TST")[30].Close));
+                Assert.True(chart.PricePane.ClosestWidgets(step, new BelbeNix.Collections.Set()).Contains(chart.PrimaryPricePlot));
+
+                BelbeNix.Charts.Data.DataSet values = band.FormulaDataSet;
+                double mid = (Convert.ToDouble(values[30, 1]) + Convert.ToDouble(values[30, 2])
+                    + Convert.ToDouble(values[31, 1]) + Convert.ToDouble(values[31, 2])) / 4;
+                Point fill = new Point(x, ((Plot)band.Plots[0]).ValueAxis.TransformValue(mid));
+                Assert.True(((ChartPane)band.Pane).ClosestWidgets(fill, new BelbeNix.Collections.Set()).Contains(band));
+            }
+        }
+
         // A line at 45 degrees that falls on the chart (x and y growing together) is hit at its
         // middle, and not at a point far above it.
         [Fact]
@@ -444,6 +560,127 @@ namespace Tests.BelbeNixCharts
                         widest = Math.Max(widest, wide = longest >= 20 ? wide + 1 : 0);
                     }
                 Assert.InRange(widest, 8, 40);
+            }
+        }
+
+        // A three-line-break chart of closes that fall from the first bar on draws a line for
+        // each new low, filled in the down colour.
+        [Fact]
+        public void ThreeLineBreakDrawsFallingCloses()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                IntervalCollection rising = Bars("TST"), falling = new IntervalCollection("TST", Period.Day1);
+                for (int i = 0; i < N; i++)
+                {
+                    decimal close = 40 - i * 0.2m;
+                    falling.Add(new Interval(rising[i].StartTime, rising[i].EndTime, close + 0.1m, close + 0.5m, close - 0.5m, close, 1000, 0, 0, 0));
+                }
+                FauxIntervalRequest request = new FauxIntervalRequest();
+                request.RunAsync = false;
+                request.Result = falling;
+                ((BelbeNix.Charts.Data.IntervalDataSet)ctl.Chart.PrimaryDataSet).RunRequestExplicit(request);
+                ctl.Chart.PrimaryPricePlot.PlotStyle = PlotStyle.ThreeLineBreak;
+                Bitmap bmp = Paint(ctl);
+                // Bar 30 closes at 34 after 34.2, so its line spans 34 to 34.2.
+                Point line = At(ctl.Chart, 30, 34.1);
+                Assert.Equal(Color.Black.ToArgb(), bmp.GetPixel(line.X, line.Y).ToArgb());
+            }
+        }
+
+        // A box size of zero or below typed in the Point & Figure or Renko panel is not taken by
+        // the style as it is typed (its boxes could then never be built); a positive one is.
+        [Fact]
+        public void BoxPanelsTakeOnlyPositiveBoxSizes()
+        {
+            PointAndFigureStyle pf = new PointAndFigureStyle();
+            RenkoStyle renko = new RenkoStyle();
+            TextBox pfBox = Field<TextBox>(pf.CreateParamPropertyEditor(), "txtBoxSize");
+            TextBox renkoBox = Field<TextBox>(renko.CreateParamPropertyEditor(), "txtBoxSize");
+            double pfBefore = pf.BoxSize, renkoBefore = renko.BoxSize;
+            foreach (string typed in new[] { "-1", "0" })
+            {
+                pfBox.Text = renkoBox.Text = typed;
+                Assert.Equal(pfBefore, pf.BoxSize);
+                Assert.Equal(renkoBefore, renko.BoxSize);
+            }
+            pfBox.Text = renkoBox.Text = "2";
+            Assert.Equal(2, pf.BoxSize);
+            Assert.Equal(2, renko.BoxSize);
+        }
+
+        // A two-colour style (Renko: up and down boxes) keeps both its colours when the plot
+        // properties open its colour page.
+        [Fact]
+        public void PairColourPageKeepsStyleColours()
+        {
+            RenkoStyle style = new RenkoStyle();
+            style.FirstColor = Color.Green;
+            style.SecondColor = Color.Red;
+            using (BaseProps page = style.CreateColorPropertyEditor())
+            {
+                Assert.Equal(Color.Green, style.FirstColor);
+                Assert.Equal(Color.Red, style.SecondColor);
+            }
+        }
+
+        // Presses OK on the message box that opens next, as the user would.
+        private static void WhenMessageShown()
+        {
+            EventHandler handler = null;
+            handler = delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f.GetType().Name == "MessageBoxForm" && f.Visible)
+                    {
+                        Application.Idle -= handler;
+                        f.Close();
+                        return;
+                    }
+            };
+            Application.Idle += handler;
+        }
+
+        // Renaming a level template in the template manager to a name that cannot be saved (the
+        // slash names a missing folder), or to the name of another template, loses no template:
+        // both stay on disk with their own levels.
+        [Fact]
+        public void LevelTemplateRenameLosesNoTemplate()
+        {
+            string levelPath = Preferences.LevelPath;
+            Preferences.LevelPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+            try
+            {
+                LevelTemplates.SaveTemplate("Fibonacci", LevelCategory.Percent, new LevelCollection(LevelCollection.FibLevels, true));
+                LevelTemplates.SaveTemplate("Thirds", LevelCategory.Percent, new LevelCollection(LevelCollection.SRLevels, false));
+                using (LevelTemplateManager manager = new LevelTemplateManager(LevelCategory.Percent))
+                {
+                    WhenOpen<LevelTemplateManager>(dlg =>
+                    {
+                        foreach (string name in new[] { "1/2 Fibonacci", "Thirds" })
+                        {
+                            Field<ListBox>(dlg, "lstTemplates").SelectedItem = "Fibonacci";
+                            WhenOpen<FormLevelTemplateName>(d =>
+                            {
+                                d.TemplateName = name;
+                                Field<Button>(d, "cmdOk").PerformClick();
+                            });
+                            WhenMessageShown();
+                            Field<Button>(dlg, "cmdRename").PerformClick();
+                        }
+                        dlg.Close();
+                    });
+                    manager.ShowDialog();
+                }
+                LevelTemplates templates = LevelTemplates.LoadTemplates(LevelCategory.Percent);
+                Assert.Equal(2, templates.Count);
+                Assert.Equal(LevelCollection.FibLevels.Length, templates["Fibonacci"].Count);
+                Assert.Equal(LevelCollection.SRLevels.Length, templates["Thirds"].Count);
+            }
+            finally
+            {
+                Preferences.LevelPath = levelPath;
             }
         }
     }

@@ -77,6 +77,30 @@ namespace Tests.BelbeNixBullScript
             Assert.Contains(Enumerable.Range(3, N - 3), i => Convert.ToInt32(r[6, i]) == 1);
         }
 
+        // round() is half away from zero, also past the 32-bit range and for negatives to places;
+        // macd() is the 12-bar less the 26-bar exponential average of the close.
+        [Fact]
+        public void RoundAndMacdGiveTheirValues()
+        {
+            object[,] r = Run("round(C*1000000000); round(-C/3,2); macd(); ma(C,12,E) - ma(C,26,E)");
+
+            AssertSeries(r, 0, 0, i => Math.Round(C[i] * 1000000000, MidpointRounding.AwayFromZero));
+            AssertSeries(r, 1, 0, i => Math.Round(-C[i] / 3, 2, MidpointRounding.AwayFromZero));
+            for (int i = 0; i < N; i++)
+                Assert.Equal(Convert.ToDouble(r[3, i]), Convert.ToDouble(r[2, i]), 1e-4);
+        }
+
+        // Zigzag of a source that has no value on any bar, or only on the last one, as a long
+        // average gives on a short chart: no line, or the one value, instead of an exception.
+        [Fact]
+        public void ZigzagOfShortSourceGivesItsValues()
+        {
+            object[,] r = Run("zigzag(ma(C,40),5,%); zigzag(ma(C,30),5,%)");
+
+            AssertSeries(r, 0, N, i => 0);
+            AssertSeries(r, 1, N - 1, i => Avg(C, i, N));
+        }
+
         // Built-in formulas called by name: arguments bind to the called formula's inputs, and
         // previous() fills in the earlier bars of its statement.
         [Fact]
@@ -110,6 +134,55 @@ namespace Tests.BelbeNixBullScript
             {
                 File.Delete(Path.Combine(MsxDll.DllPath, "Scale.dll"));
             }
+        }
+
+        // Text compared with <> gives 1 or 0 as with =, so if() takes the right branch.
+        [Fact]
+        public void NotEqualComparesText()
+        {
+            object[,] r = Run("if(\"ASX\" <> \"NYSE\", C, O); \"ASX\" <> \"ASX\"");
+            AssertSeries(r, 0, 0, i => C[i]);
+            Assert.Equal(0, r[1, 0]);
+        }
+
+        // The test bars without their last 10, as another symbol whose data ends first.
+        private class ShortSymbol : ISymbolProvider
+        {
+            public IntervalCollection LoadSymbol(string symbol)
+            {
+                IntervalCollection bars = Bars();
+                while (bars.Count > 20) bars.RemoveAt(20);
+                return bars;
+            }
+        }
+
+        // loadsymbol lines another symbol's bars up with the chart's: after its last bar, the
+        // chart's bars carry its last close.
+        [Fact]
+        public void LoadSymbolCarriesLastCloseAfterItsDataEnds()
+        {
+            IntervalCollection bars = Bars();
+            object[,] r = Parser.Instance.ParseFormula("loadsymbol(\"SHORT\", C)").Evaluate(null, null, bars, new ShortSymbol(), 0, bars.Count, null);
+            AssertSeries(r, 0, 0, i => C[Math.Min(i, 19)]);
+        }
+
+        // hullroad(AC before ignition, AC after, traded value before, traded value during): in a
+        // steady fall where every bar trades less than the ongoing minimum, a bar after a signal
+        // loses its own.
+        [Fact]
+        public void HullRoadDropsLowValueSignalsDuringIgnition()
+        {
+            IntervalCollection bars = new IntervalCollection("FALL");
+            for (int i = 0; i < 70; i++)
+            {
+                decimal c = 100 - i * 0.7m - (decimal)Math.Pow(i / 10.0, 2);
+                DateTime day = new DateTime(2020, 1, 1).AddDays(i);
+                bars.Add(new Interval(day, day.AddDays(1), c + 0.3m, c + 0.5m, c - 0.5m, c, 1000, 0, 0, 0));
+            }
+            object[,] r = Parser.Instance.ParseFormula("hullroad(-10, -10, 0, 1000000000)").Evaluate(null, null, bars, null, 0, bars.Count, null);
+            double[] road = Enumerable.Range(52, 18).Select(i => Convert.ToDouble(r[0, i])).ToArray();
+            Assert.Contains(road, v => v < 0);
+            Assert.DoesNotContain(Enumerable.Range(1, road.Length - 1), i => road[i] < 0 && road[i - 1] < 0);
         }
 
         // A script with a mistake is refused with the parser's own error and where it is.

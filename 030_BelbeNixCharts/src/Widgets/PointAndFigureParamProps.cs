@@ -193,8 +193,9 @@ namespace BelbeNix.Charts.Widgets
 			}
 			set
 			{
-				// The controls are filled before _style is assigned, so the change events they
+				// _style is cleared before the controls are filled, so the change events they
 				// raise here find _style null and do not write back into the previous style.
+				_style = null;
 				txtBoxSize.Text = value.BoxSize.ToString();
 				numReversal.Value = value.Reversal;
 				// The combo items are listed in the same order as the PFMethod values, so the
@@ -218,9 +219,9 @@ namespace BelbeNix.Charts.Widgets
 			try
 			{
 				double boxSize = double.Parse(txtBoxSize.Text);
-				// A parsed value that is not a normal double is treated as a parse failure, so the
-				// style keeps its previous settings.
-				if	(!MathUtils.IsNormalDouble(boxSize))
+				// A parsed value that is not a normal positive double is treated as a parse failure,
+				// so the style keeps its previous settings.
+				if	(!MathUtils.IsNormalDouble(boxSize) || boxSize <= 0)
 				{
 					throw new FormatException();
 				}
@@ -244,8 +245,8 @@ namespace BelbeNix.Charts.Widgets
 			try
 			{
 				double d = double.Parse(txtBoxSize.Text);
-				// This is stricter than PropertyChanged, which accepts any normal positive or
-				// negative value; the 0.001 minimum is only enforced here.
+				// This is stricter than PropertyChanged, which accepts any normal positive
+				// value; the 0.001 minimum is only enforced here.
 				if	(d >= 0.001 && MathUtils.IsNormalDouble(d))
 				{
 					return true;

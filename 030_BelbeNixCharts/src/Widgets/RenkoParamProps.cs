@@ -116,14 +116,15 @@ namespace BelbeNix.Charts.Widgets
         }
 
         /// <summary>
-        /// Setting Style fills the controls before _style is stored, so the change events raised by
-        /// those assignments find _style still null (or the old style) and do not write back.
+        /// Setting Style clears _style and fills the controls before the new style is stored, so the
+        /// change events raised by those assignments find _style null and do not write back.
         /// </summary>
         public RenkoStyle Style
         {
             get { return _style; }
             set 
             { 
+                _style = null;
                 txtBoxSize.Text = value.BoxSize.ToString();
                 chkAlignBoxes.Checked = value.AlignBoxes;
                 _style = value;
@@ -132,8 +133,8 @@ namespace BelbeNix.Charts.Widgets
 
         /// <summary>
         /// Shared handler for both controls. A box size that does not parse or is not a normal
-        /// double leaves the style untouched, including AlignBoxes, yet ValueChanged is still
-        /// raised.
+        /// positive double leaves the style untouched, including AlignBoxes, yet ValueChanged is
+        /// still raised.
         /// </summary>
         private void PropertyChanged(object sender, EventArgs e)
         {
@@ -145,7 +146,7 @@ namespace BelbeNix.Charts.Widgets
                 // Parses with the current culture, so "1,5" and "1.5" are read differently
                 // depending on regional settings.
                 double boxSize = double.Parse(txtBoxSize.Text);
-                if (!MathUtils.IsNormalDouble(boxSize))
+                if (!MathUtils.IsNormalDouble(boxSize) || boxSize <= 0)
                     throw new FormatException();
 
                 _style.BoxSize = boxSize;
