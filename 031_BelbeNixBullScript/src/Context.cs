@@ -157,8 +157,8 @@ namespace BelbeNix.BullScript {
 				}
 
 				// Primary bars after the other series' last bar get a flat bar at its last close.
+				if (intervals.Count > 0) close = intervals[intervals.Count - 1].Close;
 				while (rci < primaryRange.Count) {
-					if (intervals.Count > 0) close = intervals[intervals.Count - 1].Close;
 					Interval xval = new Interval(primaryRange[rci].StartTime, primaryRange[rci].EndTime, close);
 					ric.Add(xval);
 					++rci;

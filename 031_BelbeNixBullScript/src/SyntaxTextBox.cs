@@ -526,16 +526,14 @@ namespace BelbeNix.BullScript
             
             if (editText)
             {
+                // Growth is measured in "\n"-only text, so Enter adds one. The entry is forced to
+                // "\n" below because the box holds a single character for it.
+                string parsingText = Text.Replace("\r\n", "\n");
+                int chLength = parsingText.Length - prevText.Replace("\r\n", "\n").Length;
+
                 // Only growth is recorded as "add"; deletions were already recorded on KeyDown.
-                if (Text.Replace("\r\n", "\n").Length > prevText.Replace("\r\n", "\n").Length)
+                if (chLength > 0)
                 {
-                    string parsingText = Text.Replace("\r\n", "\n");
-
-                    // Growth is measured in "\n"-only text, so Enter adds one. The entry is forced to
-                    // "\n" below because the box holds a single character for it.
-                    int chLength = parsingText.Length - prevText.Replace("\r\n", "\n").Length;
-                    if (chLength == 0) chLength = 1;
-
                     string textList = "";
                     if( (this.SelectionStart - chLength) >= 0)
                     textList = parsingText.Substring(this.SelectionStart - chLength, chLength);
