@@ -348,14 +348,20 @@ namespace Tests.BelbeNixCharts
         // the user's clicks).
         private static void WhenOpen<T>(Action<T> act) where T : Form
         {
+            WhenOpen(f => f is T, f => act((T)f));
+        }
+
+        // Runs the action on the first open form that matches, as soon as there is one.
+        private static void WhenOpen(Func<Form, bool> matches, Action<Form> act)
+        {
             EventHandler handler = null;
             handler = delegate
             {
                 foreach (Form f in Application.OpenForms)
-                    if (f is T && f.Visible)
+                    if (matches(f) && f.Visible)
                     {
                         Application.Idle -= handler;
-                        act((T)f);
+                        act(f);
                         return;
                     }
             };
@@ -628,18 +634,7 @@ namespace Tests.BelbeNixCharts
         // Presses OK on the message box that opens next, as the user would.
         private static void WhenMessageShown()
         {
-            EventHandler handler = null;
-            handler = delegate
-            {
-                foreach (Form f in Application.OpenForms)
-                    if (f.GetType().Name == "MessageBoxForm" && f.Visible)
-                    {
-                        Application.Idle -= handler;
-                        f.Close();
-                        return;
-                    }
-            };
-            Application.Idle += handler;
+            WhenOpen(f => f.GetType().Name == "MessageBoxForm", f => f.Close());
         }
 
         // Renaming a level template in the template manager to a name that cannot be saved (the
