@@ -188,7 +188,7 @@ namespace BelbeNix.BullAlert
             _criteria = new CriteriaCollection();
             foreach (ICriteria cri in alert.Criteria)
             {
-                _criteria.Add((ICriteria)cri.Clone());
+                _criteria.Add(cri.Clone());
             }
             _currentAlertSetting = alert.CurrentAlertSetting;
             _currentAlertMethod = alert.CurrentAlertMethod;

@@ -413,7 +413,7 @@ result;";
 			}
 
 			Alert alert = _currentAlert;
-            object latestData = ((Object[])e.Data)[((Object[])e.Data).Length - 1];
+            object latestData = e.Data[e.Data.Length - 1];
             string latestValue = latestData.ToString();
 			double value;
 			try {
@@ -426,7 +426,7 @@ result;";
                     nValue.Number = value;
                     bCriteria.SecondValue = nValue;
                     alert.Criteria[0] = bCriteria;
-                    latestData = ((Object[])e.Data)[((Object[])e.Data).Length - 2];
+                    latestData = e.Data[e.Data.Length - 2];
                     latestValue = latestData.ToString();
                     value = double.Parse(latestValue);
                 }
@@ -446,13 +446,13 @@ result;";
 		/// </summary>
 		private void AlertScan_RejectFound(object sender, RejectFoundEventArgs e)
 		{
-            if (_currentAlert == null || (Object[])e.Data == null)
+            if (_currentAlert == null || e.Data == null)
 			        {
 				return;
 			}
 			
 			Alert alert = _currentAlert;
-			object latestData = ((Object[])e.Data)[((Object[])e.Data).Length - 1];
+			object latestData = e.Data[e.Data.Length - 1];
             string latestValue = latestData.ToString();
 			double value;
 			try {
@@ -465,7 +465,7 @@ result;";
                     nValue.Number = value;
                     bCriteria.SecondValue = nValue;
                     alert.Criteria[0] = bCriteria;
-                    latestData = ((Object[])e.Data)[((Object[])e.Data).Length - 2];
+                    latestData = e.Data[e.Data.Length - 2];
                     latestValue = latestData.ToString();
                     value = double.Parse(latestValue);
                 }
