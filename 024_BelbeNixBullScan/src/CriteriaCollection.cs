@@ -214,9 +214,9 @@ namespace BelbeNix.BullScan
 				// The new list holds the same criterion objects, not copies, so changes made
 				// through it reach this collection.
 				CriteriaCollection output = new CriteriaCollection();
-				foreach (ICriteria i in this)
+				foreach (ICriteria criterion in this)
 				{
-					if (i.Enabled) output.Add(i);
+					if (criterion.Enabled) output.Add(criterion);
 				}
 				return output;
 			}
@@ -290,9 +290,8 @@ namespace BelbeNix.BullScan
 		/// <param name="addComments"></param>
 		public void AssignVariables(ScriptBuilder sb, bool addComments)
 		{
-			// Despite its name, this is true until the first variable is written; it makes sure
-			// the heading is printed only once.
-			bool hasVariables = true;
+			// True until the first variable is written, so the heading is printed only once.
+			bool firstVariable = true;
 
 			foreach (ICriteria criteria in this.EnabledCriteria)
 			{
@@ -303,8 +302,8 @@ namespace BelbeNix.BullScan
 						ModifyableValue mv = (ModifyableValue) value;
 						if (mv.CacheInVariable)
 						{
-							if (hasVariables && addComments) sb.Append("{Variables}\r\n");
-							hasVariables = false;
+							if (firstVariable && addComments) sb.Append("{Variables}\r\n");
+							firstVariable = false;
 							
 							if (value is BullScriptValue)
 							{
@@ -326,7 +325,7 @@ namespace BelbeNix.BullScan
 
 			// A blank line closes the variables block only when at least one variable was written
 			// and comments are on.
-			if (!hasVariables & addComments) sb.Append("\r\n");
+			if (!firstVariable & addComments) sb.Append("\r\n");
 		}
 
 		/// <summary>

@@ -112,15 +112,15 @@ namespace BelbeNix.BullScan
 		}
 		public static RegistryKey GetRegKey(bool writable, bool localMachine)
 		{
-			RegistryKey user = localMachine ? Microsoft.Win32.Registry.LocalMachine : Microsoft.Win32.Registry.CurrentUser;
+			RegistryKey hive = localMachine ? Microsoft.Win32.Registry.LocalMachine : Microsoft.Win32.Registry.CurrentUser;
 
-			RegistryKey prefs = user.OpenSubKey(Preferences.RegistryPath, writable);
+			RegistryKey prefs = hive.OpenSubKey(Preferences.RegistryPath, writable);
 
 			if(prefs==null)
 			{
 				try
 				{
-					prefs = user.CreateSubKey(Preferences.RegistryPath);
+					prefs = hive.CreateSubKey(Preferences.RegistryPath);
 				}
 				catch(System.UnauthorizedAccessException)
 				{
@@ -132,7 +132,7 @@ namespace BelbeNix.BullScan
 				}
 				
 				if(writable)
-					prefs = user.OpenSubKey(Preferences.RegistryPath, writable);
+					prefs = hive.OpenSubKey(Preferences.RegistryPath, writable);
 			}
 				
 			return prefs;

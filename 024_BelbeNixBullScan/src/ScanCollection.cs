@@ -373,7 +373,7 @@ namespace BelbeNix.BullScan
 			if (value.Name == newName) return;
 			// Only a scan already in the list has a file that can be renamed.
 			if (!InnerList.Contains(value)) throw new InvalidOperationException("List doesn't contain item yet");
-			string currentName = ItemToPath(value);
+			string currentPath = ItemToPath(value);
 			string pathForNewName = NameToPath(newName);
 			// A built-in being renamed for the first time takes its old name as OriginalName; the
 			// built-in then stays hidden and its custom copy can still be restored.
@@ -385,7 +385,7 @@ namespace BelbeNix.BullScan
 				value.OriginalName = value.Name;
 			// When old and new names map to the same path, saving and then deleting would remove
 			// the only copy, so nothing is written to disk.
-			if (currentName != pathForNewName)
+			if (currentPath != pathForNewName)
 			{
 				string name = value.Name;
 				try
@@ -396,11 +396,11 @@ namespace BelbeNix.BullScan
 					// not lose the scan; the name is put back if anything throws. A name that differs
 					// only in letter case may be the same file, so that file is moved to the new name
 					// first and not deleted.
-					if (string.Compare(currentName, pathForNewName, true) == 0 && File.Exists(currentName))
-						File.Move(currentName, pathForNewName);
+					if (string.Compare(currentPath, pathForNewName, true) == 0 && File.Exists(currentPath))
+						File.Move(currentPath, pathForNewName);
 					SaveItem(pathForNewName, value);
-					if (string.Compare(currentName, pathForNewName, true) != 0)
-						File.Delete(currentName);
+					if (string.Compare(currentPath, pathForNewName, true) != 0)
+						File.Delete(currentPath);
 				}
 				catch (Exception e)
 				{

@@ -487,7 +487,7 @@ namespace BelbeNix.BullScan
 		{
 			_requests = new ArrayList();
 
-			Hashtable t = new Hashtable();
+			Hashtable groups = new Hashtable();
 
 			SecurityList list = this.Scan.SymbolGroups.MergeGroups().CompleteClone();
 
@@ -496,44 +496,44 @@ namespace BelbeNix.BullScan
 			int totalSymbols = 0;
 			// The flag is recomputed for every entry; only a GenericSecurity with a dotted symbol
 			// sets it.
-			bool first = false;
+			bool keyByPrefix = false;
 			string tmpSym = "";
 
 			foreach(Security sec in list)
 			{
 				Type mytype = sec.GetType();
-				first = false;
+				keyByPrefix = false;
 
 				if(mytype.FullName.IndexOf("GenericSecurity") > -1)
 				{
 					if(sec.Symbol.IndexOf(".") > -1)
-						first = true;
+						keyByPrefix = true;
 					else
-						first = false;
+						keyByPrefix = false;
 				}
 
 				SecurityList slist;
-				if(first) 
+				if(keyByPrefix) 
 				{
 					tmpSym = DButils.getPrefixSymbol(sec.Symbol);
 
 				
-					if(t.Contains(tmpSym))
-						slist = (SecurityList)t[tmpSym];
+					if(groups.Contains(tmpSym))
+						slist = (SecurityList)groups[tmpSym];
 					else 
 					{
 						slist = new SecurityList();
-						t.Add(tmpSym, slist);
+						groups.Add(tmpSym, slist);
 					}
 				} 
 				else
 				{
-					if(t.Contains(mytype))
-						slist = (SecurityList)t[mytype];
+					if(groups.Contains(mytype))
+						slist = (SecurityList)groups[mytype];
 					else
 					{
 						slist = new SecurityList();
-						t.Add(mytype, slist);
+						groups.Add(mytype, slist);
 					}
 				}
 
@@ -543,7 +543,7 @@ namespace BelbeNix.BullScan
 			}
 
 			_itemsEstTotal = totalSymbols;
-			foreach(SecurityList slist in t.Values)
+			foreach(SecurityList slist in groups.Values)
 			{
 				tmpSym = "";
 

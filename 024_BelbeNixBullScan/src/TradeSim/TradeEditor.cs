@@ -1157,9 +1157,9 @@ namespace BelbeNix.BullScan.TradeSim
 
 						// Only the trigger-only method has no threshold amount, so the threshold
 						// row is disabled just for that method.
-						bool triggerOfOnlyMethodSelected = (value != TradePyramids.Trigger);
-						lblPyramidThreshold.Enabled = triggerOfOnlyMethodSelected;
-						panelThreshold.Enabled = triggerOfOnlyMethodSelected;
+						bool usesThreshold = (value != TradePyramids.Trigger);
+						lblPyramidThreshold.Enabled = usesThreshold;
+						panelThreshold.Enabled = usesThreshold;
 
 						if ((value == TradePyramids.PercentProfit) || (value == TradePyramids.PercentProfitAndTrigger) || 
 							(value == TradePyramids.PercentProfitOrTrigger))
@@ -1651,9 +1651,9 @@ namespace BelbeNix.BullScan.TradeSim
 			panelTradePyramids.Enabled = chkTradePyramids.Checked;
 			// This compares the raw combo index, where 0 is the trigger-only item. It is the same
 			// test as TradePyramids != Trigger.
-			bool triggerOfOnlyMethodSelected = (cmbPyramidMethod.SelectedIndex != 0);
-			lblPyramidThreshold.Enabled = triggerOfOnlyMethodSelected;
-			panelThreshold.Enabled = triggerOfOnlyMethodSelected;
+			bool usesThreshold = (cmbPyramidMethod.SelectedIndex != 0);
+			lblPyramidThreshold.Enabled = usesThreshold;
+			panelThreshold.Enabled = usesThreshold;
 			PropertyChanged();
 		}
 
@@ -1661,9 +1661,9 @@ namespace BelbeNix.BullScan.TradeSim
 		{
 			// Reads the enum through the getter, so the checkbox state is part of the result.
 			TradePyramids tpCode = TradePyramids; 
-			bool triggerOfOnlyMethodSelected = ( tpCode != TradePyramids.Trigger);
-			lblPyramidThreshold.Enabled = triggerOfOnlyMethodSelected;
-			panelThreshold.Enabled = triggerOfOnlyMethodSelected;
+			bool usesThreshold = ( tpCode != TradePyramids.Trigger);
+			lblPyramidThreshold.Enabled = usesThreshold;
+			panelThreshold.Enabled = usesThreshold;
 
 			// The label is set only for the percent and dollar groups. Trigger-only leaves the
 			// last text in place while the row is disabled.

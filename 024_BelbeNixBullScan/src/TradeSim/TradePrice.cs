@@ -86,7 +86,7 @@ namespace BelbeNix.BullScan.TradeSim
 				}
 			}
 
-			bool foundTriggerType= false;
+			bool foundPriceType= false;
 			XmlHelper helper= new XmlHelper(reader);
 			while (helper.ReadThisLevel(false))
 			{
@@ -98,33 +98,33 @@ namespace BelbeNix.BullScan.TradeSim
 							case "BullScript":
 								tradePrice.PriceType= PriceType.BullScript;
 								tradePrice.BullScript= ReadXmlBullScript(reader);
-								foundTriggerType = true;
+								foundPriceType = true;
 								break;
 						}
 						break;
 					// Whitespace-only text still counts as found and leaves the type at its
 					// default of Close.
 					case XmlNodeType.Text:
-						string triggerTypeStr= reader.Value.Trim();
-						if (triggerTypeStr.Length > 0)
+						string priceTypeText= reader.Value.Trim();
+						if (priceTypeText.Length > 0)
 						{
 							try
 							{
 								// The parse ignores case, so "close" and "Close" both read back as
 								// the same type.
-								tradePrice.PriceType= (PriceType) Enum.Parse(typeof (PriceType), triggerTypeStr, true);
+								tradePrice.PriceType= (PriceType) Enum.Parse(typeof (PriceType), priceTypeText, true);
 							}
 							catch (ArgumentException ae)
 							{
-								throw new ApplicationException("Unknown trade price type: "+ triggerTypeStr, ae);
+								throw new ApplicationException("Unknown trade price type: "+ priceTypeText, ae);
 							}
 						}
-						foundTriggerType= true;
+						foundPriceType= true;
 						break;
 				}
 			}
 
-			if (foundTriggerType)
+			if (foundPriceType)
 				return tradePrice;
 			throw new ApplicationException("No recognised trigger price details could be found.");
 		}
