@@ -81,7 +81,7 @@ namespace BelbeNix.BullScan
 						// missing alias sets Display back to Formula.
 						if (ea.Display != ea.Formula)
 							writer.WriteAttributeString("alias", ea.Display);
-						writer.WriteString(((ExpressionArgument)arg).Formula);
+						writer.WriteString(ea.Formula);
 					}
 		 			else if (arg is int)
 					{

@@ -1729,7 +1729,7 @@ namespace BelbeNix.BullScan
 					}
 
 					// On right click, show shortcut menu for cell
-					cellMenuArgs = new CellContextMenuEventArgs((string)this.dataGrid[0, hit.RowIndex].ToString(), (string)this.dataGrid[hit.ColumnIndex, hit.RowIndex].ToString(), hit.RowIndex, hit.ColumnIndex);
+					cellMenuArgs = new CellContextMenuEventArgs(this.dataGrid[0, hit.RowIndex].ToString(), this.dataGrid[hit.ColumnIndex, hit.RowIndex].ToString(), hit.RowIndex, hit.ColumnIndex);
 				}
 				else if (e.Button == MouseButtons.Left)
 				{					
@@ -2027,7 +2027,7 @@ namespace BelbeNix.BullScan
 							ret = (ShortCutKeyEventArgs)this._keyTable[e.KeyCode.ToString()];
 						}
 
-						if (ret != null) {this.SysShortCutKeyEventHandler(this, (ShortCutKeyEventArgs)ret);}
+						if (ret != null) {this.SysShortCutKeyEventHandler(this, ret);}
 					}
 				}
 			}

@@ -362,7 +362,7 @@ namespace BelbeNix.BullScan.TradeSim
 
                 // The editor is modal and owned by the parent form. Any result other than OK
                 // leaves the script untouched.
-                if (((Form)helper).ShowDialog(this.ParentForm) == DialogResult.OK)
+                if (helper.ShowDialog(this.ParentForm) == DialogResult.OK)
                 {
                     this.txtBullScript.Text = helper.Script;
                     // ValueChanged is raised even if the editor returned the same text, because

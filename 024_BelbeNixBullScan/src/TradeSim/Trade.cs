@@ -743,7 +743,7 @@ namespace BelbeNix.BullScan.TradeSim
 
         public int Add(Trade value)
         {
-            return List.Add((object) value);
+            return List.Add(value);
         }
 
         public Trade this[int index]
@@ -769,12 +769,12 @@ namespace BelbeNix.BullScan.TradeSim
 
         public bool Contains(Trade value)
         {
-            return List.Contains((object) value);
+            return List.Contains(value);
         }
 
         public int IndexOf(Trade value)
         {
-            return List.IndexOf((object) value);
+            return List.IndexOf(value);
         }
 
         public void Serialize(XmlWriter writer)
