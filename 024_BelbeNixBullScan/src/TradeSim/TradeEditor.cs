@@ -108,8 +108,8 @@ namespace BelbeNix.BullScan.TradeSim
 			Icon = Preferences.AppIcon;
             Themes.ApplyThemes(this);
 
-            exitTrigger.ScriptValidationPrefix = "EntryPrice:=C; EntryTrigger:=false;\r\n";
-            exitPrice.ScriptValidationPrefix = "EntryPrice:=C; EntryTrigger:=false;\r\n";
+            exitTrigger.ScriptValidationPrefix = Trade.ExitScriptValidationPrefix;
+            exitPrice.ScriptValidationPrefix = Trade.ExitScriptValidationPrefix;
 		}
 
 		/// <summary>
@@ -1414,7 +1414,7 @@ namespace BelbeNix.BullScan.TradeSim
 			{
 				// This is the same prefix the exit editors use. The stop script runs with an entry
 				// price, so EntryPrice must be defined for the check to parse.
-				string prefix = "EntryPrice:=C; EntryTrigger:=false;\r\n";
+				string prefix = Trade.ExitScriptValidationPrefix;
 				string script = prefix + scriptInitialStop.Text;
 				error = ScriptBuilder.CheckUserScript(Parser, script, true, false);
 				if (error != null)
