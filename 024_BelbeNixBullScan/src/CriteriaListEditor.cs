@@ -53,21 +53,18 @@ namespace BelbeNix.BullScan
 		{
 			if (Utils.dpiScale > 1)
 			{
-				int lbsWidth = listView.Width;
 				float width = 0.7f;
 				// Column widths are fractions of the list width, scaled for DPI. For example, at
 				// width 610 and scale 1.5, the criteria column is (int)(610*0.7*1.5) = 640 and the
 				// other two are (int)(610*0.18*1.5) = 164.
-				int w1 = (int)(((listView.Width)* (width)) * Utils.dpiScale);
-				colCriteria.Width = w1;
+				colCriteria.Width = (int)(((listView.Width)* (width)) * Utils.dpiScale);
 
 				float width2 = 0.18f;
 				int w2 = (int)(((listView.Width) * (width2)) * Utils.dpiScale);
 				colImportance.Width = w2;
 				colRequired.Width = w2;
 				int iconSize = (int)(16 * Utils.dpiScale);//onSizeChanged get new size
-				Size d = new Size(iconSize, iconSize);
-				listView.SmallImageList = Utils.resizeImagelist(imageList, d);
+				listView.SmallImageList = Utils.resizeImagelist(imageList, new Size(iconSize, iconSize));
 			}
 			
 		}

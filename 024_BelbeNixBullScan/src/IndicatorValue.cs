@@ -354,8 +354,7 @@ namespace BelbeNix.BullScan
 		{
 			get
 			{
-				string name = _indicatorName;
-				switch (name)
+				switch (_indicatorName)
 				{
 					case "Moving Average":
 						return DescriptionMA();

@@ -926,7 +926,6 @@ namespace BelbeNix.BullScan
 				newRow[1] = e.Reason;
 			}
 
-			int rejectPosition = this.dataGridRejects.RowCount;
 			int currentRejectCount = this.RowCount;
 
 			if ((currentRejectCount > 0) && (CurrentRow > -1) && (CurrentRow < this.dataGridRejects.RowCount) && (this.dataGridRejects.Rows[this.CurrentRow].Selected == true) )
@@ -1505,8 +1504,7 @@ namespace BelbeNix.BullScan
 			}
 			else // Deselect all
 			{			
-				DataGridViewSelectedRowCollection selRows = this.dataGrid.SelectedRows;
-				foreach (DataGridViewRow row in selRows)
+				foreach (DataGridViewRow row in this.dataGrid.SelectedRows)
 				{
 					row.Selected = false;
 				}

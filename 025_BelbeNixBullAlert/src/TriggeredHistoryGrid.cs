@@ -105,9 +105,7 @@ namespace BelbeNix.BullAlert
 
     protected override void OnKeyDown(KeyEventArgs e)
     {
-      Keys key = e.KeyCode;
-
-      switch (key)
+      switch (e.KeyCode)
       {
         // Marked handled so the base grid does not also act on Delete.
         case Keys.Delete:

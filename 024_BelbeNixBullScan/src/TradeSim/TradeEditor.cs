@@ -1414,8 +1414,7 @@ namespace BelbeNix.BullScan.TradeSim
 			{
 				// This is the same prefix the exit editors use. The stop script runs with an entry
 				// price, so EntryPrice must be defined for the check to parse.
-				string prefix = Trade.ExitScriptValidationPrefix;
-				string script = prefix + scriptInitialStop.Text;
+				string script = Trade.ExitScriptValidationPrefix + scriptInitialStop.Text;
 				error = ScriptBuilder.CheckUserScript(Parser, script, true, false);
 				if (error != null)
 				{

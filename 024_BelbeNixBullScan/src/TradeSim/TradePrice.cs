@@ -28,8 +28,7 @@ namespace BelbeNix.BullScan.TradeSim
 		{
 			// A shallow copy is enough here because every field is a value type or an immutable
 			// string.
-			TradePrice t= (TradePrice) this.MemberwiseClone();
-			return t;
+			return (TradePrice) this.MemberwiseClone();
 		}
 
 		#endregion

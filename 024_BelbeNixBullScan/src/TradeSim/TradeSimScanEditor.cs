@@ -638,15 +638,13 @@ namespace BelbeNix.BullScan.TradeSim
 
 		private ListViewItem MakeListViewItem(Trade trade, bool selected)
 		{
-			ListViewItem item = new ListViewItem() 
+			return new ListViewItem() 
 			{ 
 				Tag = trade,
 				Text = trade.Description,
 				ImageIndex = trade.Enabled ? 0 : 1,
 				Selected = selected,
 				SubItems = {trade.PositionType.ToString()}};
-
-			return item;
 		}
 		#endregion
 		#region Inherited
