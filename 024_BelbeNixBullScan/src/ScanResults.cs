@@ -926,7 +926,6 @@ namespace BelbeNix.BullScan
 				newRow[1] = e.Reason;
 			}
 
-			int rejectPosition = this.dataGridRejects.RowCount;
 			int currentRejectCount = this.RowCount;
 
 			if ((currentRejectCount > 0) && (CurrentRow > -1) && (CurrentRow < this.dataGridRejects.RowCount) && (this.dataGridRejects.Rows[this.CurrentRow].Selected == true) )
@@ -1505,8 +1504,7 @@ namespace BelbeNix.BullScan
 			}
 			else // Deselect all
 			{			
-				DataGridViewSelectedRowCollection selRows = this.dataGrid.SelectedRows;
-				foreach (DataGridViewRow row in selRows)
+				foreach (DataGridViewRow row in this.dataGrid.SelectedRows)
 				{
 					row.Selected = false;
 				}
@@ -1729,7 +1727,7 @@ namespace BelbeNix.BullScan
 					}
 
 					// On right click, show shortcut menu for cell
-					cellMenuArgs = new CellContextMenuEventArgs((string)this.dataGrid[0, hit.RowIndex].ToString(), (string)this.dataGrid[hit.ColumnIndex, hit.RowIndex].ToString(), hit.RowIndex, hit.ColumnIndex);
+					cellMenuArgs = new CellContextMenuEventArgs(this.dataGrid[0, hit.RowIndex].ToString(), this.dataGrid[hit.ColumnIndex, hit.RowIndex].ToString(), hit.RowIndex, hit.ColumnIndex);
 				}
 				else if (e.Button == MouseButtons.Left)
 				{					
@@ -2027,7 +2025,7 @@ namespace BelbeNix.BullScan
 							ret = (ShortCutKeyEventArgs)this._keyTable[e.KeyCode.ToString()];
 						}
 
-						if (ret != null) {this.SysShortCutKeyEventHandler(this, (ShortCutKeyEventArgs)ret);}
+						if (ret != null) {this.SysShortCutKeyEventHandler(this, ret);}
 					}
 				}
 			}
