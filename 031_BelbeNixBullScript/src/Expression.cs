@@ -1815,7 +1815,7 @@ namespace BelbeNix.BullScript
                 // The cache is looked up only when the caller passed no list, so a list supplied
                 // by an outer backfill loop takes precedence over the stored one.
                 if (previous == null && cache != null)
-                    previous = (ArrayList)cache[this];
+                    previous = cache[this];
                 // A cached list short-circuits evaluation: any index already inside it returns the
                 // stored value without touching the child. An index past its end falls through to
                 // a fresh evaluation of that single index.
@@ -1845,7 +1845,7 @@ namespace BelbeNix.BullScript
                 {
                     // The cached list is re-read here because the list passed in may be stale or
                     // null once the child has thrown.
-                    previous = (ArrayList)cache[this];
+                    previous = cache[this];
                 }
                 if (previous == null)
                 {
@@ -1883,7 +1883,7 @@ namespace BelbeNix.BullScript
         {
             if (cache != null)
             {
-                previous = (ArrayList)cache[this];
+                previous = cache[this];
             }
             if (previous == null)
             {

@@ -75,7 +75,7 @@ namespace BelbeNix.BullScript
             // otherwise the function runs every time.
             if (CacheResults && cache != null)
             {
-                cachedResults = (ArrayList)cache[this];
+                cachedResults = cache[this];
 
                 if (cachedResults == null)
                     cache[this] = cachedResults = new ArrayList();

@@ -325,7 +325,7 @@ namespace BelbeNix.BullScript
 				if (Double.IsNaN (val))
 					cache.Add (null);
 				else
-					cache.Add ((int)a);
+					cache.Add (a);
 			}
 
 			if (Double.IsNaN (val))

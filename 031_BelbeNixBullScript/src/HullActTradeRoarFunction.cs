@@ -90,7 +90,7 @@ namespace BelbeNix.BullScript
 					if (nodata - period + 1 >= range.Count)
 						break;
 					decimal X = (decimal)(nodata - period + 1);
-					decimal Y5 = (decimal)range[nodata - period + 1].Close;
+					decimal Y5 = range[nodata - period + 1].Close;
 					SY5 += X;
 					SX5 += Y5;
 					SX2Y5 += X*X;
@@ -99,7 +99,7 @@ namespace BelbeNix.BullScript
 					
 				    if (period <= 8)
 				    {
-				        decimal currentdayVolume = (decimal)(range[nodata - period + 1].Volume*(range[nodata - period + 1].High+range[nodata - period + 1].Low)/2);
+				        decimal currentdayVolume = range[nodata - period + 1].Volume*(range[nodata - period + 1].High+range[nodata - period + 1].Low)/2;
 				        volume += currentdayVolume;
 				        // volume20 sums only the latest 4 bars, while volume sums the latest 8.
 				        if (period <= 4)

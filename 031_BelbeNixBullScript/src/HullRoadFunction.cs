@@ -89,7 +89,7 @@ namespace BelbeNix.BullScript
 					if (iIndex - period + 1 >= range.Count)
 						break;
 					decimal X = (decimal)(iIndex - period + 1);
-					decimal Y5 = (decimal)range[iIndex - period + 1].Close;
+					decimal Y5 = range[iIndex - period + 1].Close;
 					// As in HullRoar, SY5 sums bar indexes and SX5 sums closes despite the names.
 					SY5 += X;
 					SX5 += Y5;
@@ -98,7 +98,7 @@ namespace BelbeNix.BullScript
 					SXY5 += X*Y5;
 					if (period <= 13)
 					{
-						volume = volume + (decimal)(range[iIndex - period + 1].Volume*(range[iIndex - period + 1].High + range[iIndex - period + 1].Low))/2;
+						volume = volume + (range[iIndex - period + 1].Volume*(range[iIndex - period + 1].High + range[iIndex - period + 1].Low))/2;
 						if (period == 13) 
 							SX13Y5W = SX5/13;
 					}
@@ -135,7 +135,7 @@ namespace BelbeNix.BullScript
 				if (minroad == decimal.MaxValue || min6turnratio == decimal.MaxValue) // Failed
 					return new UDRoad();
 
-				decimal road = (decimal)minroad;
+				decimal road = minroad;
 				// The most negative ratio, scaled by 5200 and truncated; e.g. -0.01 gives -52.
 				slp56 = (decimal)(long)(new decimal(5200)*min6turnratio); // Rate of acceleration of road
 				decimal amount = volume;

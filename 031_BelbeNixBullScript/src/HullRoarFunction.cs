@@ -93,7 +93,7 @@ namespace BelbeNix.BullScript
 					if (iIndex - period + 1 >= range.Count)
 						break;
 					decimal X = (decimal)(iIndex - period + 1);
-					decimal Y5 = (decimal)range[iIndex - period + 1].Close;
+					decimal Y5 = range[iIndex - period + 1].Close;
 					// The names are swapped: SY5 sums the bar index (x) and SX5 sums the close
 					// (y); the slope formula below uses them in that sense.
 					SY5 += X;
@@ -128,13 +128,13 @@ namespace BelbeNix.BullScript
 					if (period <= 13)
 					{
 						// accumulate traded value
-						SumPV += ((decimal)(range[iIndex - period + 1].Volume*(range[iIndex - period + 1].High + range[iIndex - period + 1].Low))/2);
+						SumPV += ((range[iIndex - period + 1].Volume*(range[iIndex - period + 1].High + range[iIndex - period + 1].Low))/2);
 					}
 				}
 				if (xatmaxroar == decimal.MinValue) // Failed
 					return new LDRoar();
 				
-				decimal roar = (decimal)xatmaxroar;
+				decimal roar = xatmaxroar;
 				decimal amount = SumPV;
 				
 				// Get Latest ATR ratio{roar/ATR}

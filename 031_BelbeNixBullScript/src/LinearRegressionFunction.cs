@@ -62,7 +62,7 @@ namespace BelbeNix.BullScript {
             for( int i=start; i!=end; i++ )
             {
                 decimal xx = (decimal)(i+xoffs);
-                decimal yy = (decimal)vals[i];
+                decimal yy = vals[i];
                 sumX += xx;
                 sumY += yy;
                 sumXX += xx*xx;

@@ -154,7 +154,7 @@ namespace BelbeNix.BullScript
 
 			// A fixed percentage from the external constructor overrides the period; otherwise the
 			// usual 2/(n+1) factor applies, so 9 periods give 0.2.
-			double percent = _exponentialPercent != 0 ? _exponentialPercent : (2.0 / (double)((double)periods + 1.0));
+			double percent = _exponentialPercent != 0 ? _exponentialPercent : (2.0 / ((double)periods + 1.0));
 			double opercent = 1.0 - percent;
 
 			// Only bars past the end of the cache are computed; earlier indexes are served from
@@ -313,7 +313,7 @@ namespace BelbeNix.BullScript
 				if (k == 0.0)
 					cache.Add (null);
 				else
-					cache.Add ((double)(((k-vol)*prev+vol*data) / k));
+					cache.Add (((k-vol)*prev+vol*data) / k);
 			}
 
 			return cache[cache.Count - 1];
