@@ -354,8 +354,7 @@ public class FormDefaults : System.Windows.Forms.Form
         // The collapsed height is recorded before the form grows by the panel height, so hiding
         // returns to the same size.
         heightWhenDetailsHidden = Size.Height;
-        var detailPanelheight = panelAdvanced.Size.Height;
-        Size = new System.Drawing.Size(Size.Width, Size.Height + detailPanelheight);
+        Size = new System.Drawing.Size(Size.Width, Size.Height + panelAdvanced.Size.Height);
         cmdShowDetails.Text = "Hide Advanced";
     }
 }

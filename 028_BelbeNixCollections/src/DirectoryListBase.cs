@@ -166,8 +166,7 @@ namespace BelbeNix.Collections
 			{
 				try
 				{
-					object o = LoadItem(file);
-					InnerList.Add(o);
+					InnerList.Add(LoadItem(file));
 				}
 				catch
 				{

@@ -47,8 +47,7 @@ namespace BelbeNix.BullScript {
 		/// made in either affect both.
 		/// </summary>
 		public Context ShallowCopy() {
-			Context newContext = (Context) this.MemberwiseClone();
-			return newContext;
+			return (Context) this.MemberwiseClone();
 		}
 
 		public IDictionary SecurityData {

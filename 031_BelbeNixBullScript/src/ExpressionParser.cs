@@ -607,8 +607,7 @@ namespace BelbeNix.BullScript
 				}
 			}
 			if (msxFn != null && result.Count-1 < msxFn.Arguments.Length) throw new ParseException(ParseException.ErrorType.IncorrectNumberofArguments, "Not enough arguments", start, end);
-			Expression[] parameterArray = (Expression[]) result.ToArray(typeof(Expression));
-			return parameterArray;
+			return (Expression[]) result.ToArray(typeof(Expression));
 		}
 
 		/// <summary>

@@ -280,14 +280,12 @@ namespace BelbeNix.BullScript
                 // zero removed, stopping at the first nonzero close from the end.
                 if (Attributes.ContainsKey("extend_to_right"))
                 {
-                    BelbeNix.Data.IntervalCollection rWZV = new BelbeNix.Data.IntervalCollection(range.Intervals, false);
-                    rangeWithoutZeroValue = new SymbolData(rWZV);
+                    rangeWithoutZeroValue = new SymbolData(new BelbeNix.Data.IntervalCollection(range.Intervals, false));
                     bool toComp = true;
                     int compI = rangeWithoutZeroValue.Count - 1;
                     while (toComp && compI >= 0)
                     {
-                        BelbeNix.Data.Interval res = rangeWithoutZeroValue[compI];
-                        if (res.Close == 0.0M)
+                        if (rangeWithoutZeroValue[compI].Close == 0.0M)
                             rangeWithoutZeroValue.Intervals.RemoveAt(compI);
                         else
                             toComp = false;
@@ -500,8 +498,7 @@ namespace BelbeNix.BullScript
             {
                 if (s.Variable != null && s.Variable.ToLower() == variable.ToLower())
                 {
-                    Expression expr = s.Expr;
-                    SubExpression res = new SubExpression(expr);
+                    SubExpression res = new SubExpression(s.Expr);
                     res.Variable = s.Variable.ToString();
                     return res;
                 }
@@ -526,8 +523,7 @@ namespace BelbeNix.BullScript
                 {
                     if (number-- == 0)
                     {
-                        Expression expr = _statements[i].Expr;
-                        return new SubExpression(expr);
+                        return new SubExpression(_statements[i].Expr);
                     }
                 }
             }

@@ -15,8 +15,7 @@ namespace BelbeNix.BullScript
         
         public HullActTradeRoarFunction()
         {
-            IFunction f = new TrueRangeFunction();
-            _argsATR[0] = new FunctionCallExpression(f, new Expression[0]);
+            _argsATR[0] = new FunctionCallExpression(new TrueRangeFunction(), new Expression[0]);
             _argsATR[1] = new IntExpression(7);
             _argsATR[2] = new MovingAveEnumExpression("SIMPLE");
         }

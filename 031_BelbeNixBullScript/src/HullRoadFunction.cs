@@ -15,8 +15,7 @@ namespace BelbeNix.BullScript
         
         public HullRoadFunction()
         {
-            IFunction f = new TrueRangeFunction();
-            _argsATR[0] = new FunctionCallExpression(f, new Expression[0]);
+            _argsATR[0] = new FunctionCallExpression(new TrueRangeFunction(), new Expression[0]);
             // The ATR here is a 13-bar simple average of true range.
             _argsATR[1] = new IntExpression(13);     // 计算TR均线周期值
             _argsATR[2] = new MovingAveEnumExpression("SIMPLE");

@@ -15,8 +15,7 @@ namespace BelbeNix.BullScript
         
         public HullRoarFunction()  // 构造函数——————————————————————————
         {
-            IFunction f = new TrueRangeFunction();
-            _argsATR[0] = new FunctionCallExpression(f, new Expression[0]);
+            _argsATR[0] = new FunctionCallExpression(new TrueRangeFunction(), new Expression[0]);
             // The ATR is a 52-bar simple average of true range.
             _argsATR[1] = new IntExpression(52);     // 计算TR均线周期值
             _argsATR[2] = new MovingAveEnumExpression("SIMPLE");

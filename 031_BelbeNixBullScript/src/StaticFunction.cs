@@ -47,12 +47,10 @@ namespace BelbeNix.BullScript
             object[] argumentValues = new object[arguments.Length];
             for (int i = 0; i != arguments.Length; ++i)
             {
-                var arg = arguments[i].Evaluate(context, index, previous);
-                argumentValues[i] = arg;
+                argumentValues[i] = arguments[i].Evaluate(context, index, previous);
             }
 
-            object result = Run(argumentValues);
-            return result;
+            return Run(argumentValues);
         }
 
         public object ExecuteStatic(Expression[] arguments)

@@ -638,8 +638,7 @@ namespace BelbeNix.BullScript
             // stays disabled.
             try 
             {
-                IDataObject iData = Clipboard.GetDataObject();
-                clipboardHasText = iData.GetDataPresent(DataFormats.Text);
+                clipboardHasText = Clipboard.GetDataObject().GetDataPresent(DataFormats.Text);
             } 
             catch 
             {

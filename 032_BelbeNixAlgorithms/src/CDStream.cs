@@ -22,8 +22,7 @@ namespace BelbeNix.Algorithms
 
             MemoryStream outStream = new MemoryStream();
             ZipOutputStream zipStream = new ZipOutputStream(outStream);
-            ZipEntry your_file = new ZipEntry(zipEntryStr);
-            zipStream.PutNextEntry(your_file);
+            zipStream.PutNextEntry(new ZipEntry(zipEntryStr));
             zipStream.SetLevel(level);
             try
             {
