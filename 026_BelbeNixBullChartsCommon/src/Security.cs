@@ -45,8 +45,8 @@ public abstract class Security : BelbeNix.Data.ISecurity
     /// </summary>
     public virtual void DrawTag(System.Drawing.Graphics g, System.Drawing.Rectangle bounds)
     {
-        var l = TagLetter();
-        if (l == null || (l.Length == 0))
+        var letter = TagLetter();
+        if (letter == null || (letter.Length == 0))
             return;
         // Draw the letter in the top right corner
         using (System.Drawing.Font tagFont = new("Verdana", 6))
@@ -54,7 +54,7 @@ public abstract class Security : BelbeNix.Data.ISecurity
             using (System.Drawing.StringFormat sf = new())
             {
                 sf.Alignment = System.Drawing.StringAlignment.Far;
-                g.DrawString(l, tagFont, System.Drawing.Brushes.Gray, bounds, sf);
+                g.DrawString(letter, tagFont, System.Drawing.Brushes.Gray, bounds, sf);
             }
         }
     }

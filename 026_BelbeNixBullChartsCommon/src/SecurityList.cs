@@ -153,7 +153,7 @@ public class SecurityList : System.Collections.CollectionBase
     /// <returns>Boolean value as security exists or not.</returns>
     public bool SecExists(BelbeNix.BullCharts.Common.Security data)
     {
-        bool b = false;
+        bool hasSymbolRef = false;
         BelbeNix.MetaStock.MSSymbolRef msNewData = new();
         // SymbolRef is found by reflection, so only runtime types that expose it take the
         // path-matching branch. A SymbolRef that is not an MSSymbolRef makes the cast throw.
@@ -161,13 +161,13 @@ public class SecurityList : System.Collections.CollectionBase
         if (prop != null)
         {
             msNewData = (BelbeNix.MetaStock.MSSymbolRef)prop.GetValue(data, null);
-            b = true;
+            hasSymbolRef = true;
         }
         foreach (BelbeNix.BullCharts.Common.Security security in this)
         {
             // When the new item has a SymbolRef, a match needs an equal symbol and an equal Path.
             // Items without SymbolRef are skipped in that mode.
-            if (b)
+            if (hasSymbolRef)
             {
                 prop = security.GetType().GetProperty("SymbolRef");
                 if (prop != null)

@@ -398,9 +398,9 @@ namespace BelbeNix.BullScript {
 						string name = _formula.GetPlotAttributes(i)["name"];
 						if (name == null) name = "Result #" + (i + 1);
 
-						int num = cmbPlots.Items.Add(new ListItem(i, name));
+						int itemIndex = cmbPlots.Items.Add(new ListItem(i, name));
 						if (i == _selectedOutput) {
-							cmbPlots.SelectedIndex = num;
+							cmbPlots.SelectedIndex = itemIndex;
 							_selectedOutputName = name;
 						}
 					}

@@ -59,10 +59,10 @@ namespace BelbeNix.BullScript {
 
 			double dev = 0;
 			for(int i=0; i!=length; ++i) {
-				object o2 = _maargs[0].Evaluate(context, index - i, previous);
+				object priceObj = _maargs[0].Evaluate(context, index - i, previous);
 				double d;
-				if( o2 is double) d = (double)o2;
-				else if( o2 is int ) d = (int)o2;
+				if( priceObj is double) d = (double)priceObj;
+				else if( priceObj is int ) d = (int)priceObj;
 				else d = 0;
 				// Non-numeric typical prices count as 0 in the mean deviation.
 				dev += Math.Abs(avg - d);
@@ -71,10 +71,10 @@ namespace BelbeNix.BullScript {
 			// The 0.015 constant scales the mean absolute deviation.
 			dev *= .015;
 
-			object o3 = _maargs[0].Evaluate(context, index, previous);
+			object lastObj = _maargs[0].Evaluate(context, index, previous);
 			double last, cur;
-			if( o3 is double )	last = (double)o3;
-			else if( o3 is int )	last = (int)o3;
+			if( lastObj is double )	last = (double)lastObj;
+			else if( lastObj is int )	last = (int)lastObj;
 			else last = 0;
 
 			// A flat window makes dev zero, giving infinity or NaN instead of null.

@@ -68,12 +68,12 @@ namespace BelbeNix.BullScript
 				}
 			if (!(t0 is string) || !(dt is DateTime))
 				return null;
-			int num = 0;
+			int count = 0;
 			// A double count is truncated toward zero, so 2.9 adds 2 units and -1.5 subtracts 1.
 			if (n is int)
-				num = (int)n;
+				count = (int)n;
 			else if (n is double)
-				num = (int)((double)n);
+				count = (int)((double)n);
 			else
 				return null;
 			string t = (string)t0;
@@ -83,23 +83,23 @@ namespace BelbeNix.BullScript
       			switch (t.ToLower())
       				{
       				case "d":
-      					return d.AddDays(num);
+      					return d.AddDays(count);
       				case "w":
-      					// Weeks are added as days, e.g. 3 weeks adds 21 days; num*7 is int
+      					// Weeks are added as days, e.g. 3 weeks adds 21 days; count*7 is int
       					// arithmetic.
-      					return d.AddDays(num*7);
+      					return d.AddDays(count*7);
       				case "m":
       					// AddMonths and AddYears clamp to the month end, e.g. Jan 31 plus one
       					// month gives the last day of February.
-      					return d.AddMonths(num);
+      					return d.AddMonths(count);
       				case "y":
-      					return d.AddYears(num);
+      					return d.AddYears(count);
       				case "h":
-      					return d.AddHours(num);
+      					return d.AddHours(count);
       				case "n":
-      					return d.AddMinutes(num);
+      					return d.AddMinutes(count);
       				case "s":
-      					return d.AddSeconds(num);
+      					return d.AddSeconds(count);
       				default:
       					return null;
       				}

@@ -292,14 +292,14 @@ namespace BelbeNix.BullScript
 				// Average volume
 				Expression[] args = new Expression[1];
 				args[0] = new VolumeExpression();
-				object obj2 = _sum.Execute (context, args, globalIndex, null);
+				object volumeSum = _sum.Execute (context, args, globalIndex, null);
 
 				double avgVolume = 0;
 
-				if (obj2 is double)
-					avgVolume = (double)obj2;
-				else if (obj2 is int)
-					avgVolume = (int)obj2;
+				if (volumeSum is double)
+					avgVolume = (double)volumeSum;
+				else if (volumeSum is int)
+					avgVolume = (int)volumeSum;
 				else
 					return null;
 

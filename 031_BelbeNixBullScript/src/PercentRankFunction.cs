@@ -135,7 +135,7 @@ namespace BelbeNix.BullScript
 			int global_start = index - subIdx;
 
 			object cur = null;
-            object obj2 = null;
+            object older = null;
 			bool firstVal = false;
 			object cacheVal = null;
 
@@ -143,7 +143,7 @@ namespace BelbeNix.BullScript
 			// to the count.
 			for (int i = index; i >= global_start; --i)
 			{
-                obj2 = null;
+                older = null;
 
                 if (i < objCache.Count && objCache[i] != null)
 				{
@@ -152,7 +152,7 @@ namespace BelbeNix.BullScript
 						cur = objCache[i];
 					}
 					else
-						obj2 = objCache[i];
+						older = objCache[i];
 				}
 				else
 				{
@@ -165,10 +165,10 @@ namespace BelbeNix.BullScript
 					}
 					else
 					{
-						obj2 = arguments[0].Evaluate (context, i, null);
+						older = arguments[0].Evaluate (context, i, null);
 						firstVal = false;
 
-						cacheVal = obj2;
+						cacheVal = older;
 					}
 
 					while (objCache.Count < i)
@@ -180,12 +180,12 @@ namespace BelbeNix.BullScript
 						objCache[i] = cacheVal;
 				}
 
-				if (obj2 != null)
+				if (older != null)
 				{
 					if (cur is int)
-						count += (int)cur > (int)obj2 ? 1 : 0;
+						count += (int)cur > (int)older ? 1 : 0;
 					else if (cur is double)
-						count += (double)cur > (double)obj2 ? 1 : 0;
+						count += (double)cur > (double)older ? 1 : 0;
 				}
 			}
 

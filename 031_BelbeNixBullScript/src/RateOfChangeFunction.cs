@@ -58,32 +58,32 @@ namespace BelbeNix.BullScript {
 
 		public object Execute(Context context, Expression[] arguments, int index, ArrayList previous) {
 			int dist = 0;
-			object o1 = arguments[1].Evaluate(context, index, null);
-			if( o1 is int ) dist = (int)o1;
-			else if( o1 is double ) dist = (int)(double)o1;
+			object distObj = arguments[1].Evaluate(context, index, null);
+			if( distObj is int ) dist = (int)distObj;
+			else if( distObj is double ) dist = (int)(double)distObj;
 			else return null;
 			// A negative distance or one reaching before the first bar yields no value.
 			if( dist < 0 || dist > index) return null;
 
 			// The older value is the base of the change.
-			object o2 = arguments[0].Evaluate(context, index - dist, null);
-			object o3 = arguments[0].Evaluate(context, index, null);
+			object baseObj = arguments[0].Evaluate(context, index - dist, null);
+			object currentObj = arguments[0].Evaluate(context, index, null);
 			double f1 = 0;
-			if( o2 is double ) f1 = (double)o2;
-			else if( o2 is int ) f1 = (int)o2;
+			if( baseObj is double ) f1 = (double)baseObj;
+			else if( baseObj is int ) f1 = (int)baseObj;
 			else return null;
 
 			double f2 = 0;
-			if( o3 is double ) f2 = (double)o3;
-			else if( o3 is int ) f2 = (int)o3;
+			if( currentObj is double ) f2 = (double)currentObj;
+			else if( currentObj is int ) f2 = (int)currentObj;
 			else return null;
 
-			object o4 = arguments[2].Evaluate(context, index, previous);
-			if( !(o4 is ROCEnumExpression.Type) )
+			object typeObj = arguments[2].Evaluate(context, index, previous);
+			if( !(typeObj is ROCEnumExpression.Type) )
 				throw new RuntimeException("Invalid argument 3 passed to rate of change");
 
 			double val = f2 - f1;
-			ROCEnumExpression.Type type = (ROCEnumExpression.Type)o4;
+			ROCEnumExpression.Type type = (ROCEnumExpression.Type)typeObj;
 			// A zero base would divide by zero in percent mode, so that bar yields no value.
 			if( type == ROCEnumExpression.Type.Percent )
 				if( f1 == 0 ) return null;

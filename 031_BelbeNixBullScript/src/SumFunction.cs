@@ -162,29 +162,29 @@ namespace BelbeNix.BullScript
 				if (!totalSum)
 				{
 					int newSubIdx = (index - subIdx - 1);
-					object obj2 = null;
+					object droppedObj = null;
 
 					if (newSubIdx < objCache.Count && objCache[newSubIdx] != null)
 					{
-						obj2 = objCache[newSubIdx];
+						droppedObj = objCache[newSubIdx];
 					}
 					else
 					{
-						obj2 = arguments[0].Evaluate (context, newSubIdx, null);
+						droppedObj = arguments[0].Evaluate (context, newSubIdx, null);
 
 						while (objCache.Count < newSubIdx)
 							objCache.Add (null);
 
 						if (newSubIdx == objCache.Count)
-							objCache.Add (obj2);
+							objCache.Add (droppedObj);
 						else
-							objCache[newSubIdx] = obj2;
+							objCache[newSubIdx] = droppedObj;
 					}
 
-					if (obj2 is int)
-						other = (int)obj2;
-					else if (obj2 is double)
-						other = (double)obj2;
+					if (droppedObj is int)
+						other = (int)droppedObj;
+					else if (droppedObj is double)
+						other = (double)droppedObj;
 				}
 
 				lastCache.Add ((double)lastCache[lastCache.Count-1]
