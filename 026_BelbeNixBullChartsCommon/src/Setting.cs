@@ -569,7 +569,7 @@ namespace BelbeNix.BullCharts.Common
         [DefaultString("WormaldShowSpine")]
         WormaldShowSpine,
 
-        // Settings of the Gann fan and fan widgets (030).
+        // Settings of the Gann fan and fan widgets.
         [DefaultString("gann_fan_extend")]
         gann_fan_extend,
 
