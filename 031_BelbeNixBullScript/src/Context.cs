@@ -149,8 +149,7 @@ namespace BelbeNix.BullScript {
 					} else if (time > rTime) {
 						// A primary bar with no matching bar in the other series gets a flat bar
 						// at the last earlier close, which is 0 when there is none.
-						Interval xval = new Interval(primaryRange[rci].StartTime, primaryRange[rci].EndTime, close);
-						ric.Add(xval);
+						ric.Add(new Interval(primaryRange[rci].StartTime, primaryRange[rci].EndTime, close));
 						++rci;
 					}
 				}
@@ -158,8 +157,7 @@ namespace BelbeNix.BullScript {
 				// Primary bars after the other series' last bar get a flat bar at its last close.
 				if (intervals.Count > 0) close = intervals[intervals.Count - 1].Close;
 				while (rci < primaryRange.Count) {
-					Interval xval = new Interval(primaryRange[rci].StartTime, primaryRange[rci].EndTime, close);
-					ric.Add(xval);
+					ric.Add(new Interval(primaryRange[rci].StartTime, primaryRange[rci].EndTime, close));
 					++rci;
 				}
 
