@@ -75,7 +75,7 @@ namespace BellaTor
         public WatchlistGridView(WatchlistGridViewInfo info, object parent, IDataSource dataSource, ISecurityInfoProvider securityInfoProvider, IUniqueIdProvider idProvider)
         {
             SetDataSourceParameters(dataSource, securityInfoProvider, idProvider);
-            var dataAgent = (BelbeNix.Agent.DataAgent) (BelbeNix.BullSignal.RemotingAgent.DataAgent);
+            var dataAgent = BelbeNix.BullSignal.RemotingAgent.DataAgent;
             DynamicDataApiClient.AccessWebServices(dataAgent.UserID, dataAgent.PassWD);
             WatchlistDataRequester.addStocks(info.Codes);
             gridID = GenerateSessionID();
@@ -110,7 +110,7 @@ namespace BellaTor
             SecList = securities;
             SetDataSourceParameters(dataSource, securityInfoProvider, idProvider);
             string codesStr = getSecuritiesString(securities, maximumCodes);
-            var dataAgent = (BelbeNix.Agent.DataAgent)(BelbeNix.BullSignal.RemotingAgent.DataAgent);
+            var dataAgent = BelbeNix.BullSignal.RemotingAgent.DataAgent;
             DynamicDataApiClient.AccessWebServices(dataAgent.UserID, dataAgent.PassWD);
             WatchlistDataRequester.addStocks(codesStr);
             gridID = GenerateSessionID();
@@ -2641,7 +2641,7 @@ namespace BellaTor
                 {
                     imgH = (int)((imgToResize.Height - heigth * ratio) / 2);
                     Rectangle cropArea = new Rectangle(new Point(0, imgH), new Size(imgToResize.Width, (int)(heigth * ratio)));
-                    Bitmap imgOri = new Bitmap((System.Drawing.Image)(Bitmap)imgToResize);
+                    Bitmap imgOri = new Bitmap((Bitmap)imgToResize);
                     imgToResize.Dispose();
 
                     using (var bmpImage = new Bitmap(cropArea.Width, cropArea.Height))
@@ -2676,7 +2676,7 @@ namespace BellaTor
                 {
                     imgH = (int)((imgToResize.Height - heigth * ratio) / 2);
                     Rectangle cropArea = new Rectangle(new Point(0, imgH), new Size(imgToResize.Width, (int)(heigth * ratio)));
-                    Bitmap imgOri = new Bitmap((System.Drawing.Image)(Bitmap)imgToResize);
+                    Bitmap imgOri = new Bitmap((Bitmap)imgToResize);
                     imgToResize.Dispose();
 
                     using (var bmpImage = new Bitmap(cropArea.Width, cropArea.Height))

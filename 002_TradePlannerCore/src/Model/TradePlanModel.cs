@@ -118,7 +118,7 @@ namespace TradePlanner.Core.Model
             marginPercent.Value = decimal.Zero;
             timeInMarket.Value = decimal.Zero;
             annualInterestRate.Value = decimal.Zero;
-            result = (TradePlanOutputs)null;
+            result = null;
         }
     }
 

@@ -479,7 +479,7 @@ namespace TradePlanner.Core.View
         /// OK, and bSavedParams guards their first use.
         /// </summary>
         private static int selectedRuleIndex = -1;
-        private static string[] savedParams = new string[(int)Constants.C_QUANTITY_MAX_PARAMS_COUNT];
+        private static string[] savedParams = new string[Constants.C_QUANTITY_MAX_PARAMS_COUNT];
         private static bool bSavedParams = false;
 
         private void ValidateInputText(object sender, EventArgs e)
@@ -634,7 +634,7 @@ namespace TradePlanner.Core.View
             }
             // The available capital box is an output, so it is read-only and colored as a control
             // by ColorTextBoxes.
-            tbParams[(int)Constants.C_QUANTITY_FIXED_PT_AVL_CAPITAL_POS].
+            tbParams[Constants.C_QUANTITY_FIXED_PT_AVL_CAPITAL_POS].
                 ReadOnly = true;
         }
 
@@ -669,12 +669,12 @@ namespace TradePlanner.Core.View
                 tbParams[j].Visible = true;
             }
 
-            tbParams[(int)Constants.C_QUANTITY_TWO_RISK_RULE_AVL_CAPITAL_POS].ReadOnly = true;
-            tbParams[(int)Constants.C_QUANTITY_TWO_RISK_RULE_AMT_OF_RISK_POS].ReadOnly = true;
+            tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_AVL_CAPITAL_POS].ReadOnly = true;
+            tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_AMT_OF_RISK_POS].ReadOnly = true;
 
             // Writing this text raises TextChanged, so a calculation runs during setup before the
             // capital boxes hold values.
-            tbParams[(int)Constants.C_QUANTITY_TWO_RISK_RULE_SL_PRICE_POS].Text =
+            tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_SL_PRICE_POS].Text =
                 stopLossPrice == null ? string.Empty : stopLossPrice.ToString();
         }
 
@@ -741,13 +741,13 @@ namespace TradePlanner.Core.View
             switch (methodListBox.SelectedIndex)
             {
                 case Constants.C_QUANTITY_FIXED_PT_INDEX:
-                    tbParams[(int)Constants.C_QUANTITY_FIXED_PT_TD_CAPITAL_POS].Focus();
+                    tbParams[Constants.C_QUANTITY_FIXED_PT_TD_CAPITAL_POS].Focus();
                     break;
                 case Constants.C_QUANTITY_FIXED_DL_INDEX:
-                    tbParams[(int)Constants.C_QUANTITY_FIXED_DL_TD_CAPITAL_POS].Focus();
+                    tbParams[Constants.C_QUANTITY_FIXED_DL_TD_CAPITAL_POS].Focus();
                     break;
                 case Constants.C_QUANTITY_TWO_RISK_RULE_INDEX:
-                    tbParams[(int)Constants.C_QUANTITY_TWO_RISK_RULE_TD_CAPITAL_POS].Focus();
+                    tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_TD_CAPITAL_POS].Focus();
                     break;
             }
         }

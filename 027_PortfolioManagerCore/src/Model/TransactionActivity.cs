@@ -274,7 +274,7 @@ VALUES
                 conn.Open();
 
                 //Get new parcel number
-                if (expectedParcelNumber == null) { expectedParcelNumber = BullStoreHelper.getNewParcelNumber((int)transactionId); }
+                if (expectedParcelNumber == null) { expectedParcelNumber = BullStoreHelper.getNewParcelNumber(transactionId); }
 
                 using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
                 {
@@ -321,7 +321,7 @@ VALUES
 
             // The parent transaction's modified date is updated after the connection is disposed,
             // outside the insert.
-            Transaction.UpdateModifiedDate((int)transactionId);
+            Transaction.UpdateModifiedDate(transactionId);
 
             return new TransactionActivity()
             {
@@ -578,30 +578,30 @@ COMMIT TRANSACTION;
                             transactionActivity.Transaction_ID = reader.GetInt32(reader.GetOrdinal("Transaction_ID"));
                             transactionActivity.ParcelNumber = reader.GetInt32(reader.GetOrdinal("Parcel_Number"));
                             transactionActivity.ActivityType = (TRANSACTION_ACTIVITY)reader.GetInt32(reader.GetOrdinal("Activity_Type_ID"));
-                            transactionActivity.ActivityDate = (DateTime)reader.GetDateTime(reader.GetOrdinal("Activity_Date"));
+                            transactionActivity.ActivityDate = reader.GetDateTime(reader.GetOrdinal("Activity_Date"));
 
                             ordinal = reader.GetOrdinal("Expiry_Date");
                             transactionActivity.ExpiryDate = reader.IsDBNull(ordinal) ? null : (Nullable<DateTime>)reader.GetDateTime(ordinal);
 
-                            transactionActivity.Price = (decimal)reader.GetDecimal(reader.GetOrdinal("Price"));
+                            transactionActivity.Price = reader.GetDecimal(reader.GetOrdinal("Price"));
 
                             ordinal = reader.GetOrdinal("Margin_Lending");
                             transactionActivity.MarginLending = reader.IsDBNull(ordinal) ? null : (Nullable<decimal>)reader.GetDecimal(ordinal);
 
-                            transactionActivity.Quantity = (int)reader.GetInt32(reader.GetOrdinal("Quantity"));
+                            transactionActivity.Quantity = reader.GetInt32(reader.GetOrdinal("Quantity"));
                             // Fees are rounded to 3 places only in this reader, because the
                             // ratio-split fees from an exit can carry long fractions.
-                            transactionActivity.Fees = Math.Round((decimal)reader.GetDecimal(reader.GetOrdinal("Fees")), 3);
-                            transactionActivity.Gst = (decimal)reader.GetDecimal(reader.GetOrdinal("GST"));
-                            transactionActivity.OtherExpenses = (decimal)reader.GetDecimal(reader.GetOrdinal("Other_Expenses"));
+                            transactionActivity.Fees = Math.Round(reader.GetDecimal(reader.GetOrdinal("Fees")), 3);
+                            transactionActivity.Gst = reader.GetDecimal(reader.GetOrdinal("GST"));
+                            transactionActivity.OtherExpenses = reader.GetDecimal(reader.GetOrdinal("Other_Expenses"));
 
                             ordinal = reader.GetOrdinal("Profit");
                             transactionActivity.Profit = reader.IsDBNull(ordinal) ? null : (Nullable<decimal>)reader.GetDecimal(ordinal);
 
-                            transactionActivity.StatementNumber = (string)reader["Statement_Number"].ToString();
-                            transactionActivity.Srn = (string)reader["Srn"].ToString();
-                            transactionActivity.Hin = (string)reader["Hin"].ToString();
-                            transactionActivity.SharesMultiplier = (int)reader.GetInt32(reader.GetOrdinal("Shares_Multiplier"));
+                            transactionActivity.StatementNumber = reader["Statement_Number"].ToString();
+                            transactionActivity.Srn = reader["Srn"].ToString();
+                            transactionActivity.Hin = reader["Hin"].ToString();
+                            transactionActivity.SharesMultiplier = reader.GetInt32(reader.GetOrdinal("Shares_Multiplier"));
 
                             ordinal = reader.GetOrdinal("Parent_Record_ID");
                             transactionActivity.ParentRecordId = reader.IsDBNull(ordinal) ? null : (Nullable<int>)reader.GetInt32(ordinal);
@@ -609,13 +609,13 @@ COMMIT TRANSACTION;
                             ordinal = reader.GetOrdinal("Parent_Exit_Record_ID");
                             transactionActivity.ParentExitRecordId = reader.IsDBNull(ordinal) ? null : (Nullable<int>)reader.GetInt32(ordinal);
 
-                            transactionActivity.Position = (TRANSACTION_POSITION)(int)reader.GetInt32(reader.GetOrdinal("Position_Type_ID"));
+                            transactionActivity.Position = (TRANSACTION_POSITION)reader.GetInt32(reader.GetOrdinal("Position_Type_ID"));
                             // Total cost is taken from the view rather than computed with
                             // GetTotalCost.
-                            transactionActivity.TotalCost = (decimal)reader.GetDecimal(reader.GetOrdinal("Total_Cost"));
+                            transactionActivity.TotalCost = reader.GetDecimal(reader.GetOrdinal("Total_Cost"));
 
                             ordinal = reader.GetOrdinal("Note");
-                            transactionActivity.TradeNote = reader.IsDBNull(ordinal) ? null : (string)reader.GetString(ordinal);
+                            transactionActivity.TradeNote = reader.IsDBNull(ordinal) ? null : reader.GetString(ordinal);
 
                             transactionActivities.Add(transactionActivity);
                         }
@@ -674,28 +674,28 @@ Order by Activity_Date DESC
                             transactionActivity.Transaction_ID = reader.GetInt32(reader.GetOrdinal("Transaction_ID"));
                             transactionActivity.ParcelNumber = reader.GetInt32(reader.GetOrdinal("Parcel_Number"));
                             transactionActivity.ActivityType = (TRANSACTION_ACTIVITY)reader.GetInt32(reader.GetOrdinal("Activity_Type_ID"));
-                            transactionActivity.ActivityDate = (DateTime)reader.GetDateTime(reader.GetOrdinal("Activity_Date"));
+                            transactionActivity.ActivityDate = reader.GetDateTime(reader.GetOrdinal("Activity_Date"));
 
                             ordinal = reader.GetOrdinal("Expiry_Date");
                             transactionActivity.ExpiryDate = reader.IsDBNull(ordinal) ? null : (Nullable<DateTime>)reader.GetDateTime(ordinal);
 
-                            transactionActivity.Price = (decimal)reader.GetDecimal(reader.GetOrdinal("Price"));
+                            transactionActivity.Price = reader.GetDecimal(reader.GetOrdinal("Price"));
 
                             ordinal = reader.GetOrdinal("Margin_Lending");
                             transactionActivity.MarginLending = reader.IsDBNull(ordinal) ? null : (Nullable<decimal>)reader.GetDecimal(ordinal);
 
-                            transactionActivity.Quantity = (int)reader.GetInt32(reader.GetOrdinal("Quantity"));
-                            transactionActivity.Fees = (decimal)reader.GetDecimal(reader.GetOrdinal("Fees"));
-                            transactionActivity.Gst = (decimal)reader.GetDecimal(reader.GetOrdinal("GST"));
-                            transactionActivity.OtherExpenses = (decimal)reader.GetDecimal(reader.GetOrdinal("Other_Expenses"));
+                            transactionActivity.Quantity = reader.GetInt32(reader.GetOrdinal("Quantity"));
+                            transactionActivity.Fees = reader.GetDecimal(reader.GetOrdinal("Fees"));
+                            transactionActivity.Gst = reader.GetDecimal(reader.GetOrdinal("GST"));
+                            transactionActivity.OtherExpenses = reader.GetDecimal(reader.GetOrdinal("Other_Expenses"));
 
                             ordinal = reader.GetOrdinal("Profit");
                             transactionActivity.Profit = reader.IsDBNull(ordinal) ? null : (Nullable<decimal>)reader.GetDecimal(ordinal);
 
-                            transactionActivity.StatementNumber = (string)reader["Statement_Number"].ToString();
-                            transactionActivity.Srn = (string)reader["Srn"].ToString();
-                            transactionActivity.Hin = (string)reader["Hin"].ToString();
-                            transactionActivity.SharesMultiplier = (int)reader.GetInt32(reader.GetOrdinal("Shares_Multiplier"));
+                            transactionActivity.StatementNumber = reader["Statement_Number"].ToString();
+                            transactionActivity.Srn = reader["Srn"].ToString();
+                            transactionActivity.Hin = reader["Hin"].ToString();
+                            transactionActivity.SharesMultiplier = reader.GetInt32(reader.GetOrdinal("Shares_Multiplier"));
 
                             ordinal = reader.GetOrdinal("Parent_Record_ID");
                             transactionActivity.ParentRecordId = reader.IsDBNull(ordinal) ? null : (Nullable<int>)reader.GetInt32(ordinal);
@@ -703,11 +703,11 @@ Order by Activity_Date DESC
                             ordinal = reader.GetOrdinal("Parent_Exit_Record_ID");
                             transactionActivity.ParentExitRecordId = reader.IsDBNull(ordinal) ? null : (Nullable<int>)reader.GetInt32(ordinal);
 
-                            transactionActivity.Position = (TRANSACTION_POSITION)(int)reader.GetInt32(reader.GetOrdinal("Position_Type_ID"));
-                            transactionActivity.TotalCost = (decimal)reader.GetDecimal(reader.GetOrdinal("Total_Cost"));
+                            transactionActivity.Position = (TRANSACTION_POSITION)reader.GetInt32(reader.GetOrdinal("Position_Type_ID"));
+                            transactionActivity.TotalCost = reader.GetDecimal(reader.GetOrdinal("Total_Cost"));
 
                             ordinal = reader.GetOrdinal("Note");
-                            transactionActivity.TradeNote = reader.IsDBNull(ordinal) ? null : (string)reader.GetString(ordinal);
+                            transactionActivity.TradeNote = reader.IsDBNull(ordinal) ? null : reader.GetString(ordinal);
 
                             transactionActivities.Add(transactionActivity);
                         }
@@ -752,30 +752,30 @@ Order by Activity_Date DESC
                             transactionActivity.Transaction_ID = reader.GetInt32(reader.GetOrdinal("Transaction_ID"));
                             transactionActivity.ParcelNumber = reader.GetInt32(reader.GetOrdinal("Parcel_Number"));
                             transactionActivity.ActivityType = (TRANSACTION_ACTIVITY)reader.GetInt32(reader.GetOrdinal("Activity_Type_ID"));
-                            transactionActivity.ActivityDate = (DateTime)reader.GetDateTime(reader.GetOrdinal("Activity_Date"));
+                            transactionActivity.ActivityDate = reader.GetDateTime(reader.GetOrdinal("Activity_Date"));
 
                             ordinal = reader.GetOrdinal("Expiry_Date");
                             transactionActivity.ExpiryDate = reader.IsDBNull(ordinal) ? null : (Nullable<DateTime>)reader.GetDateTime(ordinal);
 
-                            transactionActivity.Price = (decimal)reader.GetDecimal(reader.GetOrdinal("Price"));
+                            transactionActivity.Price = reader.GetDecimal(reader.GetOrdinal("Price"));
 
                             ordinal = reader.GetOrdinal("Margin_Lending");
                             transactionActivity.MarginLending = reader.IsDBNull(ordinal) ? null : (Nullable<decimal>)reader.GetDecimal(ordinal);
 
-                            transactionActivity.Quantity = (int)reader.GetInt32(reader.GetOrdinal("Quantity"));
-                            transactionActivity.Fees = (decimal)reader.GetDecimal(reader.GetOrdinal("Fees"));
-                            transactionActivity.Gst = (decimal)reader.GetDecimal(reader.GetOrdinal("GST"));
-                            transactionActivity.OtherExpenses = (decimal)reader.GetDecimal(reader.GetOrdinal("Other_Expenses"));
+                            transactionActivity.Quantity = reader.GetInt32(reader.GetOrdinal("Quantity"));
+                            transactionActivity.Fees = reader.GetDecimal(reader.GetOrdinal("Fees"));
+                            transactionActivity.Gst = reader.GetDecimal(reader.GetOrdinal("GST"));
+                            transactionActivity.OtherExpenses = reader.GetDecimal(reader.GetOrdinal("Other_Expenses"));
 
                             ordinal = reader.GetOrdinal("Profit");
                             transactionActivity.Profit = reader.IsDBNull(ordinal) ? null : (Nullable<decimal>)reader.GetDecimal(ordinal);
 
                             // As in the other readers, a NULL statement number, SRN or HIN gives
                             // an empty string.
-                            transactionActivity.StatementNumber = (string)reader["Statement_Number"].ToString();
-                            transactionActivity.Srn = (string)reader["Srn"].ToString();
-                            transactionActivity.Hin = (string)reader["Hin"].ToString();
-                            transactionActivity.SharesMultiplier = (int)reader.GetInt32(reader.GetOrdinal("Shares_Multiplier"));
+                            transactionActivity.StatementNumber = reader["Statement_Number"].ToString();
+                            transactionActivity.Srn = reader["Srn"].ToString();
+                            transactionActivity.Hin = reader["Hin"].ToString();
+                            transactionActivity.SharesMultiplier = reader.GetInt32(reader.GetOrdinal("Shares_Multiplier"));
 
                             ordinal = reader.GetOrdinal("Parent_Record_ID");
                             transactionActivity.ParentRecordId = reader.IsDBNull(ordinal) ? null : (Nullable<int>)reader.GetInt32(ordinal);
@@ -783,11 +783,11 @@ Order by Activity_Date DESC
                             ordinal = reader.GetOrdinal("Parent_Exit_Record_ID");
                             transactionActivity.ParentExitRecordId = reader.IsDBNull(ordinal) ? null : (Nullable<int>)reader.GetInt32(ordinal);
 
-                            transactionActivity.Position = (TRANSACTION_POSITION)(int)reader.GetInt32(reader.GetOrdinal("Position_Type_ID"));
-                            transactionActivity.TotalCost = (decimal)reader.GetDecimal(reader.GetOrdinal("Total_Cost"));
+                            transactionActivity.Position = (TRANSACTION_POSITION)reader.GetInt32(reader.GetOrdinal("Position_Type_ID"));
+                            transactionActivity.TotalCost = reader.GetDecimal(reader.GetOrdinal("Total_Cost"));
 
                             ordinal = reader.GetOrdinal("Note");
-                            transactionActivity.TradeNote = reader.IsDBNull(ordinal) ? null : (string)reader.GetString(ordinal);
+                            transactionActivity.TradeNote = reader.IsDBNull(ordinal) ? null : reader.GetString(ordinal);
 
                             transactionActivities.Add(transactionActivity);
                         }
@@ -825,28 +825,28 @@ Order by Activity_Date DESC
                             transactionActivity.Transaction_ID = reader.GetInt32(reader.GetOrdinal("Transaction_ID"));
                             transactionActivity.ParcelNumber = reader.GetInt32(reader.GetOrdinal("Parcel_Number"));
                             transactionActivity.ActivityType = (TRANSACTION_ACTIVITY)reader.GetInt32(reader.GetOrdinal("Activity_Type_ID"));
-                            transactionActivity.ActivityDate = (DateTime)reader.GetDateTime(reader.GetOrdinal("Activity_Date"));
+                            transactionActivity.ActivityDate = reader.GetDateTime(reader.GetOrdinal("Activity_Date"));
 
                             ordinal = reader.GetOrdinal("Expiry_Date");
                             transactionActivity.ExpiryDate = reader.IsDBNull(ordinal) ? null : (Nullable<DateTime>)reader.GetDateTime(ordinal);
 
-                            transactionActivity.Price = (decimal)reader.GetDecimal(reader.GetOrdinal("Price"));
+                            transactionActivity.Price = reader.GetDecimal(reader.GetOrdinal("Price"));
 
                             ordinal = reader.GetOrdinal("Margin_Lending");
                             transactionActivity.MarginLending = reader.IsDBNull(ordinal) ? null : (Nullable<decimal>)reader.GetDecimal(ordinal);
 
-                            transactionActivity.Quantity = (int)reader.GetInt32(reader.GetOrdinal("Quantity"));
-                            transactionActivity.Fees = (decimal)reader.GetDecimal(reader.GetOrdinal("Fees"));
-                            transactionActivity.Gst = (decimal)reader.GetDecimal(reader.GetOrdinal("GST"));
-                            transactionActivity.OtherExpenses = (decimal)reader.GetDecimal(reader.GetOrdinal("Other_Expenses"));
+                            transactionActivity.Quantity = reader.GetInt32(reader.GetOrdinal("Quantity"));
+                            transactionActivity.Fees = reader.GetDecimal(reader.GetOrdinal("Fees"));
+                            transactionActivity.Gst = reader.GetDecimal(reader.GetOrdinal("GST"));
+                            transactionActivity.OtherExpenses = reader.GetDecimal(reader.GetOrdinal("Other_Expenses"));
 
                             ordinal = reader.GetOrdinal("Profit");
                             transactionActivity.Profit = reader.IsDBNull(ordinal) ? null : (Nullable<decimal>)reader.GetDecimal(ordinal);
 
-                            transactionActivity.StatementNumber = (string)reader["Statement_Number"].ToString();
-                            transactionActivity.Srn = (string)reader["Srn"].ToString();
-                            transactionActivity.Hin = (string)reader["Hin"].ToString();
-                            transactionActivity.SharesMultiplier = (int)reader.GetInt32(reader.GetOrdinal("Shares_Multiplier"));
+                            transactionActivity.StatementNumber = reader["Statement_Number"].ToString();
+                            transactionActivity.Srn = reader["Srn"].ToString();
+                            transactionActivity.Hin = reader["Hin"].ToString();
+                            transactionActivity.SharesMultiplier = reader.GetInt32(reader.GetOrdinal("Shares_Multiplier"));
 
                             ordinal = reader.GetOrdinal("Parent_Record_ID");
                             transactionActivity.ParentRecordId = reader.IsDBNull(ordinal) ? null : (Nullable<int>)reader.GetInt32(ordinal);
@@ -854,11 +854,11 @@ Order by Activity_Date DESC
                             ordinal = reader.GetOrdinal("Parent_Exit_Record_ID");
                             transactionActivity.ParentExitRecordId = reader.IsDBNull(ordinal) ? null : (Nullable<int>)reader.GetInt32(ordinal);
 
-                            transactionActivity.Position = (TRANSACTION_POSITION)(int)reader.GetInt32(reader.GetOrdinal("Position_Type_ID"));
-                            transactionActivity.TotalCost = (decimal)reader.GetDecimal(reader.GetOrdinal("Total_Cost"));
+                            transactionActivity.Position = (TRANSACTION_POSITION)reader.GetInt32(reader.GetOrdinal("Position_Type_ID"));
+                            transactionActivity.TotalCost = reader.GetDecimal(reader.GetOrdinal("Total_Cost"));
 
                             ordinal = reader.GetOrdinal("Note");
-                            transactionActivity.TradeNote = reader.IsDBNull(ordinal) ? null : (string)reader.GetString(ordinal);
+                            transactionActivity.TradeNote = reader.IsDBNull(ordinal) ? null : reader.GetString(ordinal);
                         }
                     }
                 }
@@ -930,7 +930,7 @@ COMMIT TRANSACTION;
                     // throws DivideByZeroException here.
                     decimal ratio = (decimal)quantity / (decimal)enterActivity.Quantity;
 
-                    decimal totalCost = (decimal)BullStoreHelper.getTotalCost((int)TRANSACTION_ACTIVITY.EXIT,
+                    decimal totalCost = BullStoreHelper.getTotalCost((int)TRANSACTION_ACTIVITY.EXIT,
                                                                               (int)enterActivity.position,
                                                                               quantity, exitPrice,
                                                                               sharesMultiplier, fees, gst, otherExpenses);
@@ -940,7 +940,7 @@ COMMIT TRANSACTION;
                     // ratio-scaled entry fees. For example, a long entry of 1000 at 2.00 with
                     // 20.00 fees, exited for 300 at 2.50 with 10.00 fees, gives 740.00 - 606.00 =
                     // 134.00.
-                    totalCost = totalCost - (decimal)BullStoreHelper.getTotalCost((int)enterActivity.activityType,
+                    totalCost = totalCost - BullStoreHelper.getTotalCost((int)enterActivity.activityType,
                                                                                   (int)enterActivity.position,
                                                                                   quantity, (decimal)enterActivity.price, (int)enterActivity.sharesMultiplier,
                                                                                   ratio * (decimal)enterActivity.fees, ratio * (decimal)enterActivity.gst, ratio * (decimal)enterActivity.otherExpenses);

@@ -494,7 +494,7 @@ namespace PortfolioManager.Core.View
                     decimal? marginAmount = null;
 
                     marginAmount = (decimal)entryCost * marginPercentBox.Value;
-                    marginAmount = (decimal?)(marginAmount / perHundred);
+                    marginAmount = marginAmount / perHundred;
 
                     marginAmntBox.Text = ((decimal)marginAmount).ToString();
                 }

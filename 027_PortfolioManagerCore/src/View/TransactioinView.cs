@@ -331,7 +331,7 @@ namespace PortfolioManager.Core.View
                     // CurrentRow is set to null before the new row so the row change is raised
                     // even when the grid already holds the clicked row internally.
                     grid.CurrentRow = null;
-                    grid.CurrentRow = (Row)cell.ParentRow;
+                    grid.CurrentRow = cell.ParentRow;
                     grid.CurrentRow.IsSelected = true;
                 }
             }
