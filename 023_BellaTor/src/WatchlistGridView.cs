@@ -501,7 +501,7 @@ namespace BellaTor
         {
             ToolStripMenuItem tsmi = (ToolStripMenuItem)mnu.Items["CurrentSchemeItem"];
             tsmi.DropDownItems.Clear();
-            string[] schemes = FileUtils.getList(2);
+            string[] schemes = FileUtils.getList(FileUtils.FileType.Scheme);
 
             if (schemes != null)
             {
@@ -524,7 +524,7 @@ namespace BellaTor
         {
             ToolStripMenuItem tsmi = (ToolStripMenuItem)mnu.Items["CurrentViewItem"];
             tsmi.DropDownItems.Clear();
-            string[] views = FileUtils.getList(1);
+            string[] views = FileUtils.getList(FileUtils.FileType.View);
             if (views != null)
             {
                 foreach (string viewname in views)
@@ -571,7 +571,7 @@ namespace BellaTor
 
         public void saveWatchlistFormat()
         {
-            FileUtils.saveWatchlistFormat(wcFormat, "default", 0);
+            FileUtils.saveWatchlistFormat(wcFormat, "default", FileUtils.FileType.Format);
         }
 
         public void ChangeFontSize(bool doesPlus)
@@ -1801,7 +1801,7 @@ namespace BellaTor
             }
             displayedColStr = string.Join(",", colsList.ToArray());
             wvf.displayedColumns = displayedColStr;
-            FileUtils.saveWatchlistFormat(wvf, "default", 1);
+            FileUtils.saveWatchlistFormat(wvf, "default", FileUtils.FileType.View);
         }
 
         #region Export

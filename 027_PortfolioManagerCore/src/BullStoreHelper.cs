@@ -302,7 +302,7 @@ ON a.Record_ID =b.Parent_Record_ID
 WHERE b.Record_ID = @record_id;
 ";
 			//In second Case Update Values for Closing Parcel
-			if (condition == 1)
+			if (condition == TRANSACTION_ACTIVITIES_TYPE.FirstEnter)
 			{
 				// condition 1: @record_id is the exit record. The rows that point at it by
 				// Parent_Exit_Record_ID are each joined with their own parent and summed. Only the

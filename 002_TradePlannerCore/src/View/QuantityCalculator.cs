@@ -453,7 +453,7 @@ namespace TradePlanner.Core.View
 
         private void SelectQuality2RiskRule()
         { 
-            methodListBox.SelectedIndex = 0;
+            methodListBox.SelectedIndex = Constants.C_QUANTITY_TWO_RISK_RULE_INDEX;
             quantityToTradeBox.ReadOnly = true;
         }
 
@@ -757,12 +757,12 @@ namespace TradePlanner.Core.View
             bSavedParams = true;
 
             selectedRuleIndex = methodListBox.SelectedIndex;
-            savedParams[0] = param1Box.Text;
-            savedParams[1] = param2Box.Text;
-            savedParams[2] = param3Box.Text;
-            savedParams[3] = param4Box.Text;
-            savedParams[4] = param5Box.Text;
-            savedParams[5] = param6Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_1] = param1Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_2] = param2Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_3] = param3Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_4] = param4Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_5] = param5Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_6] = param6Box.Text;
         }
 
         private void RestoreLastSettings()
@@ -772,12 +772,12 @@ namespace TradePlanner.Core.View
                 // The index is restored before the texts, because selecting a method clears all
                 // the boxes; in the other order the restored texts would be wiped.
                 methodListBox.SelectedIndex = selectedRuleIndex;
-                param1Box.Text = savedParams[0];
-                param2Box.Text = savedParams[1];
-                param3Box.Text = savedParams[2];
-                param4Box.Text = savedParams[3];
-                param5Box.Text = savedParams[4];
-                param6Box.Text = savedParams[5];
+                param1Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_1];
+                param2Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_2];
+                param3Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_3];
+                param4Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_4];
+                param5Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_5];
+                param6Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_6];
             }
         }
         #endregion

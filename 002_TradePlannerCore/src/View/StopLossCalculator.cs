@@ -340,7 +340,7 @@ namespace TradePlanner.Core.View
             }
             else
             {
-                methodListBox.SelectedIndex = 0;
+                methodListBox.SelectedIndex = (int)STOP_LOSS_METHODS.FIXED_PT;
             }
             stopLossBox.ReadOnly = true;
             entryPriceBox.Text = entryPrice.ToString();
@@ -350,36 +350,36 @@ namespace TradePlanner.Core.View
 
 		private void SelectStopLossFixedPtIndex()
 		{
-			lblParams[0].Text = "Percentage To Risk:";
-			lblParams[1].Text = "Stop Loss: $";			
-            for (int i=0; i<2; i++)
+			lblParams[Constants.C_STOP_LOSS_FIXED_PT_PT_2_RISK_POS].Text = "Percentage To Risk:";
+			lblParams[Constants.C_STOP_LOSS_FIXED_PT_SL_DL_POS].Text = "Stop Loss: $";			
+            for (int i=0; i<Constants.C_STOP_LOSS_FIXED_PT_END_POS; i++)
             {
                 lblParams[i].Visible = true;
                 tbParams[i].Visible = true;
             }
 			// The stop loss in dollars is computed, so the user can't type in it.
-			tbParams[1].ReadOnly = true;	
+			tbParams[Constants.C_STOP_LOSS_FIXED_PT_SL_DL_POS].ReadOnly = true;	
 		}
 
 		private void SelectTwoStopLossFixedPtIndex()
 		{
-            lblParams[0].Text = "Trading Capital:";
-            lblParams[1].Text = "Percentage:";
-            lblParams[2].Text = "Available Capital:";
-            lblParams[3].Text = "Quantity:";
-            lblParams[4].Text = "Stop Loss: $";
-            lblParams[5].Text = "Stop Loss: %";
-            for (int i = 0; i < 6; i++)
+            lblParams[Constants.C_TWO_STOP_LOSS_RULE_TD_CAPITAL_POS].Text = "Trading Capital:";
+            lblParams[Constants.C_TWO_STOP_LOSS_RULE_PT_POS].Text = "Percentage:";
+            lblParams[Constants.C_TWO_STOP_LOSS_RULE_AVL_CAPITAL_POS].Text = "Available Capital:";
+            lblParams[Constants.C_TWO_STOP_LOSS_RULE_QT_POS].Text = "Quantity:";
+            lblParams[Constants.C_TWO_STOP_LOSS_RULE_SL_DL_POS].Text = "Stop Loss: $";
+            lblParams[Constants.C_TWO_STOP_LOSS_RULE_SL_PT_POS].Text = "Stop Loss: %";
+            for (int i = 0; i < Constants.C_TWO_STOP_LOSS_RULE_END_POS; i++)
             {
                 lblParams[i].Visible = true;
                 tbParams[i].Visible = true;
             }
-			tbParams[2].ReadOnly = true;
-			tbParams[4].ReadOnly = true;
-			tbParams[5].ReadOnly = true;
+			tbParams[Constants.C_TWO_STOP_LOSS_RULE_AVL_CAPITAL_POS].ReadOnly = true;
+			tbParams[Constants.C_TWO_STOP_LOSS_RULE_SL_DL_POS].ReadOnly = true;
+			tbParams[Constants.C_TWO_STOP_LOSS_RULE_SL_PT_POS].ReadOnly = true;
             // Prefills the quantity passed in by the caller; the user may change it, and
             // okBt_Click reads it back.
-            tbParams[3].Text = quantity == null ?
+            tbParams[Constants.C_TWO_STOP_LOSS_RULE_QT_POS].Text = quantity == null ?
                 string.Empty : quantity.ToString();
 		}
 
@@ -480,15 +480,15 @@ namespace TradePlanner.Core.View
                 case (int)STOP_LOSS_METHODS.FIXED_PT:
                     FixedPercentage fpMethod = (FixedPercentage)method;
                     fpMethod.PercentageToRisk = 
-                        GdiHelper.GetDecimalObjFromTextBox(tbParams[0]);
+                        GdiHelper.GetDecimalObjFromTextBox(tbParams[Constants.C_STOP_LOSS_FIXED_PT_PT_2_RISK_POS]);
                     break;
                 case (int)STOP_LOSS_METHODS.TWO_STOP_LOSS_FIXED_PT:
                     TwoPercentRule tspMethod = (TwoPercentRule)method;
-                    tspMethod.TradingCapital = GdiHelper.GetDecimalObjFromTextBox(tbParams[0]);
-                    tspMethod.Percentage = GdiHelper.GetDecimalObjFromTextBox(tbParams[1]);
+                    tspMethod.TradingCapital = GdiHelper.GetDecimalObjFromTextBox(tbParams[Constants.C_TWO_STOP_LOSS_RULE_TD_CAPITAL_POS]);
+                    tspMethod.Percentage = GdiHelper.GetDecimalObjFromTextBox(tbParams[Constants.C_TWO_STOP_LOSS_RULE_PT_POS]);
                     // For the 2% rule the quantity typed in the box replaces the one passed in to
                     // the constructor.
-                    tspMethod.Quantity = GdiHelper.GetDecimalObjFromTextBox(tbParams[3]);
+                    tspMethod.Quantity = GdiHelper.GetDecimalObjFromTextBox(tbParams[Constants.C_TWO_STOP_LOSS_RULE_QT_POS]);
                     break;
 			}
 		}
@@ -503,24 +503,24 @@ namespace TradePlanner.Core.View
 					// Outputs are written only once their inputs parse; until then the boxes keep
 					// their earlier text, although stopLossTarget and OK still follow the latest
 					// result.
-					if(GdiHelper.IsDecimalInputReady(tbParams[0])) 
+					if(GdiHelper.IsDecimalInputReady(tbParams[Constants.C_STOP_LOSS_FIXED_PT_PT_2_RISK_POS])) 
 					{
-                        GdiHelper.SetDecimalObjToTextBox(tbParams[1], fpMethod.StopLossDollar, 2);
+                        GdiHelper.SetDecimalObjToTextBox(tbParams[Constants.C_STOP_LOSS_FIXED_PT_SL_DL_POS], fpMethod.StopLossDollar, 2);
 						GdiHelper.SetDecimalObjToTextBox(stopLossBox, fpMethod.StopLossTarget, 2);
 					}
 					break;
 				case (int)STOP_LOSS_METHODS.TWO_STOP_LOSS_FIXED_PT:
 					TwoPercentRule tspMethod = (TwoPercentRule)method;
-					if(GdiHelper.IsDecimalInputReady(tbParams[0]) && 
-					   GdiHelper.IsDecimalInputReady(tbParams[1])) 
+					if(GdiHelper.IsDecimalInputReady(tbParams[Constants.C_TWO_STOP_LOSS_RULE_TD_CAPITAL_POS]) && 
+					   GdiHelper.IsDecimalInputReady(tbParams[Constants.C_TWO_STOP_LOSS_RULE_PT_POS])) 
 					{
-                        GdiHelper.SetDecimalObjToTextBox(tbParams[2], tspMethod.AvailableCapital, 2);
+                        GdiHelper.SetDecimalObjToTextBox(tbParams[Constants.C_TWO_STOP_LOSS_RULE_AVL_CAPITAL_POS], tspMethod.AvailableCapital, 2);
 						// Available capital needs only capital and percentage; the stop loss
 						// figures also need the quantity.
-						if(GdiHelper.IsDecimalInputReady(tbParams[3])) 
+						if(GdiHelper.IsDecimalInputReady(tbParams[Constants.C_TWO_STOP_LOSS_RULE_QT_POS])) 
 						{
-                            GdiHelper.SetDecimalObjToTextBox(tbParams[5], tspMethod.StopLossPercent, 2);
-                            GdiHelper.SetDecimalObjToTextBox(tbParams[4], tspMethod.StopLossDollar, 2);
+                            GdiHelper.SetDecimalObjToTextBox(tbParams[Constants.C_TWO_STOP_LOSS_RULE_SL_PT_POS], tspMethod.StopLossPercent, 2);
+                            GdiHelper.SetDecimalObjToTextBox(tbParams[Constants.C_TWO_STOP_LOSS_RULE_SL_DL_POS], tspMethod.StopLossDollar, 2);
 							GdiHelper.SetDecimalObjToTextBox(stopLossBox, tspMethod.StopLossTarget, 2);
 						}
 					}
@@ -541,7 +541,7 @@ namespace TradePlanner.Core.View
 			// from the box.
 			if(methodType == (int)STOP_LOSS_METHODS.TWO_STOP_LOSS_FIXED_PT) 
 			{
-				quantity = GdiHelper.GetDecimalObjFromTextBox(tbParams[3]);
+				quantity = GdiHelper.GetDecimalObjFromTextBox(tbParams[Constants.C_TWO_STOP_LOSS_RULE_QT_POS]);
 			}
 
 			// Settings are saved only on OK; Cancel leaves the earlier saved state as it was.
@@ -570,10 +570,10 @@ namespace TradePlanner.Core.View
 			switch(methodListBox.SelectedIndex) 
 			{
 				case (int)STOP_LOSS_METHODS.FIXED_PT:
-					tbParams[0].Focus();
+					tbParams[Constants.C_STOP_LOSS_FIXED_PT_PT_2_RISK_POS].Focus();
 					break;
 				case (int)STOP_LOSS_METHODS.TWO_STOP_LOSS_FIXED_PT:
-					tbParams[0].Focus();
+					tbParams[Constants.C_TWO_STOP_LOSS_RULE_TD_CAPITAL_POS].Focus();
 					break;
 			}
 		}

@@ -137,7 +137,7 @@ namespace TradePlanner.Core.View
         /// One slot for each trade type, indexed by the drop-down position (0–5). Adding items to
         /// the drop-down means growing this array.
         /// </summary>
-        BaseTradePlan[] savedInputsLookup = new BaseTradePlan[6];
+        BaseTradePlan[] savedInputsLookup = new BaseTradePlan[Constants.C_TRADE_PLAN_COUNT];
 
         public TradeCalculator()
 		{
@@ -1122,9 +1122,9 @@ namespace TradePlanner.Core.View
             // Setting the index raises SelectedIndexChanged, so the Shares Long setup runs from
             // here. currentIndex and previousIndex are still 0 at that point, so the save goes
             // into slot 0.
-            tradeTypeDropDownList.SelectedIndex = 0;
-            currentIndex = 0;
-            previousIndex = 0;
+            tradeTypeDropDownList.SelectedIndex = Constants.C_SHARES_LONG_INDEX;
+            currentIndex = Constants.C_SHARES_LONG_INDEX;
+            previousIndex = Constants.C_SHARES_LONG_INDEX;
         }
 
         void InitCommon()
@@ -1314,20 +1314,20 @@ namespace TradePlanner.Core.View
             InitCommon();
             switch (tradeTypeDropDownList.SelectedIndex)
             {
-                case 2: // CFD Long
+                case Constants.C_CFD_LONG_INDEX:
                     InitCfdLong();
                     break;
-                case 3: // CFD Short
+                case Constants.C_CFD_SHORT_INDEX:
                     InitCfdShort();
                     break;
-                case 4: // Options - Call
-                case 5: // Options - Put
+                case Constants.C_OPTIONS_CALL_INDEX:
+                case Constants.C_OPTIONS_PUT_INDEX:
                     InitOptions();
                     break;
-                case 0: // Shares Long
+                case Constants.C_SHARES_LONG_INDEX:
                     InitSharesLong();
                     break;
-                case 1: // Shares Short
+                case Constants.C_SHARES_SHORT_INDEX:
                     InitSharesShort();
                     break;
             }
@@ -1344,20 +1344,20 @@ namespace TradePlanner.Core.View
             BaseTradePlan tradePlan = null;
             switch (tradeTypeDropDownList.SelectedIndex)
             {
-                case 2: // CFD Long
+                case Constants.C_CFD_LONG_INDEX:
                     tradePlan = new CFDLongPlan();
                     break;
-                case 3: // CFD Short
+                case Constants.C_CFD_SHORT_INDEX:
                     tradePlan = new CFDShortPlan();
                     break;
-                case 4: // Options - Call
-                case 5: // Options - Put
+                case Constants.C_OPTIONS_CALL_INDEX:
+                case Constants.C_OPTIONS_PUT_INDEX:
                     tradePlan = new OptionsPlan();
                     break;
-                case 0: // Shares Long
+                case Constants.C_SHARES_LONG_INDEX:
                     tradePlan = new SharesLongPlan();
                     break;
-                case 1: // Shares Short
+                case Constants.C_SHARES_SHORT_INDEX:
                     tradePlan = new SharesShortPlan();
                     break;
                 default:
@@ -1525,14 +1525,14 @@ namespace TradePlanner.Core.View
             {}
             switch (this.tradeTypeDropDownList.SelectedIndex)
             {
-                case 2: // CFD Long
-                case 3: // CFD Short
+                case Constants.C_CFD_LONG_INDEX:
+                case Constants.C_CFD_SHORT_INDEX:
                     totalInterestNDaysLbl.Text = "Margin Cost n days:".Replace(" n ", s);
                     break;
-                case 0: // Shares Long
-                case 1: // Shares Short
-                case 4: // Options - Call
-                case 5: // Options - Put
+                case Constants.C_SHARES_LONG_INDEX:
+                case Constants.C_SHARES_SHORT_INDEX:
+                case Constants.C_OPTIONS_CALL_INDEX:
+                case Constants.C_OPTIONS_PUT_INDEX:
                     totalInterestNDaysLbl.Text = "Margin Cost:";
                     break;
             }
@@ -1643,9 +1643,9 @@ namespace TradePlanner.Core.View
             Model.StopLoss.STOP_LOSS_TYPE slType = Model.StopLoss.STOP_LOSS_TYPE.LONG;
             switch (tradeTypeDropDownList.SelectedIndex)
             {
-                case 0: // Shares Long
-                case 2: // CFD Long
-                case 4: // Options - Call
+                case Constants.C_SHARES_LONG_INDEX:
+                case Constants.C_CFD_LONG_INDEX:
+                case Constants.C_OPTIONS_CALL_INDEX:
                     slType = Model.StopLoss.STOP_LOSS_TYPE.LONG;
                     break;
                 default:

@@ -111,9 +111,9 @@ namespace PortfolioManager.Core.View
 
             // Selecting an index fires CaculationToChange. That fills the per-type defaults:
             // brokerage 10, margin 75%, shares per contract 1.
-            typeBox.SelectedIndex = 0;
-            positionBox.SelectedIndex = 0;
-            activityBox.SelectedIndex = 0;
+            typeBox.SelectedIndex = Indexes.NEW_DLG_TYPE_SHARES;
+            positionBox.SelectedIndex = Indexes.NEW_DLG_POSITION_LONG;
+            activityBox.SelectedIndex = Indexes.NEW_DLG_ACTION_ENTER;
             symbolBox.Select();
             // MaxDate is set before Value. A Value later than MaxDate throws
             // ArgumentOutOfRangeException, so the as-of date must not be after today.
@@ -150,7 +150,7 @@ namespace PortfolioManager.Core.View
             typeBox.Enabled = false;
             positionBox.Enabled = false;
 
-            activityBox.SelectedIndex = 0;
+            activityBox.SelectedIndex = Indexes.NEW_DLG_ACTION_ENTER;
 
             quantityBox.Select();
 

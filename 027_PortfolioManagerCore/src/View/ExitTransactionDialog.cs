@@ -59,7 +59,7 @@ namespace PortfolioManager.Core.View
             typeBox.Enabled = false;
             positionBox.Enabled = false;
             // Index 4 is "Exit" in activityBox's item list.
-            activityBox.SelectedIndex = 4;
+            activityBox.SelectedIndex = Indexes.NEW_DLG_ACTION_EXIT;
             activityBox.Enabled = false;
 
             // A parent record id of 0 means the whole holding is exited. The quantity is fixed to
@@ -128,7 +128,7 @@ namespace PortfolioManager.Core.View
             symbolBox.Enabled = false;
             typeBox.Enabled = false;
             positionBox.Enabled = false;
-            activityBox.SelectedIndex = 4;
+            activityBox.SelectedIndex = Indexes.NEW_DLG_ACTION_EXIT;
             activityBox.Enabled = false;
 
             int? n = activity.Quantity;

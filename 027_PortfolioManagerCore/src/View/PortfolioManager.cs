@@ -294,7 +294,7 @@ namespace PortfolioManager.Core.View
 			LastUsedPorfolioId = portfolioid;
 			_currentPortfolio = Model.Portfolio.GetPortfolio(portfolioid);
 			this.TabName = _currentPortfolio.Name;
-			this.Text = "Portfolio Manager" + " - " + _currentPortfolio.Name;
+			this.Text = BaseText + " - " + _currentPortfolio.Name;
 			view.PortfolioId = portfolioid;
 			view.RefreshView();
 

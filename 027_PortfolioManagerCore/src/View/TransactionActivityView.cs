@@ -511,7 +511,7 @@ namespace PortfolioManager.Core.View
         {
             // The note is saved when leaving the Comment tab (index 3), before the new tab's
             // content loads. Uninit saves it again on close.
-            if (this.previousTabIndex == 3)
+            if (this.previousTabIndex == Indexes.NOTE_TAB_IDX)
             {
                 // Saved the comment tab
                 Transaction.SaveNote(transactionId, notesEditor.NotesText);
@@ -520,13 +520,13 @@ namespace PortfolioManager.Core.View
             // each page's TabIndex property. Reordering the pages breaks this switch.
             switch (tabControl.SelectedIndex)
             {
-                case 1:
+                case Indexes.INCOME_TAB_IDX:
                     {
                         // income tab
                         RefreshIncomeView();
                         break;
                     }
-                case 2:
+                case Indexes.SUMMARY_TAB_IDX:
                     {
                         // summary tab
                         System.DateTime asOfDateTime = this.AsOfDateTime;
@@ -546,7 +546,7 @@ namespace PortfolioManager.Core.View
                         totalExitValueLbl.Text = t.TotalExit.Value.ToString("N2");
                         break;
                     }
-                case 3:
+                case Indexes.NOTE_TAB_IDX:
                     {
                         // note tab
                         notesEditor.NotesText = Transaction.GetNote(transactionId);
