@@ -1133,8 +1133,7 @@ namespace BellaTor
 
         private static string formatRequestingStocksToBeSentOff()
         {
-            string[] newStockArr = StockStrList.ToArray();
-            return (String.Join(",", newStockArr));
+            return String.Join(",", StockStrList.ToArray());
         }
     }
 }

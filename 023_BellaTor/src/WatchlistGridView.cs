@@ -197,8 +197,7 @@ namespace BellaTor
             {
                 scheme = new Scheme();
             }
-            float fontsize = wcFormat.CellFontSize;
-            resizeImagesByFontSize(fontsize);
+            resizeImagesByFontSize(wcFormat.CellFontSize);
 
             // A frozen-column list restored from a saved session overrides the one in the default
             // format file.
@@ -549,10 +548,9 @@ namespace BellaTor
             string[] codesArray = codesStr.Split(',');
             for (int i = 0; i < codesArray.Length; i++)
             {
-                var En = i;
                 // Codes are compared in upper case with the requester's stocks. Codes with no
                 // matching stock are left out without any notice.
-                Stock stock = WatchlistDataRequester.Stocks.FirstOrDefault(x => x.Code == codesArray[En].ToUpper());
+                Stock stock = WatchlistDataRequester.Stocks.FirstOrDefault(x => x.Code == codesArray[i].ToUpper());
                 if (stock != null)
                 {
                     stock.PropertyChanged += new PropertyChangedEventHandler(onStockPropertyChanged);

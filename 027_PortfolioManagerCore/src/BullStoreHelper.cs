@@ -677,9 +677,8 @@ SELECT Position_Type_ID
 				// The Close field goes through ToString and Parse, then back to a PriceField,
 				// before it is used.
 				PriceField field = PriceFieldUtils.Parse(PriceFieldUtils.ToString(PriceField.Close));
-				var n = securityInfoProvider.GetPriceFieldInfo(security, field);
 				// This casts the provider's result to decimal?. A null result stays null.
-				return (decimal?)n;
+				return (decimal?)securityInfoProvider.GetPriceFieldInfo(security, field);
 			}
 			return null;
 		}
@@ -690,8 +689,7 @@ SELECT Position_Type_ID
 			if (security != null)
 			{
 				PriceField field = PriceFieldUtils.Parse(PriceFieldUtils.ToString(PriceField.Close));
-				var n = securityInfoProvider.GetPriceFieldInfoByDate(security, field, date);
-				return (decimal?)n;
+				return (decimal?)securityInfoProvider.GetPriceFieldInfoByDate(security, field, date);
 			}
 			return null;
 		}

@@ -553,8 +553,7 @@ namespace TradePlanner.Core.View
 
         private void ShowOutputValues(BaseMethod method)
         { 
-            int index = methodListBox.SelectedIndex;
-            switch (index)
+            switch (methodListBox.SelectedIndex)
             { 
                 case Constants.C_QUANTITY_FIXED_DL_INDEX:
                     FixedDollar fd = (FixedDollar)method;
@@ -703,9 +702,7 @@ namespace TradePlanner.Core.View
 
         private void okBt_Click(object sender, System.EventArgs e)
         {
-            int index = methodListBox.SelectedIndex;
-            
-            switch (index)
+            switch (methodListBox.SelectedIndex)
             {
                 case Constants.C_QUANTITY_TWO_RISK_RULE_INDEX:
                     // For the 2% rule, the value kept in stopLossPrice on OK comes from the amount

@@ -495,8 +495,7 @@ namespace TradePlanner.Core.View
 
 		private void ShowOutputValues(BaseMethod method)
 		{
-			int methodType = methodListBox.SelectedIndex;
-			switch(methodType) 
+			switch(methodListBox.SelectedIndex) 
 			{
 				case (int)STOP_LOSS_METHODS.FIXED_PT:
 					FixedPercentage fpMethod = (FixedPercentage)method;
@@ -535,11 +534,9 @@ namespace TradePlanner.Core.View
 
         private void okBt_Click(object sender, System.EventArgs e)
 		{
-			int methodType = methodListBox.SelectedIndex;
-
 			// Only the 2% rule lets the user edit the quantity, so only then is Quantity updated
 			// from the box.
-			if(methodType == (int)STOP_LOSS_METHODS.TWO_STOP_LOSS_FIXED_PT) 
+			if(methodListBox.SelectedIndex == (int)STOP_LOSS_METHODS.TWO_STOP_LOSS_FIXED_PT) 
 			{
 				quantity = GdiHelper.GetDecimalObjFromTextBox(tbParams[Constants.C_TWO_STOP_LOSS_RULE_QT_POS]);
 			}

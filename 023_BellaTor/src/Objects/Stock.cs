@@ -132,7 +132,7 @@ namespace BellaTor.Objects
         {
             get
             {
-                var isDateTime = DateTime.TryParseExact(this.TradedDateStr + " " + this.TradedTimeStr, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt);
+                DateTime.TryParseExact(this.TradedDateStr + " " + this.TradedTimeStr, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt);
                 return dt;
             }
         }
@@ -145,7 +145,7 @@ namespace BellaTor.Objects
         {
             get
             {
-                var isDateTime = DateTime.TryParseExact(this.TradedDateStr + " " + this.TradedTimeStr, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt);
+                DateTime.TryParseExact(this.TradedDateStr + " " + this.TradedTimeStr, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt);
                 return dt;
             }
         }

@@ -84,8 +84,7 @@ namespace PortfolioManager.Core.Model {
 		/// </summary>
 		public static MarketValuation GetMarketValuation(String symbol, TRANSACTION_TYPE type, TRANSACTION_POSITION position, int quantity, DateTime timePoint) {
 			MarketValuation avr = null;
-			var period = timePoint;
-			var r = BullStoreHelper.GetValuationPrices(symbol, period);
+			var r = BullStoreHelper.GetValuationPrices(symbol, timePoint);
 			var key = "0_d";
 
 			if (r.ContainsKey(key)) {

@@ -105,8 +105,7 @@ namespace PortfolioManager.Core.Model
 				if (HoldingCost == 0)
 					return null;
 
-				int temp = 100;
-				return (Profit * temp) / HoldingCost;
+				return (Profit * 100) / HoldingCost;
 			}
 		}
 
@@ -120,7 +119,6 @@ namespace PortfolioManager.Core.Model
 			get
 			{
 				int totalDays = 365;
-				int temp = 100;
 				int minusTerm = 1;
 				var v1 = MarketValue / holdingCost;
 				var v2 = daysHeld / (decimal)totalDays;
@@ -128,7 +126,7 @@ namespace PortfolioManager.Core.Model
 				// Goes through double for Math.Pow, so the result carries double precision, not
 				// decimal precision.
 				v1 = (decimal)Math.Pow((double)v1.Value, (double)v2.Value);
-				decimal multiplier = (decimal)temp;
+				decimal multiplier = 100;
 				v2 = v1 - ((decimal)minusTerm);
 				return multiplier * v2;
 

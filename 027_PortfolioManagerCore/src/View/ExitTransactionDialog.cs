@@ -111,10 +111,8 @@ namespace PortfolioManager.Core.View
             symbol = t.Symbol;
             type = t.Type;
             position = t.Position;
-            int? pn = activity.ParcelNumber;
-            parcelNumber = pn.Value;
-            int? prid = activity.ParentRecordId;
-            parentRecordId = prid.Value;
+            parcelNumber = activity.ParcelNumber.Value;
+            parentRecordId = activity.ParentRecordId.Value;
 
 
             // Setting Text on these drop-down-list combos selects the matching item, which fires
@@ -131,14 +129,12 @@ namespace PortfolioManager.Core.View
             activityBox.SelectedIndex = Indexes.NEW_DLG_ACTION_EXIT;
             activityBox.Enabled = false;
 
-            int? n = activity.Quantity;
-            exitQtyLimit = n.Value;
+            exitQtyLimit = activity.Quantity.Value;
             this.quantityBox.Text = "" + activity.Quantity;
             this.exitPriceBox.Text = "" + activity.Price;
             this.exitDateBox.Value = activity.ActivityDate.Value;
             this.brokerageBox.Text = "" + activity.Fees;
-            decimal? gestate = activity.Gst;
-            this.gstBox.Text = gestate.Value.ToString("N2");
+            this.gstBox.Text = activity.Gst.Value.ToString("N2");
             // The box is ticked when fees were charged but no GST was stored, which is how a
             // GST-inclusive brokerage is saved.
             this.gstCheckBox.Checked = activity.Fees > 0 && activity.Gst == 0;
@@ -208,8 +204,7 @@ namespace PortfolioManager.Core.View
                 // create the replacement exit.
                 TransactionActivity ta = TransactionActivity.RetriveTransacttionActivity(recordId);
                 TransactionActivity.DeleteTransactionActivity(recordId);
-                int? parid = ta.ParentRecordId;
-                TransactionActivity.ExitTransactionActivity(parid.Value, (DateTime)exitDate, (Decimal)exitPrice, (int)quantity, (decimal)brokerage,
+                TransactionActivity.ExitTransactionActivity(ta.ParentRecordId.Value, (DateTime)exitDate, (Decimal)exitPrice, (int)quantity, (decimal)brokerage,
                     (decimal)gst, (decimal)otherExpenses, (int)sharesPerContract, statementNoBox.Text, srnBox.Text, hinBox.Text, this.tradeNoteTb.Text);
             }
             else if (parentRecordId != 0)
@@ -232,8 +227,7 @@ namespace PortfolioManager.Core.View
                 {
                     if (activity.Quantity > 0)
                     {
-                        int? tam = activity.Id;
-                        TransactionActivity.ExitTransactionActivity(tam.Value, (DateTime)exitDate, (Decimal)exitPrice, (int)activity.Quantity, (decimal)brokerage,
+                        TransactionActivity.ExitTransactionActivity(activity.Id.Value, (DateTime)exitDate, (Decimal)exitPrice, (int)activity.Quantity, (decimal)brokerage,
                             (decimal)gst, (decimal)otherExpenses, (int)sharesPerContract, statementNoBox.Text, srnBox.Text, hinBox.Text, this.tradeNoteTb.Text);
                     }
                 }

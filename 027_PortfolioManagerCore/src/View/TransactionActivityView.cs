@@ -391,8 +391,7 @@ namespace PortfolioManager.Core.View
         {
             // This assumes the direct parent is a Form. Hosting the view inside another container
             // would make the cast throw.
-            Control ctlParent = (Control)this.Parent;
-            ((Form)ctlParent).Close();
+            ((Form)this.Parent).Close();
         }
 
         private void TransactionActivityView_Load(object sender, EventArgs e)
