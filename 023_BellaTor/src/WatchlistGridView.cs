@@ -2352,27 +2352,27 @@ namespace BellaTor
             // left (userLeave), so plain navigation does not trigger symbol checks.
             if (userLeave && userEnter)
             {
-                string newInteger = e.FormattedValue.ToString();
+                string newCode = e.FormattedValue.ToString();
                 DataGridViewCell cell = watchlistGrid.Rows[e.RowIndex]
                         .Cells[e.ColumnIndex];
-                newInteger = newInteger.Replace(" ", "");
-                if (newInteger.Length == 0)
+                newCode = newCode.Replace(" ", "");
+                if (newCode.Length == 0)
                 {
                     validated = false;
                     watchlistGrid.EditingControl.Text = cell.FormattedValue.ToString();
                 }
                 // An unchanged value needs no check. A different value is rejected if that code is
                 // already in the list, which keeps codes unique in the grid.
-                if (!newInteger.Equals(cell.FormattedValue.ToString()))
+                if (!newCode.Equals(cell.FormattedValue.ToString()))
                 {
-                    Stock existsStock = stocksList.FirstOrDefault(x => x.Code == newInteger);
+                    Stock existsStock = stocksList.FirstOrDefault(x => x.Code == newCode);
 
                     if (existsStock != null)
                     {
                         validated = false;
                         watchlistGrid.EditingControl.Text = cell.FormattedValue.ToString();
                         e.Cancel = true;
-                        MessageBox.Show("The symbol you entered (" + newInteger + ") is already in the list");
+                        MessageBox.Show("The symbol you entered (" + newCode + ") is already in the list");
                         return;
                     }
                     else
@@ -2385,7 +2385,7 @@ namespace BellaTor
                         {
                             // For an existing row the new symbol is held in changeToSymbol.
                             // CellEndEdit then swaps the Stock at that row.
-                            changeToSymbol = newInteger;
+                            changeToSymbol = newCode;
                         }
                         validated = true;
                     }

@@ -703,10 +703,10 @@ namespace BellaTor.Objects
                         // not present.
                         TimeZoneInfo sd = TimeZoneInfo.FindSystemTimeZoneById("AUS Eastern Standard Time");
 
-                        DateTime sdAWST = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, sd);
+                        DateTime sydneyNow = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, sd);
 
-                        TradedDateStr = sdAWST.ToString("yyyyMMdd");
-                        TradedTimeStr = sdAWST.ToString("HHmmss");
+                        TradedDateStr = sydneyNow.ToString("yyyyMMdd");
+                        TradedTimeStr = sydneyNow.ToString("HHmmss");
                     }
 
                     break;

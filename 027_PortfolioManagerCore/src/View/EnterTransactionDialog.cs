@@ -96,8 +96,8 @@ namespace PortfolioManager.Core.View
         private Label statementNoLbl;
         private CheckBox marginLendingCheckBox;
         private Label gstLbl;
-        private TextBox textBox1;
-        private Label label1;
+        private TextBox exchangeBox;
+        private Label exchangeLbl;
         private Label marginPercentLbl;
         private TextBox tradeNoteTb;
         private Label tradeNoteLbl;
@@ -435,27 +435,27 @@ namespace PortfolioManager.Core.View
                 this.relatedExpensesBox.Enabled = marginLendingCheckBox.Checked;
             }
 
-            decimal? gstEx = null;
-            decimal? totalEcxcludeGST = null;
+            decimal? gstRate = null;
+            decimal? gstAmount = null;
 
             if (brokerageBox.Ready)
             {
                 // GST is 10% of brokerage unless the brokerage already includes it. For example,
                 // brokerage 10 gives GST 1.00; if ticked, GST is 0.00.
-                gstEx = 0.1M;
+                gstRate = 0.1M;
 
                 if (this.gstCheckBox.Checked)
                 {
-                    totalEcxcludeGST = 0M;
+                    gstAmount = 0M;
                 }
                 else
                 {
-                    totalEcxcludeGST = brokerageBox.Value * gstEx;
+                    gstAmount = brokerageBox.Value * gstRate;
                 }
 
                 // gstBox is written before the total-cost step below reads gstBox.Value, so the
                 // total uses the fresh GST.
-                gstBox.Text = ((decimal)totalEcxcludeGST).ToString("N2");
+                gstBox.Text = ((decimal)gstAmount).ToString("N2");
             }
 
             
@@ -600,8 +600,8 @@ namespace PortfolioManager.Core.View
             this.tradeNoteLbl = new System.Windows.Forms.Label();
             this.tradeNoteTb = new System.Windows.Forms.TextBox();
             this.marginPercentLbl = new System.Windows.Forms.Label();
-            this.textBox1 = new System.Windows.Forms.TextBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.exchangeBox = new System.Windows.Forms.TextBox();
+            this.exchangeLbl = new System.Windows.Forms.Label();
             this.gstLbl = new System.Windows.Forms.Label();
             this.marginLendingCheckBox = new System.Windows.Forms.CheckBox();
             this.statementNoBox = new System.Windows.Forms.TextBox();
@@ -870,8 +870,8 @@ namespace PortfolioManager.Core.View
             this.mainGroup.Controls.Add(this.tradeNoteLbl);
             this.mainGroup.Controls.Add(this.tradeNoteTb);
             this.mainGroup.Controls.Add(this.marginPercentLbl);
-            this.mainGroup.Controls.Add(this.textBox1);
-            this.mainGroup.Controls.Add(this.label1);
+            this.mainGroup.Controls.Add(this.exchangeBox);
+            this.mainGroup.Controls.Add(this.exchangeLbl);
             this.mainGroup.Controls.Add(this.gstLbl);
             this.mainGroup.Controls.Add(this.marginLendingCheckBox);
             this.mainGroup.Controls.Add(this.statementNoBox);
@@ -946,23 +946,23 @@ namespace PortfolioManager.Core.View
             this.marginPercentLbl.TabIndex = 64;
             this.marginPercentLbl.Text = "Margin %:";
             // 
-            // textBox1
+            // exchangeBox
             // 
-            this.textBox1.Location = new System.Drawing.Point(345, 135);
-            this.textBox1.Name = "textBox1";
-            this.textBox1.ReadOnly = true;
-            this.textBox1.Size = new System.Drawing.Size(88, 20);
-            this.textBox1.TabIndex = 62;
-            this.textBox1.Text = "ASX";
+            this.exchangeBox.Location = new System.Drawing.Point(345, 135);
+            this.exchangeBox.Name = "exchangeBox";
+            this.exchangeBox.ReadOnly = true;
+            this.exchangeBox.Size = new System.Drawing.Size(88, 20);
+            this.exchangeBox.TabIndex = 62;
+            this.exchangeBox.Text = "ASX";
             // 
-            // label1
+            // exchangeLbl
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(250, 138);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(58, 13);
-            this.label1.TabIndex = 63;
-            this.label1.Text = "Exchange:";
+            this.exchangeLbl.AutoSize = true;
+            this.exchangeLbl.Location = new System.Drawing.Point(250, 138);
+            this.exchangeLbl.Name = "exchangeLbl";
+            this.exchangeLbl.Size = new System.Drawing.Size(58, 13);
+            this.exchangeLbl.TabIndex = 63;
+            this.exchangeLbl.Text = "Exchange:";
             // 
             // gstLbl
             // 

@@ -173,10 +173,10 @@ namespace PortfolioManager.Core.View
             string symbols = getAllSymbols(openPositions);
             // The date is formatted as yyyyMMdd to match the key used by the dictionary lookup
             // further down.
-            string date1 = asOfDateTime.ToString("yyyyMMdd");
+            string asOfDateKey = asOfDateTime.ToString("yyyyMMdd");
             // Quotes for all symbols are requested in one call for the as-of date, before any row
             // is built. The per-row lookups below read quoteDataDict and call GetPrice afterwards.
-            BullStoreHelper.getQuotesFromApi(symbols, date1);
+            BullStoreHelper.getQuotesFromApi(symbols, asOfDateKey);
             foreach (OpenPosition transaction in openPositions)
             {
                 // Dont show the open transactions with 0 shares.        

@@ -31,7 +31,7 @@ namespace PortfolioManager.Core.View
 
 		private ColumnManagerCell cellcolumnManagerRow1column11;
 
-		private Column column1;
+		private Column colClose;
 
 		private DataCell celldataRowTemplate1column12;
 
@@ -221,7 +221,7 @@ namespace PortfolioManager.Core.View
 			this.grid = new Xceed.Grid.GridControl();
 			this.colDate = new Xceed.Grid.Column();
 			this.colSymbol = new Xceed.Grid.Column();
-			this.column1 = new Xceed.Grid.Column();
+			this.colClose = new Xceed.Grid.Column();
 			this.colChange = new Xceed.Grid.Column();
 			this.colChangeP = new Xceed.Grid.Column();
 			this.colVolume = new Xceed.Grid.Column();
@@ -264,7 +264,7 @@ namespace PortfolioManager.Core.View
 			this.grid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.grid.Columns.Add(this.colDate);
 			this.grid.Columns.Add(this.colSymbol);
-			this.grid.Columns.Add(this.column1);
+			this.grid.Columns.Add(this.colClose);
 			this.grid.Columns.Add(this.colChange);
 			this.grid.Columns.Add(this.colChangeP);
 			this.grid.Columns.Add(this.colVolume);
@@ -296,12 +296,12 @@ namespace PortfolioManager.Core.View
 			this.colSymbol.Width = 60;
 			this.colSymbol.Initialize("Symbol", typeof(string));
 
-			// column1
-			this.column1.HorizontalAlignment = Xceed.Grid.HorizontalAlignment.Left;
-			this.column1.SortDirection = Xceed.Grid.SortDirection.None;
-			this.column1.VisibleIndex = 2;
-			this.column1.Width = 49;
-			this.column1.Initialize("Close", typeof(decimal));
+			// colClose
+			this.colClose.HorizontalAlignment = Xceed.Grid.HorizontalAlignment.Left;
+			this.colClose.SortDirection = Xceed.Grid.SortDirection.None;
+			this.colClose.VisibleIndex = 2;
+			this.colClose.Width = 49;
+			this.colClose.Initialize("Close", typeof(decimal));
 
 			// colChange
 			this.colChange.HorizontalAlignment = Xceed.Grid.HorizontalAlignment.Left;

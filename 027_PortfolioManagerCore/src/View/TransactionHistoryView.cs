@@ -63,7 +63,7 @@ namespace PortfolioManager.Core.View
         private ColumnManagerCell marketValueMgrCell;
         private ColumnManagerCell profitColMgrCell;
         private ColumnManagerCell noteColMgrCell;
-        private Column column1;
+        private Column actionCol;
         private Column priceCol;
         private DataCell actionCell;
         private DataCell priceCell;
@@ -191,7 +191,7 @@ namespace PortfolioManager.Core.View
             this.marketValueCol = new Xceed.Grid.Column();
             this.profitCol = new Xceed.Grid.Column();
             this.noteCol = new Xceed.Grid.Column();
-            this.column1 = new Xceed.Grid.Column();
+            this.actionCol = new Xceed.Grid.Column();
             this.priceCol = new Xceed.Grid.Column();
             this.dateCol = new Xceed.Grid.Column();
             this.dataRowTemplate = new Xceed.Grid.DataRow();
@@ -260,7 +260,7 @@ namespace PortfolioManager.Core.View
             this.grid.Columns.Add(this.marketValueCol);
             this.grid.Columns.Add(this.profitCol);
             this.grid.Columns.Add(this.noteCol);
-            this.grid.Columns.Add(this.column1);
+            this.grid.Columns.Add(this.actionCol);
             this.grid.Columns.Add(this.priceCol);
             this.grid.Columns.Add(this.dateCol);
             this.grid.DataRowTemplate = this.dataRowTemplate;
@@ -380,12 +380,12 @@ namespace PortfolioManager.Core.View
             this.noteCol.Width = 188;
             this.noteCol.Initialize("Note", typeof(string));
             // 
-            // column1
+            // actionCol
             // 
-            this.column1.SortDirection = Xceed.Grid.SortDirection.None;
-            this.column1.Title = "Action";
-            this.column1.VisibleIndex = 7;
-            this.column1.Initialize("column1", typeof(string));
+            this.actionCol.SortDirection = Xceed.Grid.SortDirection.None;
+            this.actionCol.Title = "Action";
+            this.actionCol.VisibleIndex = 7;
+            this.actionCol.Initialize("column1", typeof(string));
             // 
             // priceCol
             // 
