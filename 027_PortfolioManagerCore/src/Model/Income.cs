@@ -153,8 +153,7 @@ UPDATE P_Incomes SET
 		}
 
 		/// <summary>
-		/// Both date bounds are inclusive. The query has no portfolio filter, so it returns incomes
-		/// from every portfolio.
+		/// Both date bounds are inclusive; only the given portfolio's incomes are returned.
 		/// </summary>
 		public static Collection<Income> GetAllIncomes(int portfolioid, DateTime startDate, DateTime stopDate) {
 			String statement = "SELECT * FROM P_Incomes_Vw WHERE Payment_Date >= @startDate AND Payment_Date <= @stopDate AND Portfolio_ID = @portfolio_id";
