@@ -139,7 +139,7 @@ namespace PortfolioManager.Core.View
 			{
 				// Cell names used below must match the names given to Initialize in
 				// InitializeComponent, including "Change +/-" and "Change %".
-				Xceed.Grid.DataRow row = (Xceed.Grid.DataRow)this.grid.DataRows.AddNew();
+				Xceed.Grid.DataRow row = this.grid.DataRows.AddNew();
 				row.Cells["Symbol"].Value = item.Symbol;
 				// A delisted security is filled only if the batch fetch above returned data for it
 				// on this date; otherwise the row keeps just its symbol and is greyed out.
