@@ -261,25 +261,25 @@ namespace PortfolioManager.Core.View
 
             if (brokerageBox.Ready)
             {
-                decimal? gest;
+                decimal? gstAmount;
                 // A ticked box means the brokerage already includes GST, so none is added.
                 // Otherwise GST is 10% of brokerage, for example 10 gives 1.00.
                 if (gstCheckBox.Checked)
                 {
-                    gest = 0.0M;
+                    gstAmount = 0.0M;
                 }
                 else
                 {
-                    gest = brokerageBox.Value * 0.1M;
+                    gstAmount = brokerageBox.Value * 0.1M;
                 }
-                gstBox.Text = ((decimal)gest).ToString("N2");
+                gstBox.Text = ((decimal)gstAmount).ToString("N2");
             }
 
             if (quantityBox.Ready && exitPriceBox.Ready && sharesPerContractBox.Ready)
             {
                 // Gross exit value before costs, for example 100 × 2.50 × 1 = 250.00.
-                decimal? n = (decimal?)quantityBox.Value * exitPriceBox.Value * (decimal?)sharesPerContractBox.Value;
-                exitCostBox.Text = ((decimal)n).ToString("N2");
+                decimal? exitCost = (decimal?)quantityBox.Value * exitPriceBox.Value * (decimal?)sharesPerContractBox.Value;
+                exitCostBox.Text = ((decimal)exitCost).ToString("N2");
 
                 if (brokerageBox.Ready && gstBox.Ready && otherExpensesBox.Ready)
                 {
