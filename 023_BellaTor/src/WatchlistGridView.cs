@@ -75,7 +75,7 @@ namespace BellaTor
         public WatchlistGridView(WatchlistGridViewInfo info, object parent, IDataSource dataSource, ISecurityInfoProvider securityInfoProvider, IUniqueIdProvider idProvider)
         {
             SetDataSourceParameters(dataSource, securityInfoProvider, idProvider);
-            var dataAgent = (BelbeNix.Agent.DataAgent) (BelbeNix.BullSignal.RemotingAgent.DataAgent);
+            var dataAgent = BelbeNix.BullSignal.RemotingAgent.DataAgent;
             DynamicDataApiClient.AccessWebServices(dataAgent.UserID, dataAgent.PassWD);
             WatchlistDataRequester.addStocks(info.Codes);
             gridID = GenerateSessionID();
@@ -110,7 +110,7 @@ namespace BellaTor
             SecList = securities;
             SetDataSourceParameters(dataSource, securityInfoProvider, idProvider);
             string codesStr = getSecuritiesString(securities, maximumCodes);
-            var dataAgent = (BelbeNix.Agent.DataAgent)(BelbeNix.BullSignal.RemotingAgent.DataAgent);
+            var dataAgent = BelbeNix.BullSignal.RemotingAgent.DataAgent;
             DynamicDataApiClient.AccessWebServices(dataAgent.UserID, dataAgent.PassWD);
             WatchlistDataRequester.addStocks(codesStr);
             gridID = GenerateSessionID();
@@ -197,8 +197,7 @@ namespace BellaTor
             {
                 scheme = new Scheme();
             }
-            float fontsize = wcFormat.CellFontSize;
-            resizeImagesByFontSize(fontsize);
+            resizeImagesByFontSize(wcFormat.CellFontSize);
 
             // A frozen-column list restored from a saved session overrides the one in the default
             // format file.
@@ -501,7 +500,7 @@ namespace BellaTor
         {
             ToolStripMenuItem tsmi = (ToolStripMenuItem)mnu.Items["CurrentSchemeItem"];
             tsmi.DropDownItems.Clear();
-            string[] schemes = FileUtils.getList(2);
+            string[] schemes = FileUtils.getList(FileUtils.FileType.Scheme);
 
             if (schemes != null)
             {
@@ -524,7 +523,7 @@ namespace BellaTor
         {
             ToolStripMenuItem tsmi = (ToolStripMenuItem)mnu.Items["CurrentViewItem"];
             tsmi.DropDownItems.Clear();
-            string[] views = FileUtils.getList(1);
+            string[] views = FileUtils.getList(FileUtils.FileType.View);
             if (views != null)
             {
                 foreach (string viewname in views)
@@ -549,10 +548,9 @@ namespace BellaTor
             string[] codesArray = codesStr.Split(',');
             for (int i = 0; i < codesArray.Length; i++)
             {
-                var En = i;
                 // Codes are compared in upper case with the requester's stocks. Codes with no
                 // matching stock are left out without any notice.
-                Stock stock = WatchlistDataRequester.Stocks.FirstOrDefault(x => x.Code == codesArray[En].ToUpper());
+                Stock stock = WatchlistDataRequester.Stocks.FirstOrDefault(x => x.Code == codesArray[i].ToUpper());
                 if (stock != null)
                 {
                     stock.PropertyChanged += new PropertyChangedEventHandler(onStockPropertyChanged);
@@ -571,7 +569,7 @@ namespace BellaTor
 
         public void saveWatchlistFormat()
         {
-            FileUtils.saveWatchlistFormat(wcFormat, "default", 0);
+            FileUtils.saveWatchlistFormat(wcFormat, "default", FileUtils.FileType.Format);
         }
 
         public void ChangeFontSize(bool doesPlus)
@@ -1801,7 +1799,7 @@ namespace BellaTor
             }
             displayedColStr = string.Join(",", colsList.ToArray());
             wvf.displayedColumns = displayedColStr;
-            FileUtils.saveWatchlistFormat(wvf, "default", 1);
+            FileUtils.saveWatchlistFormat(wvf, "default", FileUtils.FileType.View);
         }
 
         #region Export
@@ -2354,27 +2352,27 @@ namespace BellaTor
             // left (userLeave), so plain navigation does not trigger symbol checks.
             if (userLeave && userEnter)
             {
-                string newInteger = e.FormattedValue.ToString();
+                string newCode = e.FormattedValue.ToString();
                 DataGridViewCell cell = watchlistGrid.Rows[e.RowIndex]
                         .Cells[e.ColumnIndex];
-                newInteger = newInteger.Replace(" ", "");
-                if (newInteger.Length == 0)
+                newCode = newCode.Replace(" ", "");
+                if (newCode.Length == 0)
                 {
                     validated = false;
                     watchlistGrid.EditingControl.Text = cell.FormattedValue.ToString();
                 }
                 // An unchanged value needs no check. A different value is rejected if that code is
                 // already in the list, which keeps codes unique in the grid.
-                if (!newInteger.Equals(cell.FormattedValue.ToString()))
+                if (!newCode.Equals(cell.FormattedValue.ToString()))
                 {
-                    Stock existsStock = stocksList.FirstOrDefault(x => x.Code == newInteger);
+                    Stock existsStock = stocksList.FirstOrDefault(x => x.Code == newCode);
 
                     if (existsStock != null)
                     {
                         validated = false;
                         watchlistGrid.EditingControl.Text = cell.FormattedValue.ToString();
                         e.Cancel = true;
-                        MessageBox.Show("The symbol you entered (" + newInteger + ") is already in the list");
+                        MessageBox.Show("The symbol you entered (" + newCode + ") is already in the list");
                         return;
                     }
                     else
@@ -2387,7 +2385,7 @@ namespace BellaTor
                         {
                             // For an existing row the new symbol is held in changeToSymbol.
                             // CellEndEdit then swaps the Stock at that row.
-                            changeToSymbol = newInteger;
+                            changeToSymbol = newCode;
                         }
                         validated = true;
                     }
@@ -2641,7 +2639,7 @@ namespace BellaTor
                 {
                     imgH = (int)((imgToResize.Height - heigth * ratio) / 2);
                     Rectangle cropArea = new Rectangle(new Point(0, imgH), new Size(imgToResize.Width, (int)(heigth * ratio)));
-                    Bitmap imgOri = new Bitmap((System.Drawing.Image)(Bitmap)imgToResize);
+                    Bitmap imgOri = new Bitmap((Bitmap)imgToResize);
                     imgToResize.Dispose();
 
                     using (var bmpImage = new Bitmap(cropArea.Width, cropArea.Height))
@@ -2676,7 +2674,7 @@ namespace BellaTor
                 {
                     imgH = (int)((imgToResize.Height - heigth * ratio) / 2);
                     Rectangle cropArea = new Rectangle(new Point(0, imgH), new Size(imgToResize.Width, (int)(heigth * ratio)));
-                    Bitmap imgOri = new Bitmap((System.Drawing.Image)(Bitmap)imgToResize);
+                    Bitmap imgOri = new Bitmap((Bitmap)imgToResize);
                     imgToResize.Dispose();
 
                     using (var bmpImage = new Bitmap(cropArea.Width, cropArea.Height))

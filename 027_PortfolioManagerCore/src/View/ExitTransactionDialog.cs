@@ -59,7 +59,7 @@ namespace PortfolioManager.Core.View
             typeBox.Enabled = false;
             positionBox.Enabled = false;
             // Index 4 is "Exit" in activityBox's item list.
-            activityBox.SelectedIndex = 4;
+            activityBox.SelectedIndex = Indexes.NEW_DLG_ACTION_EXIT;
             activityBox.Enabled = false;
 
             // A parent record id of 0 means the whole holding is exited. The quantity is fixed to
@@ -111,10 +111,8 @@ namespace PortfolioManager.Core.View
             symbol = t.Symbol;
             type = t.Type;
             position = t.Position;
-            int? pn = activity.ParcelNumber;
-            parcelNumber = pn.Value;
-            int? prid = activity.ParentRecordId;
-            parentRecordId = prid.Value;
+            parcelNumber = activity.ParcelNumber.Value;
+            parentRecordId = activity.ParentRecordId.Value;
 
 
             // Setting Text on these drop-down-list combos selects the matching item, which fires
@@ -128,17 +126,15 @@ namespace PortfolioManager.Core.View
             symbolBox.Enabled = false;
             typeBox.Enabled = false;
             positionBox.Enabled = false;
-            activityBox.SelectedIndex = 4;
+            activityBox.SelectedIndex = Indexes.NEW_DLG_ACTION_EXIT;
             activityBox.Enabled = false;
 
-            int? n = activity.Quantity;
-            exitQtyLimit = n.Value;
+            exitQtyLimit = activity.Quantity.Value;
             this.quantityBox.Text = "" + activity.Quantity;
             this.exitPriceBox.Text = "" + activity.Price;
             this.exitDateBox.Value = activity.ActivityDate.Value;
             this.brokerageBox.Text = "" + activity.Fees;
-            decimal? gestate = activity.Gst;
-            this.gstBox.Text = gestate.Value.ToString("N2");
+            this.gstBox.Text = activity.Gst.Value.ToString("N2");
             // The box is ticked when fees were charged but no GST was stored, which is how a
             // GST-inclusive brokerage is saved.
             this.gstCheckBox.Checked = activity.Fees > 0 && activity.Gst == 0;
@@ -208,8 +204,7 @@ namespace PortfolioManager.Core.View
                 // create the replacement exit.
                 TransactionActivity ta = TransactionActivity.RetriveTransacttionActivity(recordId);
                 TransactionActivity.DeleteTransactionActivity(recordId);
-                int? parid = ta.ParentRecordId;
-                TransactionActivity.ExitTransactionActivity(parid.Value, (DateTime)exitDate, (Decimal)exitPrice, (int)quantity, (decimal)brokerage,
+                TransactionActivity.ExitTransactionActivity(ta.ParentRecordId.Value, (DateTime)exitDate, (Decimal)exitPrice, (int)quantity, (decimal)brokerage,
                     (decimal)gst, (decimal)otherExpenses, (int)sharesPerContract, statementNoBox.Text, srnBox.Text, hinBox.Text, this.tradeNoteTb.Text);
             }
             else if (parentRecordId != 0)
@@ -232,8 +227,7 @@ namespace PortfolioManager.Core.View
                 {
                     if (activity.Quantity > 0)
                     {
-                        int? tam = activity.Id;
-                        TransactionActivity.ExitTransactionActivity(tam.Value, (DateTime)exitDate, (Decimal)exitPrice, (int)activity.Quantity, (decimal)brokerage,
+                        TransactionActivity.ExitTransactionActivity(activity.Id.Value, (DateTime)exitDate, (Decimal)exitPrice, (int)activity.Quantity, (decimal)brokerage,
                             (decimal)gst, (decimal)otherExpenses, (int)sharesPerContract, statementNoBox.Text, srnBox.Text, hinBox.Text, this.tradeNoteTb.Text);
                     }
                 }
@@ -267,25 +261,25 @@ namespace PortfolioManager.Core.View
 
             if (brokerageBox.Ready)
             {
-                decimal? gest;
+                decimal? gstAmount;
                 // A ticked box means the brokerage already includes GST, so none is added.
                 // Otherwise GST is 10% of brokerage, for example 10 gives 1.00.
                 if (gstCheckBox.Checked)
                 {
-                    gest = 0.0M;
+                    gstAmount = 0.0M;
                 }
                 else
                 {
-                    gest = brokerageBox.Value * 0.1M;
+                    gstAmount = brokerageBox.Value * 0.1M;
                 }
-                gstBox.Text = ((decimal)gest).ToString("N2");
+                gstBox.Text = ((decimal)gstAmount).ToString("N2");
             }
 
             if (quantityBox.Ready && exitPriceBox.Ready && sharesPerContractBox.Ready)
             {
                 // Gross exit value before costs, for example 100 × 2.50 × 1 = 250.00.
-                decimal? n = (decimal?)quantityBox.Value * exitPriceBox.Value * (decimal?)sharesPerContractBox.Value;
-                exitCostBox.Text = ((decimal)n).ToString("N2");
+                decimal? exitCost = (decimal?)quantityBox.Value * exitPriceBox.Value * (decimal?)sharesPerContractBox.Value;
+                exitCostBox.Text = ((decimal)exitCost).ToString("N2");
 
                 if (brokerageBox.Ready && gstBox.Ready && otherExpensesBox.Ready)
                 {
