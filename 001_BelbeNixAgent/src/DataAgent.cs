@@ -240,7 +240,7 @@ namespace BelbeNix.Agent
 		{
             try
             {                
-                ((IAuthServer)_server).Logout(_authInfo.SessionID);
+                _server.Logout(_authInfo.SessionID);
             }
 
             catch { }            
@@ -262,7 +262,7 @@ namespace BelbeNix.Agent
 			try
 			{
 				if(_server != null)
-					((IServer)_server).Nop();
+					_server.Nop();
 			}
 			catch(Exception)
 			{
@@ -324,7 +324,7 @@ namespace BelbeNix.Agent
            
 			try
 			{				
-				_authInfo = ((IAuthServer)_server).Login(userInfo, this);
+				_authInfo = _server.Login(userInfo, this);
 			}
 			catch(Exception x)
 			{
@@ -393,7 +393,7 @@ namespace BelbeNix.Agent
 				savePassWD_tmp = _frmLogin.RememberPassword;
 				try
 				{
-					_authInfo = ((IAuthServer)_server).Login(userInfo, this);
+					_authInfo = _server.Login(userInfo, this);
 				}
 				catch
 				{

@@ -192,7 +192,7 @@ namespace BelbeNix.Data
 				return 0;
 
 			// Same as the public overload but skips GetUnit when the caller already has the unit.
-			return (int)seconds / (int)units;
+			return seconds / (int)units;
 		}
 
 		/// <summary>

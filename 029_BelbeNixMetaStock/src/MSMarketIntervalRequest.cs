@@ -202,7 +202,7 @@ namespace BelbeNix.MetaStock {
 					try {
 						MSFLSecurityInfo secInfo = symRef.SecInfo;
 						MSFLSecurityIdentifier secId = Helpers.MakeSecID(secInfo, dirId);
-						int r = (int)MSFL1.GetSecurityHandle(ref secId, ref secInfo.hSecurity);
+						int r = MSFL1.GetSecurityHandle(ref secId, ref secInfo.hSecurity);
 						if (r < 0) throw new MetaStockApiException(r);
 						if (secInfo.hSecurity != IntPtr.Zero) {
 							ProcessSecurity(security, curPath, ref secInfo);

@@ -274,8 +274,8 @@ namespace BelbeNix.MetaStock
                         User32.ClientToScreen(listView, ptList);
                         User32.ClientToScreen(User32.GetParent(listView), ptDiag);
 
-                        _dx = (int)((rptDiag.right - rptDiag.left) - (rptList.right - rptList.left));
-                        _dy = (int)((rptDiag.bottom - rptDiag.top) - (rptList.bottom - rptList.top));
+                        _dx = (rptDiag.right - rptDiag.left) - (rptList.right - rptList.left);
+                        _dy = (rptDiag.bottom - rptDiag.top) - (rptList.bottom - rptList.top);
 
                         base.AssignHandle(hwndDlg);
 
@@ -283,10 +283,10 @@ namespace BelbeNix.MetaStock
                         if (_control == null)
                         {
                             _control = new MSFileView();
-                            _control.Top = (int)(ptList.y - ptDiag.y);
-                            _control.Left = (int)(ptList.x - ptDiag.x);
-                            _control.Width = (int)(rptList.right - rptList.left);
-                            _control.Height = (int)(rptList.bottom - rptList.top);
+                            _control.Top = ptList.y - ptDiag.y;
+                            _control.Left = ptList.x - ptDiag.x;
+                            _control.Width = rptList.right - rptList.left;
+                            _control.Height = rptList.bottom - rptList.top;
                             _control.SelectionChanged += new EventHandler(View_SelectionChanged);
                             _control.ItemDoubleClick += new EventHandler(View_ItemDoubleClick);
                             User32.SetParent(_control.Handle, hwndDlg);
@@ -362,8 +362,8 @@ namespace BelbeNix.MetaStock
                         RECT rect = new RECT();
                         User32.GetClientRect(Handle, rect);
 
-                        _control.Width = (int)((rect.right - rect.left) - _dx);
-                        _control.Height = (int)((rect.bottom - rect.top) - _dy);
+                        _control.Width = (rect.right - rect.left) - _dx;
+                        _control.Height = (rect.bottom - rect.top) - _dy;
 
                         //Invalidate controls below
                         User32.RedrawWindow(

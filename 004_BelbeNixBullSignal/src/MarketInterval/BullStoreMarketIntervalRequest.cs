@@ -196,7 +196,7 @@ namespace BelbeNix.BullSignal.MarketInterval
 				int total = dailyRecordCount * stockLimitPerBatch;
 				int max = 5000;
 				if (total > max) {
-					stockLimitPerBatch = (int)(max / dailyRecordCount);
+					stockLimitPerBatch = max / dailyRecordCount;
 					if (stockLimitPerBatch < 1) {
 						stockLimitPerBatch = 1;
 					}

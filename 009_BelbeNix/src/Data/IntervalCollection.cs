@@ -628,7 +628,7 @@ namespace BelbeNix.Data
                     PeriodInfo.ToString(period)));
             }
 
-            IntervalCollection src = (IntervalCollection)ic;
+            IntervalCollection src = ic;
             IntervalCollection dest = new IntervalCollection();
             dest.Symbol = src.Symbol;
             dest.Description = src.Description;

@@ -171,7 +171,7 @@ namespace BelbeNix.Data.ASX
 
 		public void Remove(Trade value)
 		{
-			base.Remove((Trade)value);
+			base.Remove(value);
 		}
 
 		public bool Contains (Trade value)
