@@ -96,10 +96,10 @@ namespace BelbeNix.Connections.New.TcpChannel
                     _connections[ClientGuid] = this;
 
                     //把自己的ServerGuid发送给客户端
-                    byte[] buf1 = new byte[Constants.SERVER_SIGNATURE_LEN + Constants.GUID_LEN];
-                    Array.Copy(Constants.SERVER_SIGNATURE, 0, buf1, 0, Constants.SERVER_SIGNATURE_LEN);
-                    Array.Copy(ServerGuid.ToByteArray(), 0, buf1, Constants.SERVER_SIGNATURE_LEN, Constants.GUID_LEN);
-                    this.Send(buf1);
+                    byte[] serverSigBuf = new byte[Constants.SERVER_SIGNATURE_LEN + Constants.GUID_LEN];
+                    Array.Copy(Constants.SERVER_SIGNATURE, 0, serverSigBuf, 0, Constants.SERVER_SIGNATURE_LEN);
+                    Array.Copy(ServerGuid.ToByteArray(), 0, serverSigBuf, Constants.SERVER_SIGNATURE_LEN, Constants.GUID_LEN);
+                    this.Send(serverSigBuf);
 
                     _isHandshaked = true;
 

@@ -126,8 +126,8 @@ namespace BelbeNix.BullSignal
                     {
                         if (req is RemotingIntervalRequest)
                         {
-                            RemotingIntervalRequest req2 = (RemotingIntervalRequest)req;
-                            writeToLogFile("Reset Request for:" + req2.Symbol);
+                            RemotingIntervalRequest intervalRequest = (RemotingIntervalRequest)req;
+                            writeToLogFile("Reset Request for:" + intervalRequest.Symbol);
                         }
                         // Each request is reset separately, so one failure does not stop the
                         // others.

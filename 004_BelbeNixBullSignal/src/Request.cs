@@ -135,13 +135,13 @@ namespace BelbeNix.BullSignal {
                 // With an InvokeFrom target, handlers run via BeginInvoke on that target, so they
                 // do not block the request thread; this is skipped when RunAsync is false.
                 if ((_invokeFrom != null && _runAsync)) {
-                    FireEventCallback d1 = new FireEventCallback(this.FireEvent);
+                    FireEventCallback callback = new FireEventCallback(this.FireEvent);
                     object[] args = new object[] {
                         eventDelegate,
                         delegateArray
                     };
 
-                    _invokeFrom.BeginInvoke(d1, args);
+                    _invokeFrom.BeginInvoke(callback, args);
                 }
                 else if (fireAsync && _runAsync) // spawn new thread
                 {

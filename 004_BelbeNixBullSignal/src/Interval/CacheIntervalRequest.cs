@@ -179,11 +179,11 @@ namespace BelbeNix.BullSignal.Interval
                     {
                         connection.Open();
 
-                        using (IDataReader reader2 = command.ExecuteReader())
+                        using (IDataReader descriptionReader = command.ExecuteReader())
                         {
-                            if (reader2.Read())
+                            if (descriptionReader.Read())
                             {
-                                ic.Description = reader2.GetString(0);
+                                ic.Description = descriptionReader.GetString(0);
                             }
                         }
                     }

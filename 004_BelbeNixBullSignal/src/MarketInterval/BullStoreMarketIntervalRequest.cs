@@ -487,8 +487,8 @@ namespace BelbeNix.BullSignal.MarketInterval
 				Thread t = new Thread(() => getDailyData(symbolArray, names, securities));
 				t.Start();
 
-				Thread t3 = new Thread(() => processDailyInterval(adjustments, sharedConn, liveData));
-				t3.Start();
+				Thread processThread = new Thread(() => processDailyInterval(adjustments, sharedConn, liveData));
+				processThread.Start();
 			}
 			catch (Exception e)
 			{
