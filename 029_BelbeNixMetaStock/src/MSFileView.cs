@@ -19,7 +19,7 @@ namespace BelbeNix.MetaStock {
 		/// <summary>
 		/// Result code that makes the open retry with MSFL_DIR_FORCE_USER_IN.
 		/// </summary>
-		private const int UnrecognizedVersion = -365;
+		private const int UserIdAlreadyInDir = -365;
 		/// <summary>
 		/// Non-negative result meaning the record just returned is the last one, so it is still
 		/// listed before stopping.
@@ -200,7 +200,7 @@ namespace BelbeNix.MetaStock {
 			r = MSFL1.OpenDirectory(path, out _dirID, OpenDirFlags.MSFL_DIR_NO_FLAGS);
 			// A first attempt failing with this code is retried with the force flag; any other
 			// negative code is reported.
-			if (r == UnrecognizedVersion) {
+			if (r == UserIdAlreadyInDir) {
 				r = MSFL1.OpenDirectory(path, out _dirID, OpenDirFlags.MSFL_DIR_FORCE_USER_IN);
 			}
 			if (r < 0) {

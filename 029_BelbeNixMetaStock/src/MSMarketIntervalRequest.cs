@@ -14,7 +14,7 @@ namespace BelbeNix.MetaStock {
 	/// Summary description for MSMarketIntervalRequest.
 	/// </summary>
 	public class MSMarketIntervalRequest : MarketIntervalRequest {
-		private const int UnrecognizedVersion = -365;
+		private const int UserIdAlreadyInDir = -365;
 		private const int EndOfList = 6;
 		private const int DailyPeriod = 86400;
 
@@ -134,7 +134,7 @@ namespace BelbeNix.MetaStock {
 			try {
 				int r;
 				r = MSFL1.OpenDirectory(path, out id, OpenDirFlags.MSFL_DIR_NO_FLAGS);
-				if (r == UnrecognizedVersion) {
+				if (r == UserIdAlreadyInDir) {
 					r = MSFL1.OpenDirectory(path, out id, OpenDirFlags.MSFL_DIR_FORCE_USER_IN);
 				}
 				if (r == 0) {
@@ -194,7 +194,7 @@ namespace BelbeNix.MetaStock {
 						curPath = symRef.Path;
 						dirId = 0;
 						int r = MSFL1.OpenDirectory(curPath, out dirId, OpenDirFlags.MSFL_DIR_NO_FLAGS);
-						if (r == UnrecognizedVersion) {
+						if (r == UserIdAlreadyInDir) {
 							r = MSFL1.OpenDirectory(curPath, out dirId, OpenDirFlags.MSFL_DIR_FORCE_USER_IN);
 						}
 					}
