@@ -73,7 +73,7 @@ namespace BelbeNix.BullSignal
             return CreateLiteConnection(symbol);
         }
 
-        public static SQLiteConnection CreateLiteConnection2()
+        public static SQLiteConnection CreateBullStoreConnection()
         {
             // Strips the "corrupt--" marker from the data source string before connecting.
             return new SQLiteConnection(DButils.DataSource(false, "BullStore").Replace("corrupt--", ""));
@@ -351,7 +351,7 @@ namespace BelbeNix.BullSignal
 		public static StringCollection GetDateList(DateTime startDate, DateTime endDate)
 		{
             StringCollection tmpList = new StringCollection();
-            using (IDbConnection conn = CreateLiteConnection2())
+            using (IDbConnection conn = CreateBullStoreConnection())
             {
                 IDbCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "SELECT DISTINCT Date FROM Hist_Daily WHERE [Date] >= @MinDate AND [Date] <= @MaxDate ORDER BY Date";
