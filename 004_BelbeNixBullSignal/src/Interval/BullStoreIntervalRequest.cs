@@ -574,8 +574,7 @@ SELECT
                                             showHolidays = false;
                                         if (showHolidays)
                                         {
-                                            Interval si2 = this.createDailyIntervalWithPreviousClose(si, compareCurDate);
-                                            output.Add(si2);
+                                            output.Add(this.createDailyIntervalWithPreviousClose(si, compareCurDate));
                                         }
                                         compareCurDate = BelbeNix.Common.Utils.getNextWeekDay(compareCurDate);
                                     }
@@ -635,8 +634,7 @@ SELECT
                 dateDiff = todayDateTime.Subtract(lastIntervalStartTimeDateTime);
                 while (dateDiff.TotalDays > 0 && holidaysForSymbol.IndexOf(lastIntervalStartTimeDateTime.ToString("yyyyMMdd"))>-1)
                 {
-                    Interval si2 = createDailyIntervalWithPreviousClose(lastInterval, lastIntervalStartTimeDateTime);
-                    ic.Add(si2);
+                    ic.Add(createDailyIntervalWithPreviousClose(lastInterval, lastIntervalStartTimeDateTime));
                     lastIntervalStartTimeDateTime = BelbeNix.Common.Utils.getNextWeekDay(lastIntervalStartTimeDateTime);
                     dateDiff = todayDateTime.Subtract(lastIntervalStartTimeDateTime);
                 }
