@@ -398,7 +398,7 @@ namespace BelbeNix.MetaStock
             int retVal = MSFL1.OpenDirectory(path, out dirId, OpenDirFlags.MSFL_DIR_NO_FLAGS);
             // Only error -365 is retried, once, with the force-user-in flag. Any other negative
             // result throws.
-            if (retVal == -365)
+            if (retVal == (int)Errors.MSFL_ERR_USER_ID_ALREADY_IN_DIR)
 			{
 				retVal = MSFL1.OpenDirectory(path, out dirId, OpenDirFlags.MSFL_DIR_FORCE_USER_IN);
 			}

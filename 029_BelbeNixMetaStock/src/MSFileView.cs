@@ -19,16 +19,16 @@ namespace BelbeNix.MetaStock {
 		/// <summary>
 		/// Result code that makes the open retry with MSFL_DIR_FORCE_USER_IN.
 		/// </summary>
-		private const int UserIdAlreadyInDir = -365;
+		private const int UserIdAlreadyInDir = (int)Errors.MSFL_ERR_USER_ID_ALREADY_IN_DIR;
 		/// <summary>
 		/// Non-negative result meaning the record just returned is the last one, so it is still
 		/// listed before stopping.
 		/// </summary>
-		private const int EndOfList = 6;
+		private const int EndOfList = (int)Messages.MSFL_MSG_LAST_SECURITY_IN_DIR;
 		/// <summary>
 		/// Buffer size passed in dwTotalSize before the first security query.
 		/// </summary>
-		private const int SecurityInfoSize = 148;
+		private const int SecurityInfoSize = StructConsts.MSFL_SEC_INFO_SIZE;
 
 		public event EventHandler SelectionChanged;
 		public event EventHandler ItemDoubleClick;

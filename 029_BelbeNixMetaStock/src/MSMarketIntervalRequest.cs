@@ -14,9 +14,9 @@ namespace BelbeNix.MetaStock {
 	/// Summary description for MSMarketIntervalRequest.
 	/// </summary>
 	public class MSMarketIntervalRequest : MarketIntervalRequest {
-		private const int UserIdAlreadyInDir = -365;
-		private const int EndOfList = 6;
-		private const int DailyPeriod = 86400;
+		private const int UserIdAlreadyInDir = (int)Errors.MSFL_ERR_USER_ID_ALREADY_IN_DIR;
+		private const int EndOfList = (int)Messages.MSFL_MSG_LAST_SECURITY_IN_DIR;
+		private const int DailyPeriod = (int)Period.Day1;
 
 		private string				m_szRootPath;
 

@@ -12,7 +12,7 @@ namespace BelbeNix.MetaStock {
 		/// <summary>
 		/// Seconds in a day; the daily period is read directly and others are converted from it.
 		/// </summary>
-		private const int DailyPeriod = 86400;
+		private const int DailyPeriod = (int)Period.Day1;
 
 		private IntervalRequest	_implRequest;
 

@@ -9,7 +9,7 @@ namespace BelbeNix.BullSignal.MarketInterval
 		/// <summary>
 		/// Seconds in one day; Period values are compared against this to detect daily bars.
 		/// </summary>
-		protected const int DailyPeriod = 86400;
+		protected const int DailyPeriod = (int)Period.Day1;
 
 		private DateTime _minDate = DateTime.MinValue;
 		private DateTime _maxDate = DateTime.MaxValue;
