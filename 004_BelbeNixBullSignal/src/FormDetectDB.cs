@@ -11,7 +11,7 @@ using BelbeNix.Utils.Database;
 namespace BelbeNix.BullSignal
 {
 	/// <summary>
-	/// Summary description for Form1.
+	/// Summary description for FormDetectDB.
 	/// </summary>
 	public class FormDetectDB : Form
 	{

@@ -35,7 +35,7 @@ namespace BelbeNix.TcpChannel
         public static readonly int SERVER_SIGNATURE_STR_LEN = "BELBENIX_TCPSERVER".Length;
 
         /// <summary>
-        /// ASCII gives one byte per character, so each byte signature is 17 bytes, equal to its
+        /// ASCII gives one byte per character, so each byte signature is 18 bytes, equal to its
         /// string length.
         /// </summary>
         public static readonly byte[] CLIENT_SIGNATURE = System.Text.Encoding.ASCII.GetBytes("BELBENIX_TCPCLIENT");
