@@ -14,9 +14,9 @@ namespace BelbeNix.MetaStock {
 	/// Summary description for MSMarketIntervalRequest.
 	/// </summary>
 	public class MSMarketIntervalRequest : MarketIntervalRequest {
-		private const int UnrecognizedVersion = -365;
-		private const int EndOfList = 6;
-		private const int DailyPeriod = 86400;
+		private const int UserIdAlreadyInDir = (int)Errors.MSFL_ERR_USER_ID_ALREADY_IN_DIR;
+		private const int EndOfList = (int)Messages.MSFL_MSG_LAST_SECURITY_IN_DIR;
+		private const int DailyPeriod = (int)Period.Day1;
 
 		private string				m_szRootPath;
 
@@ -134,7 +134,7 @@ namespace BelbeNix.MetaStock {
 			try {
 				int r;
 				r = MSFL1.OpenDirectory(path, out id, OpenDirFlags.MSFL_DIR_NO_FLAGS);
-				if (r == UnrecognizedVersion) {
+				if (r == UserIdAlreadyInDir) {
 					r = MSFL1.OpenDirectory(path, out id, OpenDirFlags.MSFL_DIR_FORCE_USER_IN);
 				}
 				if (r == 0) {
@@ -194,7 +194,7 @@ namespace BelbeNix.MetaStock {
 						curPath = symRef.Path;
 						dirId = 0;
 						int r = MSFL1.OpenDirectory(curPath, out dirId, OpenDirFlags.MSFL_DIR_NO_FLAGS);
-						if (r == UnrecognizedVersion) {
+						if (r == UserIdAlreadyInDir) {
 							r = MSFL1.OpenDirectory(curPath, out dirId, OpenDirFlags.MSFL_DIR_FORCE_USER_IN);
 						}
 					}
@@ -202,7 +202,7 @@ namespace BelbeNix.MetaStock {
 					try {
 						MSFLSecurityInfo secInfo = symRef.SecInfo;
 						MSFLSecurityIdentifier secId = Helpers.MakeSecID(secInfo, dirId);
-						int r = (int)MSFL1.GetSecurityHandle(ref secId, ref secInfo.hSecurity);
+						int r = MSFL1.GetSecurityHandle(ref secId, ref secInfo.hSecurity);
 						if (r < 0) throw new MetaStockApiException(r);
 						if (secInfo.hSecurity != IntPtr.Zero) {
 							ProcessSecurity(security, curPath, ref secInfo);

@@ -196,7 +196,7 @@ namespace BelbeNix.BullSignal.MarketInterval
 				int total = dailyRecordCount * stockLimitPerBatch;
 				int max = 5000;
 				if (total > max) {
-					stockLimitPerBatch = (int)(max / dailyRecordCount);
+					stockLimitPerBatch = max / dailyRecordCount;
 					if (stockLimitPerBatch < 1) {
 						stockLimitPerBatch = 1;
 					}
@@ -487,8 +487,8 @@ namespace BelbeNix.BullSignal.MarketInterval
 				Thread t = new Thread(() => getDailyData(symbolArray, names, securities));
 				t.Start();
 
-				Thread t3 = new Thread(() => processDailyInterval(adjustments, sharedConn, liveData));
-				t3.Start();
+				Thread processThread = new Thread(() => processDailyInterval(adjustments, sharedConn, liveData));
+				processThread.Start();
 			}
 			catch (Exception e)
 			{

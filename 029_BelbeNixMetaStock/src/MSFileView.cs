@@ -19,16 +19,16 @@ namespace BelbeNix.MetaStock {
 		/// <summary>
 		/// Result code that makes the open retry with MSFL_DIR_FORCE_USER_IN.
 		/// </summary>
-		private const int UnrecognizedVersion = -365;
+		private const int UserIdAlreadyInDir = (int)Errors.MSFL_ERR_USER_ID_ALREADY_IN_DIR;
 		/// <summary>
 		/// Non-negative result meaning the record just returned is the last one, so it is still
 		/// listed before stopping.
 		/// </summary>
-		private const int EndOfList = 6;
+		private const int EndOfList = (int)Messages.MSFL_MSG_LAST_SECURITY_IN_DIR;
 		/// <summary>
 		/// Buffer size passed in dwTotalSize before the first security query.
 		/// </summary>
-		private const int SecurityInfoSize = 148;
+		private const int SecurityInfoSize = StructConsts.MSFL_SEC_INFO_SIZE;
 
 		public event EventHandler SelectionChanged;
 		public event EventHandler ItemDoubleClick;
@@ -200,7 +200,7 @@ namespace BelbeNix.MetaStock {
 			r = MSFL1.OpenDirectory(path, out _dirID, OpenDirFlags.MSFL_DIR_NO_FLAGS);
 			// A first attempt failing with this code is retried with the force flag; any other
 			// negative code is reported.
-			if (r == UnrecognizedVersion) {
+			if (r == UserIdAlreadyInDir) {
 				r = MSFL1.OpenDirectory(path, out _dirID, OpenDirFlags.MSFL_DIR_FORCE_USER_IN);
 			}
 			if (r < 0) {
