@@ -99,7 +99,7 @@ namespace BelbeNix.Data.Downloader
 			// Assumes Instance has already been read, since instance is used without a null check.
 			Settings.instance.UserID = Settings.getRegistry("UserID");
 			Settings.instance.Password = Settings.getRegistry("PassWD");
-			//Bug fix for 7852, get the snapthsot range set when login
+			// Gets the snapshot range set at login.
 			string err = "";
             Settings.instance.snapshotMode = (SnapshotMode)DownloadEngine.getSnapshotDetails(out err);
 		}
@@ -186,7 +186,7 @@ namespace BelbeNix.Data.Downloader
 			// Restores the in-memory login details captured before the write.
 			UserID = userId;
 			Password = passwordd;
-			//Bug fix for 7852, get the snapthsot range set when login
+			// Gets the snapshot range set at login.
 			DownloadEngine.resetServerName();
 			string err = "";
 			snapshotMode = (SnapshotMode)DownloadEngine.getSnapshotDetails(out err);
