@@ -466,13 +466,13 @@ namespace BelbeNix.Data.Downloader
                 Metastockdatafolder = Config.getValueByKey("MetaStockDataPath");
                 CanCheckFolder = false;
             }
-            bool isFolderCreated = true;
-            // isFolderCreated false means this call has just created the folder. The folder is
+            bool folderExisted = true;
+            // folderExisted false means this call has just created the folder. The folder is
             // then offered for confirmation, and it is removed if the user picks a different one.
             if (!Directory.Exists(Metastockdatafolder))
             {
                 Directory.CreateDirectory(Metastockdatafolder);
-                isFolderCreated = false;
+                folderExisted = false;
                 CanCheckFolder = true;
             }
             if (CanCheckFolder)
@@ -485,7 +485,7 @@ namespace BelbeNix.Data.Downloader
                 {
                     string newfolder = dlg.FileName + @"\";
 
-                    if (Metastockdatafolder != newfolder && !isFolderCreated)
+                    if (Metastockdatafolder != newfolder && !folderExisted)
                     {
                         // Directory.Delete without recursion removes only an empty folder. It is
                         // called only for the folder created a few lines above.
@@ -2159,16 +2159,16 @@ namespace BelbeNix.Data.Downloader
                     {
                         Metastockdatafolder = Config.getValueByKey("MetaStockDataPath");
                     }
-                    bool isFolderCreated = true;
+                    bool folderExisted = true;
                     if (!Directory.Exists(Metastockdatafolder))
                     {
                         Directory.CreateDirectory(Metastockdatafolder);
-                        isFolderCreated = false;
+                        folderExisted = false;
                     }
 
                     // The folder dialog appears when the folder had to be created or no path is
                     // configured. Cancelling it still goes ahead with the default path.
-                    if (!isFolderCreated ||
+                    if (!folderExisted ||
 
                         !Config.settings.ContainsKey("MetaStockDataPath"))
                     {
@@ -2179,7 +2179,7 @@ namespace BelbeNix.Data.Downloader
                         {
                             string newfolder = dlg.FileName + @"\";
 
-                            if (Metastockdatafolder != newfolder && !isFolderCreated)
+                            if (Metastockdatafolder != newfolder && !folderExisted)
                             {
                                 Directory.Delete(Metastockdatafolder);
                             }
@@ -2208,13 +2208,13 @@ namespace BelbeNix.Data.Downloader
 			{
 			    Metastockdatafolder2 = Config.getValueByKey("MetaStockDataPath");
 			}
-			bool isFolderCreated2 = true;
+			bool folderExisted2 = true;
 			if (!Directory.Exists(Metastockdatafolder2))
 			{
 				Directory.CreateDirectory(Metastockdatafolder2);
-				isFolderCreated2 = false;
+				folderExisted2 = false;
 			}
-			if (!isFolderCreated2)
+			if (!folderExisted2)
 			{
 				FolderSelectDialog dlg = new FolderSelectDialog();
 				dlg.InitialDirectory = Metastockdatafolder2;
@@ -2222,7 +2222,7 @@ namespace BelbeNix.Data.Downloader
 				if (dlg.Show(this.Handle))
                 {
                     string newfolder = dlg.FileName + @"\";
-                    if (Metastockdatafolder2 != newfolder && !isFolderCreated2)
+                    if (Metastockdatafolder2 != newfolder && !folderExisted2)
                     {
                         Directory.Delete(Metastockdatafolder2);
 					}

@@ -21,13 +21,12 @@ namespace PelbeNix
 
         public void CheckWebView2()
         {
-            bool installed = false;
+            bool setupNeeded = false;
             try {
                 var version = CoreWebView2Environment.GetAvailableBrowserVersionString(null);
                 if(version == null || version.Length == 0) {
-                    // The flag means setup is needed, despite its name: an empty or null version
-                    // string is treated as runtime missing.
-                    installed = true;
+                    // An empty or null version string is treated as runtime missing.
+                    setupNeeded = true;
                 } else {
                     log("webview2 Version:" + version);
                 }
@@ -37,9 +36,9 @@ namespace PelbeNix
                 ex.ToString();
                 // Any failure of the version probe, such as the runtime not being found, also
                 // triggers setup.
-                installed = true;
+                setupNeeded = true;
             }
-            if(installed) {
+            if(setupNeeded) {
                 runExe("MS WebView2 Runtime", "MSWebview2Setup.exe");
             }
         }
