@@ -696,7 +696,7 @@ namespace BelbeNix.Data.Downloader
             if (Directory.Exists(dbDirectory))
             {
                 string[] fileArray = Directory.GetFiles(dbDirectory, "*.sqlite");
-                string _str = "";
+                string exchange = "";
                 foreach (string f in fileArray)
                 {
                     // Store and user database files sit in the same folder and are never offered.
@@ -704,10 +704,10 @@ namespace BelbeNix.Data.Downloader
                     {
                         continue;
                     }
-                    _str = Path.GetFileNameWithoutExtension(f);
-                    if (availableExchange.IndexOf("|" + _str + "|") > -1)
+                    exchange = Path.GetFileNameWithoutExtension(f);
+                    if (availableExchange.IndexOf("|" + exchange + "|") > -1)
                     {
-                        dbDropBx.Items.Add(_str);
+                        dbDropBx.Items.Add(exchange);
                     }
                 }
                 // "All DB" is appended only when at least one exchange file was added. It must
@@ -920,7 +920,7 @@ namespace BelbeNix.Data.Downloader
 					addTextToLogFileLocationTb(message);
 				}
 			}
-			catch (Exception ex2) { ex2.ToString(); }
+			catch (Exception ex) { ex.ToString(); }
 
 		}
 		/// <summary>
@@ -1017,24 +1017,24 @@ namespace BelbeNix.Data.Downloader
             string sRes = "";
             string[] interSettings = Settings.Instance.InterSettings.Split('|');
             string joiner = "";
-            string _ttlAll = "";
+            string entry = "";
             bool isFound = false;
             foreach (string strVal in interSettings)
             {
                 // The match is a substring test on "<db>,", not a comparison of the first field.
                 if (strVal.IndexOf(selectedDB + ",") > -1)
                 {
-                    _ttlAll = generateInterDataFromDownloaderForm();
+                    entry = generateInterDataFromDownloaderForm();
                     isFound = true;
                 }
                 else
                 {
-                    _ttlAll = strVal;
+                    entry = strVal;
                 }
 
-                if (_ttlAll.Length > 0)
+                if (entry.Length > 0)
                 {
-                    sRes += joiner + _ttlAll;
+                    sRes += joiner + entry;
                     if (joiner.Length == 0)
                     {
                         joiner = "|";
@@ -1096,10 +1096,10 @@ namespace BelbeNix.Data.Downloader
 				bDirty = false;
 				applyBtn.Enabled = false;
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				string message = "Failed to load settings. See more info in " + Logger.cLogFile;
-				Logger.LogError(message, ex2);
+				Logger.LogError(message, ex);
 				MessageBox.Show(message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}

@@ -164,7 +164,7 @@ namespace BelbeNix.Data.Downloader
 		public void Save()
 		{
 			string userId = UserID;
-			string passwordd = Password;
+			string sessionPassword = Password;
 			// When password saving is off, the password is blanked only so the XML file and
 			// registry get no copy; it is put back after writing so the running session keeps its
 			// login.
@@ -185,7 +185,7 @@ namespace BelbeNix.Data.Downloader
 			}
 			// Restores the in-memory login details captured before the write.
 			UserID = userId;
-			Password = passwordd;
+			Password = sessionPassword;
 			// Gets the snapshot range set at login.
 			DownloadEngine.resetServerName();
 			string err = "";

@@ -2002,9 +2002,9 @@ Order by Change_date";
             try
             {
             
-                using (WebResponse response2 = request.GetResponse())
+                using (WebResponse webResponse = request.GetResponse())
                 {
-                    HttpWebResponse response = (HttpWebResponse)response2;
+                    HttpWebResponse response = (HttpWebResponse)webResponse;
                     int fileSize;
                     // Without a Content-Length header fileSize stays 0, and no download progress
                     // is shown.
