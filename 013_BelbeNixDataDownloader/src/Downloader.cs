@@ -1054,9 +1054,8 @@ namespace BelbeNix.Data.Downloader
         private string generateInterDataFromDownloaderForm()
         {
             string joiner = ",";
-            string _ttlAll = selectedDB + joiner + dailyScheduledRunTimePk.Value.ToString("HHmmss") + joiner
+            return selectedDB + joiner + dailyScheduledRunTimePk.Value.ToString("HHmmss") + joiner
                     + enableDailyRunScheduleCkb.Checked.ToString() + joiner + updateAdditionalTablesCkb.Checked.ToString();
-            return _ttlAll;
         }
 		internal void LoadSettings()
 		{

@@ -68,8 +68,7 @@ namespace BelbeNix.Data.Downloader
 			{
 				// Falls back to an empty string when the value is absent; a non-string value makes
 				// the cast throw, which is also turned into an empty string.
-				string val = (string)RegRoot.GetValue(key, string.Empty);
-				return val;
+				return (string)RegRoot.GetValue(key, string.Empty);
 			}
 			catch
 			{

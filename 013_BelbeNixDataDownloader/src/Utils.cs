@@ -374,8 +374,7 @@ namespace BelbeNix.Data.Downloader
 
         public static string getPrefixByPath(string path)
         {
-            string fileName = Path.GetFileNameWithoutExtension(path);
-            return fileName;
+            return Path.GetFileNameWithoutExtension(path);
 
         }
 
