@@ -267,11 +267,11 @@ namespace BelbeNix.Controls
                     TextBrushColor = SystemColors.HighlightText;
                 }
                 SolidBrush myTextBrush = new SolidBrush(TextBrushColor);
-                int vOffest = (int)g.MeasureString(this.Text, _tb.Font).Height;
+                int vOffset = (int)g.MeasureString(this.Text, _tb.Font).Height;
                 // Centres the text vertically. An 18-pixel row with 13-pixel text gives an offset
                 // of 2, from integer division.
-                vOffest = (textRect.Height - vOffest) / 2;
-                g.DrawString(this.Text, _tb.Font, myTextBrush, textRect.X, textRect.Y + vOffest);
+                vOffset = (textRect.Height - vOffset) / 2;
+                g.DrawString(this.Text, _tb.Font, myTextBrush, textRect.X, textRect.Y + vOffset);
                 myTextBrush.Dispose();
             }
 

@@ -18,21 +18,21 @@ namespace BelbeNix.Controls
 		private const int CBS_LOWERCASE = 0x4000;
 		private const int CBS_UPPERCASE = 0x2000;
 
-		private CharacterCasing _cc;
+		private CharacterCasing _characterCasing;
         public CharacterCasing CharacterCasing
         {
             get
             {
-                return _cc;
+                return _characterCasing;
             }
             set
             {
                
                 // Changing the style bits only takes effect on a new native window, so the handle
                 // is rebuilt, and only when the value really changes.
-                if( _cc != value)
+                if( _characterCasing != value)
                 {
-                    _cc = value;
+                    _characterCasing = value;
                     RecreateHandle();
                 }
             }
@@ -43,14 +43,14 @@ namespace BelbeNix.Controls
 			[SecurityPermission( SecurityAction.LinkDemand, UnmanagedCode = true)]
             get 
 			{
-				CreateParams params1 = base.CreateParams;
+				CreateParams createParams = base.CreateParams;
                 // Lower and Upper each set their own style bit; Normal adds neither, so typed text
                 // keeps its case.
-                if (_cc == CharacterCasing.Lower)
-					params1.Style |= CBS_LOWERCASE;
-                if (_cc == CharacterCasing.Upper)
-					params1.Style |= CBS_UPPERCASE;
-				return params1;
+                if (_characterCasing == CharacterCasing.Lower)
+					createParams.Style |= CBS_LOWERCASE;
+                if (_characterCasing == CharacterCasing.Upper)
+					createParams.Style |= CBS_UPPERCASE;
+				return createParams;
 			}
 		}
 
@@ -83,9 +83,9 @@ namespace BelbeNix.Controls
         /// <returns></returns>
         public static string CopyString(string value)
         {
-            StringBuilder stringBuilder1 = new StringBuilder();
-            stringBuilder1.Append(value);
-            return stringBuilder1.ToString();
+            StringBuilder builder = new StringBuilder();
+            builder.Append(value);
+            return builder.ToString();
         }
 
         protected override void OnKeyDown(KeyEventArgs e)

@@ -17,11 +17,11 @@ namespace BelbeNix.Controls
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            DataGridView.HitTestInfo dgt = this.HitTest(e.X, e.Y);
+            DataGridView.HitTestInfo hit = this.HitTest(e.X, e.Y);
             if (MouseDownEx != null)
                 MouseDownEx(this, e);
 
-            if (dgt.Type != DataGridViewHitTestType.Cell)
+            if (hit.Type != DataGridViewHitTestType.Cell)
                 base.OnMouseDown(e);
         }
 

@@ -367,11 +367,11 @@ namespace BelbeNix.Controls
                 startpos = fullPath.Length + 1;
                 return fullPath.Substring(oldpos);
             }
-            int oldpos2 = startpos;
+            int segmentStart = startpos;
 			startpos=pos+1;
 			// Worked example: "A|BC" with startpos 2 finds no delimiter and returns "BC"; with
 			// startpos 0 it finds pos 1, returns "A" and moves startpos to 2.
-			return fullPath.Substring(oldpos2,startpos-oldpos2-1);
+			return fullPath.Substring(segmentStart,startpos-segmentStart-1);
 		}
 
 		/// <summary>

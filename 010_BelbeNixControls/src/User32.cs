@@ -184,7 +184,7 @@ namespace BelbeNix.Controls
 		/// The module handle is an int, so only 0 can be passed where no module is meant.
 		/// </summary>
 		[DllImport("winmm.dll", CharSet=CharSet.Auto)]
-		public static extern int PlaySound(string pszSound, int hmod, int falgs);
+		public static extern int PlaySound(string pszSound, int hmod, int flags);
 
 		[DllImport("kernel32.dll")]
 		public static extern bool Beep(int freq,int dur);

@@ -227,30 +227,30 @@ namespace BelbeNix.Database
         {
             DetachDB(server, dbname, true);
 
-            string d = string.Empty;            
-            string l = string.Empty;
+            string dataFileName = string.Empty;            
+            string logFileName = string.Empty;
 
-            int n = -1;
+            int pos = -1;
             try
             {
                 // If there is no backslash, LastIndexOf returns -1 and the whole string is kept as
                 // the file name.
-                n = dpath.LastIndexOf("\\");
-                d = dpath.Substring(n + 1);
+                pos = dpath.LastIndexOf("\\");
+                dataFileName = dpath.Substring(pos + 1);
 
-                n = lpath.LastIndexOf("\\");
-                l = lpath.Substring(n + 1);
+                pos = lpath.LastIndexOf("\\");
+                logFileName = lpath.Substring(pos + 1);
 
                 int len = datapath.Length;
                 if (len > 0 && datapath[len - 1] != '\\')
                     datapath += '\\';
 
                 // copy file
-                File.Copy(dpath, datapath + d, true);
-                dpath = datapath + d;
+                File.Copy(dpath, datapath + dataFileName, true);
+                dpath = datapath + dataFileName;
 
-                File.Copy(lpath, datapath + l, true);
-                lpath = datapath + l;
+                File.Copy(lpath, datapath + logFileName, true);
+                lpath = datapath + logFileName;
 
             }
             catch (Exception ex)

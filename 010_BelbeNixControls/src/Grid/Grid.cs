@@ -353,9 +353,9 @@ namespace BelbeNix.Controls.Grid
                         // A Shift range is anchored at the last non-Shift selection, or row 0 if
                         // none. The whole list is rebuilt from the anchor to the target row.
                         int last = _lastClickRow > -1 ? _lastClickRow : 0;
-                        int i1 = Math.Min(last, value.Y);
-                        int i2 = Math.Max(last, value.Y);
-                        for (int i = i1; i <= i2; i++)
+                        int firstRow = Math.Min(last, value.Y);
+                        int lastRow = Math.Max(last, value.Y);
+                        for (int i = firstRow; i <= lastRow; i++)
                                 _selectionList.Add(i);
                      }
                      else
@@ -623,18 +623,18 @@ namespace BelbeNix.Controls.Grid
                 for ( int row = 0; row < RowCount; row++ )
                 {
                     string cellString = CellText ( row, column );
-                    CellFormat c1 = View.GetFormat(row, column);
-                    SizeF sf = g.MeasureString ( cellString, c1.Font );
+                    CellFormat format = View.GetFormat(row, column);
+                    SizeF sf = g.MeasureString ( cellString, format.Font );
                     if ( sf.Width > max )
                         max = sf.Width;
                 }
 
-                string heading1 = View.GetHeading ( column, HeadingType.Column );
-                SizeF sf1 = g.MeasureString ( heading1 ?? "", Font ); 
+                string heading = View.GetHeading ( column, HeadingType.Column );
+                SizeF headingSize = g.MeasureString ( heading ?? "", Font ); 
                 // The heading gets 4 px extra for its margin, and the final +1 keeps the widest
                 // text from touching the grid line.
-                if ( sf1.Width + 4 > max ) //Length of columns
-                    max = sf1.Width + 4;
+                if ( headingSize.Width + 4 > max ) //Length of columns
+                    max = headingSize.Width + 4;
             }
 
             return 1 + (int) max;
@@ -659,15 +659,15 @@ namespace BelbeNix.Controls.Grid
             {
                 int left  = Math.Max ( WindowToCol ( col ), 0 );
                 int right = Math.Min ( left + 1, ColumnCount );
-                int left1 = GetColumnLeft( left ) + xOffs;
-                int right1 = GetColumnLeft( right ) + xOffs;
+                int leftEdge = GetColumnLeft( left ) + xOffs;
+                int rightEdge = GetColumnLeft( right ) + xOffs;
                 int threshold = 2;
 
                 // Within 2 px of a column's right edge that column resizes. Near its left edge the
                 // previous column resizes. Result -1 means no splitter.
-                if ( right1 - col <= threshold )
+                if ( rightEdge - col <= threshold )
                     result = right - 1;
-                else if ( col - left1 <= threshold )
+                else if ( col - leftEdge <= threshold )
                     result = left - 1;
             }
 
@@ -2030,59 +2030,59 @@ namespace BelbeNix.Controls.Grid
 
         public bool IsCellVisible(Point cell, bool fullyVisible)
         {
-            int i = cell.Y;
-            int i2 = cell.X;
+            int row = cell.Y;
+            int col = cell.X;
 
-            // Is the column at index i2 completely visible ? (or partially ?)
-            if (i2 != -1)
+            // Is the column completely visible ? (or partially ?)
+            if (col != -1)
             {
-                int num1 = this.GetColumnLeft(i2);
-                int num2 = num1 + this.GetColumnWidth(i2);
-                int num3 = this.GetHorzScroll();
-                int num4 = this._drawArea.Width - this.RowHeadingWidth;
-                int num5 = num3 + num4;
+                int colLeft = this.GetColumnLeft(col);
+                int colRight = colLeft + this.GetColumnWidth(col);
+                int scrollLeft = this.GetHorzScroll();
+                int viewWidth = this._drawArea.Width - this.RowHeadingWidth;
+                int viewRight = scrollLeft + viewWidth;
                 if (fullyVisible)
                 {
                     // Fully-visible test: a column starting left of the scroll offset is cut off
                     // on the left. One that overflows on the right counts as hidden only when it
                     // also starts after the offset, so a column wider than the view still reports
                     // visible.
-                    if (num1 < num3)
+                    if (colLeft < scrollLeft)
                     {
                         return false;
                     }
-                    if ((num2 > num5) && (num1 > num3))
+                    if ((colRight > viewRight) && (colLeft > scrollLeft))
                     {
                         return false;
                     }
                 }
-                else if ((num2 < num3) || (num1 > num5))
+                else if ((colRight < scrollLeft) || (colLeft > viewRight))
                 {
                     return false;
                 }
             }
 
-            // Is the row at index i completely visible ? (or partially ?)
+            // Is the row completely visible ? (or partially ?)
 
-            if (i != -1)
+            if (row != -1)
             {
-                int num6 = this.GetRowTop(i);
-                int num7 = num6 + this.GetRowHeight(i);
-                int num8 = this.GetVertScroll();
-                int num9 = this._drawArea.Height - this.ColumnHeadingHeight;
-                int num10 = num8 + num9;
+                int rowTop = this.GetRowTop(row);
+                int rowBottom = rowTop + this.GetRowHeight(row);
+                int scrollTop = this.GetVertScroll();
+                int viewHeight = this._drawArea.Height - this.ColumnHeadingHeight;
+                int viewBottom = scrollTop + viewHeight;
                 if (fullyVisible)
                 {
-                    if (num6 < num8)
+                    if (rowTop < scrollTop)
                     {
                         return false;
                     }
-                    if ((num7 > num10) && (num6 > num8))
+                    if ((rowBottom > viewBottom) && (rowTop > scrollTop))
                     {
                         return false;
                     }
                 }
-                else if ((num7 < num8) || (num6 > num10))
+                else if ((rowBottom < scrollTop) || (rowTop > viewBottom))
                 {
                     return false;
                 }
@@ -2092,42 +2092,42 @@ namespace BelbeNix.Controls.Grid
 
         public void EnsureCellVisible(Point cell)
         {
-            int i = cell.Y;
-            int i2 = cell.X;
-            if (i2 != -1)
+            int row = cell.Y;
+            int col = cell.X;
+            if (col != -1)
             {
-                int num1 = this.GetColumnLeft(i2);
-                int num2 = num1 + this.GetColumnWidth(i2);
-                int num3 = this.GetHorzScroll();
-                int num4 = this._drawArea.Width - this.RowHeadingWidth;
-                int num5 = num3 + num4;
+                int colLeft = this.GetColumnLeft(col);
+                int colRight = colLeft + this.GetColumnWidth(col);
+                int scrollLeft = this.GetHorzScroll();
+                int viewWidth = this._drawArea.Width - this.RowHeadingWidth;
+                int viewRight = scrollLeft + viewWidth;
                 // A column left of the view scrolls so that its left edge aligns with the view.
                 // One overflowing on the right scrolls so that the first column past (right edge
                 // minus view width) becomes leftmost. This is skipped when NoHorizontalScrollBar
                 // is set.
-                if (num1 < num3)
+                if (colLeft < scrollLeft)
                 {
-                    this.hScrollBar.Value = num1;
+                    this.hScrollBar.Value = colLeft;
                 }
-                else if ((num2 > num5) && ((num1 > num3) && (!_noHScroll)))
+                else if ((colRight > viewRight) && ((colLeft > scrollLeft) && (!_noHScroll)))
                 {
-                    this.hScrollBar.Value = this.GetColumnLeft(this.VirtualToCol(num2 - num4) + 1);
+                    this.hScrollBar.Value = this.GetColumnLeft(this.VirtualToCol(colRight - viewWidth) + 1);
                 }
             }
-            if (i != -1)
+            if (row != -1)
             {
-                int num6 = this.GetRowTop(i);
-                int num7 = num6 + this.GetRowHeight(i);
-                int num8 = this.GetVertScroll();
-                int num9 = this._drawArea.Height - this.ColumnHeadingHeight;
-                int num10 = num8 + num9;
-                if (num6 < num8)
+                int rowTop = this.GetRowTop(row);
+                int rowBottom = rowTop + this.GetRowHeight(row);
+                int scrollTop = this.GetVertScroll();
+                int viewHeight = this._drawArea.Height - this.ColumnHeadingHeight;
+                int viewBottom = scrollTop + viewHeight;
+                if (rowTop < scrollTop)
                 {
-                    this.vScrollBar.Value = num6;
+                    this.vScrollBar.Value = rowTop;
                 }
-                else if ((num7 > num10) && (num6 > num8))
+                else if ((rowBottom > viewBottom) && (rowTop > scrollTop))
                 {
-                    this.vScrollBar.Value = this.GetRowTop(this.VirtualToRow(num7 - num9) + 1);
+                    this.vScrollBar.Value = this.GetRowTop(this.VirtualToRow(rowBottom - viewHeight) + 1);
                 }
             }
         }

@@ -47,9 +47,9 @@ namespace BelbeNix.Controls.Grid
 
 			// The strings go through the base Add(string), so entries are copied verbatim in the
 			// same order.
-			foreach(string inat in this)
+			foreach(string item in this)
 			{
-				copy.Add(inat);
+				copy.Add(item);
 			}
 			return copy;
 		}

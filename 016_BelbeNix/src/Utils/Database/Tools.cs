@@ -104,10 +104,10 @@ namespace BelbeNix.Utils.Database
 					string.Format("Could not attach {1} database.\r\n{0} does not exist. Press OK to browse for a valid {1} file.", dbFilePath, dbname), 
 					Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-				OpenFileDialog f1 = new OpenFileDialog ();
-				f1.Filter = "MDF files (*.mdf)|*.mdf";				
-				if (DialogResult.OK == f1.ShowDialog())
-					dbFilePath = f1.FileName.Trim();
+				OpenFileDialog dlg = new OpenFileDialog ();
+				dlg.Filter = "MDF files (*.mdf)|*.mdf";				
+				if (DialogResult.OK == dlg.ShowDialog())
+					dbFilePath = dlg.FileName.Trim();
 				else
 					return false;
 			}
@@ -124,10 +124,10 @@ namespace BelbeNix.Utils.Database
 					string.Format("Could not attach {1} database.\r\n{0} does not exist. Press OK to browse for a valid {1} file.", logFilePath, dbname), 
 					Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-				OpenFileDialog f1 = new OpenFileDialog ();
-				f1.Filter = "LDF files (*.ldf)|*.ldf";				
-				if (DialogResult.OK == f1.ShowDialog())
-					logFilePath = f1.FileName.Trim();
+				OpenFileDialog dlg = new OpenFileDialog ();
+				dlg.Filter = "LDF files (*.ldf)|*.ldf";				
+				if (DialogResult.OK == dlg.ShowDialog())
+					logFilePath = dlg.FileName.Trim();
 				else
 					return false;
 			}
@@ -193,27 +193,27 @@ namespace BelbeNix.Utils.Database
 			// The result is ignored, so a database that is not attached does not stop the copy.
 			DetachDB(server, dbname, true);
 
-			string dbname1 = String.Empty;
-			string dbname2 = String.Empty;
+			string dataFileName = String.Empty;
+			string logFileName = String.Empty;
 			int pos = -1;
 
 			try
 			{				
 				pos = dpath.LastIndexOf("\\");
-				dbname1 = dpath.Substring(pos + 1);
+				dataFileName = dpath.Substring(pos + 1);
 
 				pos = lpath.LastIndexOf("\\");
-				dbname2 = lpath.Substring(pos + 1);
+				logFileName = lpath.Substring(pos + 1);
 
 				if (datapath.Length > 0 &&
 					datapath[datapath.Length - 1] != '\\')
 					datapath = datapath + "\\";
 
-				File.Copy(dpath, datapath + dbname1, true);
+				File.Copy(dpath, datapath + dataFileName, true);
 				// Paths are switched to the copies only after each copy succeeds.
-				dpath = datapath + dbname1;
-				File.Copy(lpath, datapath + dbname2, true);
-				lpath = datapath + dbname2;
+				dpath = datapath + dataFileName;
+				File.Copy(lpath, datapath + logFileName, true);
+				lpath = datapath + logFileName;
 			}
 			catch (Exception e)
 			{
