@@ -57,8 +57,8 @@ namespace BelbeNix.Controls
 			// Rows per page is the height left after the header divided by the row height, taken
 			// as font size in points plus 10 of leeway; for example a 500-high area with a
 			// 10-point font gives (500-20)/20 = 24.
-			return (int)Math.Floor((double)((margin.Height - HeaderHeight) / 
-				(DataFont.SizeInPoints + kVerticalCellLeeway)));
+			return (int)Math.Floor((margin.Height - HeaderHeight) / 
+				(DataFont.SizeInPoints + kVerticalCellLeeway));
 		}
 
 		public int PageCount(Rectangle margin)

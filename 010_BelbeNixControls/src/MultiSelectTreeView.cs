@@ -197,7 +197,7 @@ namespace BelbeNix.Controls
                 case WM_KEYDOWN:
                     // Only the low 16 bits of wParam carry the virtual-key code; the mask drops
                     // any higher bits before the value is cast to Keys.
-                    int nKeyCode = (int)(m.WParam.ToInt32() & 0xffff);
+                    int nKeyCode = m.WParam.ToInt32() & 0xffff;
                     switch ((Keys)nKeyCode)
                     {
                         case Keys.Down:

@@ -96,7 +96,7 @@ namespace BelbeNix.Utils.Database
                 try
                 {
                     int index = -1;
-                    index = (int)dbFile.LastIndexOf("\\");
+                    index = dbFile.LastIndexOf("\\");
                     dbFileRef  = dbFile.Substring(index + 1);
                     index = logFile.LastIndexOf("\\");
                     logFileRef = logFile.Substring(index + 1);
