@@ -147,8 +147,7 @@ namespace BelbeNix.Controls
 			if (!File.Exists(filename)) 
 				return 0;
 
-			FileInfo info = new FileInfo(filename);
-			return info.Length;
+			return new FileInfo(filename).Length;
 		}
 
 		/// <summary>

@@ -247,8 +247,7 @@ namespace BelbeNix.Controls
 			}
 			catch (Exception ex)
 			{
-				string msg = ex.Message;
-				MessageBox.Show("This page could not be opened.\r\n\r\nReason:\r\n" + msg, Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				MessageBox.Show("This page could not be opened.\r\n\r\nReason:\r\n" + ex.Message, Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 		}
 	}

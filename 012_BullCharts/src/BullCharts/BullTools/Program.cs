@@ -20,8 +20,7 @@ namespace BullCharts.BullTools
             Application.SetCompatibleTextRenderingDefault(false);
 
             // The form is the whole tool: closing it ends the application.
-            FormTools tools = new FormTools();
-            Application.Run(tools);
+            Application.Run(new FormTools());
         }
     }
 }
