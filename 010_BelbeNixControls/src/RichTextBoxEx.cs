@@ -55,14 +55,14 @@ namespace BelbeNix.Controls
                 }
                 if (e.KeyCode == Keys.U)
                 {
-                    ToogleUnderline();
+                    ToggleUnderline();
                 }
                 if (e.KeyCode == Keys.D)
                 {
                     // Ctrl+D replaces the selection with the current date and time in the local
                     // short formats.
-                    DateTime x = DateTime.Now;
-                    this.SelectedText = x.ToShortDateString() + " " + x.ToShortTimeString();    
+                    DateTime now = DateTime.Now;
+                    this.SelectedText = now.ToShortDateString() + " " + now.ToShortTimeString();    
                 }
                 
             }
@@ -184,7 +184,7 @@ namespace BelbeNix.Controls
             }
         }
 
-        void ToogleUnderline()
+        void ToggleUnderline()
         {
             if (SelectionFont != null)
             {

@@ -89,18 +89,18 @@ namespace BelbeNix.Database
                     return;
                 }
 
-                string d = string.Empty;
-                string l = string.Empty;
+                string dataFileName = string.Empty;
+                string logFileName = string.Empty;
                 
-                int n = -1;
+                int pos = -1;
                 try
                 {
-                    n = -1;
-                    n = dpath.LastIndexOf("\\");
-                    d = dpath.Substring(n + 1);
+                    pos = -1;
+                    pos = dpath.LastIndexOf("\\");
+                    dataFileName = dpath.Substring(pos + 1);
 
-                    n = lpath.LastIndexOf("\\");
-                    l = lpath.Substring(n + 1);
+                    pos = lpath.LastIndexOf("\\");
+                    logFileName = lpath.Substring(pos + 1);
 
                     if (_datapath.Length > 0 && _datapath[_datapath.Length - 1] != '\\')
                         _datapath += "\\";
@@ -111,10 +111,10 @@ namespace BelbeNix.Database
                 }
 
                 string source = dpath;
-                string dest = _datapath + d;
+                string dest = _datapath + dataFileName;
 
                 string lsource = lpath;
-                string ldest = _datapath + l;
+                string ldest = _datapath + logFileName;
 
                 // The comparison ignores case because the located paths are upper-cased. Copying a
                 // file onto itself would destroy the live data.

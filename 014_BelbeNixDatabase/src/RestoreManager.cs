@@ -76,9 +76,9 @@ namespace BelbeNix.Database
 
         private void RestoreThread()
         {
-            int n = -1;
-            string d = string.Empty;
-            string l = string.Empty;
+            int pos = -1;
+            string dataFileName = string.Empty;
+            string logFileName = string.Empty;
             
             // Silent and unchecked: the database may not be attached at all, and the copy proceeds
             // regardless.
@@ -88,11 +88,11 @@ namespace BelbeNix.Database
             {
                 try
                 {
-                    n = _dpath.LastIndexOf("\\");
-                    d = _dpath.Substring(n + 1);
+                    pos = _dpath.LastIndexOf("\\");
+                    dataFileName = _dpath.Substring(pos + 1);
 
-                    n = _lpath.LastIndexOf("\\");
-                    l = _lpath.Substring(n + 1);
+                    pos = _lpath.LastIndexOf("\\");
+                    logFileName = _lpath.Substring(pos + 1);
 
                     if (_datapath.Length > 0 && _datapath[_datapath.Length - 1] != '\\')
                         _datapath += '\\';
@@ -103,10 +103,10 @@ namespace BelbeNix.Database
                 }
                 // copy file
                 string source = _dpath;
-                string dest = _datapath + d;
+                string dest = _datapath + dataFileName;
 
                 string lsource = _lpath;
-                string ldest = _datapath + l;
+                string ldest = _datapath + logFileName;
 
                 // Copying onto the source location would overwrite the files being read. The
                 // comparison is case-insensitive.

@@ -362,8 +362,8 @@ namespace BelbeNix.Utils
             {
                 // Existing names are stored as escaped file names, so they are decoded back to
                 // text before being compared with the raw name.
-                string n = Path.FileNameToText(System.IO.Path.GetFileNameWithoutExtension(path));
-                if (n == name)
+                string existingName = Path.FileNameToText(System.IO.Path.GetFileNameWithoutExtension(path));
+                if (existingName == name)
                 {
                     nameExists = true;
                     // A bare existing "name" counts as copy 1, so the first duplicate becomes
@@ -371,13 +371,13 @@ namespace BelbeNix.Utils
                     if (copyCount == 0)
                         copyCount = 1;
                 }
-                if (n.StartsWith(copyPattern) && n.EndsWith(copyPatternEnd))
+                if (existingName.StartsWith(copyPattern) && existingName.EndsWith(copyPatternEnd))
                 {
-                    string s = n.Substring(copyPattern.Length, n.Length - copyPattern.Length - copyPatternEnd.Length);
+                    string copyNumber = existingName.Substring(copyPattern.Length, existingName.Length - copyPattern.Length - copyPatternEnd.Length);
                     try
                     {
                         // Suffixes that are not numbers, such as "A (x)", are ignored.
-                        int num = int.Parse(s);
+                        int num = int.Parse(copyNumber);
                         if (num > copyCount)
                             copyCount = num;
                     }

@@ -366,23 +366,23 @@ namespace BullCharts.BullTools
             // The stored value is read again on every click instead of being cached, so the toggle
             // follows the registry even if it was changed elsewhere.
             string val = RegRoot.GetValue("HeartBeat", 0).ToString();
-            int v = 0;
+            int newValue = 0;
             string message = "";
             if (val == "1")
             {
-                v = 0;
+                newValue = 0;
                 heartbeatBtn.Text = "Enable Diagnostic Heartbeat";
                 message = "Diagnostic Heartbeat has been disabled.";
             }
             else
             {
-                v = 1;
+                newValue = 1;
                 heartbeatBtn.Text = "Disable Diagnostic Heartbeat";
                 message = "Diagnostic Heartbeat has been enabled.";
             }
             // The value is written as an int, which gives the "1" and "0" text the comparison
             // above expects.
-            RegRoot.SetValue("HeartBeat", v);
+            RegRoot.SetValue("HeartBeat", newValue);
             MessageBox.Show(message + "\nPlease restart BullCharts.", "BullTools Message", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
 
