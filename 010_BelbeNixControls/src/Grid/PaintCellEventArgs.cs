@@ -401,7 +401,7 @@ namespace BelbeNix.Controls.Grid
             rect.Inflate(-1, -1);
 
             // convert to lower for caseinsensitive compare
-            string tmp = text.ToLower();
+            string textLower = text.ToLower();
             // Matches are found in lower-cased copies, but the pieces are cut from the original
             // text at the same indexes, so the original casing is drawn.
             string highlightWordLower = highlightWord.ToLower();
@@ -424,13 +424,13 @@ namespace BelbeNix.Controls.Grid
 
             // foreColor
             Color foreColor = ForeColor;
-            while (tmp.Length > 0)
+            while (textLower.Length > 0)
             {
                 // colors to highlight
                 fontNormal = _format.Font;
                 Color currColor = ForeColor;
 
-                idx = tmp.IndexOf(highlightWordLower);
+                idx = textLower.IndexOf(highlightWordLower);
                 if (idx ==-1)
                 {
                     substring = text;
@@ -446,12 +446,12 @@ namespace BelbeNix.Controls.Grid
                     if (highlightWordLower.Length == text.Length)
                     {
                         text = "";
-                        tmp = "";
+                        textLower = "";
                     }
                     else
                     {
                         text = text.Substring(highlightWordLower.Length);
-                        tmp = tmp.Substring(highlightWordLower.Length);
+                        textLower = textLower.Substring(highlightWordLower.Length);
                     }
                     fontNormal = fontBold;
                     currColor = foreColor;
@@ -459,14 +459,14 @@ namespace BelbeNix.Controls.Grid
                 else if(idx == -1)// search key word not found, end loop
                 {
                     text = "";
-                    tmp = "";
+                    textLower = "";
                 }
                 else // found search keyword, continue from it
                 {                    
-                    // Both strings are trimmed at the same index, so tmp stays the lower-case twin
+                    // Both strings are trimmed at the same index, so textLower stays the lower-case twin
                     // of text.
-                    text = text.Substring(tmp.IndexOf(highlightWordLower));
-                    tmp = tmp.Substring(tmp.IndexOf(highlightWordLower));
+                    text = text.Substring(textLower.IndexOf(highlightWordLower));
+                    textLower = textLower.Substring(textLower.IndexOf(highlightWordLower));
                 }
 
                 // The rectangle moves cumulatively. Each piece starts at the previous piece's
