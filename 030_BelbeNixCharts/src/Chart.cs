@@ -765,7 +765,7 @@ namespace BelbeNix.Charts
 				{
 				if (PrimaryDataSet != null)
 					{
-					return ((BelbeNix.Charts.Data.DataSet)PrimaryDataSet).Security;
+					return PrimaryDataSet.Security;
 					}
 				return null;
 				}

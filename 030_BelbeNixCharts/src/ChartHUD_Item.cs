@@ -343,7 +343,7 @@ namespace BelbeNix.Charts
             { 
                 return;
             }
-            System.Collections.Generic.Dictionary<string, object> dict = (System.Collections.Generic.Dictionary<string, object>)list[0];
+            System.Collections.Generic.Dictionary<string, object> dict = list[0];
             if (dict.ContainsKey("latest"))
             {
                 //the data is up-to-date , no need to save cursor position

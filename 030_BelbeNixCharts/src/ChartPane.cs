@@ -73,8 +73,8 @@ namespace BelbeNix.Charts
 			if (chart.PricePane != null)
 			{
 				BackColor = chart.PricePane.BackColor;
-				_leftAxisPainter.GridPen = (PenInfo)chart.PricePane.LeftAxisPainter.GridPen.Clone();
-				_rightAxisPainter.GridPen = (PenInfo)chart.PricePane.RightAxisPainter.GridPen.Clone();
+				_leftAxisPainter.GridPen = chart.PricePane.LeftAxisPainter.GridPen.Clone();
+				_rightAxisPainter.GridPen = chart.PricePane.RightAxisPainter.GridPen.Clone();
 			}
 
 			_stackable = true;
@@ -154,9 +154,9 @@ namespace BelbeNix.Charts
                     SolidBrush brushClickOn =  new SolidBrush(ColorTranslator.FromHtml("#3399FF"));
                     rg.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
                     rg.DrawString("◦", fontSpace, SystemBrushes.ControlText, -4, -13);
-                    object size = mg.MeasureString("•", (Font)font);
+                    object size = mg.MeasureString("•", font);
                     Size side = new Size(16, 16);
-                    mg.DrawString("•", (Font)font, (Brush)brushClickOn, -3, -10);
+                    mg.DrawString("•", font, brushClickOn, -3, -10);
                 }
             }
 

@@ -427,7 +427,7 @@ namespace BelbeNix.Charts
 			
 			// Only need this in case a Panel Render form / Print Preview that is cloned is open and needs to be informed
 			if (pane.Chart.TabPane != null)
-				pane.Chart.TabPane.RemoveTab((Pane) pane);
+				pane.Chart.TabPane.RemoveTab(pane);
 
 			DeletePaneFromOrderList(pane);
 

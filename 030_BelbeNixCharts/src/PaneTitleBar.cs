@@ -214,7 +214,7 @@ namespace BelbeNix.Charts {
 					PaintTimeStamp(di);
 			} finally {
 				if (font != null)
-					((IDisposable)font).Dispose();
+					font.Dispose();
 			}
 
 			_winFont = null;

@@ -169,7 +169,7 @@ namespace BelbeNix.Charts
         protected TimeAxisPane(SerializationInfo info, StreamingContext context) : base(info,context)
 		{
 			Serialization.DeSerialize(this,info,context,typeof(TimeAxisPane));
-            _rowHeight = (int)TextRenderer.MeasureText("Q", new Font("Arial", 9)).Height;
+            _rowHeight = TextRenderer.MeasureText("Q", new Font("Arial", 9)).Height;
         }
 		[SecurityPermissionAttribute(SecurityAction.Demand,SerializationFormatter=true)]
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -500,55 +500,55 @@ namespace BelbeNix.Charts
 			timeString = "\"'\"yy";
             dateString = "yyyy";
             stopTime = new DateTime(((startTime.Year/5)*5), 1, 1, 0, 0, 0);
-			if (WillFit(21, timeAxis.SecPerYear, (Period)Common.Period.CalendarYear, timeAxis))
+			if (WillFit(21, timeAxis.SecPerYear, Common.Period.CalendarYear, timeAxis))
 			{
-				range = (Period)Common.Period.CalendarYear;
+				range = Common.Period.CalendarYear;
 				timeString = "\"'\"yy";
 				dateString = "yyyy";
 				stopTime = new DateTime(startTime.Year, 1, 1, 0, 0, 0);
 			}
-			if (WillFit(27, timeAxis.SecPerMonth * 3, (Period)Common.Period.CalendarQuarter, timeAxis))
+			if (WillFit(27, timeAxis.SecPerMonth * 3, Common.Period.CalendarQuarter, timeAxis))
 			{
-				range = (Period)Common.Period.CalendarQuarter;
+				range = Common.Period.CalendarQuarter;
 				timeString = "MMM";
 				dateString = "yyyy";
 				stopTime = new DateTime(startTime.Year, 1, 1, 0, 0, 0);
 			}
-			if (WillFit(14, timeAxis.SecPerMonth, (Period)Common.Period.CalendarMonth, timeAxis))
+			if (WillFit(14, timeAxis.SecPerMonth, Common.Period.CalendarMonth, timeAxis))
 			{
-				range = (Period)Common.Period.CalendarMonth;
+				range = Common.Period.CalendarMonth;
 				// Months wide enough for one letter but not three only show the first letter of
 				// the month name.
-				if (!WillFit(27, timeAxis.SecPerMonth, (Period)Common.Period.CalendarMonth, timeAxis))
+				if (!WillFit(27, timeAxis.SecPerMonth, Common.Period.CalendarMonth, timeAxis))
 					// if can't fit three letter day, then restrict to first day in month
 					lastColFmt = true; 
 				timeString = "MMM";
 				dateString = "yyyy";
 				stopTime = new DateTime(startTime.Year, startTime.Month, 1, 0, 0, 0);
 			}
-			if (WillFit(20, timeAxis.SecPerWeek, (Period)Common.Period.TimeWeek, timeAxis))
+			if (WillFit(20, timeAxis.SecPerWeek, Common.Period.TimeWeek, timeAxis))
 			{
-				range = (Period)Common.Period.TimeWeek;
+				range = Common.Period.TimeWeek;
 				timeString = "d ";	
 				dateString = "MMMM \"'\"yy";
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, 0, 0, 0);
 				while (stopTime.DayOfWeek != DayOfWeek.Monday)
 					stopTime = stopTime.AddDays(-1);
 			}
-			if (WillFit(19, timeAxis.SecPerDay, (Period)Common.Period.TimeDay, timeAxis))
+			if (WillFit(19, timeAxis.SecPerDay, Common.Period.TimeDay, timeAxis))
 			{
-				range = (Period)Common.Period.TimeDay;
+				range = Common.Period.TimeDay;
 				timeString = "d ";	
 				dateString = "MMMM \"'\"yy";
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, 0, 0, 0);
 			}
 			// The six hour step is used only when after hours are shown.
-			if (WillFit(19, 21600, (Period)Common.Period.TimeHour, timeAxis) && timeAxis.ShowAfterHours) 
+			if (WillFit(19, 21600, Common.Period.TimeHour, timeAxis) && timeAxis.ShowAfterHours) 
 			{
 				range = (Period)21600; 
 				timeString = "H ";
 				dateString = "d MMM \"'\"yy";
-				if (WillFit(36, 21600, (Period)Common.Period.TimeHour, timeAxis)) 
+				if (WillFit(36, 21600, Common.Period.TimeHour, timeAxis)) 
 				{
 					timeString = "H:mm";
 				}
@@ -556,38 +556,38 @@ namespace BelbeNix.Charts
 			}
 			// The two hour and fifteen minute steps are offered only when the axis period is
 			// exactly that step.
-			if (timeAxis.Period == (Period)7200 && WillFit(19, 7200, (Period)Common.Period.Time2Hours, timeAxis))
+			if (timeAxis.Period == (Period)7200 && WillFit(19, 7200, Common.Period.Time2Hours, timeAxis))
 			{
-				range = (Period)Common.Period.Time2Hours; 
+				range = Common.Period.Time2Hours; 
 				timeString = "H ";
 				dateString = "d MMM \"'\"yy";
-				if (WillFit(36, 7200, (Period)Common.Period.Time2Hours, timeAxis)) 
+				if (WillFit(36, 7200, Common.Period.Time2Hours, timeAxis)) 
 				{
 					timeString = "H:mm";
 				}
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, (startTime.Hour/ 2) * 2 , 0,0);
 			}
-			if (WillFit(19, 3600, (Period)Common.Period.TimeHour, timeAxis))
+			if (WillFit(19, 3600, Common.Period.TimeHour, timeAxis))
 			{
-				range = (Period)Common.Period.TimeHour;
+				range = Common.Period.TimeHour;
 				timeString = "H ";
 				dateString = "d MMM \"'\"yy";
-				if (WillFit(36, 3600, (Period)Common.Period.TimeHour, timeAxis))
+				if (WillFit(36, 3600, Common.Period.TimeHour, timeAxis))
 				{
 					timeString = "H:mm";
 				}
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, startTime.Hour, 0,0);
 			}
-			if (timeAxis.Period == (Period)900 && WillFit(19, 900, (Period)Common.Period.Time15Minutes, timeAxis)) // new 15 min per second granularity
+			if (timeAxis.Period == (Period)900 && WillFit(19, 900, Common.Period.Time15Minutes, timeAxis)) // new 15 min per second granularity
 			{
-				range = (Period)Common.Period.Time15Minutes;
+				range = Common.Period.Time15Minutes;
 				timeString = "mm";
 				dateString = "H:mm d/M/yy";
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, startTime.Hour, (startTime.Minute/15)*15, 0);
 			}
-			if (WillFit(19, 600, (Period)Common.Period.Time10Minutes, timeAxis)) // new 10 min per second granularity
+			if (WillFit(19, 600, Common.Period.Time10Minutes, timeAxis)) // new 10 min per second granularity
 			{
-				range = (Period)Common.Period.Time10Minutes;
+				range = Common.Period.Time10Minutes;
 				timeString = "mm";
 				dateString = "H:mm d/M/yy";
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, startTime.Hour, (startTime.Minute/10)*10, 0);

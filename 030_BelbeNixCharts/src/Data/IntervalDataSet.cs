@@ -1058,7 +1058,7 @@ namespace BelbeNix.Charts.Data
 		/// </summary>
 		void CalculateSpreadResults()
 		{
-			int closeColNum = (int) IntervalCol.Close;
+			int closeColNum = IntervalCol.Close;
 
 			// Precondition: Time periods and intra-day data are the same for both sets.
 			// Zero value data items not skipped.

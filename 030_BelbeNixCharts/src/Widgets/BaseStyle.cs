@@ -46,7 +46,7 @@ namespace BelbeNix.Charts.Widgets
 			// the source.
 			BaseStyle	copy = (BaseStyle)MemberwiseClone();
 			
-			if (_pen != null) copy._pen = (PenInfo)_pen.Clone();
+			if (_pen != null) copy._pen = _pen.Clone();
 			
 			return copy;
 		}

@@ -652,7 +652,7 @@ namespace BelbeNix.Charts.Widgets {
                 // hatch style
                 try {
                     // A missing or invalid hatch name is ignored and the current hatch stays.
-                    string hatchStyle = GetRibbonDefaultSetting(ribbonPane, keyName, Setting.hatchstyle) as string;
+                    string hatchStyle = GetRibbonDefaultSetting(ribbonPane, keyName, Setting.hatchstyle);
                     ribbonState.HatchStyle = (System.Drawing.Drawing2D.HatchStyle)Enum.Parse(typeof(System.Drawing.Drawing2D.HatchStyle), hatchStyle);
                 }
                 catch { };

@@ -664,14 +664,14 @@ namespace BelbeNix.Charts.Widgets
 			: base(plot)
 		{
 			this.plot = plot;
-			pen = (PenInfo)plot.Pen.Clone();
+			pen = plot.Pen.Clone();
 			icon = plot.Char;
 			iconSize = plot.IconSize;
 			drawAbove = plot.DrawAbove;
 			showLabels = plot.ShowLabels;
 			label = plot.Label;
 			abbreviate = plot.Abbreviate;
-			Font = (FontInfo)plot.Font.Clone();
+			Font = plot.Font.Clone();
 		}
 		#endregion
 		#region From ICloneable
@@ -681,8 +681,8 @@ namespace BelbeNix.Charts.Widgets
 		public override object Clone()
 		{
 			MarkerPlotInfo ci = (MarkerPlotInfo)MemberwiseClone();
-			ci.pen = (PenInfo)pen.Clone();
-			ci.font = (FontInfo)font.Clone();
+			ci.pen = pen.Clone();
+			ci.font = font.Clone();
 			return ci;
 		}
 		#endregion

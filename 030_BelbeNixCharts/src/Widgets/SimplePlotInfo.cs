@@ -19,14 +19,14 @@ namespace BelbeNix.Charts.Widgets
 		{
 			this.plot = plot;
 			// Works on a copy so that editing leaves the plot's pen as it is until Apply.
-			Pen = (PenInfo) plot.Pen.Clone();
+			Pen = plot.Pen.Clone();
 		}
 
 		public override object Clone()
 		{
 			SimplePlotInfo clone = (SimplePlotInfo) this.MemberwiseClone();
 			// MemberwiseClone would share the pen, so the clone gets its own copy.
-			clone.pen = (PenInfo) pen.Clone();
+			clone.pen = pen.Clone();
 			return clone;
 		}
 

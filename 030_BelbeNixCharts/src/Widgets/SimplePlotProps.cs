@@ -109,7 +109,7 @@ namespace BelbeNix.Charts.Widgets
 			}
 			set
 			{
-				plotInfo = (SimplePlotInfo) value;
+				plotInfo = value;
 				
 				// Init Color and Thickness
 				plotColorBox.Color = plotInfo.Pen.Color;

@@ -21,14 +21,14 @@ namespace BelbeNix.Charts.Widgets
 		{
 			this.plot = plot;
 			// Style and pen are copied, so edits stay here until Apply.
-			Pen = (PenInfo) plot.Pen.Clone();
+			Pen = plot.Pen.Clone();
 			plotStyle = plot.PlotStyle;
 		}
 
 		public override object Clone()
 		{
 			StyledPlotInfo clone = (StyledPlotInfo) this.MemberwiseClone();
-			clone.pen = (PenInfo) pen.Clone();
+			clone.pen = pen.Clone();
 			return clone;
 		}
 

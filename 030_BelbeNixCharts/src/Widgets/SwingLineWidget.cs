@@ -508,7 +508,7 @@ namespace BelbeNix.Charts.Widgets
 
 			// Removes the final line break, so the tooltip has no trailing blank line.
 			if(s.EndsWith("\r\n"))
-				s = s.Substring(0, s.Length - (int)"\r\n".Length );	
+				s = s.Substring(0, s.Length - "\r\n".Length );	
 			
 			return s;
 		}

@@ -238,7 +238,7 @@ namespace BelbeNix.Charts.Widgets
 			VirtualPoint start = (VirtualPoint) _points[hitSegment];
 			VirtualPoint end = (VirtualPoint) _points[hitSegment + 1];
 			int bars = TimeAxis.TicksBetween(start.X, end.X, TimeDelta.Bars);
-			int days = (int) TimeAxis.TicksBetween(start.X, end.X, TimeDelta.Calendar);
+			int days = TimeAxis.TicksBetween(start.X, end.X, TimeDelta.Calendar);
 			double change = end.Y - start.Y;
 			string result = Name + " #" + (hitSegment + 1) + "\r\n";
 
@@ -278,7 +278,7 @@ namespace BelbeNix.Charts.Widgets
 							// Daily charts annualise by calendar days, while other periods use
 							// bars times period length. For 2 weekly bars over 52 bars that is
 							// 104/52 = 2 years.
-							years = (int) days / 365.25;
+							years = days / 365.25;
 							break;
 						case PeriodUnit.CalWk:
 							years = (bars*quantity)/52.0;

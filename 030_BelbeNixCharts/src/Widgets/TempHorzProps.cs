@@ -92,7 +92,7 @@ namespace BelbeNix.Charts.Widgets
 		public void CopyFrom(TempHorzProps copy)
 		{
 			if (this == copy) { return; }
-			Pen = (PenInfo)copy.Pen.Clone();
+			Pen = copy.Pen.Clone();
 			this.Visible = copy.Visible;
 		}
 		#endregion

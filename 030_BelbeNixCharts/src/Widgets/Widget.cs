@@ -392,8 +392,8 @@ namespace BelbeNix.Charts.Widgets
 		}
 
 		protected Point GetPosition(VirtualPoint virtualPoint) {
-			return new Point((int)TimeAxis.TransformTime(virtualPoint.X),
-				(int) ValueAxis.TransformValue(virtualPoint.Y));
+			return new Point(TimeAxis.TransformTime(virtualPoint.X),
+				ValueAxis.TransformValue(virtualPoint.Y));
 		}
 		protected PointF GetPositionF(VirtualPoint virtualPoint) {
 			return new PointF((float)TimeAxis.TransformTime(virtualPoint.X),

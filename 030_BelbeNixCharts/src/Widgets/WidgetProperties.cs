@@ -1825,7 +1825,7 @@ namespace BelbeNix.Charts.Widgets
 			{
                 SwingLineWidget swing = (SwingLineWidget)widget;
                 lblSwingTrendLabelSet.Location = new Point(chkMultiPane.Location.X, lblColor.Location.Y + 70);
-                cmbSwingTrendLabelSet.Location = new Point(chkMultiPane.Location.X, ((Control)colorBox).Location.Y + 70);
+                cmbSwingTrendLabelSet.Location = new Point(chkMultiPane.Location.X, colorBox.Location.Y + 70);
                 lblSwingTrendLabelSet.Visible = true;
                 cmbSwingTrendLabelSet.Visible = true;
                 cmbSwingTrendLabelSet.Enabled = chkShowLabels.Checked;
@@ -1844,8 +1844,8 @@ namespace BelbeNix.Charts.Widgets
                 cmbIcon.Font = new System.Drawing.Font(IconTextWidget.IconFontName, cmbIcon.Font.Size + 3);
                 cmbIcon.Items.Clear();
                 cmbIcon.Items.AddRange(BelbeNix.Charts.Widgets.IconTextWidget.IconCharList);
-                cmbIcon.Location = ((Control)dashStyleBox).Location;
-                cmbSize.Location = ((Control)thicknessBox).Location;
+                cmbIcon.Location = dashStyleBox.Location;
+                cmbSize.Location = thicknessBox.Location;
                 lblStyle.Text = "Icon:";
                 lblThickness.Text = "Size:";
                 cmbSize.Items.Clear();
@@ -1871,8 +1871,8 @@ namespace BelbeNix.Charts.Widgets
                 cmbIcon.Font = new System.Drawing.Font(IconWidget.IconFontName, cmbIcon.Font.Size + 3);
                 cmbIcon.Items.Clear();
                 cmbIcon.Items.AddRange(BelbeNix.Charts.Widgets.IconWidget.IconCharList);
-                cmbIcon.Location = ((Control)dashStyleBox).Location;
-                cmbSize.Location = ((Control)thicknessBox).Location;
+                cmbIcon.Location = dashStyleBox.Location;
+                cmbSize.Location = thicknessBox.Location;
                 lblStyle.Text = "Icon:";
                 lblThickness.Text = "Size:";
                 cmbSize.Items.Clear();
@@ -2089,9 +2089,9 @@ namespace BelbeNix.Charts.Widgets
                 lblColor.Top += 84;
                 lblStyle.Top += 84;
                 lblThickness.Top += 84;
-                ((Control)colorBox).Top += 84;
-                ((Control)dashStyleBox).Top += 84;
-                ((Control)thicknessBox).Top += 84;
+                colorBox.Top += 84;
+                dashStyleBox.Top += 84;
+                thicknessBox.Top += 84;
 
 				lblTransparency.Top = 16;
 				lblTransparency.Text = "Styled items:";
