@@ -1594,7 +1594,7 @@ namespace BelbeNix.Charts
 			Period tested = p.Period;
 			// The same starting Period is used in FindMinimumDataSet; only price plots with a
 			// smaller Period can replace it.
-			Period minimum = (Period)321408000;
+			Period minimum = Period.Year10;
 
 			foreach (Widget w in _widgets)
 			{
@@ -1612,7 +1612,7 @@ namespace BelbeNix.Charts
 		public IntervalDataSet FindMinimumDataSet()
 		{
 			IntervalDataSet set = null;
-			Period minimum = (Period)321408000;
+			Period minimum = Period.Year10;
 
 			foreach (Widget w in _widgets)
 			{

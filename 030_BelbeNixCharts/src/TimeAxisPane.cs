@@ -485,7 +485,7 @@ namespace BelbeNix.Charts
 			int roundedRow = 1;
 
 			DateTime stopTime;
-			Period range = (Period)160704000;
+			Period range = Period.Year5;
 			string timeString="", dateString="", stringEx="";
 			bool	lastColFmt	= false;
 
@@ -496,7 +496,7 @@ namespace BelbeNix.Charts
 			// - months have 4, 2 or 0 Wednesdays, with 4 being the most common. Similar for Thursdays & Mondays.
 			// - the width of all four letter days is the same. Three letter day always 2 smaller (4 per screen)
 			// - a day is considered to fit if the middle two letters fit within allowed space
-			range = (Period)160704000;
+			range = Period.Year5;
 			timeString = "\"'\"yy";
             dateString = "yyyy";
             stopTime = new DateTime(((startTime.Year/5)*5), 1, 1, 0, 0, 0);
@@ -545,7 +545,7 @@ namespace BelbeNix.Charts
 			// The six hour step is used only when after hours are shown.
 			if (WillFit(19, 21600, Common.Period.TimeHour, timeAxis) && timeAxis.ShowAfterHours) 
 			{
-				range = (Period)21600; 
+				range = Period.Hour6; 
 				timeString = "H ";
 				dateString = "d MMM \"'\"yy";
 				if (WillFit(36, 21600, Common.Period.TimeHour, timeAxis)) 
@@ -556,7 +556,7 @@ namespace BelbeNix.Charts
 			}
 			// The two hour and fifteen minute steps are offered only when the axis period is
 			// exactly that step.
-			if (timeAxis.Period == (Period)7200 && WillFit(19, 7200, Common.Period.Time2Hours, timeAxis))
+			if (timeAxis.Period == Period.Hour2 && WillFit(19, 7200, Common.Period.Time2Hours, timeAxis))
 			{
 				range = Common.Period.Time2Hours; 
 				timeString = "H ";
@@ -578,7 +578,7 @@ namespace BelbeNix.Charts
 				}
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, startTime.Hour, 0,0);
 			}
-			if (timeAxis.Period == (Period)900 && WillFit(19, 900, Common.Period.Time15Minutes, timeAxis)) // new 15 min per second granularity
+			if (timeAxis.Period == Period.Minute15 && WillFit(19, 900, Common.Period.Time15Minutes, timeAxis)) // new 15 min per second granularity
 			{
 				range = Common.Period.Time15Minutes;
 				timeString = "mm";
@@ -592,23 +592,23 @@ namespace BelbeNix.Charts
 				dateString = "H:mm d/M/yy";
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, startTime.Hour, (startTime.Minute/10)*10, 0);
 			}
-			if (WillFit(19, 60, (Period)60, timeAxis))
+			if (WillFit(19, 60, Period.Minute1, timeAxis))
 			{
-				range = (Period)60; // now a time period
+				range = Period.Minute1; // now a time period
 				timeString = "mm";
 				dateString = "H:mm d/M/yy";
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, startTime.Hour, startTime.Minute, 0);
 			}
-			if (WillFit(19, 10, (Period)10, timeAxis)) // allows seconds display on xaxis
+			if (WillFit(19, 10, Period.Second10, timeAxis)) // allows seconds display on xaxis
 			{
-				range = (Period)10; // now a time period
+				range = Period.Second10; // now a time period
 				timeString = "ss";
 				dateString = "H:mm d/M/yy";
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, startTime.Hour, startTime.Minute, (startTime.Second / 10 ) * 10);
 			}
-			if (WillFit(19, 1, (Period)1, timeAxis)) // allows seconds display on xaxis
+			if (WillFit(19, 1, Period.Second1, timeAxis)) // allows seconds display on xaxis
 			{
-				range = (Period)1; // now a time period
+				range = Period.Second1; // now a time period
 				timeString = "ss";
 				dateString = "H:mm:ss d/M/yy";
 				stopTime = new DateTime(startTime.Year, startTime.Month, startTime.Day, startTime.Hour, startTime.Minute, startTime.Second);
@@ -641,7 +641,7 @@ namespace BelbeNix.Charts
 				lastPosX = posX;
 				// In weekly steps the month label goes at the first of the month rather than at
 				// the Monday tick.
-				if (new_month && range == (Period)604800) 
+				if (new_month && range == Common.Period.TimeWeek) 
 				{
 					lastPosX = timeAxis.TransformTime(new DateTime(cur.Year, cur.Month, 1, 0,0,0));	// This is the first day of the month
 				}
@@ -705,71 +705,71 @@ namespace BelbeNix.Charts
 				{
 					switch (range) 
 					{
-						case (Period)21600: // 6 Hours
+						case Period.Hour6: // 6 Hours
 							date = cur.AddHours(6);
 							new_month = (date.Day != cur.Day);
 							// don't have weekend incrememt for Weekends Only display
 							if (!timeAxis.ShowWeekends && (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday))
 								new_month = false;
 							break;
-						case (Period)7200: // 2 Hours
+						case Common.Period.Time2Hours: // 2 Hours
 							date = cur.AddHours(2);
 							new_month = (date.Day != cur.Day);
 							// don't have weekend incrememt for Weekends Only display
 							if (!timeAxis.ShowWeekends && (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday))
 								new_month = false;
 							break;
-						case (Period)3600: // 1 Hour
+						case Common.Period.TimeHour: // 1 Hour
 							date = cur.AddHours(1);
 							new_month = (date.Day != cur.Day);
 							// don't have weekend incrememt for Weekends Only display
 							if (!timeAxis.ShowWeekends && (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday))
 								new_month = false;
 							break;
-						case (Period)900 : // 15 Minutes
+						case Common.Period.Time15Minutes : // 15 Minutes
 							date = cur.AddMinutes(15); 
 							new_month = (date.Hour != cur.Hour);
 							break;
-						case (Period)600 : // 10 Minutes
+						case Common.Period.Time10Minutes : // 10 Minutes
 							date = cur.AddMinutes(10); 
 							new_month = (date.Hour != cur.Hour);
 							break;
-						case (Period)60 : // 1 Minute
+						case Period.Minute1 : // 1 Minute
 							date = cur.AddMinutes(1); 
 							new_month = (date.Minute/10 != cur.Minute/10); // add format for minutes 
 							break;
-						case (Period)10 : // 10 Seconds
+						case Period.Second10 : // 10 Seconds
 							date = cur.AddSeconds(10);
 							new_month = (date.Minute != cur.Minute); 
 							break;
-						case (Period)1 : // 1 Seconds
+						case Period.Second1 : // 1 Seconds
 							date = cur.AddSeconds(1); 
 							new_month = (date.Second/10 != cur.Second/10); // add format for seconds 
 							break;
-						case (Period)86400: // 1 Day
+						case Common.Period.TimeDay: // 1 Day
 							date = cur.AddDays(1); 
 							new_month = (date.Month != cur.Month);
 							break;
 						// weekends only, period set to one day but must increment by 7 to account for skipping
 						// weekends, which is automatic handled by DateTime.AddDays
-						case(Period)604800: // 1 week
-							date = GetPeriodFirstDay(cur.AddDays(7), timeAxis, (Period)604800); // handing gridlines on weekends only day periods were weeks are not on start of month boundary 
+						case Common.Period.TimeWeek: // 1 week
+							date = GetPeriodFirstDay(cur.AddDays(7), timeAxis, Common.Period.TimeWeek); // handing gridlines on weekends only day periods were weeks are not on start of month boundary 
 							new_month = (date.Month != cur.Month);
 							break;
-						case(Period)2678400: // 31 days (not guaranteed to be a month)
-							date = GetPeriodFirstDay(cur.AddMonths(1), timeAxis, (Period)2678400);
+						case Common.Period.CalendarMonth: // 31 days (not guaranteed to be a month)
+							date = GetPeriodFirstDay(cur.AddMonths(1), timeAxis, Common.Period.CalendarMonth);
 							new_month = (date.Year != cur.Year);
 							break;
-						case(Period)8035200: // 93 days (not guaranteed to be a quarter)
-							date = GetPeriodFirstDay(cur.AddMonths(3), timeAxis, (Period)8035200); 
+						case Common.Period.CalendarQuarter: // 93 days (not guaranteed to be a quarter)
+							date = GetPeriodFirstDay(cur.AddMonths(3), timeAxis, Common.Period.CalendarQuarter); 
 							new_month = (date.Year != cur.Year);
 							break;
-						case(Period)32140800: // 372 days (not guaranteed to be a year)
-							date = GetPeriodFirstDay(cur.AddYears(1), timeAxis, (Period)32140800);
+						case Common.Period.CalendarYear: // 372 days (not guaranteed to be a year)
+							date = GetPeriodFirstDay(cur.AddYears(1), timeAxis, Common.Period.CalendarYear);
 							new_month = (date.Year/5 != cur.Year/5);
 							break;
-						case(Period)160704000: // 1860 days (not guaranteed to be a five)
-							date = GetPeriodFirstDay(cur.AddYears(5), timeAxis, (Period)160704000);
+						case Period.Year5: // 1860 days (not guaranteed to be a five)
+							date = GetPeriodFirstDay(cur.AddYears(5), timeAxis, Period.Year5);
 							new_month = (date.Year/25 != cur.Year/25);
 							break;
 						default:
@@ -782,7 +782,7 @@ namespace BelbeNix.Charts
 					// not lost when its first day is hidden.
 					new_hour |= new_month;
 
-				} while ( ((range <= Common.Period.TimeDay) && !timeAxis.IsDayVisible(cur)) || (range <= (Period)21600 && !timeAxis.IsTimeVisible(cur)));
+				} while ( ((range <= Common.Period.TimeDay) && !timeAxis.IsDayVisible(cur)) || (range <= Period.Hour6 && !timeAxis.IsTimeVisible(cur)));
 				new_month = new_hour;
 				lastWeek = week;
 
