@@ -769,7 +769,7 @@ namespace BelbeNix.Charts.Data
                             }
                             
                             bool UseExDateOnlyAsPartOfReport = useExDateOnlyAsPartOfReport(Formula.Script);
-                            // Fix for SS #8111 Bull Symbol: IGS
+                            // Pads the bars up to an ex-date after the last bar (seen with the symbol IGS)
                             if (i_exdate != DateTime.MinValue && i_exdate != DateTime.MaxValue && i_exdate > i_exdate_start && !UseExDateOnlyAsPartOfReport) {
                                 TimeSpan ts = i_exdate.Subtract(i_exdate_start);
                                 // The day count includes the ex-date itself. Example: the last bar

@@ -3724,7 +3724,7 @@ namespace BelbeNix.Charts.Widgets
 			}
 			catch
 			{
-				// Added to allow right click fib on MovingAverage to work -> fixes Trac ticket #814.
+				// Added to allow right click fib on MovingAverage to work.
 			}
 		}
 
