@@ -686,15 +686,15 @@ namespace BelbeNix.Charts.Data
 		/// false when ".exdate" is absent.
 		/// </summary>
 		private bool useExDateOnlyAsPartOfReport(string script) {
-            string vile = "exdate";
-            vile = "." + vile;
+            string exDateText = "exdate";
+            exDateText = "." + exDateText;
             bool ret = false;
 
            //Get rid of whitespace
            script = script.Replace(" ", "");
            script = script.ToLower();
 
-           int index = script.IndexOf(vile);
+           int index = script.IndexOf(exDateText);
            bool more = index > -1;
            int pos = 0;
 
@@ -706,9 +706,9 @@ namespace BelbeNix.Charts.Data
            }
 
            while (more && pos < MaxIndexSearchDepth) {
-               script = script.Substring(index + vile.Length);
+               script = script.Substring(index + exDateText.Length);
                pos++;
-               index = script.IndexOf(vile);
+               index = script.IndexOf(exDateText);
                more = index > -1;
                // Counts uses not followed by ">>". A single such use is enough to make the method
                // return false.
