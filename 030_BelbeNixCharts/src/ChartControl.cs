@@ -1757,8 +1757,7 @@ namespace BelbeNix.Charts
 
            // The date under the cursor is recorded for context-menu commands before any early
            // return.
-           var date =  pane.TimeAxis.TransformPosition(testPoint.X);
-            pointerDate = date;
+            pointerDate = pane.TimeAxis.TransformPosition(testPoint.X);
             var test = DetermineSplitter(testPoint);
             // Right clicks on a splitter show no menu.
             if (test != -1) {

@@ -464,8 +464,7 @@ namespace BelbeNix.Charts.Widgets
             int distanceBW_Y = textPos.Y - anchorPos.Y;
 
             points[0] = mouse;
-            Point negw = new Point(mouse.X + distanceBW_X, mouse.Y + distanceBW_Y);
-            points[1] = negw;
+            points[1] = new Point(mouse.X + distanceBW_X, mouse.Y + distanceBW_Y);
             
             return points;
         }

@@ -108,8 +108,7 @@ namespace BelbeNix.Charts.Widgets
             get
             {
                 // Exposes the internal array, so changes through this property move the lines.
-                VirtualPoint[] retVal = _lines;
-                return retVal;
+                return _lines;
             }
         }
 
