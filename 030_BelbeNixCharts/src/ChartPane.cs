@@ -73,8 +73,8 @@ namespace BelbeNix.Charts
 			if (chart.PricePane != null)
 			{
 				BackColor = chart.PricePane.BackColor;
-				_leftAxisPainter.GridPen = (PenInfo)chart.PricePane.LeftAxisPainter.GridPen.Clone();
-				_rightAxisPainter.GridPen = (PenInfo)chart.PricePane.RightAxisPainter.GridPen.Clone();
+				_leftAxisPainter.GridPen = chart.PricePane.LeftAxisPainter.GridPen.Clone();
+				_rightAxisPainter.GridPen = chart.PricePane.RightAxisPainter.GridPen.Clone();
 			}
 
 			_stackable = true;
@@ -154,9 +154,9 @@ namespace BelbeNix.Charts
                     SolidBrush brushClickOn =  new SolidBrush(ColorTranslator.FromHtml("#3399FF"));
                     rg.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
                     rg.DrawString("◦", fontSpace, SystemBrushes.ControlText, -4, -13);
-                    object size = mg.MeasureString("•", (Font)font);
+                    object size = mg.MeasureString("•", font);
                     Size side = new Size(16, 16);
-                    mg.DrawString("•", (Font)font, (Brush)brushClickOn, -3, -10);
+                    mg.DrawString("•", font, brushClickOn, -3, -10);
                 }
             }
 
@@ -1594,7 +1594,7 @@ namespace BelbeNix.Charts
 			Period tested = p.Period;
 			// The same starting Period is used in FindMinimumDataSet; only price plots with a
 			// smaller Period can replace it.
-			Period minimum = (Period)321408000;
+			Period minimum = Period.Year10;
 
 			foreach (Widget w in _widgets)
 			{
@@ -1612,7 +1612,7 @@ namespace BelbeNix.Charts
 		public IntervalDataSet FindMinimumDataSet()
 		{
 			IntervalDataSet set = null;
-			Period minimum = (Period)321408000;
+			Period minimum = Period.Year10;
 
 			foreach (Widget w in _widgets)
 			{
