@@ -1092,7 +1092,7 @@ namespace BelbeNix.ChartsFramework
 								{
 									// config.dat is copied beside the MetaStock data so restore
 									// can put it back into the exe folder. This task has weight 0.
-									updater.AddTask(CopyFile(configFile, directory, "", ""), (int)0);
+									updater.AddTask(CopyFile(configFile, directory, "", ""), 0);
 								}
 
 								// The top-level files are copied without recursion. Each subfolder

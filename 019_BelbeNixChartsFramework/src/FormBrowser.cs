@@ -81,7 +81,7 @@ namespace BelbeNix.ChartsFramework
         #endregion //ProtectedMembers
 
         public FormBrowser(AppRoot appRoot, PageInfo pageInfo)
-            : this(appRoot, (string)pageInfo.ServiceName, pageInfo.SymbolRequired)
+            : this(appRoot, pageInfo.ServiceName, pageInfo.SymbolRequired)
         {
             if (pageInfo.Symbol != null)
                 this.Security = new GenericSecurity(pageInfo.Symbol);
@@ -314,7 +314,7 @@ namespace BelbeNix.ChartsFramework
                         myDocParent.execScript("document.all['myValue'].value =" +
                             "typeof(generateQueryString)=='function'?generateQueryString():'';", "javascript");
 
-                        retVal = ((Object)inputHolder.getAttribute("value", 0)).ToString();
+                        retVal = inputHolder.getAttribute("value", 0).ToString();
                     }
                     catch { }
                 }
@@ -617,7 +617,7 @@ namespace BelbeNix.ChartsFramework
 				return;
 			}
 
-			if ( ((bool)Registry.GetSetting("DontEncryptPW", false)) == true )
+			if ( Registry.GetSetting("DontEncryptPW", false) == true )
 				url = url.Replace( "pwx=", "pw=" );
 
 			if ( url.IndexOf( "%BGCOL%" ) >= 0 )
@@ -814,7 +814,7 @@ namespace BelbeNix.ChartsFramework
 		}
 		public static string WebConfigPath
 		{
-			get { return (string)Registry.GetSetting(
+			get { return Registry.GetSetting(
 						"WebConfigPath", DefaultWebConfigPath, true); }
 		}
 		public static string DefaultWebConfigPath
@@ -1123,7 +1123,7 @@ namespace BelbeNix.ChartsFramework
         String.Concat( @"Software\Microsoft\Internet Explorer\Main\FeatureControl\", feature ),
         Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree))
         {
-            key.SetValue(appName, (UInt32)value, Microsoft.Win32.RegistryValueKind.DWord);
+            key.SetValue(appName, value, Microsoft.Win32.RegistryValueKind.DWord);
         }
     }
         private void SetBrowserFeatureControl()
@@ -1407,7 +1407,7 @@ private uint GetBrowserEmulationMode()
                 return;
             }
 
-            if (!((bool)Registry.GetSetting("PdfReader", false)))
+            if (!Registry.GetSetting("PdfReader", false))
             {
                 System.Diagnostics.Process.Start(_url);
                 Close();

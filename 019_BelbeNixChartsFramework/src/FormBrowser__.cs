@@ -214,7 +214,7 @@ namespace BelbeNix.ChartsFramework
         
         private string getQueryString()
         {
-            HTMLDocumentClass htmlDocument = (HTMLDocumentClass)(Object) _axWebBrowser.Document;
+            HTMLDocumentClass htmlDocument = (HTMLDocumentClass) _axWebBrowser.Document;
             string returnValue = "";
             IHTMLWindow2 window = htmlDocument.parentWindow;
             if (window != null)
@@ -231,7 +231,7 @@ namespace BelbeNix.ChartsFramework
                         "javascript");
 
                     returnValue =
-                        ((object)value.getAttribute("value",0)).ToString();
+                        value.getAttribute("value",0).ToString();
                 
                 }
                 catch { }
@@ -835,7 +835,7 @@ namespace BelbeNix.ChartsFramework
                 _suppressFocus = true;
                 if (this.Focused || _axWebBrowser.Focused)
                 {
-                    HTMLDocumentClass doc = (HTMLDocumentClass)(Object)_axWebBrowser.Document;
+                    HTMLDocumentClass doc = (HTMLDocumentClass)_axWebBrowser.Document;
                     doc.focus();
                 }
             }
@@ -1094,7 +1094,7 @@ namespace BelbeNix.ChartsFramework
             {
                 try
                 {
-                    ((HTMLDocumentClass)(Object)_axWebBrowser.Document).body.style.backgroundColor = (Object)"ButtonFace";
+                    ((HTMLDocumentClass)_axWebBrowser.Document).body.style.backgroundColor = (Object)"ButtonFace";
                     showLoadTimer.Enabled = true;
                 }
                 catch { }
@@ -1115,7 +1115,7 @@ namespace BelbeNix.ChartsFramework
 
                 try
                 {
-                    if (((HTMLDocumentClass)(Object)((AxWebBrowser)sender).Document).body.innerHTML == null)
+                    if (((HTMLDocumentClass)((AxWebBrowser)sender).Document).body.innerHTML == null)
                         this.Close();
                 }
                 catch (Exception ex) { ex.ToString();  }
@@ -1133,7 +1133,7 @@ namespace BelbeNix.ChartsFramework
             _csvHref = null;
             _securities.Clear();
             try {
-                HTMLDocumentClass doc = (HTMLDocumentClass)(Object)_axWebBrowser.Document;
+                HTMLDocumentClass doc = (HTMLDocumentClass)_axWebBrowser.Document;
                 try
                 {
                     IHTMLElementCollection col = doc.getElementsByTagName("exportCsv");
@@ -1355,7 +1355,7 @@ namespace BelbeNix.ChartsFramework
                     {
                         IHTMLDOMNode txtNode = childNode.nextSibling;
                         if (txtNode != null && txtNode.nodeValue != null) {
-                            val = ((Object)txtNode.nodeValue).ToString();
+                            val = txtNode.nodeValue.ToString();
                         }
                     }
                     if (val == null || val.Length == 0)
@@ -1458,7 +1458,7 @@ namespace BelbeNix.ChartsFramework
             try
             {
 
-                HTMLDocumentClass doc = (HTMLDocumentClass)(Object)_axWebBrowser.Document;
+                HTMLDocumentClass doc = (HTMLDocumentClass)_axWebBrowser.Document;
                 string innerHTML = doc.body.innerHTML;
                 if (innerHTML == null || innerHTML.Length == 0)
                 {

@@ -751,7 +751,7 @@ namespace BelbeNix.ChartsFramework
                 string insertedSymbols = (string)e.Data.GetData(typeof(string));
                 if (insertedSymbols.IndexOf("symbols:") > -1)
                 {
-                    addSymbolsToChartByString((string)insertedSymbols.Split(':')[1]);
+                    addSymbolsToChartByString(insertedSymbols.Split(':')[1]);
                 }
                 else
                 {

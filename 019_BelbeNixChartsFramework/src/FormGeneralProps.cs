@@ -324,7 +324,7 @@ namespace BelbeNix.ChartsFramework
 			// The stored name must match a SortRule member exactly; defaults to Symbol when no
 			// setting exists.
 			SortRule rule = (SortRule) Enum.Parse(typeof(SortRule), 
-				(string)Registry.GetSetting("SortOrder", SortRule.Symbol.ToString()));
+				Registry.GetSetting("SortOrder", SortRule.Symbol.ToString()));
 			if (rule == SortRule.Symbol)
 			{
 				rdbSymbol.Checked = true;

@@ -371,7 +371,7 @@ namespace BelbeNix.ChartsFramework
 				// with nothing selected.
 				try
 				{
-					return PeriodInfo.Parse((string)cmbInterval.Text);
+					return PeriodInfo.Parse(cmbInterval.Text);
 				}
 				catch
 				{

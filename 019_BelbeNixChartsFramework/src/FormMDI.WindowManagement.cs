@@ -497,10 +497,10 @@ namespace BelbeNix.ChartsFramework
 						// The multiply comes before the divide in integer arithmetic, so cells
 						// share edges and the last cell ends exactly at rect.Width. For 1000 px in
 						// 3 columns the edges are 0, 333, 666, 1000.
-						int left = (int)(rect.Width * curRemainder / k);
-						int right = (int)(rect.Width * (curRemainder + 1) / k);
-						int top = (int)(rect.Height * curRow / height);
-						int bottom = (int)(rect.Height * (curRow + 1) / height);
+						int left = rect.Width * curRemainder / k;
+						int right = rect.Width * (curRemainder + 1) / k;
+						int top = rect.Height * curRow / height;
+						int bottom = rect.Height * (curRow + 1) / height;
 						form.SuspendLayout();
 						form.WindowState = FormWindowState.Normal;
 						form.Location = new System.Drawing.Point(left, top);
@@ -527,7 +527,7 @@ namespace BelbeNix.ChartsFramework
 			{
 				return;
 			}
-			FormChart chartForm = scanWin.LinkedChart as FormChart;
+			FormChart chartForm = scanWin.LinkedChart;
 			if (chartForm == null)
 			{
 				return;

@@ -670,7 +670,7 @@ namespace BelbeNix.ChartsFramework
                         // footer.
                         Rectangle printingArea = new Rectangle(e.MarginBounds.Left, (int)(e.MarginBounds.Top + (headerHeight * 1.2)), e.MarginBounds.Width, (int)(e.MarginBounds.Height - (headerHeight * 1.2) - dataHeight));
                         e.HasMorePages = _gridPrinter.PaintPage(e, printingArea);
-                        int footerY = (int)e.MarginBounds.Bottom - dataHeight;
+                        int footerY = e.MarginBounds.Bottom - dataHeight;
                         StringFormat rightJustify = new StringFormat();
                         rightJustify.Alignment = StringAlignment.Far;
                         string rejects = "";

@@ -483,9 +483,9 @@ namespace BelbeNix.ChartsFramework
 						{
 							while (reader.Read())
 							{
-								string othersecid = (string)reader["OtherSecID"].ToString().TrimEnd();
-								string name = (string)reader["Name"].ToString().TrimEnd();
-								string parentId = (string)reader["ParentID"].ToString().TrimEnd();
+								string othersecid = reader["OtherSecID"].ToString().TrimEnd();
+								string name = reader["Name"].ToString().TrimEnd();
+								string parentId = reader["ParentID"].ToString().TrimEnd();
 								OtherSecGroup node = new OtherSecGroup(othersecid, name);
 								// Construct the sub-group array that will be used to build the UI tree
 								// and place it off this node for the next code segement.
@@ -514,8 +514,8 @@ namespace BelbeNix.ChartsFramework
 						{
 							while (reader.Read())
 							{
-								string symbolCode = (string)reader["Symbol"].ToString().TrimEnd();
-								string otherSecID = (string)reader["OtherSecID"].ToString().TrimEnd();
+								string symbolCode = reader["Symbol"].ToString().TrimEnd();
+								string otherSecID = reader["OtherSecID"].ToString().TrimEnd();
 								if (otherSecID != prev)
 								{
 									// New Other Group

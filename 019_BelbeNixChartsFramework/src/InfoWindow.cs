@@ -682,10 +682,10 @@ namespace BelbeNix.ChartsFramework
 					newWidth = 100 - padding;	// 100 is minimum width that has given posible results, any smaller causes problems
 				}
 
-				int width0 = (int)( ( newWidth * 55 ) / 100 );
+				int width0 = ( newWidth * 55 ) / 100;
 				if (_abbrevIndName == true)
 				{
-					width0 = (int)( ( newWidth * 50 )/100 );
+					width0 = ( newWidth * 50 )/100;
 				}
 			
                 // If we have properly computed the Name and Value columns then size them to the text

@@ -500,15 +500,15 @@ namespace BelbeNix.ChartsFramework
 					// The show/hide buttons reflect whether anything of their kind is visible.
 					// Clicking therefore applies the opposite of the current checked state: hide
 					// all if any is shown, show all if none is.
-					Show_HideAll(new HandleTreeNodeDelegate(Show_HidePricePlot), (bool)!this.btnShowHideChart.Checked);
+					Show_HideAll(new HandleTreeNodeDelegate(Show_HidePricePlot), !this.btnShowHideChart.Checked);
 					break;
 
 				case "ShowHideIndicator":
-					Show_HideAll(new HandleTreeNodeDelegate(Show_HideIndicator), (bool)!this.btnShowHideIndicator.Checked);
+					Show_HideAll(new HandleTreeNodeDelegate(Show_HideIndicator), !this.btnShowHideIndicator.Checked);
 					break;
 
 				case "ShowHideTools":
-					Show_HideAll(new HandleTreeNodeDelegate(Show_HideDrawingTools), (bool)!this.btnShowHideTools.Checked);
+					Show_HideAll(new HandleTreeNodeDelegate(Show_HideDrawingTools), !this.btnShowHideTools.Checked);
 					break;
 
                 case "GlobalSelectAll":
@@ -871,18 +871,18 @@ namespace BelbeNix.ChartsFramework
 			// The swap item appears only for styled plots on a spread data set whose SpreadType is
 			// non-zero.
 			SetItemVisible("LayerPopupChartSwapDataSources", w is BelbeNix.Charts.Widgets.StyledPlot && ((BelbeNix.Charts.Widgets.Plot)(BelbeNix.Charts.Widgets.StyledPlot)w).DataSet is BelbeNix.Charts.Data.SpreadDataSet && (uint)((BelbeNix.Charts.Data.SpreadDataSet)((BelbeNix.Charts.Widgets.Plot)(BelbeNix.Charts.Widgets.StyledPlot)w).DataSet).SpreadType != 0);
-			SetItemChecked("LayerPopupChartMinimiseNote", (bool)(w is BelbeNix.Charts.Widgets.TextWidget && ((BelbeNix.Charts.Widgets.TextWidget)w).Minimised));
-			SetItemEnabled("LayerChartMinimiseAllNotes", (bool)textWidgetFound);
-			SetItemEnabled("LayerChartShowAllNotes", (bool)textWidgetFound);
+			SetItemChecked("LayerPopupChartMinimiseNote", w is BelbeNix.Charts.Widgets.TextWidget && ((BelbeNix.Charts.Widgets.TextWidget)w).Minimised);
+			SetItemEnabled("LayerChartMinimiseAllNotes", textWidgetFound);
+			SetItemEnabled("LayerChartShowAllNotes", textWidgetFound);
 			SetItemVisible("LayerPopupChartClockwise", w is BelbeNix.Charts.Widgets.SpiralWidget);
-			SetItemChecked("LayerPopupChartClockwise", (bool)(w is BelbeNix.Charts.Widgets.SpiralWidget && ((BelbeNix.Charts.Widgets.SpiralWidget)w).Direction == SpiralDirection.Clockwise));
+			SetItemChecked("LayerPopupChartClockwise", w is BelbeNix.Charts.Widgets.SpiralWidget && ((BelbeNix.Charts.Widgets.SpiralWidget)w).Direction == SpiralDirection.Clockwise);
 			SetItemVisible("LayerPopupChartAntiClockwise", w is BelbeNix.Charts.Widgets.SpiralWidget);
-			SetItemChecked("LayerPopupChartAntiClockwise", (bool)(w is BelbeNix.Charts.Widgets.SpiralWidget && ((BelbeNix.Charts.Widgets.SpiralWidget)w).Direction == SpiralDirection.AntiClockwise));
+			SetItemChecked("LayerPopupChartAntiClockwise", w is BelbeNix.Charts.Widgets.SpiralWidget && ((BelbeNix.Charts.Widgets.SpiralWidget)w).Direction == SpiralDirection.AntiClockwise);
 			SetItemVisible("LayerPopupChartPromoteCycle", w is BelbeNix.Charts.Widgets.CycleAnalysisWidget);
 			SetItemVisible("LayerPopupChartDemoteCycle", w is BelbeNix.Charts.Widgets.CycleAnalysisWidget);
 			SetItemEnabled("LayerPopupChartDemoteCycle", w is BelbeNix.Charts.Widgets.CycleAnalysisWidget && ((BelbeNix.Charts.Widgets.CycleAnalysisWidget)w).Level > 1);
 			SetItemVisible("LayerPopupChartPromoteGroup", w is BelbeNix.Charts.Widgets.CycleAnalysisWidget);
-			SetItemEnabled("LayerPopupChartPaneNotes", (bool)textWidgetFound);
+			SetItemEnabled("LayerPopupChartPaneNotes", textWidgetFound);
 			SetItemVisible("LayerPopupChartCountBars", w is BelbeNix.Charts.Widgets.IPropertyTickType);
 			SetItemVisible("LayerPopupChartCountCalendar", w is BelbeNix.Charts.Widgets.IPropertyTickType);
 			// Bar and calendar counting can be chosen only when the time axis period is 86400.
@@ -890,8 +890,8 @@ namespace BelbeNix.ChartsFramework
 			SetItemEnabled("LayerPopupChartCountCalendar", (int)w.TimeAxis.Period == 86400);
 			// For any other period the bar count is forced on and the calendar count off, so
 			// exactly one of the two is ticked for tick-type widgets.
-			SetItemChecked("LayerPopupChartCountBars", (bool)(w is BelbeNix.Charts.Widgets.IPropertyTickType && (((BelbeNix.Charts.Widgets.IPropertyTickType)w).TickType == BelbeNix.Charts.TimeDelta.Bars || (int)w.TimeAxis.Period != 86400)));
-			SetItemChecked("LayerPopupChartCountCalendar", (bool)(w is BelbeNix.Charts.Widgets.IPropertyTickType && (((BelbeNix.Charts.Widgets.IPropertyTickType)w).TickType == BelbeNix.Charts.TimeDelta.Calendar && (int)w.TimeAxis.Period == 86400)));
+			SetItemChecked("LayerPopupChartCountBars", w is BelbeNix.Charts.Widgets.IPropertyTickType && (((BelbeNix.Charts.Widgets.IPropertyTickType)w).TickType == BelbeNix.Charts.TimeDelta.Bars || (int)w.TimeAxis.Period != 86400));
+			SetItemChecked("LayerPopupChartCountCalendar", w is BelbeNix.Charts.Widgets.IPropertyTickType && (((BelbeNix.Charts.Widgets.IPropertyTickType)w).TickType == BelbeNix.Charts.TimeDelta.Calendar && (int)w.TimeAxis.Period == 86400));
             SetItemVisible("LayerPopupChartSavePlotAsCsv", (w is BelbeNix.Charts.Widgets.Plot));
             SetItemVisible("LayerPopupChartCopyPlotData", (w is BelbeNix.Charts.Widgets.Plot));
             SetItemVisible("LayerPopupChartOrder", !(w is BelbeNix.Charts.Widgets.TrainingBarWidget));
@@ -1774,7 +1774,7 @@ namespace BelbeNix.ChartsFramework
                                                     {
                                                         if (hashtable[li] == null)
                                                         {
-                                                            PopulateLevel(wt, (BelbeNix.Charts.Widgets.LevelItem)li);
+                                                            PopulateLevel(wt, li);
                                                         }
                                                         else
                                                         {
@@ -1784,7 +1784,7 @@ namespace BelbeNix.ChartsFramework
                                                             // LevelCategory, so it is recomputed in case the
                                                             // category changed.
                                                             ct.Text = li.ToString(ipl.LevelCategory);
-                                                            treeView.SetTreeNodeState(ct, ((BelbeNix.Charts.Widgets.LevelItem)li).Visible ? TreeNodeCheckBoxState.CheckedNormal : TreeNodeCheckBoxState.Unchecked, false);
+                                                            treeView.SetTreeNodeState(ct, li.Visible ? TreeNodeCheckBoxState.CheckedNormal : TreeNodeCheckBoxState.Unchecked, false);
                                                         }
                                                     }
                                                 }

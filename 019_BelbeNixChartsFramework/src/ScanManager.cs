@@ -1173,7 +1173,7 @@ namespace BelbeNix.ChartsFramework {
 					tree.TopNode = tree.SelectedNode;
 					// This scrolls the tree fully left after restoring it. The value 6 is passed
 					// as the scroll request in wParam.
-					SendMessage(tree.Handle,WM_HSCROLL,SB_LEFT,(int)0);				
+					SendMessage(tree.Handle,WM_HSCROLL,SB_LEFT,0);				
 				}
 			}
 		}

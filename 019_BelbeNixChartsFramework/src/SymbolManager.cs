@@ -2632,7 +2632,7 @@ namespace BelbeNix.ChartsFramework
                 {
                     if (lCurNodes[i].Text.Trim() == lCurText.Trim())
                     {
-                        llCurNode = (TreeNode)lCurNodes[i];
+                        llCurNode = lCurNodes[i];
                         ExpandSecurityGroupNode(llCurNode);
                         lCurNodes = llCurNode.Nodes;
                         found = true;
@@ -3417,7 +3417,7 @@ namespace BelbeNix.ChartsFramework
             {
                 Security security;
 
-                FormChart frmChart = (FormChart)_appRoot.SelectedChartForm;
+                FormChart frmChart = _appRoot.SelectedChartForm;
                 TargetScale defaultQuotesScale = TargetScale.Overlay;
 
                 if (frmChart.Chart.isPercentMode)

@@ -616,7 +616,7 @@ namespace BelbeNix.ChartsFramework.Browser
 			{
 				SHDocVw.OLECMDF flags = _axWebBrowser.QueryStatusWB(cmdID);
 				int flag = (int) (SHDocVw.OLECMDF.OLECMDF_ENABLED);
-				bool enabled = ((int)flags & (int) flag) == flag;
+				bool enabled = ((int)flags & flag) == flag;
 				SetItemEnabled(name, enabled);
 			} 
 			catch 
