@@ -1264,9 +1264,9 @@ namespace BelbeNix.ChartsFramework
 					}
 					else if (item.Text.ToLower() == "metastock data")
 					{
-						// flag gates the MetaStock copy tasks. It turns false if config.dat cannot
+						// restoreMetaStock gates the MetaStock copy tasks. It turns false if config.dat cannot
 						// be replaced or the old data folder cannot be deleted.
-						bool flag = true;
+						bool restoreMetaStock = true;
 						// config.dat is replaced immediately, outside the progress dialog. The
 						// existing file is deleted first because File.Copy without overwrite fails
 						// when the target exists.
@@ -1280,7 +1280,7 @@ namespace BelbeNix.ChartsFramework
 							catch (Exception ex) {
 								frmProgress.ClosingMessage = "Restore cancelled.";
 								MessageHelper.ShowWarningMessage("Can not replace " + Preferences.BullChartsExePath + "\\config.dat\n" + ex.Message, Preferences.AppName);
-								flag = false;
+								restoreMetaStock = false;
 							}
 						}
 
@@ -1306,14 +1306,14 @@ namespace BelbeNix.ChartsFramework
 									// The other checked rows are still queued and run.
 									frmProgress.ClosingMessage = "Restore cancelled.";
 									MessageHelper.ShowWarningMessage(destinationDir + " can't be removed.\nPlease manually delete the folder and try again", Preferences.AppName);
-									flag = false;
+									restoreMetaStock = false;
 								}
 
-								if (flag) { Directory.CreateDirectory(destinationDir); }
+								if (restoreMetaStock) { Directory.CreateDirectory(destinationDir); }
 							}
 						}
 
-						if (flag) {
+						if (restoreMetaStock) {
 
 							updater.AddTask(CopyDirectory(directory + @"MetastockData", destinationDir, "*.*", false, "Restoreing up Metastock MetaData File...", "Metastock MetaData File restored."), 10);
 							// This reads the backup's MetastockData subfolders directly. It relies

@@ -1555,10 +1555,10 @@ namespace BelbeNix.ChartsFramework
 					string val = (current as mshtml.IHTMLElement).getAttribute("value", 0) as string;
                     if (val == null || val.Length == 0)
                     {
-                        mshtml.IHTMLDOMNode val2 = current.nextSibling;
-                        if (val2 != null && val2.nodeValue != null)
+                        mshtml.IHTMLDOMNode sibling = current.nextSibling;
+                        if (sibling != null && sibling.nodeValue != null)
                         {
-                            val = val2.nodeValue.ToString();
+                            val = sibling.nodeValue.ToString();
                         }
                     }
 					if (val == null || val.Length == 0)

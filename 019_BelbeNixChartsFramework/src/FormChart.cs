@@ -2065,8 +2065,7 @@ namespace BelbeNix.ChartsFramework
 
             if (m.Msg == 161)
             {
-                int num2 = m.WParam.ToInt32();
-                switch (num2)
+                switch (m.WParam.ToInt32())
                 {
                     case 2:
                     case 3:

@@ -580,8 +580,8 @@ namespace BelbeNix.ChartsFramework
             {
                 bool show = false;
                 // The bar is shown only while at least one of its items is visible.
-                foreach (BaseItem item2 in bar.Items)
-                    if (item2.Visible)
+                foreach (BaseItem barItem in bar.Items)
+                    if (barItem.Visible)
                     {
                         show = true;
                         break;

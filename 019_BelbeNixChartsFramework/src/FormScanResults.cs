@@ -1869,11 +1869,11 @@ namespace BelbeNix.ChartsFramework
             string symbolNames = "";
             if (newList != null)
             {
-                foreach (Security item2 in newList)
+                foreach (Security security in newList)
                 {
                     // Only securities not already in the list are added. symbolNames gathers just
                     // the new symbols, comma-separated, and is empty when nothing was added.
-                    if (!currentList.SecExists(item2))
+                    if (!currentList.SecExists(security))
                     {
                         if (isFirst)
                         {
@@ -1883,8 +1883,8 @@ namespace BelbeNix.ChartsFramework
                         {
                             symbolNames += ",";
                         }
-                        symbolNames += item2.Symbol;
-                        currentList.Add(item2);
+                        symbolNames += security.Symbol;
+                        currentList.Add(security);
                     }
                 }
             }

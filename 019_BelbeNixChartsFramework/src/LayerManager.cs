@@ -1431,11 +1431,11 @@ namespace BelbeNix.ChartsFramework
 			_currentFormChart.Chart.ChartControl.SelectedWidgets.Clear();
 			// Starts at the children of each root node, which are the panes, so RemoveAll walks
 			// each pane's widgets and their descendants.
-			foreach (TreeNode node1 in treeView.Nodes)
+			foreach (TreeNode rootNode in treeView.Nodes)
 			{
-				foreach (TreeNode node2 in node1.Nodes)
+				foreach (TreeNode paneNode in rootNode.Nodes)
 				{
-					RemoveAll(node2, lineType);
+					RemoveAll(paneNode, lineType);
 				}
 			}
 			if (_currentFormChart.Chart.ChartControl.SelectedWidgets.Count > 0)

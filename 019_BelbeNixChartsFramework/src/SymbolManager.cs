@@ -3461,18 +3461,18 @@ namespace BelbeNix.ChartsFramework
                     int inc = 0;
                     if (list.Count > 0)
                     {
-                        foreach (Security security2 in list)
+                        foreach (Security groupSecurity in list)
                         {
-                            Security osecurity = new BelbeNix.ChartsFramework.Data.GenericSecurity(security2.Symbol);
+                            Security osecurity = new BelbeNix.ChartsFramework.Data.GenericSecurity(groupSecurity.Symbol);
                             if (SourceManager.DataSource is BelbeNix.ChartsFramework.Data.CydeToDataSource
-                                && !DButils.isValidStock(security2.Symbol))
+                                && !DButils.isValidStock(groupSecurity.Symbol))
                             {
                             }
                             else
                             {
                                 BelbeNix.Data.Period defaultChartPeriod = frmChart.Chart.Period;
                                 Color defaultColor = BelbeNix.Common.Utils.getColorByIndex(inc);
-                                if (!frmChart.symbolExists(frmChart.Chart.PricePane, security2.Symbol))
+                                if (!frmChart.symbolExists(frmChart.Chart.PricePane, groupSecurity.Symbol))
                                 {
                                     _appRoot.FormMDI.AddSymbolToChartPane(frmChart.Chart, osecurity, frmChart.Chart.PricePane, defaultQuotesScale, defaultChartPeriod, defaultColor);
                                 }

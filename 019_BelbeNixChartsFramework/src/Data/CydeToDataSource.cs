@@ -802,8 +802,7 @@ namespace BelbeNix.ChartsFramework.Data
 
                     // Example: last snapshot 10:00 with a 10 minute wait blocks until 10:10. A
                     // failed time read leaves MinValue, so no block.
-                    DateTime dt2 = jt.AddMinutes((double)MinimumLiveSnapshotWait);
-                    if (DateTime.Now < dt2)
+                    if (DateTime.Now < jt.AddMinutes((double)MinimumLiveSnapshotWait))
                     {
                         MessageBox.Show("Your last snapshot was too recent (at " + jt.ToString("t") + ").\r\nYou may only download a snapshot every " + MinimumLiveSnapshotWait.ToString() + " minute" + (MinimumLiveSnapshotWait != 1 ? "s." : "."), Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         return false;
