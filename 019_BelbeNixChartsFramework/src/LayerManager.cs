@@ -885,13 +885,13 @@ namespace BelbeNix.ChartsFramework
 			SetItemEnabled("LayerPopupChartPaneNotes", textWidgetFound);
 			SetItemVisible("LayerPopupChartCountBars", w is BelbeNix.Charts.Widgets.IPropertyTickType);
 			SetItemVisible("LayerPopupChartCountCalendar", w is BelbeNix.Charts.Widgets.IPropertyTickType);
-			// Bar and calendar counting can be chosen only when the time axis period is 86400.
-			SetItemEnabled("LayerPopupChartCountBars", (int)w.TimeAxis.Period == 86400);
-			SetItemEnabled("LayerPopupChartCountCalendar", (int)w.TimeAxis.Period == 86400);
+			// Bar and calendar counting can be chosen only when the time axis period is one day (Period.Day1).
+			SetItemEnabled("LayerPopupChartCountBars", w.TimeAxis.Period == BelbeNix.Data.Period.Day1);
+			SetItemEnabled("LayerPopupChartCountCalendar", w.TimeAxis.Period == BelbeNix.Data.Period.Day1);
 			// For any other period the bar count is forced on and the calendar count off, so
 			// exactly one of the two is ticked for tick-type widgets.
-			SetItemChecked("LayerPopupChartCountBars", w is BelbeNix.Charts.Widgets.IPropertyTickType && (((BelbeNix.Charts.Widgets.IPropertyTickType)w).TickType == BelbeNix.Charts.TimeDelta.Bars || (int)w.TimeAxis.Period != 86400));
-			SetItemChecked("LayerPopupChartCountCalendar", w is BelbeNix.Charts.Widgets.IPropertyTickType && (((BelbeNix.Charts.Widgets.IPropertyTickType)w).TickType == BelbeNix.Charts.TimeDelta.Calendar && (int)w.TimeAxis.Period == 86400));
+			SetItemChecked("LayerPopupChartCountBars", w is BelbeNix.Charts.Widgets.IPropertyTickType && (((BelbeNix.Charts.Widgets.IPropertyTickType)w).TickType == BelbeNix.Charts.TimeDelta.Bars || w.TimeAxis.Period != BelbeNix.Data.Period.Day1));
+			SetItemChecked("LayerPopupChartCountCalendar", w is BelbeNix.Charts.Widgets.IPropertyTickType && (((BelbeNix.Charts.Widgets.IPropertyTickType)w).TickType == BelbeNix.Charts.TimeDelta.Calendar && w.TimeAxis.Period == BelbeNix.Data.Period.Day1));
             SetItemVisible("LayerPopupChartSavePlotAsCsv", (w is BelbeNix.Charts.Widgets.Plot));
             SetItemVisible("LayerPopupChartCopyPlotData", (w is BelbeNix.Charts.Widgets.Plot));
             SetItemVisible("LayerPopupChartOrder", !(w is BelbeNix.Charts.Widgets.TrainingBarWidget));
