@@ -806,7 +806,7 @@ namespace BelbeNix.ChartsFramework
 			node.EnsureVisible(); 
 			node.TreeView.SelectedNode = node;
 
-			/// Editing the new WatchList causes the LSR issue described in Bug #295, before the fix.
+			/// Editing the new WatchList caused a problem with the LSR list before that was fixed.
 			/// However, editing is necessary if we draged a blank scan grid row contents.
 			/// And it isn't necessary if we dragged the row containing the Scan Name.
 
