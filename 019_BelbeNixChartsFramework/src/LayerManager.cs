@@ -200,8 +200,7 @@ namespace BelbeNix.ChartsFramework
 
         private TreeNode PopulateRibbonPane(TreeNode parentNode, RibbonPane pane)
         {
-            TreeNode node = AddTreeNode(parentNode, pane);
-            return node;
+            return AddTreeNode(parentNode, pane);
         }
 
         private TreeNode PopulateChartPane(TreeNode parentNode, ChartPane pane)
@@ -261,8 +260,7 @@ namespace BelbeNix.ChartsFramework
 
         private TreeNode PopulatePlot(TreeNode parentNode, Plot plot)
         {
-            TreeNode node = AddTreeNode(parentNode, plot);
-            return node;
+            return AddTreeNode(parentNode, plot);
         }
 
         private TreeNode PopulateIndicatorPlot(TreeNode parentNode, IndicatorPlot plot)
@@ -291,8 +289,7 @@ namespace BelbeNix.ChartsFramework
 
         private TreeNode PopulateLevel(TreeNode parentNode, LevelItem levelItem)
         {
-            TreeNode node = AddTreeNode(parentNode, levelItem);
-            return node;
+            return AddTreeNode(parentNode, levelItem);
         }
 
         private TreeNode AddTreeNode(object relatedObj)
