@@ -466,13 +466,13 @@ namespace BelbeNix.Data.Downloader
                 Metastockdatafolder = Config.getValueByKey("MetaStockDataPath");
                 CanCheckFolder = false;
             }
-            bool isFolderCreated = true;
-            // isFolderCreated false means this call has just created the folder. The folder is
+            bool folderExisted = true;
+            // folderExisted false means this call has just created the folder. The folder is
             // then offered for confirmation, and it is removed if the user picks a different one.
             if (!Directory.Exists(Metastockdatafolder))
             {
                 Directory.CreateDirectory(Metastockdatafolder);
-                isFolderCreated = false;
+                folderExisted = false;
                 CanCheckFolder = true;
             }
             if (CanCheckFolder)
@@ -485,7 +485,7 @@ namespace BelbeNix.Data.Downloader
                 {
                     string newfolder = dlg.FileName + @"\";
 
-                    if (Metastockdatafolder != newfolder && !isFolderCreated)
+                    if (Metastockdatafolder != newfolder && !folderExisted)
                     {
                         // Directory.Delete without recursion removes only an empty folder. It is
                         // called only for the folder created a few lines above.
@@ -696,7 +696,7 @@ namespace BelbeNix.Data.Downloader
             if (Directory.Exists(dbDirectory))
             {
                 string[] fileArray = Directory.GetFiles(dbDirectory, "*.sqlite");
-                string _str = "";
+                string exchange = "";
                 foreach (string f in fileArray)
                 {
                     // Store and user database files sit in the same folder and are never offered.
@@ -704,10 +704,10 @@ namespace BelbeNix.Data.Downloader
                     {
                         continue;
                     }
-                    _str = Path.GetFileNameWithoutExtension(f);
-                    if (availableExchange.IndexOf("|" + _str + "|") > -1)
+                    exchange = Path.GetFileNameWithoutExtension(f);
+                    if (availableExchange.IndexOf("|" + exchange + "|") > -1)
                     {
-                        dbDropBx.Items.Add(_str);
+                        dbDropBx.Items.Add(exchange);
                     }
                 }
                 // "All DB" is appended only when at least one exchange file was added. It must
@@ -920,7 +920,7 @@ namespace BelbeNix.Data.Downloader
 					addTextToLogFileLocationTb(message);
 				}
 			}
-			catch (Exception ex2) { ex2.ToString(); }
+			catch (Exception ex) { ex.ToString(); }
 
 		}
 		/// <summary>
@@ -1017,24 +1017,24 @@ namespace BelbeNix.Data.Downloader
             string sRes = "";
             string[] interSettings = Settings.Instance.InterSettings.Split('|');
             string joiner = "";
-            string _ttlAll = "";
+            string entry = "";
             bool isFound = false;
             foreach (string strVal in interSettings)
             {
                 // The match is a substring test on "<db>,", not a comparison of the first field.
                 if (strVal.IndexOf(selectedDB + ",") > -1)
                 {
-                    _ttlAll = generateInterDataFromDownloaderForm();
+                    entry = generateInterDataFromDownloaderForm();
                     isFound = true;
                 }
                 else
                 {
-                    _ttlAll = strVal;
+                    entry = strVal;
                 }
 
-                if (_ttlAll.Length > 0)
+                if (entry.Length > 0)
                 {
-                    sRes += joiner + _ttlAll;
+                    sRes += joiner + entry;
                     if (joiner.Length == 0)
                     {
                         joiner = "|";
@@ -1054,9 +1054,8 @@ namespace BelbeNix.Data.Downloader
         private string generateInterDataFromDownloaderForm()
         {
             string joiner = ",";
-            string _ttlAll = selectedDB + joiner + dailyScheduledRunTimePk.Value.ToString("HHmmss") + joiner
+            return selectedDB + joiner + dailyScheduledRunTimePk.Value.ToString("HHmmss") + joiner
                     + enableDailyRunScheduleCkb.Checked.ToString() + joiner + updateAdditionalTablesCkb.Checked.ToString();
-            return _ttlAll;
         }
 		internal void LoadSettings()
 		{
@@ -1096,10 +1095,10 @@ namespace BelbeNix.Data.Downloader
 				bDirty = false;
 				applyBtn.Enabled = false;
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				string message = "Failed to load settings. See more info in " + Logger.cLogFile;
-				Logger.LogError(message, ex2);
+				Logger.LogError(message, ex);
 				MessageBox.Show(message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
@@ -2159,16 +2158,16 @@ namespace BelbeNix.Data.Downloader
                     {
                         Metastockdatafolder = Config.getValueByKey("MetaStockDataPath");
                     }
-                    bool isFolderCreated = true;
+                    bool folderExisted = true;
                     if (!Directory.Exists(Metastockdatafolder))
                     {
                         Directory.CreateDirectory(Metastockdatafolder);
-                        isFolderCreated = false;
+                        folderExisted = false;
                     }
 
                     // The folder dialog appears when the folder had to be created or no path is
                     // configured. Cancelling it still goes ahead with the default path.
-                    if (!isFolderCreated ||
+                    if (!folderExisted ||
 
                         !Config.settings.ContainsKey("MetaStockDataPath"))
                     {
@@ -2179,7 +2178,7 @@ namespace BelbeNix.Data.Downloader
                         {
                             string newfolder = dlg.FileName + @"\";
 
-                            if (Metastockdatafolder != newfolder && !isFolderCreated)
+                            if (Metastockdatafolder != newfolder && !folderExisted)
                             {
                                 Directory.Delete(Metastockdatafolder);
                             }
@@ -2208,13 +2207,13 @@ namespace BelbeNix.Data.Downloader
 			{
 			    Metastockdatafolder2 = Config.getValueByKey("MetaStockDataPath");
 			}
-			bool isFolderCreated2 = true;
+			bool folderExisted2 = true;
 			if (!Directory.Exists(Metastockdatafolder2))
 			{
 				Directory.CreateDirectory(Metastockdatafolder2);
-				isFolderCreated2 = false;
+				folderExisted2 = false;
 			}
-			if (!isFolderCreated2)
+			if (!folderExisted2)
 			{
 				FolderSelectDialog dlg = new FolderSelectDialog();
 				dlg.InitialDirectory = Metastockdatafolder2;
@@ -2222,7 +2221,7 @@ namespace BelbeNix.Data.Downloader
 				if (dlg.Show(this.Handle))
                 {
                     string newfolder = dlg.FileName + @"\";
-                    if (Metastockdatafolder2 != newfolder && !isFolderCreated2)
+                    if (Metastockdatafolder2 != newfolder && !folderExisted2)
                     {
                         Directory.Delete(Metastockdatafolder2);
 					}

@@ -68,8 +68,7 @@ namespace BelbeNix.Data.Downloader
 			{
 				// Falls back to an empty string when the value is absent; a non-string value makes
 				// the cast throw, which is also turned into an empty string.
-				string val = (string)RegRoot.GetValue(key, string.Empty);
-				return val;
+				return (string)RegRoot.GetValue(key, string.Empty);
 			}
 			catch
 			{
@@ -99,7 +98,7 @@ namespace BelbeNix.Data.Downloader
 			// Assumes Instance has already been read, since instance is used without a null check.
 			Settings.instance.UserID = Settings.getRegistry("UserID");
 			Settings.instance.Password = Settings.getRegistry("PassWD");
-			//Bug fix for 7852, get the snapthsot range set when login
+			// Gets the snapshot range set at login.
 			string err = "";
             Settings.instance.snapshotMode = (SnapshotMode)DownloadEngine.getSnapshotDetails(out err);
 		}
@@ -164,7 +163,7 @@ namespace BelbeNix.Data.Downloader
 		public void Save()
 		{
 			string userId = UserID;
-			string passwordd = Password;
+			string sessionPassword = Password;
 			// When password saving is off, the password is blanked only so the XML file and
 			// registry get no copy; it is put back after writing so the running session keeps its
 			// login.
@@ -185,8 +184,8 @@ namespace BelbeNix.Data.Downloader
 			}
 			// Restores the in-memory login details captured before the write.
 			UserID = userId;
-			Password = passwordd;
-			//Bug fix for 7852, get the snapthsot range set when login
+			Password = sessionPassword;
+			// Gets the snapshot range set at login.
 			DownloadEngine.resetServerName();
 			string err = "";
 			snapshotMode = (SnapshotMode)DownloadEngine.getSnapshotDetails(out err);

@@ -2632,7 +2632,7 @@ namespace BelbeNix.ChartsFramework
                 {
                     if (lCurNodes[i].Text.Trim() == lCurText.Trim())
                     {
-                        llCurNode = (TreeNode)lCurNodes[i];
+                        llCurNode = lCurNodes[i];
                         ExpandSecurityGroupNode(llCurNode);
                         lCurNodes = llCurNode.Nodes;
                         found = true;
@@ -3417,7 +3417,7 @@ namespace BelbeNix.ChartsFramework
             {
                 Security security;
 
-                FormChart frmChart = (FormChart)_appRoot.SelectedChartForm;
+                FormChart frmChart = _appRoot.SelectedChartForm;
                 TargetScale defaultQuotesScale = TargetScale.Overlay;
 
                 if (frmChart.Chart.isPercentMode)
@@ -3461,18 +3461,18 @@ namespace BelbeNix.ChartsFramework
                     int inc = 0;
                     if (list.Count > 0)
                     {
-                        foreach (Security security2 in list)
+                        foreach (Security groupSecurity in list)
                         {
-                            Security osecurity = new BelbeNix.ChartsFramework.Data.GenericSecurity(security2.Symbol);
+                            Security osecurity = new BelbeNix.ChartsFramework.Data.GenericSecurity(groupSecurity.Symbol);
                             if (SourceManager.DataSource is BelbeNix.ChartsFramework.Data.CydeToDataSource
-                                && !DButils.isValidStock(security2.Symbol))
+                                && !DButils.isValidStock(groupSecurity.Symbol))
                             {
                             }
                             else
                             {
                                 BelbeNix.Data.Period defaultChartPeriod = frmChart.Chart.Period;
                                 Color defaultColor = BelbeNix.Common.Utils.getColorByIndex(inc);
-                                if (!frmChart.symbolExists(frmChart.Chart.PricePane, security2.Symbol))
+                                if (!frmChart.symbolExists(frmChart.Chart.PricePane, groupSecurity.Symbol))
                                 {
                                     _appRoot.FormMDI.AddSymbolToChartPane(frmChart.Chart, osecurity, frmChart.Chart.PricePane, defaultQuotesScale, defaultChartPeriod, defaultColor);
                                 }

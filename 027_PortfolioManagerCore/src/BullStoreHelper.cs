@@ -302,7 +302,7 @@ ON a.Record_ID =b.Parent_Record_ID
 WHERE b.Record_ID = @record_id;
 ";
 			//In second Case Update Values for Closing Parcel
-			if (condition == 1)
+			if (condition == TRANSACTION_ACTIVITIES_TYPE.FirstEnter)
 			{
 				// condition 1: @record_id is the exit record. The rows that point at it by
 				// Parent_Exit_Record_ID are each joined with their own parent and summed. Only the
@@ -677,9 +677,8 @@ SELECT Position_Type_ID
 				// The Close field goes through ToString and Parse, then back to a PriceField,
 				// before it is used.
 				PriceField field = PriceFieldUtils.Parse(PriceFieldUtils.ToString(PriceField.Close));
-				var n = securityInfoProvider.GetPriceFieldInfo(security, field);
 				// This casts the provider's result to decimal?. A null result stays null.
-				return (decimal?)n;
+				return (decimal?)securityInfoProvider.GetPriceFieldInfo(security, field);
 			}
 			return null;
 		}
@@ -690,8 +689,7 @@ SELECT Position_Type_ID
 			if (security != null)
 			{
 				PriceField field = PriceFieldUtils.Parse(PriceFieldUtils.ToString(PriceField.Close));
-				var n = securityInfoProvider.GetPriceFieldInfoByDate(security, field, date);
-				return (decimal?)n;
+				return (decimal?)securityInfoProvider.GetPriceFieldInfoByDate(security, field, date);
 			}
 			return null;
 		}

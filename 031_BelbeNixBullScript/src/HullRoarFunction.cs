@@ -15,8 +15,7 @@ namespace BelbeNix.BullScript
         
         public HullRoarFunction()  // 构造函数——————————————————————————
         {
-            IFunction f = new TrueRangeFunction();
-            _argsATR[0] = new FunctionCallExpression(f, new Expression[0]);
+            _argsATR[0] = new FunctionCallExpression(new TrueRangeFunction(), new Expression[0]);
             // The ATR is a 52-bar simple average of true range.
             _argsATR[1] = new IntExpression(52);     // 计算TR均线周期值
             _argsATR[2] = new MovingAveEnumExpression("SIMPLE");
@@ -93,7 +92,7 @@ namespace BelbeNix.BullScript
 					if (iIndex - period + 1 >= range.Count)
 						break;
 					decimal X = (decimal)(iIndex - period + 1);
-					decimal Y5 = (decimal)range[iIndex - period + 1].Close;
+					decimal Y5 = range[iIndex - period + 1].Close;
 					// The names are swapped: SY5 sums the bar index (x) and SX5 sums the close
 					// (y); the slope formula below uses them in that sense.
 					SY5 += X;
@@ -128,13 +127,13 @@ namespace BelbeNix.BullScript
 					if (period <= 13)
 					{
 						// accumulate traded value
-						SumPV += ((decimal)(range[iIndex - period + 1].Volume*(range[iIndex - period + 1].High + range[iIndex - period + 1].Low))/2);
+						SumPV += ((range[iIndex - period + 1].Volume*(range[iIndex - period + 1].High + range[iIndex - period + 1].Low))/2);
 					}
 				}
 				if (xatmaxroar == decimal.MinValue) // Failed
 					return new LDRoar();
 				
-				decimal roar = (decimal)xatmaxroar;
+				decimal roar = xatmaxroar;
 				decimal amount = SumPV;
 				
 				// Get Latest ATR ratio{roar/ATR}

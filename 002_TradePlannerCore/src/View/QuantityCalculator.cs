@@ -453,7 +453,7 @@ namespace TradePlanner.Core.View
 
         private void SelectQuality2RiskRule()
         { 
-            methodListBox.SelectedIndex = 0;
+            methodListBox.SelectedIndex = Constants.C_QUANTITY_TWO_RISK_RULE_INDEX;
             quantityToTradeBox.ReadOnly = true;
         }
 
@@ -479,7 +479,7 @@ namespace TradePlanner.Core.View
         /// OK, and bSavedParams guards their first use.
         /// </summary>
         private static int selectedRuleIndex = -1;
-        private static string[] savedParams = new string[(int)Constants.C_QUANTITY_MAX_PARAMS_COUNT];
+        private static string[] savedParams = new string[Constants.C_QUANTITY_MAX_PARAMS_COUNT];
         private static bool bSavedParams = false;
 
         private void ValidateInputText(object sender, EventArgs e)
@@ -553,8 +553,7 @@ namespace TradePlanner.Core.View
 
         private void ShowOutputValues(BaseMethod method)
         { 
-            int index = methodListBox.SelectedIndex;
-            switch (index)
+            switch (methodListBox.SelectedIndex)
             { 
                 case Constants.C_QUANTITY_FIXED_DL_INDEX:
                     FixedDollar fd = (FixedDollar)method;
@@ -634,7 +633,7 @@ namespace TradePlanner.Core.View
             }
             // The available capital box is an output, so it is read-only and colored as a control
             // by ColorTextBoxes.
-            tbParams[(int)Constants.C_QUANTITY_FIXED_PT_AVL_CAPITAL_POS].
+            tbParams[Constants.C_QUANTITY_FIXED_PT_AVL_CAPITAL_POS].
                 ReadOnly = true;
         }
 
@@ -669,12 +668,12 @@ namespace TradePlanner.Core.View
                 tbParams[j].Visible = true;
             }
 
-            tbParams[(int)Constants.C_QUANTITY_TWO_RISK_RULE_AVL_CAPITAL_POS].ReadOnly = true;
-            tbParams[(int)Constants.C_QUANTITY_TWO_RISK_RULE_AMT_OF_RISK_POS].ReadOnly = true;
+            tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_AVL_CAPITAL_POS].ReadOnly = true;
+            tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_AMT_OF_RISK_POS].ReadOnly = true;
 
             // Writing this text raises TextChanged, so a calculation runs during setup before the
             // capital boxes hold values.
-            tbParams[(int)Constants.C_QUANTITY_TWO_RISK_RULE_SL_PRICE_POS].Text =
+            tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_SL_PRICE_POS].Text =
                 stopLossPrice == null ? string.Empty : stopLossPrice.ToString();
         }
 
@@ -703,9 +702,7 @@ namespace TradePlanner.Core.View
 
         private void okBt_Click(object sender, System.EventArgs e)
         {
-            int index = methodListBox.SelectedIndex;
-            
-            switch (index)
+            switch (methodListBox.SelectedIndex)
             {
                 case Constants.C_QUANTITY_TWO_RISK_RULE_INDEX:
                     // For the 2% rule, the value kept in stopLossPrice on OK comes from the amount
@@ -741,13 +738,13 @@ namespace TradePlanner.Core.View
             switch (methodListBox.SelectedIndex)
             {
                 case Constants.C_QUANTITY_FIXED_PT_INDEX:
-                    tbParams[(int)Constants.C_QUANTITY_FIXED_PT_TD_CAPITAL_POS].Focus();
+                    tbParams[Constants.C_QUANTITY_FIXED_PT_TD_CAPITAL_POS].Focus();
                     break;
                 case Constants.C_QUANTITY_FIXED_DL_INDEX:
-                    tbParams[(int)Constants.C_QUANTITY_FIXED_DL_TD_CAPITAL_POS].Focus();
+                    tbParams[Constants.C_QUANTITY_FIXED_DL_TD_CAPITAL_POS].Focus();
                     break;
                 case Constants.C_QUANTITY_TWO_RISK_RULE_INDEX:
-                    tbParams[(int)Constants.C_QUANTITY_TWO_RISK_RULE_TD_CAPITAL_POS].Focus();
+                    tbParams[Constants.C_QUANTITY_TWO_RISK_RULE_TD_CAPITAL_POS].Focus();
                     break;
             }
         }
@@ -757,12 +754,12 @@ namespace TradePlanner.Core.View
             bSavedParams = true;
 
             selectedRuleIndex = methodListBox.SelectedIndex;
-            savedParams[0] = param1Box.Text;
-            savedParams[1] = param2Box.Text;
-            savedParams[2] = param3Box.Text;
-            savedParams[3] = param4Box.Text;
-            savedParams[4] = param5Box.Text;
-            savedParams[5] = param6Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_1] = param1Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_2] = param2Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_3] = param3Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_4] = param4Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_5] = param5Box.Text;
+            savedParams[Constants.C_QUANTITY_MAX_PARAMS_6] = param6Box.Text;
         }
 
         private void RestoreLastSettings()
@@ -772,12 +769,12 @@ namespace TradePlanner.Core.View
                 // The index is restored before the texts, because selecting a method clears all
                 // the boxes; in the other order the restored texts would be wiped.
                 methodListBox.SelectedIndex = selectedRuleIndex;
-                param1Box.Text = savedParams[0];
-                param2Box.Text = savedParams[1];
-                param3Box.Text = savedParams[2];
-                param4Box.Text = savedParams[3];
-                param5Box.Text = savedParams[4];
-                param6Box.Text = savedParams[5];
+                param1Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_1];
+                param2Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_2];
+                param3Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_3];
+                param4Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_4];
+                param5Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_5];
+                param6Box.Text = savedParams[Constants.C_QUANTITY_MAX_PARAMS_6];
             }
         }
         #endregion

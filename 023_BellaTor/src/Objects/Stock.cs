@@ -132,7 +132,7 @@ namespace BellaTor.Objects
         {
             get
             {
-                var isDateTime = DateTime.TryParseExact(this.TradedDateStr + " " + this.TradedTimeStr, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt);
+                DateTime.TryParseExact(this.TradedDateStr + " " + this.TradedTimeStr, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt);
                 return dt;
             }
         }
@@ -145,7 +145,7 @@ namespace BellaTor.Objects
         {
             get
             {
-                var isDateTime = DateTime.TryParseExact(this.TradedDateStr + " " + this.TradedTimeStr, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt);
+                DateTime.TryParseExact(this.TradedDateStr + " " + this.TradedTimeStr, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dt);
                 return dt;
             }
         }
@@ -703,10 +703,10 @@ namespace BellaTor.Objects
                         // not present.
                         TimeZoneInfo sd = TimeZoneInfo.FindSystemTimeZoneById("AUS Eastern Standard Time");
 
-                        DateTime sdAWST = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, sd);
+                        DateTime sydneyNow = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, sd);
 
-                        TradedDateStr = sdAWST.ToString("yyyyMMdd");
-                        TradedTimeStr = sdAWST.ToString("HHmmss");
+                        TradedDateStr = sydneyNow.ToString("yyyyMMdd");
+                        TradedTimeStr = sydneyNow.ToString("HHmmss");
                     }
 
                     break;
