@@ -164,9 +164,9 @@ namespace BelbeNix.Data.Downloader
 		{
 			string userId = UserID;
 			string sessionPassword = Password;
-			// When password saving is off, the password is blanked only so the XML file and
-			// registry get no copy; it is put back after writing so the running session keeps its
-			// login.
+			// When password saving is off, the password is blanked only so the registry gets no
+			// copy (the XML file never holds it); it is put back after writing so the running
+			// session keeps its login.
 			if (!SavePasswordBetweenSessionsEnabled)
 			{
 				Password = string.Empty;
@@ -327,6 +327,7 @@ namespace BelbeNix.Data.Downloader
 			}
 		}
 
+		[XmlIgnore]
 		public string Password
 		{
 			get

@@ -464,6 +464,34 @@ namespace BelbeNix.Data.Downloader.Tests
 		}
 
 		/// <summary>
+		/// Settings saved with the password kept between sessions (the default) give the next start
+		/// its login, and the settings file holds no password; a file that holds one still loads.
+		/// </summary>
+		[Fact]
+		public void Saved_password_reaches_the_next_login_but_not_the_settings_file()
+		{
+			string file = DownloaderFixture.Bin + "BCDataDowloader.exe.settings.xml";
+			Settings running = Settings.Instance;
+			try
+			{
+				running.Save();
+				Assert.DoesNotContain("secret", File.ReadAllText(file));
+				Settings.Instance = null;    // as at the next start
+				Assert.Equal("secret", Settings.Instance.Password);
+				Assert.Equal(f.Server.Port.ToString(), Settings.Instance.Port);
+
+				File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-16\"?><Settings><Password>secret</Password><Server>127.0.0.1</Server><Port>8080</Port></Settings>", System.Text.Encoding.Unicode);
+				Settings.Instance = null;
+				Assert.Equal("8080", Settings.Instance.Port);
+				Assert.Equal("secret", Settings.Instance.Password);
+			}
+			finally
+			{
+				Settings.Instance = running;
+			}
+		}
+
+		/// <summary>
 		/// A refused login and an unreachable server each show the downloader's own warning.
 		/// </summary>
 		[Fact]
