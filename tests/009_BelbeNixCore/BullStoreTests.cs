@@ -196,5 +196,15 @@ namespace BelbeNix.Core.Tests
                 Assert.Equal(ic.Symbol == "BHP" ? 47m : 107m, bar.Close);
             }
         }
+
+        [Fact]
+        public void AMarketWideEstimateCountsTheSecuritiesWithBars()
+        {
+            BullStoreMarketIntervalRequest rq = new BullStoreMarketIntervalRequest();
+            rq.MaxDate = new DateTime(2024, 3, 12);
+            rq.MaxRecords = 1;
+
+            Assert.Equal(2, rq.EstimateResultSize());
+        }
     }
 }

@@ -141,7 +141,7 @@ namespace BelbeNix.BullSignal.MarketInterval
 			{
 				this._conn.Open();
 				this._cmd = this.BuildDailyEstimateCommand();
-				return (int)_cmd.ExecuteScalar();
+				return Convert.ToInt32(_cmd.ExecuteScalar());
 			}
 			finally
 			{
