@@ -158,6 +158,56 @@ namespace BelbeNix.Core.Tests
             Assert.Equal(104m, week2.Low);
         }
 
+        /// <summary>
+        /// Minute rows (time, price) as the downloader keeps them in BC_Intraday, read back as bars
+        /// of the period.
+        /// </summary>
+        static ArrayList MinuteBars(Period period, params object[] rows)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BC_Intraday")))
+            {
+                conn.Open();
+                new SQLiteCommand("DROP TABLE IF EXISTS [Hist_Minute]; CREATE TABLE [Hist_Minute] ([Symbol] TEXT NOT NULL, [Date] DATETIME NOT NULL, [Open] NUMERIC, [High] NUMERIC, [Low] NUMERIC, [Close] NUMERIC, [Volume] NUMERIC, [Value] NUMERIC, [Trades] NUMERIC, PRIMARY KEY ([Symbol], [Date]))", conn).ExecuteNonQuery();
+                for (int i = 0; i < rows.Length; i += 2)
+                {
+                    SQLiteCommand cmd = new SQLiteCommand("INSERT INTO Hist_Minute VALUES ('BHP', @d, @p, @p, @p, @p, 100, 1000, 1)", conn);
+                    cmd.Parameters.AddWithValue("@d", rows[i]);
+                    cmd.Parameters.AddWithValue("@p", rows[i + 1]);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullCache")))
+            {
+                conn.Open();
+                new SQLiteCommand(DButils.TableSchema("BullCache", "Cache_Intervals"), conn).ExecuteNonQuery();
+            }
+            CacheIntervalRequest rq = new CacheIntervalRequest();
+            rq.RunAsync = false;
+            rq.Symbol = "BHP";
+            rq.Period = period;
+            ArrayList bars = new ArrayList(), fails = new ArrayList();
+            rq.NewIntervalData += (s, e) => bars.AddRange(e.IntervalCollection);
+            rq.Fail += (s, e) => fails.Add(e);
+            rq.Start();
+            Assert.Empty(fails);
+            return bars;
+        }
+
+        // Each day's last minute row, at the 16:00 close, ends that day's last bar.
+        [Fact]
+        public void MinuteRowsAtTheCloseEndTheirDaysLastBar()
+        {
+            ArrayList bars = MinuteBars(Period.Minute5, new DateTime(2024, 3, 14, 10, 0, 0), 40.1m, new DateTime(2024, 3, 14, 16, 0, 0), 40.2m,
+                new DateTime(2024, 3, 15, 10, 0, 0), 41.1m, new DateTime(2024, 3, 15, 16, 0, 0), 41.2m);
+
+            Assert.Equal(144, bars.Count);
+            Interval close14 = (Interval)bars[71], open15 = (Interval)bars[72], close15 = (Interval)bars[143];
+            Assert.Equal(new DateTime(2024, 3, 14, 16, 0, 0), close14.EndTime);
+            Assert.Equal(40.2m, close14.Close);
+            Assert.Equal(41.1m, open15.Open);
+            Assert.Equal(41.2m, close15.Close);
+        }
+
         [Fact]
         public void AMissingSymbolFailsForThatSymbol()
         {

@@ -230,7 +230,8 @@ namespace BelbeNix.BullSignal.Interval
         private void getDataFromIntradayDB(IntervalCollection ic)
         {
             // Builds bars of the requested period from one-minute rows. Every slot is pre-created
-            // first, then each minute row is folded into the slot that contains it.
+            // first, then each minute row is folded into the slot that contains it; a row at or
+            // after a day's close is folded into that day's last slot.
             DataSet dataSet = new DataSet();
             int mins;
             
@@ -332,16 +333,17 @@ order by [Date]
                     // Slots passed with no minute rows become flat bars at the last close with
                     // zero volume. For example, after a 10:05 row closing at 12.5, an empty
                     // 10:05–10:10 slot gets open, high, low and close of 12.5.
-                    while (barintv.EndTime < date)
+                    while (barintv.EndTime < date && cnt + 1 < ic.Count && ic[cnt + 1].StartTime.Date <= date.Date)
                     {
                         adjustIntervalValues(barintv, lastclose, lastclose, lastclose, lastclose, 0, 0, 0);
                         cnt += 1;
                         barintv = ic[cnt];
                     }
 
-                    // A row stamped exactly at a slot's end time goes into the next slot. So with
-                    // 5-minute bars, the 10:05 row belongs to 10:05–10:10.
-                    if (barintv.EndTime == date)
+                    // A row stamped exactly at a slot's end time goes into the next slot of its day.
+                    // So with 5-minute bars, the 10:05 row belongs to 10:05–10:10, and the 16:00 row
+                    // to 15:55–16:00.
+                    if (barintv.EndTime == date && cnt + 1 < ic.Count && ic[cnt + 1].StartTime.Date <= date.Date)
                     {
                         cnt += 1;
                         barintv = ic[cnt];
