@@ -208,6 +208,20 @@ namespace BelbeNix.Core.Tests
             Assert.Equal(41.2m, close15.Close);
         }
 
+        // A 5 minutes with no trades, before a row at its end, is a flat bar at the last close.
+        [Fact]
+        public void AQuietSlotBeforeARowAtItsEndIsFlatAtTheLastClose()
+        {
+            ArrayList bars = MinuteBars(Period.Minute5, new DateTime(2024, 3, 15, 10, 0, 0), 40.1m, new DateTime(2024, 3, 15, 10, 10, 0), 40.3m);
+
+            Interval quiet = (Interval)bars[1];
+            Assert.Equal(new DateTime(2024, 3, 15, 10, 5, 0), quiet.StartTime);
+            Assert.Equal(40.1m, quiet.Open);
+            Assert.Equal(40.1m, quiet.Low);
+            Assert.Equal(40.1m, quiet.Close);
+            Assert.Equal(0UL, quiet.Volume);
+        }
+
         [Fact]
         public void AMissingSymbolFailsForThatSymbol()
         {

@@ -340,11 +340,12 @@ order by [Date]
                         barintv = ic[cnt];
                     }
 
-                    // A row stamped exactly at a slot's end time goes into the next slot of its day.
-                    // So with 5-minute bars, the 10:05 row belongs to 10:05–10:10, and the 16:00 row
-                    // to 15:55–16:00.
+                    // A row stamped exactly at a slot's end time goes into the next slot of its day,
+                    // and the slot passed is flattened as above. So with 5-minute bars, the 10:05 row
+                    // belongs to 10:05–10:10, and the 16:00 row to 15:55–16:00.
                     if (barintv.EndTime == date && cnt + 1 < ic.Count && ic[cnt + 1].StartTime.Date <= date.Date)
                     {
+                        adjustIntervalValues(barintv, lastclose, lastclose, lastclose, lastclose, 0, 0, 0);
                         cnt += 1;
                         barintv = ic[cnt];
                     }
