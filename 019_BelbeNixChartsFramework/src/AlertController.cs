@@ -459,11 +459,15 @@ namespace BelbeNix.ChartsFramework
         public AlertList GetAlertList(bool active)
         {
             AlertList list = new AlertList();
+            // Filled with list events off, as AlertList's own picked-out lists, so the alerts do
+            // not keep the list.
+            list.RaiseListChangedEvents = false;
             foreach (Alert alert in _alertList)
             {
                 if (alert.AvailableForScan == active)
                     list.Add(alert);
             }
+            list.RaiseListChangedEvents = true;
             return list;
         }
 

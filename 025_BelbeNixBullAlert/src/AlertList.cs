@@ -8,7 +8,8 @@ namespace BelbeNix.BullAlert
 {
     /// <summary>
     /// Bindable, sortable list of alerts. It subscribes to each alert's status changes so it can
-    /// re-sort and raise AlertPropChanged.
+    /// re-sort and raise AlertPropChanged. The lists picked out of it (GetAlertForScan, GetAlertList,
+    /// Copy) are filled with list events off, so they do not subscribe and the alerts do not keep them.
     /// </summary>
     public class AlertList : SortableBindingList<Alert>
     {
@@ -57,6 +58,7 @@ namespace BelbeNix.BullAlert
         public AlertList GetAlertForScan(DateTime dataDate)
         {
             AlertList list = new AlertList();
+            list.RaiseListChangedEvents = false;
             foreach (Alert alert in this)
             {
                 if (alert.AvailableForScan)
@@ -64,12 +66,14 @@ namespace BelbeNix.BullAlert
                     list.Add(alert);
                 }
             }
+            list.RaiseListChangedEvents = true;
             return list;
         }
 
         public AlertList GetAlertList(AlertScanType scanType)
         {
             AlertList newList = new AlertList();
+            newList.RaiseListChangedEvents = false;
             foreach (Alert alert in this)
             {
                 // Disabled alerts are left out for every scan type, including All.
@@ -99,17 +103,20 @@ namespace BelbeNix.BullAlert
                     }
                 }
             }
+            newList.RaiseListChangedEvents = true;
             return newList;
         }
 
         public AlertList GetAlertList(string symbol)
         {
             AlertList ret = new AlertList();
+            ret.RaiseListChangedEvents = false;
             foreach (Alert alert in this.Items)
             {
                 if (alert.Symbol == symbol)
                     ret.Add(alert);
             }
+            ret.RaiseListChangedEvents = true;
             return ret;
         }
 
@@ -164,16 +171,17 @@ namespace BelbeNix.BullAlert
         }
 
         /// <summary>
-        /// Shallow copy: the new list holds the same Alert objects, and each of them gains another
-        /// handler from the new list.
+        /// Shallow copy: the new list holds the same Alert objects, without a handler on them.
         /// </summary>
         public AlertList Copy()
         {
             AlertList newAlertList = new AlertList();
+            newAlertList.RaiseListChangedEvents = false;
             foreach (Alert alert in this.Items)
             {
                 newAlertList.Add(alert);
             }
+            newAlertList.RaiseListChangedEvents = true;
             return newAlertList;
         }
     }

@@ -166,6 +166,26 @@ namespace Tests.BelbeNixBullAlert
             Assert.Equal(2, AlertHistory.Deserialize().Count);
         }
 
+        // The lists picked out of the alerts (for a scan, by scan type, by symbol, a copy) are let
+        // go once used: the alerts do not keep them.
+        [Fact]
+        public void ListsPickedOutOfTheAlertsAreNotKeptByThem()
+        {
+            AlertList alerts = new AlertList();
+            alerts.Add(NewAlert("RISE", 38.5));
+            WeakReference[] picked = PickOut(alerts);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.All(picked, p => Assert.False(p.IsAlive));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static WeakReference[] PickOut(AlertList alerts)
+        {
+            return new[] { new WeakReference(alerts.GetAlertForScan(DateTime.Today)), new WeakReference(alerts.GetAlertList(AlertScanType.All)),
+                new WeakReference(alerts.GetAlertList("RISE")), new WeakReference(alerts.Copy()) };
+        }
+
         // An alert saved and loaded under a culture with a decimal comma (German) keeps its
         // triggered value.
         [Fact]
