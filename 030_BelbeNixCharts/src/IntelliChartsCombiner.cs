@@ -25,8 +25,8 @@ namespace BelbeNix.Charts
 		public static Chart Combine(Chart template, Chart intelli, bool useTemplate,bool withoutEvent)
         {
             Chart chart = template;
-            // The status is set back to Normal at the end of each pane iteration, so only the
-            // first pane is processed while ApplyingIntelliChart is set.
+            // Every pane is processed while ApplyingIntelliChart is set; the status is set back to
+            // Normal after the last one.
             chart.Status = ChartStatus.ApplyingIntelliChart;
            
             foreach (ChartPane destPane in intelli.ChartPanes)
@@ -102,8 +102,8 @@ namespace BelbeNix.Charts
                     else
                         AddIntelliWidget(intelli,widget);
                 }
-                chart.Status = ChartStatus.Normal;
             }
+            chart.Status = ChartStatus.Normal;
 
             // Check each indicator to see if they have intelli widgets,  if they do put them into the sorted list.
             foreach (ChartPane pane in chart.ChartPanes)
