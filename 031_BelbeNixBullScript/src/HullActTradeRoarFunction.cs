@@ -149,9 +149,8 @@ namespace BelbeNix.BullScript
 				
 						// Get Latest ATR ratio{roar/ATR}
 				decimal prevLD = ((LDRoar)cache[nodata - 1]).LD; 
-				// The sum of up to 20 closes is divided by 7, so this is not the mean of the
-				// window.
-				decimal CloseAve = SX5/7;
+				// The mean close of the 20-bar window.
+				decimal CloseAve = SX5/20;
 				object o = _fATR.Execute(context, _argsATR, nodata, null);
 				decimal ratioATR = (o is double)?(decimal)(double)o:0M; 
 				// This decimal constructor gives 1414 scaled by 10^-3, i.e. 1.414.

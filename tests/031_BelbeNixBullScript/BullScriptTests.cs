@@ -185,6 +185,23 @@ namespace Tests.BelbeNixBullScript
             Assert.DoesNotContain(Enumerable.Range(1, road.Length - 1), i => road[i] < 0 && road[i - 1] < 0);
         }
 
+        // hullacttraderoar(AC, traded value before, traded value during): in a steady rise, a
+        // pullback that stays inside the band of 1.414 ATRs (as a share of the mean close) below
+        // roar keeps the signal on every bar.
+        [Fact]
+        public void HullActTradeRoarHoldsThroughPullbackInsideBand()
+        {
+            IntervalCollection bars = new IntervalCollection("RISE");
+            for (int i = 0; i < 40; i++)
+            {
+                decimal c = 100 + i * 0.5m - (i >= 30 ? 5 : 0);
+                DateTime day = new DateTime(2020, 1, 1).AddDays(i);
+                bars.Add(new Interval(day, day.AddDays(1), c, c + 1, c - 1, c, 1000, 0, 0, 0));
+            }
+            object[,] r = Parser.Instance.ParseFormula("hullacttraderoar(0, 0, 0)").Evaluate(null, null, bars, null, 0, bars.Count, null);
+            Assert.DoesNotContain(Enumerable.Range(22, 18), i => Convert.ToDouble(r[0, i]) <= 0);
+        }
+
         // A script with a mistake is refused with the parser's own error and where it is.
         [Fact]
         public void ErrorsReportTheirPosition()
