@@ -1136,6 +1136,23 @@ namespace BelbeNix.Agent
 			}
 		}
 
+		private sealed class MarketResponseBinder : SerializationBinder
+		{
+			private static readonly Type[] _allowed = new Type[] { typeof(MarketIntervalCollection), typeof(ArrayList), typeof(SymbolInterval) };
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				string asmName = new AssemblyName(assemblyName).Name;
+				foreach (Type t in _allowed)
+				{
+					if (t.FullName == typeName && t.Assembly.GetName().Name == asmName)
+					{
+						return t;
+					}
+				}
+				throw new SerializationException("Type not permitted in a market response: " + typeName);
+			}
+		}
+
 		private void DispatcherThread()
 		{
 			try
@@ -1186,7 +1203,7 @@ namespace BelbeNix.Agent
                                     {
                                         Stream deczStream = CDStream.Decompress(new MemoryStream((byte[])(ir.DataObj)));
                                         MarketIntervalCollection marketIntervalCol = (MarketIntervalCollection)new
-                                            BinaryFormatter().Deserialize(deczStream);
+                                            BinaryFormatter() { Binder = new MarketResponseBinder() }.Deserialize(deczStream);
                                         deczStream.Close();
                                         FireNewData(new NewDataEventArgs(response.ResponseToRequestID, marketIntervalCol));
                                     }
