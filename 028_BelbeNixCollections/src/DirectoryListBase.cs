@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -242,8 +243,9 @@ namespace BelbeNix.Collections
 
 			using ( Stream _stream = new FileStream(path, FileMode.Open, FileAccess.Read) )
 			{
-				// Create an instance of the BinaryFormatter
+				// Create an instance of the BinaryFormatter that reads only the items' own types
 				IFormatter formatter = new BinaryFormatter();
+				formatter.Binder = new ItemBinder();
 				// Deserialize the item from the file and close the file stream
 				o = formatter.Deserialize(_stream);
 			}
@@ -306,4 +308,58 @@ namespace BelbeNix.Collections
 		private bool _ignore;
 		#endregion Fields
 	}
+
+	#region ItemBinder
+	/// <summary>
+	/// Lets a saved item bring back only the project's own types and the plain values and
+	/// collections they are built from.
+	/// </summary>
+	public class ItemBinder : SerializationBinder
+	{
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Assembly.Load(assemblyName).GetType(typeName, true);
+
+			if(!IsPermittedType(type))
+				throw new SerializationException("Type '" + typeName + "' is not permitted in a saved item.");
+
+			return type;
+		}
+
+		private static bool IsPermittedType(Type type)
+		{
+			if(type.IsArray)
+				return IsPermittedType(type.GetElementType());
+
+			if(typeof(Delegate).IsAssignableFrom(type))
+				return false;
+
+			if(type.IsGenericType)
+			{
+				foreach(Type argument in type.GetGenericArguments())
+				{
+					if(!IsPermittedType(argument))
+						return false;
+				}
+			}
+
+			string ns = type.Namespace;
+
+			if(ns != null && (ns == "BelbeNix" || ns.StartsWith("BelbeNix.", StringComparison.Ordinal)))
+				return true;
+
+			if(type.Assembly != typeof(object).Assembly)
+				return false;
+
+			if(type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid))
+				return true;
+
+			if(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
+				return true;
+
+			// a SortedList's default comparer carries the culture's CompareInfo
+			return ns == "System.Collections" || ns == "System.Collections.Generic" || type == typeof(System.Globalization.CompareInfo);
+		}
+	}
+	#endregion
 }
