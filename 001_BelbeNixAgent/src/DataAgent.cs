@@ -1230,7 +1230,7 @@ namespace BelbeNix.Agent
                                     {
                                         Stream deczStream = CDStream.Decompress(new MemoryStream((byte[])(sigRes.DataObj)));
                                         IList sInsList = (IList)new
-                                            BinaryFormatter().Deserialize(deczStream);
+                                            BinaryFormatter() { Binder = new BelbeNix.Collections.ItemBinder() }.Deserialize(deczStream);
                                         
                                         deczStream.Close();
                                         FireNewData(new NewDataEventArgs(response.ResponseToRequestID, sInsList));
