@@ -877,11 +877,11 @@ namespace BelbeNix.ChartsFramework
                 // into the same symbols. The doubled separators produce empty entries, and the
                 // loop below skips them.
                 string[] symbols = this.txtSymbol.Text.Trim().Replace(" ", ",").Split(new char[]{','});
-                ColoredStyle coloredStyle = (ColoredStyle)this._plot.Style;
+                ColoredStyle coloredStyle = this._plot.Style as ColoredStyle;
                 // k counts the styled plots already on the selected pane, leaving out the primary
                 // price plot. This matches the count in ChangeStyleProps, so colours continue on
                 // from the plots that are already there.
-                if (coloredStyle.ColorInfo.Method != IntervalColorMethod.ByTime)
+                if (coloredStyle == null || coloredStyle.ColorInfo.Method != IntervalColorMethod.ByTime)
                      k = 0;
                 else
                 {
@@ -904,7 +904,8 @@ namespace BelbeNix.ChartsFramework
                         // The first symbol keeps the Up colour already set on the style. Each
                         // later symbol takes the next palette colour from k. For example, with k
                         // starting at 2, the second symbol gets colour 3 modulo totalColors().
-                        if (p>0)
+                        // Styles without colours (Kagi, Renko and the like) keep their own.
+                        if (p>0 && coloredStyle != null)
                         {
                             coloredStyle.ColorInfo.Up = BelbeNix.Common.Utils.getColorByIndex(k%BelbeNix.Common.Utils.totalColors());
                         }

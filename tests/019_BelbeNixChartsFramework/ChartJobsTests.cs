@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
@@ -24,6 +25,8 @@ namespace BelbeNix.ChartsFramework.Tests
         public ChartJobsFixture()
         {
             Sql(Store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')");
+            // The table's version row, as in a store the program keeps: without it the start rebuilds the table empty.
+            Sql(Store, "INSERT INTO Table_Versions (Table_Name, Schema_Version, Data_Version) VALUES ('Securities', 2, 1)");
             DateTime day = new DateTime(2024, 1, 1);
             for (int n = 0; n < 250; day = day.AddDays(1))
                 if (day.DayOfWeek != DayOfWeek.Saturday && day.DayOfWeek != DayOfWeek.Sunday)
@@ -156,6 +159,37 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.NotEmpty(said);
             Assert.Equal("BHP", AppRoot.Root.SelectedChart.Symbol);
             Assert.Equal(250, AppRoot.Root.SelectedChart.PrimaryDataSet.Count);
+        }
+
+        // Insert > Security in a style without colours (Kagi): OK puts the symbol on the chart in that style.
+        [Fact]
+        public void SecurityInsertedInAKagiStyleGoesOnTheChart()
+        {
+            Chart chart = OpenBHP().Chart;
+            DateTime giveUp = DateTime.Now.AddSeconds(60);
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                // A dialog the step never closes (an error shown) is closed after a minute, so the
+                // test fails instead of hanging.
+                timer.Tick += delegate
+                {
+                    if (DateTime.Now > giveUp)
+                        foreach (Form open in Application.OpenForms)
+                            if (open.Modal)
+                                open.DialogResult = DialogResult.Cancel;
+                };
+                WhenShown<FormInsertSymbol>(timer, d =>
+                {
+                    ((TextBox)ChartJobsFixture.Field(d, "txtSymbol")).Text = "BHP";
+                    ((PlotStyleBox)ChartJobsFixture.Field(d, "plotStyleBox")).PlotStyle = PlotStyle.Kagi;
+                    ClickButton(d, "cmdOk");
+                });
+                timer.Start();
+                Click("ChartInsertSecurity");
+            }
+            ChartJobsFixture.Pump(1000);
+
+            Assert.Contains(chart.Panes.OfType<ChartPane>().SelectMany(pane => pane.Widgets.OfType<PricePlot>()), p => p != chart.PrimaryPricePlot && p.PlotStyle == PlotStyle.Kagi);
         }
 
         [Fact]
