@@ -270,9 +270,9 @@ namespace BelbeNix.ChartsFramework
 
         #endregion Component Designer generated code
         /// <summary>
-        /// Sorts the bound view and replaces dataTable with a sorted copy, so later
-        /// dataTable.Rows[RowIndex] lookups follow the new order. The grid's DataSource is not
-        /// reassigned here.
+        /// Sorts the bound view and refills dataTable from a sorted copy, so later
+        /// dataTable.Rows[RowIndex] lookups follow the new order. The grid stays bound to
+        /// dataTable.
         /// </summary>
         private void GridWatchlist_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
@@ -305,7 +305,9 @@ namespace BelbeNix.ChartsFramework
                 dataTable.DefaultView.Sort = gridWatchlist.SortedColumn.Name + " ASC";
             }
 
-            dataTable = dataTable.DefaultView.ToTable();
+            DataTable sorted = dataTable.DefaultView.ToTable();
+            dataTable.Clear();
+            dataTable.Merge(sorted);
         }
 
         private void GridWatchlist_MouseUp(object sender, MouseEventArgs e)

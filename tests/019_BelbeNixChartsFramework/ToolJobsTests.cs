@@ -178,6 +178,37 @@ namespace BelbeNix.ChartsFramework.Tests
             chart.Close();
         }
 
+        // The watchlist report of the chart's security, sorted by a click on a column header: a
+        // colour then picked for a row from its menu shows in the grid.
+        [Fact]
+        public void WatchlistReportSortedByAHeaderShowsAColourPickedForARow()
+        {
+            foreach (string name in new[] { "Report A", "Report B" })
+            {
+                SecurityList list = new SecurityList();
+                list.Add(new GenericSecurity("BHP"));
+                WatchListGroup.WriteWatchListFile(Path.Combine(Preferences.WatchListPath, name + ".wl"), list, BelbeNix.BullCharts.Common.SortRule.BySymbol);
+            }
+            FormChart chart = OpenBHP();
+            Click("ChartWatchListReportWindow", null);
+            // The report's rows come from a search of the watchlists folder in the background.
+            DataGridView grid = (DataGridView)ToolJobsFixture.Field(_app.Window.WatchListReportWindow, "gridWatchlist");
+            for (DateTime giveUp = DateTime.Now.AddSeconds(30); grid.Rows.Count < 2 && DateTime.Now < giveUp; )
+                ToolJobsFixture.Pump(500);
+            Assert.True(grid.Rows.Count >= 2);
+
+            typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(1, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
+            ToolJobsFixture.Pump(300);
+            grid.CurrentCell = grid.Rows[1].Cells[0];
+            // The menu's third item is the second colour, stored as 1.
+            ((ToolStripMenuItem)grid.ContextMenuStrip.Items[0]).DropDownItems[2].PerformClick();
+            ToolJobsFixture.Pump(300);
+            Assert.Equal(1, grid.Rows[1].Cells[3].Value);
+            Click("ChartWatchListReportWindow", null);
+            chart.Close();
+        }
+
         [Fact]
         public void FullScreenHidesTheBarsAndComesBack()
         {
