@@ -21,7 +21,7 @@ namespace BelbeNix.ChartsFramework
   			{
     			Type type = System.Reflection.Assembly.Load(assemblyName).GetType(typeName, true, true);
 
-    			if(!IsPermittedType(type))
+    			if(!BelbeNix.Collections.ItemBinder.IsPermittedType(type))
     			{
     				throw new SerializationException("Type '" + typeName + "' is not permitted in a BullCharts file.");
     			}
@@ -72,55 +72,6 @@ namespace BelbeNix.ChartsFramework
     					throw(ex);
   				}
   			}
-		}
-
-		// The types that workspaces, charts and templates hold: the program's own, enums, the
-		// System.Drawing values (Color, Point, Size...), and mscorlib's basic values, collections
-		// (with their comparers) and the holder that a saved Type comes back through.
-		private static bool IsPermittedType(Type type)
-		{
-			if(type.IsArray)
-				return IsPermittedType(type.GetElementType());
-
-			if(typeof(Delegate).IsAssignableFrom(type))
-				return false;
-
-			if(type.IsGenericType)
-			{
-				foreach(Type argument in type.GetGenericArguments())
-				{
-					if(!IsPermittedType(argument))
-						return false;
-				}
-			}
-
-			string ns = type.Namespace;
-
-			if(ns != null && (ns == "BelbeNix" || ns.StartsWith("BelbeNix.", StringComparison.Ordinal) || ns == "BellaTor" || ns.StartsWith("BellaTor.", StringComparison.Ordinal)))
-				return true;
-
-			if(type.IsEnum)
-				return true;
-
-			if(type.Assembly == typeof(Color).Assembly)
-				return type.IsValueType;
-
-			if(type.Assembly == typeof(System.Collections.Specialized.StringCollection).Assembly)
-				return ns == "System.Collections.Specialized";
-
-			if(type.Assembly != typeof(object).Assembly)
-				return false;
-
-			if(type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid))
-				return true;
-
-			if(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
-				return true;
-
-			if(type.FullName == "System.UnitySerializationHolder")
-				return true;
-
-			return ns == "System.Collections" || ns == "System.Collections.Generic" || ns == "System.Collections.ObjectModel";
 		}
 	}
 

@@ -326,7 +326,13 @@ namespace BelbeNix.Collections
 			return type;
 		}
 
-		private static bool IsPermittedType(Type type)
+		/// <summary>
+		/// The project's own types (BelbeNix, BellaTor), enums, the System.Drawing values (Color,
+		/// Point, Size...), and mscorlib's basic values, collections (with their comparers) and the
+		/// holder that a saved Type comes back through. Saved charts and workspaces are read with
+		/// the same rule.
+		/// </summary>
+		public static bool IsPermittedType(Type type)
 		{
 			if(type.IsArray)
 				return IsPermittedType(type.GetElementType());
@@ -345,20 +351,32 @@ namespace BelbeNix.Collections
 
 			string ns = type.Namespace;
 
-			if(ns != null && (ns == "BelbeNix" || ns.StartsWith("BelbeNix.", StringComparison.Ordinal)))
+			if(ns != null && (ns == "BelbeNix" || ns.StartsWith("BelbeNix.", StringComparison.Ordinal) || ns == "BellaTor" || ns.StartsWith("BellaTor.", StringComparison.Ordinal)))
 				return true;
+
+			if(type.IsEnum)
+				return true;
+
+			if(type.Assembly == typeof(System.Drawing.Color).Assembly)
+				return type.IsValueType;
+
+			if(type.Assembly == typeof(System.Collections.Specialized.StringCollection).Assembly)
+				return ns == "System.Collections.Specialized";
 
 			if(type.Assembly != typeof(object).Assembly)
 				return false;
 
-			if(type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid))
+			if(type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid))
 				return true;
 
 			if(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>))
 				return true;
 
+			if(type.FullName == "System.UnitySerializationHolder")
+				return true;
+
 			// a SortedList's default comparer carries the culture's CompareInfo
-			return ns == "System.Collections" || ns == "System.Collections.Generic" || type == typeof(System.Globalization.CompareInfo);
+			return ns == "System.Collections" || ns == "System.Collections.Generic" || ns == "System.Collections.ObjectModel" || type == typeof(System.Globalization.CompareInfo);
 		}
 	}
 	#endregion
