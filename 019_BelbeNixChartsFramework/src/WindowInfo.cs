@@ -19,7 +19,14 @@ namespace BelbeNix.ChartsFramework
 		{
   			try
   			{
-    			return System.Reflection.Assembly.Load(assemblyName).GetType(typeName, true, true);
+    			Type type = System.Reflection.Assembly.Load(assemblyName).GetType(typeName, true, true);
+
+    			if(!BelbeNix.Collections.ItemBinder.IsPermittedType(type))
+    			{
+    				throw new SerializationException("Type '" + typeName + "' is not permitted in a BullCharts file.");
+    			}
+
+    			return type;
   			}
   			catch (Exception ex)
   			{
