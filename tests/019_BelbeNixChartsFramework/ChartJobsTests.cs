@@ -161,23 +161,28 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal(250, AppRoot.Root.SelectedChart.PrimaryDataSet.Count);
         }
 
+        // A dialog the steps never close (a message box, a step that failed) is closed after a
+        // minute, so the test fails instead of hanging.
+        static void CloseDialogsAfterAMinute(Timer timer)
+        {
+            DateTime giveUp = DateTime.Now.AddSeconds(60);
+            timer.Tick += delegate
+            {
+                if (DateTime.Now > giveUp)
+                    foreach (Form open in Application.OpenForms)
+                        if (open.Modal)
+                            open.DialogResult = DialogResult.Cancel;
+            };
+        }
+
         // Insert > Security in a style without colours (Kagi): OK puts the symbol on the chart in that style.
         [Fact]
         public void SecurityInsertedInAKagiStyleGoesOnTheChart()
         {
             Chart chart = OpenBHP().Chart;
-            DateTime giveUp = DateTime.Now.AddSeconds(60);
             using (Timer timer = new Timer { Interval = 200 })
             {
-                // A dialog the step never closes (an error shown) is closed after a minute, so the
-                // test fails instead of hanging.
-                timer.Tick += delegate
-                {
-                    if (DateTime.Now > giveUp)
-                        foreach (Form open in Application.OpenForms)
-                            if (open.Modal)
-                                open.DialogResult = DialogResult.Cancel;
-                };
+                CloseDialogsAfterAMinute(timer);
                 WhenShown<FormInsertSymbol>(timer, d =>
                 {
                     ((TextBox)ChartJobsFixture.Field(d, "txtSymbol")).Text = "BHP";
@@ -198,18 +203,9 @@ namespace BelbeNix.ChartsFramework.Tests
             Chart chart = OpenBHP().Chart;
 
             FormInsertIndicator dialog = null;
-            DateTime giveUp = DateTime.Now.AddSeconds(60);
             using (Timer timer = new Timer { Interval = 200 })
             {
-                // A dialog the steps never close (a message box, a step that failed) is closed
-                // after a minute, so the test fails instead of hanging.
-                timer.Tick += delegate
-                {
-                    if (DateTime.Now > giveUp)
-                        foreach (Form open in Application.OpenForms)
-                            if (open.Modal)
-                                open.DialogResult = DialogResult.Cancel;
-                };
+                CloseDialogsAfterAMinute(timer);
                 WhenShown<FormInsertIndicator>(timer, d => { dialog = d; ClickButton(d, "cmdNew"); });
                 WhenShown<BelbeNix.BullScript.ScriptHelper>(timer, s =>
                 {
