@@ -612,8 +612,7 @@ namespace BelbeNix.ChartsFramework
                         try
                         {
                             // _opening stops OnActiveFormChanged from saving IntelliCharts while
-                            // the workspace windows are being created. If OpenFile throws, the
-                            // flag stays true.
+                            // the workspace windows are being created.
                             _opening = true;
                             OpenFile(lastWorkspace, true);
                             openNewChart = false;
@@ -621,6 +620,7 @@ namespace BelbeNix.ChartsFramework
                         }
                         catch (Exception ex)
                         {
+                            _opening = false;
                             MessageBox.Show("Could not open last used workspace:\r\n" + ex.Message, Preferences.AppName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         }
                     }
