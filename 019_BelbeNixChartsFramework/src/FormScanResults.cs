@@ -1292,9 +1292,7 @@ namespace BelbeNix.ChartsFramework
             {
                 using (StreamWriter writer = new StreamWriter(tempSaveFile))
                 {
-                    // Email always passes true for selected rows only, unlike the CSV save, which
-                    // follows SelectedRowsOnly.
-                    writer.Write(scanResults.GetResultString(scanResults.ViewRejects, true, true));
+                    writer.Write(scanResults.GetResultString(scanResults.ViewRejects, SelectedRowsOnly, true));
                 }
                 BelbeNix.Common.Utils.sendEmail("BullCharts results", "BULLCHARTS TIP\r\nThis scan results file can be opened in Excel.", tempSaveFile);
             }

@@ -84,7 +84,8 @@ namespace BelbeNix.ChartsFramework.Tests
             _app = app;
         }
 
-        // A new market scan: "Last is greater than ma(C,10)" from the criteria editor's lists, then Apply and Run.
+        // A new market scan: "Last is greater than ma(C,10)" from the criteria editor's lists, then Apply and Run;
+        // its results e-mailed.
         [Fact]
         public void CriteriaScanOnTheBarsOwnCloseFindsThoseAboveTheirAverage()
         {
@@ -108,8 +109,15 @@ namespace BelbeNix.ChartsFramework.Tests
             FormScanResults results = _app.Window.MdiChildrenEx.Cast<Form>().OfType<FormScanResults>().Single();
             for (DateTime until = DateTime.Now.AddSeconds(30); ScanExecuter.ScanRunning && DateTime.Now < until; )
                 MainWindowFixture.Pump(200);
-            string[] found = ((ScanResults)ScanAlertJobsFixture.Field(results, "scanResults")).GetSecurities(false).Cast<Security>().Select(s => s.Symbol).OrderBy(s => s).ToArray();
+            ScanResults grid = (ScanResults)ScanAlertJobsFixture.Field(results, "scanResults");
+            string[] found = grid.GetSecurities(false).Cast<Security>().Select(s => s.Symbol).OrderBy(s => s).ToArray();
             Assert.Equal(new[] { "FLT", "UPA", "XOV" }, found);
+
+            // Scan > Email Results with the one row the grid selects: the attachment holds all three.
+            Assert.Equal(1, grid.ResultGridSelectedRowCount);
+            _app.Click("ScanEmailResults", box => box.Close());
+            string sent = new System.IO.DirectoryInfo(System.IO.Path.GetTempPath()).GetFiles("*.bc").OrderBy(f => f.LastWriteTime).Last().FullName;
+            Assert.Equal(4, System.IO.File.ReadAllLines(sent).Length);
         }
     }
 
