@@ -1609,11 +1609,11 @@ namespace BellaTor
         {
             if (e.ListChangedType.ToString().Equals("ItemDeleted"))
             {
-                // A deleted row whose code was recorded by a click or selection is also
-                // unregistered from the requester, then the parent is told about the new code
-                // list.
+                // A deleted row whose code was recorded by a click or selection, and which no
+                // row still holds, is also unregistered from the requester, then the parent is
+                // told about the new code list.
                 Stock firstStock = stocksList.FirstOrDefault(x => x.Code == null);
-                if (selectedCode.Length > 0)
+                if (selectedCode.Length > 0 && !stocksList.Any(x => x.Code == selectedCode))
                 {
                     WatchlistDataRequester.removeDeletedCode(gridID, selectedCode);
                     selectedCode = "";

@@ -2,6 +2,7 @@ using System;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
 using BelbeNix.Common;
@@ -65,17 +66,54 @@ namespace BellaTor.Tests
             Directory.Delete(dir, true);
         }
 
+        // The grid window on NAB, BHP and CBA, shown.
+        static WatchlistGridView Open()
+        {
+            SecurityList securities = new ListGroup("NAB", "BHP", "CBA").GetSecurities();
+            WatchlistGridView form = new WatchlistGridView("Test list", securities, new object(), false, "", Fake<IDataSource>.Create(), Fake<ISecurityInfoProvider>.Create(), null);
+            form.Show();
+            return form;
+        }
+
         [Fact]
         public void TheGridShowsTheWatchlistsSecuritiesWithTheirLastClose()
         {
-            SecurityList securities = new ListGroup("NAB", "BHP", "CBA").GetSecurities();
-            using (WatchlistGridView form = new WatchlistGridView("Test list", securities, new object(), false, "", Fake<IDataSource>.Create(), Fake<ISecurityInfoProvider>.Create(), null))
+            using (WatchlistGridView form = Open())
             {
-                form.Show();
                 DataGridView grid = (DataGridView)form.Controls.Find("watchlistGrid", true)[0];
                 string[] rows = grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
                     .Select(r => r.Cells["Code"].Value + " " + r.Cells["Last"].FormattedValue + " " + r.Cells["Status"].Value).ToArray();
                 Assert.Equal(new[] { "BHP 41.500 EOD", "CBA 102.250 EOD", "NAB 29.750 EOD" }, rows);
+            }
+        }
+
+        const BindingFlags Own = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        static void Raise(object control, Type type, string name, EventArgs e)
+        {
+            type.GetMethod(name, Own).Invoke(control, new object[] { e });
+        }
+
+        static DataGridViewCellMouseEventArgs Click(int row, MouseButtons button)
+        {
+            return new DataGridViewCellMouseEventArgs(0, row, 5, 5, new MouseEventArgs(button, 1, 5, 5, 0));
+        }
+
+        // BHP clicked, then NAB deleted from its right-click menu: the grid still has BHP updated.
+        [Fact]
+        public void DeletingAnotherRowKeepsTheClickedStockUpdated()
+        {
+            using (WatchlistGridView form = Open())
+            {
+                DataGridView grid = (DataGridView)form.Controls.Find("watchlistGrid", true)[0];
+                Raise(grid, typeof(DataGridView), "OnCellMouseClick", Click(0, MouseButtons.Left));
+                Raise(grid, typeof(DataGridView), "OnCellClick", new DataGridViewCellEventArgs(0, 0));
+                Raise(grid, typeof(DataGridView), "OnCellMouseClick", Click(2, MouseButtons.Right));
+                ContextMenuStrip menu = (ContextMenuStrip)typeof(WatchlistGridView).GetField("mnu", Own).GetValue(form);
+                Raise(menu, typeof(ToolStrip), "OnItemClicked", new ToolStripItemClickedEventArgs(menu.Items["DeleteItem"]));
+                Assert.Equal(new[] { "BHP", "CBA" }, grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["Code"].Value));
+                string gridID = (string)typeof(WatchlistGridView).GetField("gridID", Own).GetValue(form);
+                Assert.Equal(new[] { "BHP", "CBA" }, WatchlistDataRequester.gridDetailsDict[gridID].Split(',').OrderBy(c => c));
             }
         }
     }
