@@ -265,9 +265,9 @@ namespace BelbeNix.Charts {
 			TitleInfoPointCollection ti = null;
 			Color contrast = di.ContrastColor(this.Pane.BackColor);
 			Color ti2 = contrast;
-			// When values or plot colors are shown, the plot's title info is used and names are
-			// drawn in black instead of the contrast color.
-			if(_showValues || _usePlotColor) {
+			// When values are shown, the plot's title info is used and names are drawn in black
+			// instead of the contrast color.
+			if(_showValues) {
 				ti = p.TitleInfo;
 				ti2 = Color.Black;
 			}

@@ -408,6 +408,33 @@ namespace Tests.BelbeNixCharts
             }
         }
 
+        // An indicator pane's title runs on past the indicator's name with its last value; with the
+        // values turned off it ends after the name, whether or not plot colours are used.
+        [Fact]
+        public void TitleBarValuesTurnOff()
+        {
+            using (Form form = new Form())
+            {
+                ChartControl ctl = NewChart(form);
+                PaneTitleBar bar = ((ChartPane)AddAverage(ctl).Pane).TitleBar;
+                int shown = TitleEnd(ctl, bar);
+                bar.ShowValues = false;
+                int hidden = TitleEnd(ctl, bar);
+                bar.UsePlotColor = false;
+                Assert.Equal(TitleEnd(ctl, bar), hidden);
+                Assert.True(hidden < shown);
+            }
+        }
+
+        private static int TitleEnd(ChartControl ctl, PaneTitleBar bar)
+        {
+            Paint(ctl);
+            int x = ctl.Width;
+            while (x > 0 && bar.HitTest(new Point(x, bar.Pane.Top + 5)) == null)
+                x--;
+            return x;
+        }
+
         // Candles coloured by the high/low trend rule keep the inside and outside colours the user
         // set (they are saved with the chart); custom colouring chosen with no indicator picked
         // paints the candles in the pen colour.
