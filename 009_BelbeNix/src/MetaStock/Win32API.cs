@@ -125,13 +125,13 @@ namespace BelbeNix.MetaStock
             uint flags);       // array of redraw flags
 
         /// <summary>
-        /// A .NET string is passed here as the output buffer; the count caps how many characters
-        /// the native side writes.
+        /// A StringBuilder is passed here as the output buffer; the count caps how many characters
+        /// the native side writes, so it must not exceed the buffer's capacity.
         /// </summary>
         [DllImport("user32", CharSet = CharSet.Auto)]
         public static extern int GetWindowText(
             IntPtr hWnd,
-            string pString,
+            StringBuilder pString,
             int nMaxCount);
 
         private User32()
