@@ -61,12 +61,15 @@ namespace BelbeNix.MetaStock.MSFL
             SortSecurities(IntPtr hFirstSecurity, IntPtr hLastSecurity);
 
         /// <summary>
-        /// Same entry point as the three-argument MergeData above but with two arguments, so the
-        /// stack the native function expects differs from this declaration.
+        /// The three-argument MergeData above with no overwrite mode given: hFirstSecurity is the
+        /// source, hLastSecurity the target, and a source record replaces a target record of the
+        /// same date.
         /// </summary>
-        [DllImport("msfl80.dll", EntryPoint = "MSFL2_MergeData")]
-        public static extern int
-            MergeData(IntPtr hFirstSecurity, IntPtr hLastSecurity);
+        public static int
+            MergeData(IntPtr hFirstSecurity, IntPtr hLastSecurity)
+        {
+            return MergeData(hFirstSecurity, hLastSecurity, (int)OverwriteModes.MSFL_OVERWRITE_USE_SOURCE_IF_DUP);
+        }
 
         /// <summary>
         /// Each end of the date range has its own find mode for dates that don't match a record
