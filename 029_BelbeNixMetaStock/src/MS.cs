@@ -6,9 +6,10 @@ using BelbeNix.MetaStock.MSFL;
 namespace BelbeNix.MetaStock
 {
     /// <summary>
-    /// Callback signature handed to native code; parameter widths must stay 32-bit as declared.
+    /// Callback signature handed to native code; the last two parameters are pointer-sized, as
+    /// the window procedure and dialog hook that take it expect.
     /// </summary>
-    public delegate int MessageProc(IntPtr hwnd, uint uMsg, int lParam, int lpData);
+    public delegate int MessageProc(IntPtr hwnd, uint uMsg, IntPtr wParam, IntPtr lParam);
 
     public struct RECT_STRUCT
     {

@@ -240,7 +240,7 @@ namespace BelbeNix.MetaStock
         /// The hook receives messages for the child template window, so hwndDlg, its parent, is the
         /// visible Explorer-style dialog.
         /// </summary>
-        private int OFNCallbackProc(IntPtr hwnd, uint uMsg, int wParam, int lParam)
+        private int OFNCallbackProc(IntPtr hwnd, uint uMsg, IntPtr wParam, IntPtr lParam)
         {
             if (hwnd == System.IntPtr.Zero)
             {
@@ -251,12 +251,12 @@ namespace BelbeNix.MetaStock
             {
                 case 0x4e:   //case WM_NOTIFY: 
                     // Get header data
-                    if (lParam == 0)
+                    if (lParam == IntPtr.Zero)
                     {
                         return 0;
                     }
                     NMHDR nmhdr = new NMHDR();
-                    Marshal.PtrToStructure(new IntPtr(lParam), nmhdr);
+                    Marshal.PtrToStructure(lParam, nmhdr);
                     uint code = nmhdr.code;
                     // On first init, records the margins between the dialog's client area and its
                     // list view, so WM_SIZE can keep the overlay at the same margins. It also
