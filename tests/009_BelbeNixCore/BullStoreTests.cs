@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data.SQLite;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using BelbeNix.BullSignal;
@@ -156,6 +157,37 @@ namespace BelbeNix.Core.Tests
             Assert.Equal(105m, week1.Close);
             Assert.Equal(110m, week2.Close);
             Assert.Equal(104m, week2.Low);
+        }
+
+        // Dot-decimal prices in a CSV file read the same on a machine whose culture uses a comma.
+        [Fact]
+        public void CsvPricesReadTheSameUnderACommaDecimalCulture()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllText(path, "BHP,20240304,40.5,41.25,39.75,41.1,1000\n");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                CsvIntervalRequest rq = new CsvIntervalRequest();
+                rq.RunAsync = false;
+                rq.Path = path;
+                rq.Period = Period.Day1;
+                ArrayList bars = new ArrayList(), fails = new ArrayList();
+                rq.NewIntervalData += (s, e) => bars.AddRange(e.IntervalCollection);
+                rq.Fail += (s, e) => fails.Add(e);
+                rq.Start();
+
+                Assert.Empty(fails);
+                Interval bar = (Interval)Assert.Single(bars);
+                Assert.Equal(40.5m, bar.Open);
+                Assert.Equal(41.1m, bar.Close);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                File.Delete(path);
+            }
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using BelbeNix.Data;
 
@@ -79,10 +80,10 @@ namespace BelbeNix.BullSignal.Interval
                         i.StartTime = System.DateTime.Parse(tokens[1]);
                     }
                     i.EndTime = i.StartTime;
-                    i.Open = decimal.Parse(tokens[2]);
-                    i.High = decimal.Parse(tokens[3]);
-                    i.Low = decimal.Parse(tokens[4]);
-                    i.Close = decimal.Parse(tokens[5]);
+                    i.Open = decimal.Parse(tokens[2], CultureInfo.InvariantCulture);
+                    i.High = decimal.Parse(tokens[3], CultureInfo.InvariantCulture);
+                    i.Low = decimal.Parse(tokens[4], CultureInfo.InvariantCulture);
+                    i.Close = decimal.Parse(tokens[5], CultureInfo.InvariantCulture);
                     i.Volume = ulong.Parse(tokens[6]);
                     ic.Symbol = tokens[0];
                     ic.Add(i);
