@@ -25,6 +25,7 @@ namespace BelbeNix.BullSignal.MarketInterval
 		private IDbCommand _cmd;
 		private Hashtable _lookup;
 		private bool DailyRequestRunning=false;
+		private Exception dailyError = null;
 		private int dbAccessCount=0;
 		private int runningInterDayDataRequest = 0;
 		private string dbName = "";
@@ -249,7 +250,13 @@ namespace BelbeNix.BullSignal.MarketInterval
 			}
 			catch (Exception e)
 			{
-				String str = e.ToString();
+				// Set before the flag is cleared, so the processing thread reports it in place of
+				// completion. The error a Cancel causes in a running query is not reported.
+				if (!Cancelled)
+				{
+					dailyError = e;
+				}
+				DailyRequestRunning = false;
 				return;
 			}
 			finally
@@ -343,9 +350,10 @@ namespace BelbeNix.BullSignal.MarketInterval
 					}
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				String s = e.ToString();
+				// Passed on to getDailyData, so the request fails instead of dropping this batch.
+				throw;
 			}
 			
 		}
@@ -373,10 +381,17 @@ namespace BelbeNix.BullSignal.MarketInterval
 						}
 					}
 				}
-				// Completion is raised here, from the processing thread, after the whole queue has
-				// been drained.
+				// Completion, or the reader's failure, is raised here, from the processing thread,
+				// after the whole queue has been drained.
 				DailyRequestRunning = false;
-				this.OnSnapshotComplete(EventArgs.Empty);
+				if (dailyError != null)
+				{
+					this.OnFail(new ExceptionFailEventArgs(dailyError));
+				}
+				else
+				{
+					this.OnSnapshotComplete(EventArgs.Empty);
+				}
 			}
 			catch (Exception e)
 			{
