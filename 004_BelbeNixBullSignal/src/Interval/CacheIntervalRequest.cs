@@ -147,20 +147,23 @@ namespace BelbeNix.BullSignal.Interval
 				{
 					_cmd = BuildCacheSelectCommand();
 					reader = _cmd.ExecuteReader();
+					// The SQLite select gives StartDate and EndDate before the prices; the other
+					// gives one Date, taken as start and end alike, and SecOfDay after them.
+					int open = reader.GetOrdinal("Open");
 
 					while (reader.Read() && !Cancelled)
 					{
 						Interval interval =
 							new Interval(
 								reader.GetDateTime(0),
-								reader.GetDateTime(1),
-								reader.GetDecimal(2),
-								reader.GetDecimal(3),
-								reader.GetDecimal(4),
-								reader.GetDecimal(5),
-								(ulong)reader.GetDecimal(6),
-								reader.GetDecimal(7),
-								(uint)reader.GetDecimal(8),
+								reader.GetDateTime(open - 1),
+								reader.GetDecimal(open),
+								reader.GetDecimal(open + 1),
+								reader.GetDecimal(open + 2),
+								reader.GetDecimal(open + 3),
+								(ulong)reader.GetDecimal(open + 4),
+								reader.GetDecimal(open + 5),
+								(uint)reader.GetDecimal(open + 6),
 								0);
 						ic.Add(interval);
 					}
