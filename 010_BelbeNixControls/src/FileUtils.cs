@@ -58,9 +58,12 @@ namespace BelbeNix.Controls
 				}
 			}
 			
-			// A plain string sort of the base names. The result is a new array and the input array
-			// is left unchanged.
-			Array.Sort(fileNames);
+			// Shorter base names first, so 2 comes before 10; names of one length sort as text.
+			// The result is a new array and the input array is left unchanged.
+			Array.Sort(fileNames, delegate(string a, string b)
+			{
+				return a.Length != b.Length ? a.Length - b.Length : string.Compare(a, b);
+			});
 
 			// combine filename+extension		
 			for (int i=0; i<size; i++)

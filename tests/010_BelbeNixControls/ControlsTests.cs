@@ -184,6 +184,13 @@ namespace Tests.BelbeNixControls
             }
         }
 
+        // Numbered files come back in their sequence.
+        [Fact]
+        public void SortedFilesKeepTheirNumberedSequence()
+        {
+            Assert.Equal(new[] { "1.xbps", "2.xbps", "10.xbps" }, FileUtils.GetSortedFiles(new[] { "10.xbps", "2.xbps", "1.xbps" }));
+        }
+
         [Fact]
         public void ThicknessBoxAddsUnlistedThicknessAndZeroClears()
         {
