@@ -43,8 +43,7 @@ namespace BelbeNix.Controls
 			{
 				ext[i] = Path.GetExtension(files[i]);
 				// The base name is the text before the extension; names without one stay whole.
-				int index = files[i].IndexOf(ext[i]);
-				fileNames[i] = index >= 0 ? files[i].Substring(0, index) : files[i];
+				fileNames[i] = files[i].Substring(0, files[i].Length - ext[i].Length);
 			}
 
 			extension = ext[0];

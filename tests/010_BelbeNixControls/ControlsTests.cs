@@ -184,11 +184,12 @@ namespace Tests.BelbeNixControls
             }
         }
 
-        // Numbered files come back in their sequence.
+        // Numbered files come back in their sequence, and names without an extension keep their text.
         [Fact]
         public void SortedFilesKeepTheirNumberedSequence()
         {
             Assert.Equal(new[] { "1.xbps", "2.xbps", "10.xbps" }, FileUtils.GetSortedFiles(new[] { "10.xbps", "2.xbps", "1.xbps" }));
+            Assert.Equal(new[] { "2", "10" }, FileUtils.GetSortedFiles(new[] { "10", "2" }));
         }
 
         [Fact]
