@@ -1013,11 +1013,10 @@ namespace BelbeNix.BullAlert
 		{
 		    try
 		    {
-                // A bare file name gives an empty directory, and Directory.Exists then returns
-                // false. All errors in this method, including a failed write, are swallowed, so a
-                // failed save is silent.
+                // A bare file name gives an empty directory and is written to the current folder.
+                // A failed save (an empty name or a failed write) is shown to the user.
                 string dir = Path.GetDirectoryName(_fileName);
-                if (!Directory.Exists(dir))
+                if (dir.Length > 0 && !Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
                 }
@@ -1033,8 +1032,9 @@ namespace BelbeNix.BullAlert
                     writer.WriteEndDocument();
                 }
 		    }
-		    catch
+		    catch (Exception ex)
 		    {
+		        MessageHelper.ShowWarningMessage("Could not save alert " + _fileName + ":\r\n" + ex.Message, "BullAlert");
 		    }
 		}
 

@@ -208,5 +208,40 @@ namespace Tests.BelbeNixBullAlert
                 Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
+        // An alert saved under a bare file name is written to the current folder; a new alert that
+        // finds every RISE file name taken cannot be saved, and the user is told.
+        [Fact]
+        public void AnAlertIsSavedUnderABareNameAndAFailedSaveIsShown()
+        {
+            Alert rise = NewAlert("RISE", 38.5);
+            string folder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Preferences.BullAlertPath;
+            try
+            {
+                rise.FileName = "BARE.al";
+                rise.Serialize();
+            }
+            finally
+            {
+                Environment.CurrentDirectory = folder;
+            }
+            Assert.True(File.Exists(Path.Combine(Preferences.BullAlertPath, "BARE.al")));
+
+            for (int i = 0; i < Preferences.MaxAlertNumber; i++)
+                File.WriteAllText(Path.Combine(Preferences.BullAlertPath, "RISE" + i + ".al"), "");
+            string shown = null;
+            using (System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                user.Tick += delegate
+                {
+                    foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms)
+                        if (form.Visible) { shown = form.Text; form.Close(); break; }
+                };
+                user.Start();
+                NewAlert("RISE", 40);
+            }
+            Assert.Equal("BullAlert", shown);
+        }
     }
 }
