@@ -776,7 +776,9 @@ namespace BelbeNix.BullScan
 					}
 				}
 
-				if (_allTypesSet) // Now add spooled rows
+				// Spooled rejects share the queue, so it is flushed only once the rejects table is
+				// typed too; a column cannot change its type once the table has rows.
+				if (_allTypesSet && this._allTypesSetForRejected) // Now add spooled rows
 				{
 					this.ClearWaitingForTypeQueue();
 				}

@@ -211,6 +211,17 @@ namespace Tests.BelbeNixBullScan
             Assert.Equal(new[] { "FALL,Fall,20.00" }, Rows(results, false));
         }
 
+        // FALL's filter is undefined, so it is rejected without data before NEW matches; RISE then
+        // fails the filter with its data. The scan completes with each in its table.
+        [Fact]
+        public void ARejectWithoutDataBeforeTheFirstMatchStaysWithTheRejects()
+        {
+            ScanResults results = Run(new BullScriptScan { Mode = BullScriptMode.Complete, BullScript = "if(C > 30, C > 45, undefined);\r\n[name=\"Last\"] C;" });
+
+            Assert.Equal(new[] { "NEW,NEW,50.000" }, Rows(results, false));
+            Assert.Equal(new[] { "FALL,Insufficient data or undefined filter result.,", "RISE,Rejected by filter.,40.000" }, Rows(results, true));
+        }
+
         // A formula that fails while it runs (int of a date) puts every security in the rejects with the reason.
         [Fact]
         public void AFormulaThatFailsPutsEachSecurityInTheRejects()
