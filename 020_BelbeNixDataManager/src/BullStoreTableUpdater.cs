@@ -451,6 +451,7 @@ namespace BelbeNix.DataManager
 					int transCount = 0;
 					IDbCommand command;
 					IDbTransaction trans = null;
+					Exception rowError = null;
 					foreach(DataRow row in updates.Rows)
 					{
 						// HistAction 0 upserts the row and 1 deletes it by key. Any other value
@@ -487,12 +488,13 @@ namespace BelbeNix.DataManager
 						if(command != null)
 						{
 							// A failing row is skipped so that one bad change does not abort the
-							// whole batch.
+							// whole batch; its error is thrown once the batch is committed, so the
+							// data version stays and the server sends the changes again.
 							try
 							{
 								command.Transaction = trans;
 								command.ExecuteNonQuery();
-							}catch(Exception e){e.ToString();}
+							}catch(Exception e){rowError = e;}
 						}
 						transCount++;
 
@@ -519,6 +521,8 @@ namespace BelbeNix.DataManager
 						CommitBatch(trans);
 
 					buffer.Flush();
+					if(rowError != null)
+						throw rowError;
 				}
 
 				//now update the table version

@@ -169,6 +169,22 @@ namespace BelbeNix.DataManager.Tests
             Assert.Equal("BHP Billiton", Scalar("SELECT Description FROM Securities WHERE Symbol='BHP'"));
         }
 
+        // A change the store refuses (a corporate action without its date) is reported, and the
+        // table keeps its data version, so the server sends the change again next time.
+        [Fact]
+        public void ARefusedChangeIsReportedAndKeepsTheTablesDataVersion()
+        {
+            ServerTable("Data_Chains", "Symbol:String,Change_Date:DateTime,Data_Symbol:String,Dilution_Factor:Decimal,Description:String",
+                new object[] { "BHP", new DateTime(2022, 6, 1), "BLT", 1m, "Name change", 0 },
+                new object[] { "CBA", DBNull.Value, "CBA", 1m, "No date", 0 });
+            LogIn();
+
+            List<string> shown = MessagesWhile(() => RunInProgressDialog(new BullStoreTableUpdater(new DataChains())));
+
+            Assert.Equal(new[] { "Error processing updates for Corporate Actions table" }, shown);
+            Assert.Equal(0L, Scalar("SELECT Data_Version FROM Table_Versions WHERE Table_Name='Data_Chains'"));
+        }
+
         [Fact]
         public void AnEncryptedStoreIsBackedUpAndRestoredWithItsPassword()
         {
