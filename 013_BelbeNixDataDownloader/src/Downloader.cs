@@ -1516,14 +1516,18 @@ namespace BelbeNix.Data.Downloader
                     Logger.LogInfo("*********Download process for " + selectedDB + " is started*************");
                     DownloadNotificationEventHandler notificationEventHandler = this.DownloadNotificationEventHandler;
                     // Download returns false when another download or a scheduled one is running.
-                    // The toggle is then reset.
+                    // The toggle, buttons and progress bar are then reset as at the end of a download.
                     if (!downloadEngine.Download(selectedDB, fromDateDtPk.Value, toDateDtPk.Value, notificationEventHandler))
                     {
                         controller.showBalloon(1000, "BullCharts Data Downloader", "Cannot start another download for " + selectedDB + " while the previous download or the scheduled download is currently running.", ToolTipIcon.Info);
                         bDownloadClicked = false;
                         downloadBtn.Text = "Collect Now";
                         downloadBtn.Enabled = true;
-                        populateMetastockBtn.Enabled = downloadBtn.Enabled;
+                        downloadSnapshotBtn.Enabled = populateMetastockBtn.Enabled = true;
+                        downloadSnapshotBtn.Text = populateMetastockBtn.Text = "Collect Now";
+                        downloadPgb.Visible = false;
+                        okBtn.Enabled = cancelBtn.Enabled = true;
+                        applyBtn.Enabled = bDirty;
                     }
                 }
             }
@@ -1926,6 +1930,13 @@ namespace BelbeNix.Data.Downloader
 				if (!downloadEngine.DownloadSnapshot(this.DownloadSnapshotNotificationEventHandler))
 				{
                     controller.showBalloon(1000, "BullCharts Data Downloader", "Cannot start another download for Snapshot while the previous download or the scheduled download is currently running.", ToolTipIcon.Info);
+                    // As at the end of a snapshot download, so the next press starts one again.
+                    bDownloadShapshotClicked = false;
+                    downloadBtn.Enabled = downloadSnapshotBtn.Enabled = populateMetastockBtn.Enabled = true;
+                    downloadBtn.Text = downloadSnapshotBtn.Text = populateMetastockBtn.Text = "Collect Now";
+                    downloadSnapshotPgb.Visible = false;
+                    okBtn.Enabled = cancelBtn.Enabled = true;
+                    applyBtn.Enabled = bDirty;
                     return;
 				}
             }
