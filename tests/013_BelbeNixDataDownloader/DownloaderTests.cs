@@ -63,6 +63,9 @@ namespace BelbeNix.Data.Downloader.Tests
 			{
 				Form = new Downloader(null);
 				Form.DoingFirstLoading = false;
+				// The form's hourly check of all databases (from 08:00 to 21:59 in Sydney, and at once
+				// from 19:40) would start its chain of downloads in the middle of a case.
+				((System.Timers.Timer)typeof(Downloader).GetField("hourlyTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form)).Stop();
 				Form.Handle.ToString();
 				ready.Set();
 				Application.Run();
