@@ -429,7 +429,7 @@ namespace BelbeNix.ChartsFramework
                     if (gridWatchlist.CurrentCell != null)
                     {
                         gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Selected = true;
-                        string path = dataTable.Rows[gridWatchlist.CurrentCell.RowIndex][dataTable.Columns[2]].ToString();
+                        string path = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[2].Value.ToString();
                         string symbol = getSymbol();
                         if (manualSelect)
                         {
@@ -494,7 +494,7 @@ namespace BelbeNix.ChartsFramework
                     gridWatchlist.CurrentCell.Selected = true;
 
                    
-                    string name = dataTable.Rows[e.RowIndex][dataTable.Columns[0]].ToString();
+                    string name = gridWatchlist.Rows[e.RowIndex].Cells[4].Value.ToString();
                     watchlistChanged(name);
                     
                 }
@@ -519,7 +519,7 @@ namespace BelbeNix.ChartsFramework
                 if (valueChangedCell != null && valueChangedCell.Value != null)
                 {
                     string newComment = valueChangedCell.Value.ToString();
-                    string path = dataTable.Rows[valueChangedCell.RowIndex][2].ToString();
+                    string path = gridWatchlist.Rows[valueChangedCell.RowIndex].Cells[2].Value.ToString();
 
                     updateWatchlistFile(newComment, int.MinValue, path);
                 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using BelbeNix.BullCharts.Common;
@@ -11,16 +13,17 @@ using Timer = System.Windows.Forms.Timer;
 namespace BelbeNix.ChartsFramework.Tests
 {
     /// <summary>
-    /// The main window on a BullStore with 60 daily bars of BHP.
+    /// The main window on a BullStore with 60 daily bars each of BHP and RIO.
     /// </summary>
     public class ToolJobsFixture : MainWindowFixture
     {
         public ToolJobsFixture()
         {
-            Sql(Store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group')");
-            for (int n = 0; n < 60; n++)
-                Sql(Store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
-                    "VALUES ('BHP', @d, @c - 1, @c + 1, @c - 2, @c, 1000, 0, 10, 1)", "@c", 40m + n % 7, "@d", new DateTime(2024, 1, 1).AddDays(n));
+            Sql(Store, "INSERT INTO Securities (Symbol, Description) VALUES ('BHP', 'BHP Group'), ('RIO', 'Rio Tinto')");
+            foreach (string symbol in new[] { "BHP", "RIO" })
+                for (int n = 0; n < 60; n++)
+                    Sql(Store, "INSERT INTO Hist_Daily (Symbol, Date, Open, High, Low, Close, Volume, Value, Trades, Dilution_Factor) " +
+                        "VALUES (@s, @d, @c - 1, @c + 1, @c - 2, @c, 1000, 0, 10, 1)", "@s", symbol, "@c", 40m + n % 7, "@d", new DateTime(2024, 1, 1).AddDays(n));
             Start();
         }
 
@@ -197,9 +200,7 @@ namespace BelbeNix.ChartsFramework.Tests
                 ToolJobsFixture.Pump(500);
             Assert.True(grid.Rows.Count >= 2);
 
-            typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(1, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
-            ToolJobsFixture.Pump(300);
+            Mouse(grid, "OnColumnHeaderMouseClick", 1, -1);
             grid.CurrentCell = grid.Rows[1].Cells[0];
             // The menu's third item is the second colour, stored as 1.
             ((ToolStripMenuItem)grid.ContextMenuStrip.Items[0]).DropDownItems[2].PerformClick();
@@ -207,6 +208,61 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal(1, grid.Rows[1].Cells[3].Value);
             Click("ChartWatchListReportWindow", null);
             chart.Close();
+        }
+
+        // The report refilled for another symbol while sorted by a header shows the rows in the
+        // header's order, not in the order their watchlists were found: a row picked is remembered
+        // with its own watchlist. RIO's comment orders the rows; the sub-folder's list is found first.
+        [Fact]
+        public void WatchlistReportRowPickedAfterASortedRefillIsRememberedWithItsWatchlist()
+        {
+            Directory.CreateDirectory(Path.Combine(Preferences.WatchListPath, "Sub"));
+            foreach (string name in new[] { "Rio 1", "Rio 3", Path.Combine("Sub", "Rio 2") })
+            {
+                SecurityList list = new SecurityList();
+                list.Add(new GenericSecurity("RIO") { Comment = name.Substring(name.Length - 1) });
+                WatchListGroup.WriteWatchListFile(Path.Combine(Preferences.WatchListPath, name + ".wl"), list, BelbeNix.BullCharts.Common.SortRule.BySymbol);
+            }
+            DataGridViewRow row = ReportRow(true, r => "2".Equals(r.Cells[1].Value));
+            // A click on the row picks it.
+            Mouse(row.DataGridView, "OnCellMouseDown", 0, row.Index);
+            row.DataGridView.CurrentCell = row.Cells[0];
+            Assert.Equal(Path.Combine(Preferences.WatchListPath, "Sub", "Rio 2.wl"), ((Dictionary<string, string>)ToolJobsFixture.Field(_app.Window.WatchListReportWindow, "settings"))["RIO"]);
+            CloseReport();
+        }
+
+        // The report on a BHP chart switched to RIO, sorted first by a click on the comment header if
+        // sorted is set; gives the first row that shows matches, once there is one.
+        private DataGridViewRow ReportRow(bool sorted, Func<DataGridViewRow, bool> shows)
+        {
+            OpenBHP();
+            Click("ChartWatchListReportWindow", null);
+            DataGridView grid = (DataGridView)ToolJobsFixture.Field(_app.Window.WatchListReportWindow, "gridWatchlist");
+            if (sorted)
+                Mouse(grid, "OnColumnHeaderMouseClick", 1, -1);
+            _app.Window.SetSymbol(new GenericSecurity("RIO"));
+            // The report's rows come from a search of the watchlists folder in the background.
+            for (DateTime giveUp = DateTime.Now.AddSeconds(30); DateTime.Now < giveUp; ToolJobsFixture.Pump(500))
+                foreach (DataGridViewRow row in grid.Rows)
+                    if (shows(row))
+                        return row;
+            throw new TimeoutException("no such row in the report");
+        }
+
+        // Closes the report and puts the chart back on BHP; the report searches again when it opens.
+        private void CloseReport()
+        {
+            Click("ChartWatchListReportWindow", null);
+            _app.Window.SetSymbol(new GenericSecurity("BHP"));
+            _app.Window.ActiveMdiChild.Close();
+        }
+
+        // A left-button mouse event on a cell of grid or, with row -1, on a column header.
+        private static void Mouse(DataGridView grid, string method, int column, int row)
+        {
+            typeof(DataGridView).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(column, row, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
+            ToolJobsFixture.Pump(300);
         }
 
         [Fact]
