@@ -563,12 +563,12 @@ namespace BelbeNix.ChartsFramework
                 {
                     if (newComment != null)
                     {
-                        s.Attribute("comment").Value = newComment;
+                        s.SetAttributeValue("comment", newComment);
                     }
 
                     if (colorIndex > int.MinValue)
                     {
-                        s.Attribute("color").Value = colorIndex.ToString();
+                        s.SetAttributeValue("color", colorIndex.ToString());
                     }
                     found = true;
                     break;
@@ -667,7 +667,7 @@ namespace BelbeNix.ChartsFramework
                 ex.ToString();
             }
 
-            if(color>= 0 && color <= AppRoot.Root.ColorList.Count)
+            if(color>= 0 && color < AppRoot.Root.ColorList.Count)
             {
                 gridWatchlist.Rows[e.RowIndex].Cells[1].Style.BackColor = Color.FromArgb((int)AppRoot.Root.ColorList[color]);
                 gridWatchlist.Rows[e.RowIndex].Cells[1].Style.SelectionBackColor = gridWatchlist.Rows[e.RowIndex].Cells[1].Style.BackColor;
@@ -720,8 +720,8 @@ namespace BelbeNix.ChartsFramework
                 {
                     if (row[dataTable.Columns[2]].ToString() == watchlistFilePath)
                     {
-                        row[dataTable.Columns[1]] = elm.Attribute("comment").Value;
-                        int color = BelbeNix.Common.Utils.getInt(elm.Attribute("color").Value);
+                        row[dataTable.Columns[1]] = (string)elm.Attribute("comment") ?? "";
+                        int color = BelbeNix.Common.Utils.getInt((string)elm.Attribute("color"));
                         row[dataTable.Columns[3]] = color;
                         found = true;
                         break;
@@ -798,9 +798,9 @@ namespace BelbeNix.ChartsFramework
 			{
                 DataRow dataRow = dataTable.NewRow();
                 dataRow[dataTable.Columns[0]] = BelbeNix.Utils.Path.FileNameToText(watchlistFilePath);
-                dataRow[dataTable.Columns[1]] = ele.Attribute("comment").Value;
+                dataRow[dataTable.Columns[1]] = (string)ele.Attribute("comment") ?? "";
                 dataRow[dataTable.Columns[2]] = path;
-                int color = BelbeNix.Common.Utils.getInt(ele.Attribute("color").Value);
+                int color = BelbeNix.Common.Utils.getInt((string)ele.Attribute("color"));
                 dataRow[dataTable.Columns[3]] = color;
                 dataTable.Rows.Add(dataRow);
 
@@ -814,7 +814,7 @@ namespace BelbeNix.ChartsFramework
                     gridWatchlist.CurrentCell = gridWatchlist.Rows[gridWatchlist.Rows.Count - 1].Cells[1];
                 }
 
-                if (color >= 0 && color <= AppRoot.Root.ColorList.Count)
+                if (color >= 0 && color < AppRoot.Root.ColorList.Count)
                 {
                     gridWatchlist.Rows[dataTable.Rows.Count-1].Cells[1].Style.BackColor = Color.FromArgb((int)AppRoot.Root.ColorList[color]);
                 }

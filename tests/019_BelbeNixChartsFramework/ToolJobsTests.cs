@@ -231,6 +231,24 @@ namespace BelbeNix.ChartsFramework.Tests
             CloseReport();
         }
 
+        // Watchlists of the user's holding RIO, one with no colour or comment for it and one with a
+        // colour one past the colour list: the second shows with no colour, and a colour picked for
+        // the first is written to its file.
+        [Fact]
+        public void WatchlistReportColoursAWatchlistEntryThatHadNone()
+        {
+            string bare = Path.Combine(Preferences.WatchListPath, "Rio bare.wl"), past = Path.Combine(Preferences.WatchListPath, "Rio past.wl");
+            File.WriteAllText(bare, "<WatchList><Securities><Security symbol=\"RIO\" /></Securities></WatchList>");
+            File.WriteAllText(past, "<WatchList><Securities><Security symbol=\"RIO\" color=\"" + AppRoot.Root.ColorList.Count + "\" comment=\"\" /></Securities></WatchList>");
+            DataGridViewRow row = ReportRow(false, r => past.Equals(r.Cells[2].Value));
+            Assert.Equal(row.DataGridView.DefaultCellStyle.BackColor, row.Cells[1].Style.BackColor);
+            row = row.DataGridView.Rows.Cast<DataGridViewRow>().Single(r => bare.Equals(r.Cells[2].Value));
+            row.DataGridView.CurrentCell = row.Cells[0];
+            ((ToolStripMenuItem)row.DataGridView.ContextMenuStrip.Items[0]).DropDownItems[2].PerformClick();
+            Assert.Contains("color=\"1\"", File.ReadAllText(bare));
+            CloseReport();
+        }
+
         // The report on a BHP chart switched to RIO, sorted first by a click on the comment header if
         // sorted is set; gives the first row that shows matches, once there is one.
         private DataGridViewRow ReportRow(bool sorted, Func<DataGridViewRow, bool> shows)
