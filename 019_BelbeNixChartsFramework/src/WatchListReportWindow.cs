@@ -127,9 +127,9 @@ namespace BelbeNix.ChartsFramework
 
             if (idx >= 0)
             {
-                // The row is found again by display name rather than by row index, so it holds
+                // The row is found again by full name rather than by row index, so it holds
                 // even when the grid order differs from the table order.
-                string name = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[0].Value.ToString();
+                string name = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[4].Value.ToString();
                 DataRow dataRow = getDataRowByName(name);
                 if (dataRow != null)
                 {
@@ -150,7 +150,7 @@ namespace BelbeNix.ChartsFramework
         {
             foreach (DataRow r in dataTable.Rows)
             {
-                if (r[0].ToString() == name)
+                if (r[4].ToString() == name)
                 {
                     return r;
                 }
@@ -609,7 +609,7 @@ namespace BelbeNix.ChartsFramework
         }
 
         /// <summary>
-        /// Writes the edited comment to the file at once, using the current row's name to find the
+        /// Writes the edited comment to the file at once, using the current row's full name to find the
         /// path. It then flags the next CellEnter to clear the selection.
         /// </summary>
         private void gridWatchlist_CellValueChanged(object sender, DataGridViewCellEventArgs e)
@@ -622,7 +622,7 @@ namespace BelbeNix.ChartsFramework
                 if (valueChangedCell != null && valueChangedCell.Value != null)
                 {
                     string newComment = valueChangedCell.Value.ToString();
-                    string name = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[0].Value.ToString();
+                    string name = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[4].Value.ToString();
                     string path = getDataRowByName(name)[2].ToString();
                     updateWatchlistFile(newComment, int.MinValue, path);
                 }
