@@ -127,9 +127,9 @@ namespace BelbeNix.ChartsFramework
 
             if (idx >= 0)
             {
-                // The row is found again by display name rather than by row index, so it holds
+                // The row is found again by full name rather than by row index, so it holds
                 // even when the grid order differs from the table order.
-                string name = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[0].Value.ToString();
+                string name = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[4].Value.ToString();
                 DataRow dataRow = getDataRowByName(name);
                 if (dataRow != null)
                 {
@@ -150,7 +150,7 @@ namespace BelbeNix.ChartsFramework
         {
             foreach (DataRow r in dataTable.Rows)
             {
-                if (r[0].ToString() == name)
+                if (r[4].ToString() == name)
                 {
                     return r;
                 }
@@ -429,7 +429,7 @@ namespace BelbeNix.ChartsFramework
                     if (gridWatchlist.CurrentCell != null)
                     {
                         gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Selected = true;
-                        string path = dataTable.Rows[gridWatchlist.CurrentCell.RowIndex][dataTable.Columns[2]].ToString();
+                        string path = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[2].Value.ToString();
                         string symbol = getSymbol();
                         if (manualSelect)
                         {
@@ -494,7 +494,7 @@ namespace BelbeNix.ChartsFramework
                     gridWatchlist.CurrentCell.Selected = true;
 
                    
-                    string name = dataTable.Rows[e.RowIndex][dataTable.Columns[0]].ToString();
+                    string name = gridWatchlist.Rows[e.RowIndex].Cells[4].Value.ToString();
                     watchlistChanged(name);
                     
                 }
@@ -519,7 +519,7 @@ namespace BelbeNix.ChartsFramework
                 if (valueChangedCell != null && valueChangedCell.Value != null)
                 {
                     string newComment = valueChangedCell.Value.ToString();
-                    string path = dataTable.Rows[valueChangedCell.RowIndex][2].ToString();
+                    string path = gridWatchlist.Rows[valueChangedCell.RowIndex].Cells[2].Value.ToString();
 
                     updateWatchlistFile(newComment, int.MinValue, path);
                 }
@@ -563,12 +563,12 @@ namespace BelbeNix.ChartsFramework
                 {
                     if (newComment != null)
                     {
-                        s.Attribute("comment").Value = newComment;
+                        s.SetAttributeValue("comment", newComment);
                     }
 
                     if (colorIndex > int.MinValue)
                     {
-                        s.Attribute("color").Value = colorIndex.ToString();
+                        s.SetAttributeValue("color", colorIndex.ToString());
                     }
                     found = true;
                     break;
@@ -609,7 +609,7 @@ namespace BelbeNix.ChartsFramework
         }
 
         /// <summary>
-        /// Writes the edited comment to the file at once, using the current row's name to find the
+        /// Writes the edited comment to the file at once, using the current row's full name to find the
         /// path. It then flags the next CellEnter to clear the selection.
         /// </summary>
         private void gridWatchlist_CellValueChanged(object sender, DataGridViewCellEventArgs e)
@@ -622,7 +622,7 @@ namespace BelbeNix.ChartsFramework
                 if (valueChangedCell != null && valueChangedCell.Value != null)
                 {
                     string newComment = valueChangedCell.Value.ToString();
-                    string name = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[0].Value.ToString();
+                    string name = gridWatchlist.Rows[gridWatchlist.CurrentCell.RowIndex].Cells[4].Value.ToString();
                     string path = getDataRowByName(name)[2].ToString();
                     updateWatchlistFile(newComment, int.MinValue, path);
                 }
@@ -667,7 +667,7 @@ namespace BelbeNix.ChartsFramework
                 ex.ToString();
             }
 
-            if(color>= 0 && color <= AppRoot.Root.ColorList.Count)
+            if(color>= 0 && color < AppRoot.Root.ColorList.Count)
             {
                 gridWatchlist.Rows[e.RowIndex].Cells[1].Style.BackColor = Color.FromArgb((int)AppRoot.Root.ColorList[color]);
                 gridWatchlist.Rows[e.RowIndex].Cells[1].Style.SelectionBackColor = gridWatchlist.Rows[e.RowIndex].Cells[1].Style.BackColor;
@@ -720,8 +720,8 @@ namespace BelbeNix.ChartsFramework
                 {
                     if (row[dataTable.Columns[2]].ToString() == watchlistFilePath)
                     {
-                        row[dataTable.Columns[1]] = elm.Attribute("comment").Value;
-                        int color = BelbeNix.Common.Utils.getInt(elm.Attribute("color").Value);
+                        row[dataTable.Columns[1]] = (string)elm.Attribute("comment") ?? "";
+                        int color = BelbeNix.Common.Utils.getInt((string)elm.Attribute("color"));
                         row[dataTable.Columns[3]] = color;
                         found = true;
                         break;
@@ -798,9 +798,9 @@ namespace BelbeNix.ChartsFramework
 			{
                 DataRow dataRow = dataTable.NewRow();
                 dataRow[dataTable.Columns[0]] = BelbeNix.Utils.Path.FileNameToText(watchlistFilePath);
-                dataRow[dataTable.Columns[1]] = ele.Attribute("comment").Value;
+                dataRow[dataTable.Columns[1]] = (string)ele.Attribute("comment") ?? "";
                 dataRow[dataTable.Columns[2]] = path;
-                int color = BelbeNix.Common.Utils.getInt(ele.Attribute("color").Value);
+                int color = BelbeNix.Common.Utils.getInt((string)ele.Attribute("color"));
                 dataRow[dataTable.Columns[3]] = color;
                 dataTable.Rows.Add(dataRow);
 
@@ -814,7 +814,7 @@ namespace BelbeNix.ChartsFramework
                     gridWatchlist.CurrentCell = gridWatchlist.Rows[gridWatchlist.Rows.Count - 1].Cells[1];
                 }
 
-                if (color >= 0 && color <= AppRoot.Root.ColorList.Count)
+                if (color >= 0 && color < AppRoot.Root.ColorList.Count)
                 {
                     gridWatchlist.Rows[dataTable.Rows.Count-1].Cells[1].Style.BackColor = Color.FromArgb((int)AppRoot.Root.ColorList[color]);
                 }
