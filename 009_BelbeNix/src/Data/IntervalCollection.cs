@@ -836,7 +836,7 @@ namespace BelbeNix.Data
     public class IntervalPadInfo : ICloneable
     {
         /// <summary>
-        /// The standard U.S. Market Time
+        /// The standard market time, 10:00 to 16:00, as the ASX trades (and StockTradingTimes.Default).
         /// </summary>
         public static readonly IntervalPadInfo Default = new IntervalPadInfo(
            new TimeSpan(10, 00, 00),
