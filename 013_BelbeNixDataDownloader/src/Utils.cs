@@ -305,9 +305,9 @@ namespace BelbeNix.Data.Downloader
         }
         public static string getHttpsUrl(string url)
         {
-            if (url.IndexOf(":443") > -1)
+            if (url.IndexOf(":443/") > -1)
             {
-                url = url.Replace(":443", "");
+                url = url.Replace(":443/", "/");
                 url = url.Replace("http:", "https:");
             }
             return url;
