@@ -73,26 +73,23 @@ namespace BelbeNix.DataManager
 		{
 			get
 			{
-				// This SQL is SQL Server style, with COLLATE, CLUSTERED and ON [PRIMARY].
+				// LocalDate may be NULL, as in the shipped schema: the snapshot is written without it.
 				return @"
-CREATE TABLE [Live_Snapshot] (
-	[Symbol] [varchar] (20) COLLATE Latin1_General_CI_AS NOT NULL ,
-	[AsxDate] [smalldatetime] NOT NULL ,
-	[LocalDate] [smalldatetime] NOT NULL ,
-	[Open] [decimal](9, 3) NOT NULL ,
-	[High] [decimal](9, 3) NOT NULL ,
-	[Low] [decimal](9, 3) NOT NULL ,
-	[Close] [decimal](9, 3) NOT NULL ,
-	[Volume] [decimal](18, 0) NOT NULL CONSTRAINT [DF_Live_Snapshot_Volume] DEFAULT (0),
-	[Value] [decimal](18, 3) NOT NULL CONSTRAINT [DF_Live_Snapshot_Value] DEFAULT (0),
-	[Trades] [decimal](9, 0) NOT NULL CONSTRAINT [DF_Live_Snapshot_Trades] DEFAULT (0),
-	[Open_Interest] [decimal](9, 3) NULL ,
-	[Dilution_Factor] [decimal](18, 9) NOT NULL CONSTRAINT [DF_Live_Snapshot_Dilution_Factor] DEFAULT (1),
-	CONSTRAINT [PK_Symbol] PRIMARY KEY  CLUSTERED 
-	(
-		[Symbol]
-	)  ON [PRIMARY] 
-) ON [PRIMARY]
+CREATE TABLE `Live_Snapshot` (
+    `Symbol` Varchar(20) NOT NULL,
+    `AsxDate` DATETIME NOT NULL,
+    `LocalDate` DATETIME,
+    `Open` Decimal(9,3) NOT NULL,
+    `High` Decimal(9,3) NOT NULL,
+    `Low` Decimal(9,3) NOT NULL,
+    `Close` Decimal(9,3) NOT NULL,
+    `Volume` Decimal(18,0) NOT NULL DEFAULT 0,
+    `Value` Decimal(18,3) NOT NULL DEFAULT 0,
+    `Trades` Decimal(9,0) NOT NULL DEFAULT 0,
+    `Open_Interest` Decimal(9,3),
+    `Dilution_Factor` Decimal(18,9) NOT NULL DEFAULT 1,
+    PRIMARY KEY (`Symbol`)
+);
 ";
 			}
 		}

@@ -313,5 +313,21 @@ namespace BelbeNix.DataManager.Tests
             Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM Live_Snapshot"));
             Assert.Equal(103.5, Convert.ToDouble(Scalar("SELECT [Close] FROM Live_Snapshot WHERE Symbol='CBA' AND AsxDate='2024-03-14 11:30:00'")));
         }
+
+        // The shipped store has no version row for Live_Snapshot, so the table updater builds the
+        // table anew; the snapshot is then collected into it.
+        [Fact]
+        public void TheLiveSnapshotTableIsRebuiltOnSQLiteAndTakesTheSnapshot()
+        {
+            List<string> shown = MessagesWhile(() => RunInProgressDialog(new BullStoreTableUpdater(new LiveSnapshot())));
+            Assert.Empty(shown);
+            Assert.Equal(2L, Scalar("SELECT Schema_Version FROM Table_Versions WHERE Table_Name='Live_Snapshot'"));
+            LogIn();
+
+            shown = MessagesWhile(() => Assert.True(FormDataManager.CollectLiveSnapshot(false)));
+
+            Assert.Contains("2 snapshot records updated.", Assert.Single(shown));
+            Assert.Equal(1.0, Convert.ToDouble(Scalar("SELECT Dilution_Factor FROM Live_Snapshot WHERE Symbol='CBA'")));
+        }
     }
 }
