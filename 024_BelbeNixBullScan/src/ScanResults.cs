@@ -506,7 +506,7 @@ namespace BelbeNix.BullScan
 		public bool StartScan()
 		{
 			// The data store is marked in use for the whole scan and released in
-			// scanner_ScanComplete; a run that exits early here does not release it.
+			// scanner_ScanComplete, or here when the scan does not start.
 			DButils.updateBullstoreInUse(true);
 			this._rejectsTable.Clear();
 			this.ViewRejects = false;
@@ -523,6 +523,7 @@ namespace BelbeNix.BullScan
 								Preferences.AppName + " - Could not run scan", 
 								MessageBoxButtons.OK, 
 								MessageBoxIcon.Warning);
+				DButils.updateBullstoreInUse(false);
 				return false;
 			}
 
@@ -539,6 +540,7 @@ namespace BelbeNix.BullScan
 				DialogResult result = MessageBox.Show("This scan contains the following security groups that\r\nare not supported by the current data source:\r\n" + unsupportedGroups + "\r\nWould you like to scan anyway?\r\n", Preferences.AppName, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
 				if (result == DialogResult.Cancel)
 				{
+					DButils.updateBullstoreInUse(false);
 					return false;
 				}				
 			}
@@ -568,8 +570,8 @@ namespace BelbeNix.BullScan
 			this.dataGridRejects.Cursor = Cursors.AppStarting;
 			_isScanning = _scanner.Run();
 			// If the run fails to start, the executor is dropped, so Cancel and Dispose have
-			// nothing to stop.
-			if (!_isScanning) {_scanner = null;}
+			// nothing to stop, and the data store is released.
+			if (!_isScanning) {_scanner = null; DButils.updateBullstoreInUse(false);}
 			return _isScanning;
 		}
 

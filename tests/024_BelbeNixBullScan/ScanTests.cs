@@ -222,6 +222,54 @@ namespace Tests.BelbeNixBullScan
             Assert.Equal(new[] { "FALL,Insufficient data or undefined filter result.,", "RISE,Rejected by filter.,40.000" }, Rows(results, true));
         }
 
+        // The BullStore mark in BullState (the table the main window makes at start) is 1 while a scan holds the store.
+        static long StoreInUse()
+        {
+            using (SQLiteConnection conn = new SQLiteConnection(DButils.DataSource(false, "BullState")))
+            using (SQLiteCommand cmd = new SQLiteCommand("SELECT inUse FROM BC_DB WHERE DB_Type = 'BullStore'", conn))
+            {
+                conn.Open();
+                return (long)cmd.ExecuteScalar();
+            }
+        }
+
+        ScanResults Start(BullScriptScan scan, bool started)
+        {
+            DButils.CheckIfNewTableExists("BC_DB");
+            scan.SymbolGroups.Add(new ListGroup("RISE"));
+            ScanResults results = new ScanResults();
+            results.CreateControl();
+            results.Parser = Parser.Instance;
+            results.Scan = scan;
+            results.ScanDate = _store.LastDay;
+            Assert.Equal(started, results.StartScan());
+            return results;
+        }
+
+        // A scan whose script does not parse is refused with a message and leaves the store free.
+        [Fact]
+        public void AScanThatDoesNotParseLeavesTheStoreFree()
+        {
+            EventHandler ok = null;
+            ok = delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f.Visible && f.GetType().Name == "MessageBoxForm") { Application.Idle -= ok; f.Close(); return; }
+            };
+            Application.Idle += ok;
+            Start(new BullScriptScan { Mode = BullScriptMode.Complete, BullScript = "C > (" }, false);
+            Assert.Equal(0L, StoreInUse());
+        }
+
+        // A scan that parses but that the scanner refuses to start (its only output is hidden, so
+        // there is no filter) leaves the store free.
+        [Fact]
+        public void AScanTheScannerRefusesLeavesTheStoreFree()
+        {
+            Start(new BullScriptScan { Mode = BullScriptMode.Complete, BullScript = "[visible=no] C > 1;" }, false);
+            Assert.Equal(0L, StoreInUse());
+        }
+
         // A formula that fails while it runs (int of a date) puts every security in the rejects with the reason.
         [Fact]
         public void AFormulaThatFailsPutsEachSecurityInTheRejects()
