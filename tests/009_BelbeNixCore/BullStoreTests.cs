@@ -15,7 +15,8 @@ namespace BelbeNix.Core.Tests
 {
     /// <summary>
     /// A fresh BullStore in a temporary DB folder, made from the shipped schema as the README sets
-    /// up the folder, two securities with ten weekdays of bars each.
+    /// up the folder, two securities with ten weekdays of bars each and a third whose five end
+    /// on the first Friday.
     /// </summary>
     public class BullStoreFixture : IDisposable
     {
@@ -32,6 +33,7 @@ namespace BelbeNix.Core.Tests
                 conn.Open();
                 Exec(conn, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510')");
                 Exec(conn, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('CBA', 'Commonwealth Bank', '4010')");
+                Exec(conn, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('NAB', 'National Australia Bank', '4010')");
                 int n = 0;
                 for (DateTime d = FirstDay; n < 10; d = d.AddDays(1))
                 {
@@ -40,6 +42,8 @@ namespace BelbeNix.Core.Tests
                     n++;
                     Bar(conn, "BHP", d, 40m + n);
                     Bar(conn, "CBA", d, 100m + n);
+                    if (n <= 5)
+                        Bar(conn, "NAB", d, 30m + n);
                 }
             }
         }
@@ -291,6 +295,44 @@ namespace BelbeNix.Core.Tests
                 Assert.Equal(day, bar.StartTime);
                 Assert.Equal(ic.Symbol == "BHP" ? 47m : 107m, bar.Close);
             }
+        }
+
+        static Hashtable MarketDay(IList securities, DateTime maxDate, int maxRecords, Period period)
+        {
+            BullStoreMarketIntervalRequest rq = new BullStoreMarketIntervalRequest();
+            rq.MaxDate = maxDate;
+            rq.MaxRecords = maxRecords;
+            rq.Period = period;
+            rq.Securities = securities;
+            ArrayList collections = new ArrayList(), fails = new ArrayList();
+            ManualResetEvent done = new ManualResetEvent(false);
+            rq.NewMarketIntervalData += (s, e) => { lock (collections) collections.AddRange(e.Intervals); };
+            rq.Fail += (s, e) => { fails.Add(e); done.Set(); };
+            rq.SnapshotComplete += (s, e) => done.Set();
+            rq.Start();
+
+            Assert.True(done.WaitOne(20000));
+            Assert.Empty(fails);
+            Hashtable bySymbol = new Hashtable();
+            foreach (IntervalCollection ic in collections)
+                bySymbol[ic.Symbol] = ic;
+            return bySymbol;
+        }
+
+        // Each security gets its own last bars, though NAB's end a week before the others'.
+        [Fact]
+        public void ASecurityWhoseBarsEndEarlierStillGetsItsLastBars()
+        {
+            Hashtable bySymbol = MarketDay(new ArrayList { new SymbolSecurity("BHP"), new SymbolSecurity("CBA"), new SymbolSecurity("NAB") },
+                new DateTime(2024, 3, 15), 3, Period.Day1);
+
+            IntervalCollection nab = (IntervalCollection)bySymbol["NAB"], bhp = (IntervalCollection)bySymbol["BHP"];
+            Assert.NotNull(nab);
+            Assert.Equal(3, nab.Count);
+            Assert.Equal(new DateTime(2024, 3, 8), nab[2].StartTime);
+            Assert.Equal(35m, nab[2].Close);
+            Assert.Equal(3, bhp.Count);
+            Assert.Equal(new DateTime(2024, 3, 15), bhp[2].StartTime);
         }
 
         [Fact]

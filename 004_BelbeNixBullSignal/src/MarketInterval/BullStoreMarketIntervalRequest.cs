@@ -1179,19 +1179,18 @@ namespace BelbeNix.BullSignal.MarketInterval
 		private IDbCommand BuildDailyCommand(string symbols)
 		{
 			DateTime minDate = this.MinDate; // not used: the query needs no low date limit
-			// Counts the symbols in this batch. The row limit is shared across the whole batch.
-			int stockCountPerBatch= symbols.Split(',').Length;
 
+			// Each symbol's bars are numbered from its own newest, so the limit applies per symbol
+			// and a symbol whose data ends earlier than the others still gets its bars.
 			string sql = @"
 Select [Symbol],[Date],[Open],[High],[Low],[Close],[Volume],[Value],[Trades],[Open_Interest] from 
 (
-select * from Hist_Daily 
+select *, ROW_NUMBER() OVER (PARTITION BY [Symbol] Order by [Date] desc) AS [Bar_Number] from Hist_Daily 
 where Symbol in ({0})
-{2}
-Order by [Date] desc
-Limit {1}
+{1}
 )
 as t 
+where [Bar_Number] <= @recordCountPerStock
 order by Symbol
 ";
 
@@ -1199,18 +1198,18 @@ order by Symbol
 			maxDateStr = string.Format(maxDateStr, this.MaxDate.ToString(DButils.dbDateFormat));
 
 
-			// For example, MaxRecords 100 and 16 symbols gives 110 × 16 = 1760 rows for the batch
-			// as a whole, not per symbol.
-			int recordCountPerStock = (int)Math.Ceiling(this.MaxRecords*1.1);
+			// For example, MaxRecords 100 gives up to 110 rows for each symbol.
+			long recordCountPerStock = (long)Math.Ceiling(this.MaxRecords*1.1);
 
 
-			sql = string.Format(sql, symbols, recordCountPerStock* stockCountPerBatch, maxDateStr);
+			sql = string.Format(sql, symbols, maxDateStr);
 			StringBuilder builder = new StringBuilder();
 			builder.Append(sql);
 
 			IDbCommand cmd = this._conn.CreateCommand();
 			cmd.CommandTimeout = 20*60;
 			cmd.CommandText = builder.ToString();
+			BullStore.AddParam(cmd, "@recordCountPerStock", DbType.Int64, recordCountPerStock);
 			return cmd;
 		}
 
