@@ -335,6 +335,17 @@ namespace BelbeNix.Core.Tests
             Assert.Equal(new DateTime(2024, 3, 15), bhp[2].StartTime);
         }
 
+        // With no security list every security in the store is loaded.
+        [Fact]
+        public void AMarketWideDayWithNoSecurityListHasEverySecurity()
+        {
+            Hashtable bySymbol = MarketDay(null, new DateTime(2024, 3, 12), 1, Period.Day1);
+
+            Assert.Equal(3, bySymbol.Count);
+            Assert.Equal(47m, ((IntervalCollection)bySymbol["BHP"])[0].Close);
+            Assert.Equal(new DateTime(2024, 3, 8), ((IntervalCollection)bySymbol["NAB"])[0].StartTime);
+        }
+
         [Fact]
         public void AMarketWideEstimateCountsTheSecuritiesWithBars()
         {

@@ -494,7 +494,22 @@ namespace BelbeNix.BullSignal.MarketInterval
 				{
 					return;
 				}
-				string[] symbolArray = symbols.Split(',');
+				string[] symbolArray;
+				if (symbols != null)
+				{
+					symbolArray = symbols.Split(',');
+				}
+				else
+				{
+					// With no security list, as in RunInterDayRequest, every symbol in Hist_Daily
+					// is loaded, quoted as SymbolList quotes them.
+					using (IDbCommand cmd = _conn.CreateCommand())
+					{
+						cmd.CommandTimeout = 300;
+						cmd.CommandText = "SELECT group_concat(quote([Symbol])) FROM (SELECT DISTINCT [Symbol] FROM Hist_Daily ORDER BY [Symbol])";
+						symbolArray = Convert.ToString(cmd.ExecuteScalar()).Split(',');
+					}
+				}
 				// Set here as well as inside getDailyData so the processing thread does not exit
 				// at once if it starts before the reader does.
 				DailyRequestRunning = true;
