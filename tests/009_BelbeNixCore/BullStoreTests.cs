@@ -297,7 +297,7 @@ namespace BelbeNix.Core.Tests
             }
         }
 
-        static Hashtable MarketDay(IList securities, DateTime maxDate, int maxRecords, Period period)
+        static Hashtable MarketBars(IList securities, DateTime maxDate, int maxRecords, Period period)
         {
             BullStoreMarketIntervalRequest rq = new BullStoreMarketIntervalRequest();
             rq.MaxDate = maxDate;
@@ -323,7 +323,7 @@ namespace BelbeNix.Core.Tests
         [Fact]
         public void ASecurityWhoseBarsEndEarlierStillGetsItsLastBars()
         {
-            Hashtable bySymbol = MarketDay(new ArrayList { new SymbolSecurity("BHP"), new SymbolSecurity("CBA"), new SymbolSecurity("NAB") },
+            Hashtable bySymbol = MarketBars(new ArrayList { new SymbolSecurity("BHP"), new SymbolSecurity("CBA"), new SymbolSecurity("NAB") },
                 new DateTime(2024, 3, 15), 3, Period.Day1);
 
             IntervalCollection nab = (IntervalCollection)bySymbol["NAB"], bhp = (IntervalCollection)bySymbol["BHP"];
@@ -339,11 +339,25 @@ namespace BelbeNix.Core.Tests
         [Fact]
         public void AMarketWideDayWithNoSecurityListHasEverySecurity()
         {
-            Hashtable bySymbol = MarketDay(null, new DateTime(2024, 3, 12), 1, Period.Day1);
+            Hashtable bySymbol = MarketBars(null, new DateTime(2024, 3, 12), 1, Period.Day1);
 
             Assert.Equal(3, bySymbol.Count);
             Assert.Equal(47m, ((IntervalCollection)bySymbol["BHP"])[0].Close);
             Assert.Equal(new DateTime(2024, 3, 8), ((IntervalCollection)bySymbol["NAB"])[0].StartTime);
+        }
+
+        // Minute bars too: with no security list every security in the store is requested.
+        [Fact]
+        public void AMarketWideMinuteRequestWithNoSecurityListHasTheStoresSecurities()
+        {
+            ArrayList bars = MinuteBars(Period.Minute5, new DateTime(2024, 3, 15, 10, 0, 0), 40.1m, new DateTime(2024, 3, 15, 10, 10, 0), 40.3m);
+
+            Hashtable bySymbol = MarketBars(null, DateTime.MaxValue, int.MaxValue, Period.Minute5);
+
+            IntervalCollection bhp = (IntervalCollection)bySymbol["BHP"];
+            Assert.NotNull(bhp);
+            Assert.Equal(bars.Count, bhp.Count);
+            Assert.Equal(40.1m, bhp[0].Open);
         }
 
         [Fact]

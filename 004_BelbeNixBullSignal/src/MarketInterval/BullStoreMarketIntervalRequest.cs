@@ -420,6 +420,32 @@ namespace BelbeNix.BullSignal.MarketInterval
 			
 			Hashtable liveData = new Hashtable();
 			IList list = this.Securities;
+			if (list == null)
+			{
+				// With no security list, as in RunInterDayRequest, every symbol in Hist_Daily is
+				// requested.
+				list = new ArrayList();
+				try
+				{
+					this._conn.Open();
+					using (IDbCommand cmd = _conn.CreateCommand())
+					{
+						cmd.CommandTimeout = 300;
+						cmd.CommandText = "SELECT DISTINCT [Symbol] AS [Symbol] FROM Hist_Daily ORDER BY [Symbol]";
+						using (IDataReader reader = cmd.ExecuteReader())
+						{
+							while (!Cancelled && reader.Read())
+							{
+								list.Add(new SymbolSecurity(reader.GetString(0).TrimEnd()));
+							}
+						}
+					}
+				}
+				finally
+				{
+					this._conn.Close();
+				}
+			}
 
 			bool liveSnapshot = this.LiveSnapshot;
  
