@@ -234,6 +234,11 @@ If not Exists (select * from INFORMATION_SCHEMA.columns where table_name = 'P_Po
 					}
 				}
 			}
+			catch (ApplicationException)
+			{
+				// As in AttachBullStoreDB, the failed attach is passed on to the caller.
+				throw;
+			}
 			catch
 			{
 				//realy we dont know how to handle that.
