@@ -288,7 +288,9 @@ namespace BelbeNix.ChartsFramework
             }
             else
             {
-                if (gridWatchlist.SortOrder.ToString() != "Descending")
+                // The grid has already sorted on this click, so Descending here means the column
+                // was ascending before it.
+                if (gridWatchlist.SortOrder.ToString() == "Descending")
                     isAcending = true;
                 else
                     isAcending = false;

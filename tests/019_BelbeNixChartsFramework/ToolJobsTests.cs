@@ -249,6 +249,25 @@ namespace BelbeNix.ChartsFramework.Tests
             CloseReport();
         }
 
+        // Watchlists of RIO with comments, the report sorted by clicks on the comment header: after
+        // each click the rows are in the order the header's glyph shows.
+        [Fact]
+        public void WatchlistReportSortedByClicksOnAHeaderShowsTheOrderOfItsGlyph()
+        {
+            foreach (string comment in new[] { "c2", "c1", "c3" })
+                File.WriteAllText(Path.Combine(Preferences.WatchListPath, "Rio " + comment + ".wl"), "<WatchList><Securities><Security symbol=\"RIO\" comment=\"" + comment + "\" /></Securities></WatchList>");
+            DataGridView grid = ReportRow(false, r => "c3".Equals(r.Cells[1].Value)).DataGridView;
+            bool[] inGlyphOrder = new bool[3];
+            for (int click = 0; click < 3; click++)
+            {
+                Mouse(grid, "OnColumnHeaderMouseClick", 1, -1);
+                List<object> comments = grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value).ToList();
+                inGlyphOrder[click] = (grid.Columns[1].HeaderCell.SortGlyphDirection == SortOrder.Ascending) == (comments.IndexOf("c1") < comments.IndexOf("c3"));
+            }
+            CloseReport();
+            Assert.Equal(new[] { true, true, true }, inGlyphOrder);
+        }
+
         // The report on a BHP chart switched to RIO, sorted first by a click on the comment header if
         // sorted is set; gives the first row that shows matches, once there is one.
         private DataGridViewRow ReportRow(bool sorted, Func<DataGridViewRow, bool> shows)
