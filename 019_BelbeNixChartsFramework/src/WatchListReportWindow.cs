@@ -851,6 +851,16 @@ namespace BelbeNix.ChartsFramework
 		public void setName(string txt)
 		{
             dataTable.Columns[0].ColumnName = txt;
+            // Mono's grid keeps the old name on its bound column, so that column (and the header
+            // click's record of it) is renamed with the table's: its header shows the new count
+            // and a click on it sorts by it.
+            if (gridWatchlist.Columns.Count > 0)
+            {
+                if (currentSortColumn == gridWatchlist.Columns[0].Name)
+                    currentSortColumn = txt;
+                gridWatchlist.Columns[0].Name = txt;
+                gridWatchlist.Columns[0].DataPropertyName = txt;
+            }
 		}
 
 		/// <summary>

@@ -268,6 +268,34 @@ namespace BelbeNix.ChartsFramework.Tests
             Assert.Equal(new[] { true, true, true }, inGlyphOrder);
         }
 
+        // Watchlists of both RIO and BHP, the report on RIO sorted ascending by clicks on the name
+        // header and then refilled for BHP: the header shows BHP's count, and a click on it sorts the
+        // rows in the order its glyph shows.
+        [Fact]
+        public void WatchlistReportNameHeaderClickedAfterARefillSortsInTheOrderOfItsGlyph()
+        {
+            foreach (string name in new[] { "Both 2", "Both 1" })
+                File.WriteAllText(Path.Combine(Preferences.WatchListPath, name + ".wl"), "<WatchList><Securities><Security symbol=\"RIO\" /><Security symbol=\"BHP\" /></Securities></WatchList>");
+            DataGridView grid = ReportRow(false, r => ((string)r.Cells[0].Value).EndsWith("Both 1")).DataGridView;
+            try
+            {
+                do
+                    Mouse(grid, "OnColumnHeaderMouseClick", 0, -1);
+                while (grid.Columns[0].HeaderCell.SortGlyphDirection != SortOrder.Ascending);
+                _app.Window.SetSymbol(new GenericSecurity("BHP"));
+                for (DateTime giveUp = DateTime.Now.AddSeconds(30); grid.Columns[0].HeaderText != "BHP in " + grid.Rows.Count + " watchlists" && DateTime.Now < giveUp; )
+                    ToolJobsFixture.Pump(500);
+                Assert.Equal("BHP in " + grid.Rows.Count + " watchlists", grid.Columns[0].HeaderText);
+                Mouse(grid, "OnColumnHeaderMouseClick", 0, -1);
+                List<string> names = grid.Rows.Cast<DataGridViewRow>().Select(r => Path.GetFileName((string)r.Cells[0].Value)).ToList();
+                Assert.Equal(grid.Columns[0].HeaderCell.SortGlyphDirection == SortOrder.Ascending, names.IndexOf("Both 1") < names.IndexOf("Both 2"));
+            }
+            finally
+            {
+                CloseReport();
+            }
+        }
+
         // The report on a BHP chart switched to RIO, sorted first by a click on the comment header if
         // sorted is set; gives the first row that shows matches, once there is one.
         private DataGridViewRow ReportRow(bool sorted, Func<DataGridViewRow, bool> shows)
