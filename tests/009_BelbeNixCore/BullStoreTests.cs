@@ -269,34 +269,6 @@ namespace BelbeNix.Core.Tests
             Assert.Equal("NOPE", fail.Symbol);
         }
 
-        [Fact]
-        public void AMarketWideDayHasOneBarPerSecurity()
-        {
-            BullStoreMarketIntervalRequest rq = new BullStoreMarketIntervalRequest();
-            DateTime day = new DateTime(2024, 3, 12);
-            rq.MinDate = day;
-            rq.MaxDate = day;
-            rq.MaxRecords = 1;
-            rq.Period = Period.Day1;
-            rq.Securities = new ArrayList { new SymbolSecurity("BHP"), new SymbolSecurity("CBA") };
-            ArrayList collections = new ArrayList(), fails = new ArrayList();
-            ManualResetEvent done = new ManualResetEvent(false);
-            rq.NewMarketIntervalData += (s, e) => { lock (collections) collections.AddRange(e.Intervals); };
-            rq.Fail += (s, e) => { fails.Add(e); done.Set(); };
-            rq.SnapshotComplete += (s, e) => done.Set();
-            rq.Start();
-
-            Assert.True(done.WaitOne(20000));
-            Assert.Empty(fails);
-            Assert.Equal(2, collections.Count);
-            foreach (IntervalCollection ic in collections)
-            {
-                Interval bar = (Interval)Assert.Single(ic);
-                Assert.Equal(day, bar.StartTime);
-                Assert.Equal(ic.Symbol == "BHP" ? 47m : 107m, bar.Close);
-            }
-        }
-
         static Hashtable MarketBars(IList securities, DateTime maxDate, int maxRecords, Period period)
         {
             BullStoreMarketIntervalRequest rq = new BullStoreMarketIntervalRequest();
@@ -317,6 +289,21 @@ namespace BelbeNix.Core.Tests
             foreach (IntervalCollection ic in collections)
                 bySymbol[ic.Symbol] = ic;
             return bySymbol;
+        }
+
+        [Fact]
+        public void AMarketWideDayHasOneBarPerSecurity()
+        {
+            DateTime day = new DateTime(2024, 3, 12);
+            Hashtable bySymbol = MarketBars(new ArrayList { new SymbolSecurity("BHP"), new SymbolSecurity("CBA") }, day, 1, Period.Day1);
+
+            Assert.Equal(2, bySymbol.Count);
+            foreach (IntervalCollection ic in bySymbol.Values)
+            {
+                Interval bar = (Interval)Assert.Single(ic);
+                Assert.Equal(day, bar.StartTime);
+                Assert.Equal(ic.Symbol == "BHP" ? 47m : 107m, bar.Close);
+            }
         }
 
         // Each security gets its own last bars, though NAB's end a week before the others'.
