@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Reflection;
+using System.Runtime.Remoting.Channels;
 using System.Net.Sockets;
 using System.Threading;
 using BelbeNix.Agent;
@@ -199,7 +200,8 @@ namespace BelbeNix.Stubs.DataServer.Tests
                 if (login != null && WaitFor(() => login.IsHandleCreated, 600))
                     login.Invoke(new MethodInvoker(() => login.DialogResult = DialogResult.Cancel));
             }
-            Assert.True(WaitFor(() => !agent.ConnectInvoked));
+            // Disconnect clears ConnectInvoked before it unregisters the channel, which the next Start registers again.
+            Assert.True(WaitFor(() => !agent.ConnectInvoked && ChannelServices.GetChannel("belbenix_tcp") == null));
         }
 
         [Fact]
