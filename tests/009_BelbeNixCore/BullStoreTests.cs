@@ -15,7 +15,8 @@ namespace BelbeNix.Core.Tests
 {
     /// <summary>
     /// A fresh BullStore in a temporary DB folder, made from the shipped schema as the README sets
-    /// up the folder, two securities with ten weekdays of bars each.
+    /// up the folder, two securities with ten weekdays of bars each and a third whose five end
+    /// on the first Friday.
     /// </summary>
     public class BullStoreFixture : IDisposable
     {
@@ -32,6 +33,7 @@ namespace BelbeNix.Core.Tests
                 conn.Open();
                 Exec(conn, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('BHP', 'BHP Group', '1510')");
                 Exec(conn, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('CBA', 'Commonwealth Bank', '4010')");
+                Exec(conn, "INSERT INTO Securities (Symbol, Description, IndustryID) VALUES ('NAB', 'National Australia Bank', '4010')");
                 int n = 0;
                 for (DateTime d = FirstDay; n < 10; d = d.AddDays(1))
                 {
@@ -40,6 +42,8 @@ namespace BelbeNix.Core.Tests
                     n++;
                     Bar(conn, "BHP", d, 40m + n);
                     Bar(conn, "CBA", d, 100m + n);
+                    if (n <= 5)
+                        Bar(conn, "NAB", d, 30m + n);
                 }
             }
         }
@@ -265,16 +269,13 @@ namespace BelbeNix.Core.Tests
             Assert.Equal("NOPE", fail.Symbol);
         }
 
-        [Fact]
-        public void AMarketWideDayHasOneBarPerSecurity()
+        static Hashtable MarketBars(IList securities, DateTime maxDate, int maxRecords, Period period)
         {
             BullStoreMarketIntervalRequest rq = new BullStoreMarketIntervalRequest();
-            DateTime day = new DateTime(2024, 3, 12);
-            rq.MinDate = day;
-            rq.MaxDate = day;
-            rq.MaxRecords = 1;
-            rq.Period = Period.Day1;
-            rq.Securities = new ArrayList { new SymbolSecurity("BHP"), new SymbolSecurity("CBA") };
+            rq.MaxDate = maxDate;
+            rq.MaxRecords = maxRecords;
+            rq.Period = period;
+            rq.Securities = securities;
             ArrayList collections = new ArrayList(), fails = new ArrayList();
             ManualResetEvent done = new ManualResetEvent(false);
             rq.NewMarketIntervalData += (s, e) => { lock (collections) collections.AddRange(e.Intervals); };
@@ -284,13 +285,66 @@ namespace BelbeNix.Core.Tests
 
             Assert.True(done.WaitOne(20000));
             Assert.Empty(fails);
-            Assert.Equal(2, collections.Count);
+            Hashtable bySymbol = new Hashtable();
             foreach (IntervalCollection ic in collections)
+                bySymbol[ic.Symbol] = ic;
+            return bySymbol;
+        }
+
+        [Fact]
+        public void AMarketWideDayHasOneBarPerSecurity()
+        {
+            DateTime day = new DateTime(2024, 3, 12);
+            Hashtable bySymbol = MarketBars(new ArrayList { new SymbolSecurity("BHP"), new SymbolSecurity("CBA") }, day, 1, Period.Day1);
+
+            Assert.Equal(2, bySymbol.Count);
+            foreach (IntervalCollection ic in bySymbol.Values)
             {
                 Interval bar = (Interval)Assert.Single(ic);
                 Assert.Equal(day, bar.StartTime);
                 Assert.Equal(ic.Symbol == "BHP" ? 47m : 107m, bar.Close);
             }
+        }
+
+        // Each security gets its own last bars, though NAB's end a week before the others'.
+        [Fact]
+        public void ASecurityWhoseBarsEndEarlierStillGetsItsLastBars()
+        {
+            Hashtable bySymbol = MarketBars(new ArrayList { new SymbolSecurity("BHP"), new SymbolSecurity("CBA"), new SymbolSecurity("NAB") },
+                new DateTime(2024, 3, 15), 3, Period.Day1);
+
+            IntervalCollection nab = (IntervalCollection)bySymbol["NAB"], bhp = (IntervalCollection)bySymbol["BHP"];
+            Assert.NotNull(nab);
+            Assert.Equal(3, nab.Count);
+            Assert.Equal(new DateTime(2024, 3, 8), nab[2].StartTime);
+            Assert.Equal(35m, nab[2].Close);
+            Assert.Equal(3, bhp.Count);
+            Assert.Equal(new DateTime(2024, 3, 15), bhp[2].StartTime);
+        }
+
+        // With no security list every security in the store is loaded.
+        [Fact]
+        public void AMarketWideDayWithNoSecurityListHasEverySecurity()
+        {
+            Hashtable bySymbol = MarketBars(null, new DateTime(2024, 3, 12), 1, Period.Day1);
+
+            Assert.Equal(3, bySymbol.Count);
+            Assert.Equal(47m, ((IntervalCollection)bySymbol["BHP"])[0].Close);
+            Assert.Equal(new DateTime(2024, 3, 8), ((IntervalCollection)bySymbol["NAB"])[0].StartTime);
+        }
+
+        // Minute bars too: with no security list every security in the store is requested.
+        [Fact]
+        public void AMarketWideMinuteRequestWithNoSecurityListHasTheStoresSecurities()
+        {
+            ArrayList bars = MinuteBars(Period.Minute5, new DateTime(2024, 3, 15, 10, 0, 0), 40.1m, new DateTime(2024, 3, 15, 10, 10, 0), 40.3m);
+
+            Hashtable bySymbol = MarketBars(null, DateTime.MaxValue, int.MaxValue, Period.Minute5);
+
+            IntervalCollection bhp = (IntervalCollection)bySymbol["BHP"];
+            Assert.NotNull(bhp);
+            Assert.Equal(bars.Count, bhp.Count);
+            Assert.Equal(40.1m, bhp[0].Open);
         }
 
         [Fact]
