@@ -233,7 +233,8 @@ namespace Tests.BelbeNixBullScan
             }
         }
 
-        ScanResults Start(BullScriptScan scan, bool started)
+        // Starts the scan on RISE, which is refused.
+        void StartIsRefused(BullScriptScan scan)
         {
             DButils.CheckIfNewTableExists("BC_DB");
             scan.SymbolGroups.Add(new ListGroup("RISE"));
@@ -242,8 +243,7 @@ namespace Tests.BelbeNixBullScan
             results.Parser = Parser.Instance;
             results.Scan = scan;
             results.ScanDate = _store.LastDay;
-            Assert.Equal(started, results.StartScan());
-            return results;
+            Assert.False(results.StartScan());
         }
 
         // A scan whose script does not parse is refused with a message and leaves the store free.
@@ -257,7 +257,7 @@ namespace Tests.BelbeNixBullScan
                     if (f.Visible && f.GetType().Name == "MessageBoxForm") { Application.Idle -= ok; f.Close(); return; }
             };
             Application.Idle += ok;
-            Start(new BullScriptScan { Mode = BullScriptMode.Complete, BullScript = "C > (" }, false);
+            StartIsRefused(new BullScriptScan { Mode = BullScriptMode.Complete, BullScript = "C > (" });
             Assert.Equal(0L, StoreInUse());
         }
 
@@ -266,7 +266,7 @@ namespace Tests.BelbeNixBullScan
         [Fact]
         public void AScanTheScannerRefusesLeavesTheStoreFree()
         {
-            Start(new BullScriptScan { Mode = BullScriptMode.Complete, BullScript = "[visible=no] C > 1;" }, false);
+            StartIsRefused(new BullScriptScan { Mode = BullScriptMode.Complete, BullScript = "[visible=no] C > 1;" });
             Assert.Equal(0L, StoreInUse());
         }
 
